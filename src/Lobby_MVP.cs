@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Lobby_MVP : MonoBehaviour
+{
+    
+}

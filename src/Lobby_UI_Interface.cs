@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using UnityEngine;
+using System;
+
+public class Lobby_UI_Interface : MonoBehaviour
+{
+    public IntList_data playerList;
+    public PlayerList_Reference players;
+    private int myCount;
+    public Menu_Profile_Box[] profileList; //this is the game boxes that have the pictures and information.
+
+
+    public List<String> playersInfo;
+    public Sydavik_DataBase_System DataBase;
+
+
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        // Boxes are redrawn only when the player count changes, not every frame.
+        if(myCount != players.value.Count)
+        {
+            // The loop runs over playerList's count but reads players.value. Both lists need at
+            // least that many entries, and profileList needs at least that many boxes.
+            for(int c = 0; c < playerList.runtimeValue.Count; c++)
+            {
+                profileList[c].gameObject.SetActive(true);
+                profileList[c].updateNameText(players.value[c].name);
+                profileList[c].updateProfileImage(players.value[c].Icon);
+            }
+            myCount = players.value.Count;
+        }
+    }
+
+    public void updateLobby()
+    {
+        // Hides the boxes beyond the current player count before filling the used ones.
+        for(int c = playerList.runtimeValue.Count; c < profileList.Length; c++)
+        {
+            profileList[c].gameObject.SetActive(false);
+        }
+        for(int c = 0; c < playerList.runtimeValue.Count; c++)
+        {
+            profileList[c].gameObject.SetActive(true);
+            profileList[c].updateNameText(players.value[c].name);
+            profileList[c].updateProfileImage(players.value[c].Icon);
+        }
+        myCount = players.value.Count;
+    }
+}

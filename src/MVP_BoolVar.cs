@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MVP_BoolVar : MonoBehaviour
+{
+    public bool VarBool;
+}

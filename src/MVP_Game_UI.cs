@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MVP_Game_UI : MonoBehaviour
+{
+    
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MVP_HeroShop : MonoBehaviour
+{
+    
+}

@@ -658,9 +658,9 @@ public class AudioControlSystem : MonoBehaviour
     /// <summary>
     /// Returns the first tracked instance with the path, or a default handle if none matches.
     /// </summary>
-    public static EventInstance GetInstanceFromStoryQueue(string pathName)
+    public static FMOD.Studio.EventInstance GetInstanceFromStoryQueue(string pathName)
     {
-        EventInstance ev = new EventInstance();
+        FMOD.Studio.EventInstance ev = new FMOD.Studio.EventInstance();
         foreach (var i in EventQueue)
         {
             i.getDescription(out var des);
@@ -673,7 +673,7 @@ public class AudioControlSystem : MonoBehaviour
         }
         return ev;
     }
-    public static int GetInstancePlayBackTime(EventInstance instance)
+    public static int GetInstancePlayBackTime(FMOD.Studio.EventInstance instance)
     {
         instance.getTimelinePosition(out int tl);
         return tl;
@@ -681,7 +681,7 @@ public class AudioControlSystem : MonoBehaviour
     /// <summary>
     /// Milliseconds left: a length of 90000 at position 30000 gives 60000.
     /// </summary>
-    public static int GetTimeUntilEndOfEvent(EventInstance instance)
+    public static int GetTimeUntilEndOfEvent(FMOD.Studio.EventInstance instance)
     {
         instance.getTimelinePosition(out int tl);
         instance.getDescription(out EventDescription des);

@@ -47,7 +47,7 @@ public class ControlBarRemaster : MonoBehaviour
         UpdateAccentBar();
         // Skin changes animate through UpdateBarColour, while the first colour at start is set at
         // once.
-        EventManager.StartListening("updateSkin", delegate
+        EventManager.StartListening("updateSkin", delegate ()
         {
             UpdateBarColour(playerSave.lightSkin);
         });

@@ -260,11 +260,20 @@ public class Csv
     }
 
 
+    public enum Options { None }
+    public const char CommaHeaderSeparator = ',';
+
+    /// <summary>
+    /// Reads a table as wide as its comma-separated header line.
+    /// </summary>
+    public static bool TryReadFromFile(TextAsset textAsset, char headerSeparator, out Csv csv) => TryReadFromFile(textAsset, TryReadNofCol(textAsset, headerSeparator), out csv);
+    public static bool TryReadFromFile(TextAsset textAsset, Options options, out Csv csv) => TryReadFromFile(textAsset, CommaHeaderSeparator, out csv);
+
     /// <summary>
     /// Counts columns by splitting only the first line, so a quoted separator in a header cell
     /// inflates the count.
     /// </summary>
-    public static int TryReadNofCol(TextAsset textAsset, char seperator)
+    public static int TryReadNofCol(TextAsset textAsset, char seperator = CommaHeaderSeparator)
     {
         string lines = textAsset.text;
         string[] rows = lines.Split("\n"[0]);

@@ -104,7 +104,7 @@ public class DecisionMaster : MonoBehaviour
                 newObj.GetComponent<CanvasGroup>().blocksRaycasts = true;
             });
 
-            EventManager.StartListening("Selection_" + newI, delegate
+            EventManager.StartListening("Selection_" + newI, delegate ()
             {
                 Decision(newI);
             });

@@ -717,7 +717,7 @@ public class Deck_System : MonoBehaviour
         }
 
     }
-    public void CardDrawDiscard(int playerID, int card, bool draw, bool isDeckDraw, bool preDone)
+    public void CardDrawDiscard(int playerID, int card, bool draw, bool isDeckDraw = false, bool preDone = false)
     {
         if(draw)
         {

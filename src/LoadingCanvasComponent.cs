@@ -139,7 +139,7 @@ public class LoadingCanvasComponent : MonoBehaviour
     /// <summary>
     /// With wait true the screen stays after the scene loads until FinishLoading is raised.
     /// </summary>
-    public void Start_Loading(state displayState, int sceneID, bool wait)
+    public void Start_Loading(state displayState, int sceneID, bool wait = false)
     {
         Start_Loading(displayState);
         sceneWaitToLoad = wait;

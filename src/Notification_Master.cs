@@ -23,7 +23,7 @@ public class NotificationMaster : MonoBehaviour
         public UnityAction pass;
         public UnityAction cancel;
 
-        public notification(int id, NotificationType notifyType, float time, UnityAction pass, UnityAction cancel)
+        public notification(int id, NotificationType notifyType, float time, UnityAction pass, UnityAction cancel = null)
         {
             this.textID = id;
             this.type = notifyType;

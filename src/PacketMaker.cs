@@ -8,7 +8,7 @@ public class PacketMaker : MonoBehaviour
     {
         me = this;
     }
-    public void makePacket(PacketType type, string info)
+    public void makePacket(PacketType type, string info = "")
     {
         
         NetWorkPacket p = new NetWorkPacket();

@@ -26,7 +26,7 @@ public class SettingsObj : ScriptableObject
 
     [Header("Setting Info")]
     public SettingType type;
-    public UnityEngine.Events.UnityEvent onChange;
+    public UnityEngine.Events.UnityAction onChange;
     public UnityEngine.Events.UnityEvent onApply;
 
 

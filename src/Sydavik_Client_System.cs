@@ -14,6 +14,7 @@ using UnityEngine.SceneManagement;
 public class Sydavik_Client_System : ScriptableObject, IDisposable
 {
     const int port = 26000;
+    public string serverAddress = "203.0.113.10";
     public delegate void PacketReceivedEvent(object sender, PacketEventArgs e);
     public event PacketReceivedEvent OnPacketReceived;
 
@@ -113,7 +114,7 @@ public class Sydavik_Client_System : ScriptableObject, IDisposable
             this.tcpClient.Close();
         }
 
-        string hostname = "203.0.113.10";
+        string hostname = this.serverAddress;
         string targetHost = "game-server.example";
 
         // Connect to a remote device.
@@ -290,7 +291,7 @@ public class Sydavik_Client_System : ScriptableObject, IDisposable
                 }
 
                 // let our plugable systems know that the packet has been recived
-                this.OnPacketReceived?.BeginInvoke(this, new PacketEventArgs() { Packet = p }, null, null);
+                { var args = new PacketEventArgs() { Packet = p }; System.Threading.ThreadPool.QueueUserWorkItem(_ => this.OnPacketReceived?.Invoke(this, args)); }
 
                 if(state.Message.Count > tracker)
                 {
@@ -311,7 +312,7 @@ public class Sydavik_Client_System : ScriptableObject, IDisposable
                     p = NetWorkPacket.Deserialize(state.Message.GetRange(startingIndex, currentLength + 8));
 
                     // let our plugable systems know that the packet has been recived
-                    this.OnPacketReceived?.BeginInvoke(this, new PacketEventArgs() { Packet = p }, null, null);
+                    { var args = new PacketEventArgs() { Packet = p }; System.Threading.ThreadPool.QueueUserWorkItem(_ => this.OnPacketReceived?.Invoke(this, args)); }
 
                     tracker += currentLength + 8;
 

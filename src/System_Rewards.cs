@@ -325,7 +325,7 @@ public class System_Rewards : MonoBehaviour
         return toReturn;
     }
     //returns a rank string
-    public string Get_Rank_String(float rank, bool yellow)
+    public string Get_Rank_String(float rank, bool yellow = false)
     {
         string toReturn = "";
         CheckPlayerSave();

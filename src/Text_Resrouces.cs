@@ -7,7 +7,7 @@ using UnityEngine.Localization;
 
 public class Text_Resrouces : MonoBehaviour
 {
-    public void Get_String(string table, string key, TextMeshProUGUI text, bool fade)
+    public void Get_String(string table, string key, TextMeshProUGUI text, bool fade = false)
     {
         LocalizedString m_string = new LocalizedString();
         m_string.TableReference = table;
@@ -20,7 +20,7 @@ public class Text_Resrouces : MonoBehaviour
         }
     }
 
-    public void Get_String(string table, string key, object[] argumentDicts, TextMeshProUGUI text, bool fade)
+    public void Get_String(string table, string key, object[] argumentDicts, TextMeshProUGUI text, bool fade = false)
     {
         LocalizedString m_string = GetLocalizedStringWithArguments(table, key, argumentDicts);
         if (this.gameObject.activeInHierarchy)

@@ -250,7 +250,7 @@ public class UI_Bonus_Unlock : MonoBehaviour
                     ExpansionPackObject expansionPackObject = Resources.Load<ExpansionPackObject>("HeroData/" + text);
                     // Parsing uses en-US so the result does not change with the player's locale.
                     // The index picks a name reference from the hero's pack.
-                    component.Get_String("HeroTextStrings", expansionPackObject.nameReferences[int.Parse(array[2], new CultureInfo("en-US"))], title_monthlyReward.transform.GetChild(1).GetComponent<TextMeshProUGUI>(), useImages: true);
+                    component.Get_String("HeroTextStrings", expansionPackObject.nameReferences[int.Parse(array[2], new CultureInfo("en-US"))], title_monthlyReward.transform.GetChild(1).GetComponent<TextMeshProUGUI>());
                     break;
                 }
         }

@@ -165,7 +165,7 @@ public class UI_Info_Panel : MonoBehaviour
         LoadingCanvas.Start_Loading(LoadingCanvasComponent.state.overlayBar);
         // The loading canvas may already be destroyed when the event arrives, so it is checked for
         // null before it is finished.
-        EventManager.StartListening("purchaseLoadClose", delegate { if (LoadingCanvas != null) { LoadingCanvas.Finish_Loading(); } });
+        EventManager.StartListening("purchaseLoadClose", delegate () { if (LoadingCanvas != null) { LoadingCanvas.Finish_Loading(); } });
     }
 
     void Open_Anim()

@@ -50,7 +50,7 @@ public class UI_Mat_Card : MonoBehaviour, IPointerEnterHandler, IPointerExitHand
     private IntList_Reference GodCardCooldownState;
     private Int_Reference Room_GameType;
     private bool playerClick;
-    private EventInstance eventInstance;
+    private FMOD.Studio.EventInstance eventInstance;
     private bool whiteDotTriggered, circleTriggered;
     public Int_Reference heroClickedID;
     public EventInstance clickEvent;

@@ -60,7 +60,7 @@ public class UI_Store_GP_Button : MonoBehaviour, IPointerEnterHandler, IPointerE
         EventManager.StartListening("accountBound", hideTooltip);
 
         // The tooltip shows only while the pass is locked; the "accountBound" event hides it.
-        if (playerSave.gpState == PlayerSaveObj.gamePassState.Locked)
+        if (playerSave.gpState == PlayerSaveObj.GamePass.Locked)
         {
             gamePassTooltip.gameObject.SetActive(true);
             GetComponent<Text_Resrouces>().Get_String("MenuStringTable", "GP_TOOLTIP", gamePassTooltip);

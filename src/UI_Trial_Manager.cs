@@ -120,11 +120,11 @@ public class UI_Trial_Manager : MonoBehaviour
                 }
                 else
                 {
-                    AudioControlSystem.PlayMusic($"event:/Music/{trialMusicTrack.value}" , fadetime: 2);
+                    AudioControlSystem.PlayMusic($"event:/Music/{trialMusicTrack.value}" , crossfadeSpeed: 2);
                 }
                 break;
             case "ToVictory":
-                AudioControlSystem.PlayMusic($"event:/Music/m5_Victory-Result Screen", fadetime: 2);
+                AudioControlSystem.PlayMusic($"event:/Music/m5_Victory-Result Screen", crossfadeSpeed: 2);
                 AudioControlSystem.ParameterTrigger("LobbyTrialSection", 0);
                 // This makes a new enumerator rather than stopping the running one, so a pending
                 // reset can still fire after victory music starts.

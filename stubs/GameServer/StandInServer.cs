@@ -1,6 +1,7 @@
 // Stand-in for the game's server: not a rebuilt server. It accepts the client's TLS connections on
 // 127.0.0.1, reads and writes packets in the client's framing (Wire), and answers each packet kind
-// it knows from its own in-memory state. Add a packet kind with one line in the Handlers table.
+// it knows from its own in-memory state. Add a packet kind with one line in the Handlers table,
+// or in a Register<Job>() method of a partial file of its own.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,6 +17,8 @@ namespace GameServer
     public sealed class ServerOptions
     {
         public int Port = 26000;
+        /// <summary>The loopback address to listen on (any of 127.0.0.0/8, so separate runs can share the port).</summary>
+        public string Address = "127.0.0.1";
         public string HostName = "game-server.example";
         /// <summary>Where the certificate file is kept between runs.</summary>
         public string CertificateFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".gameserver-standin");
@@ -66,7 +69,7 @@ namespace GameServer
         }
     }
 
-    public sealed class StandInServer : IDisposable
+    public sealed partial class StandInServer : IDisposable
     {
         public const string MaintenanceWord = "MAINTENANCE"; // Login_Menu_Interface.MAINTENANCE_MSG
         public const string QueueFullWord = "QUEUE_FULL";    // Login_Menu_Interface.QUEUE_FULL_MSG
@@ -113,6 +116,9 @@ namespace GameServer
                 [PacketKind.TimeCheck] = (c, text) => { },  // the client's answer to a time check: its room id
                 [PacketKind.ReceiveGameData] = (c, text) => { foreach (Connection member in this.RoomOf(c)) member.Send(PacketKind.ReceiveGameData, text); },
             };
+            // Each file that adds packet kinds for a job does it in a method named Register<Job>().
+            foreach (var m in typeof(StandInServer).GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
+                if (m.Name.StartsWith("Register") && m.GetParameters().Length == 0) m.Invoke(this, null);
         }
 
         public bool IsRunning { get { return this.listener != null; } }
@@ -178,11 +184,11 @@ namespace GameServer
             if (this.listener != null) return;
             this.certificate = Certificate.LoadOrCreate(this.Options.CertificateFolder, this.Options.HostName);
             if (this.Options.TrustCertificate) Certificate.Trust(this.certificate);
-            var l = new TcpListener(IPAddress.Loopback, this.Options.Port);
+            var l = new TcpListener(IPAddress.Parse(this.Options.Address), this.Options.Port);
             l.Start();
             this.listener = l;
             new Thread(() => this.AcceptLoop(l)) { IsBackground = true, Name = "GameServer accept" }.Start();
-            this.Log("listening on 127.0.0.1:" + this.Options.Port);
+            this.Log("listening on " + this.Options.Address + ":" + this.Options.Port);
         }
 
         public void Stop()

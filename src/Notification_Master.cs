@@ -539,8 +539,8 @@ public class NotificationMaster : MonoBehaviour
             
             int colum_offset = (System.Enum.GetNames(typeof(LocalizationColumOrder)).Length - 1) * localeInstance;
             // This index is only used for the length warning below; the display text comes from
-            // GetLocalizedNotificationText.
-            int checkID = newItem.textID * (System.Enum.GetNames(typeof(LocalizationColumOrder)).Length - 1);
+            // GetLocalizedNotificationText, which reads the same row.
+            int checkID = newItem.textID;
 
 
             // These limits of 65 characters for the line and 32 for the heading only log a

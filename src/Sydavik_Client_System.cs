@@ -254,7 +254,9 @@ public class Sydavik_Client_System : ScriptableObject, IDisposable
         }
         catch (ObjectDisposedException e)
         {
+            // The stream was closed (Shutdown): there is nothing more to read from it.
             Debug.LogError(e.ToString());
+            return;
         }
         catch (Exception e)
         {

@@ -1,4 +1,9 @@
 using System;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using GameServer;
 using UnityEngine;
 using Xunit;
 
@@ -10,10 +15,49 @@ public abstract class EngineTest : IDisposable
     protected EngineTest()
     {
         Engine.Reset();
+        // The game's own statics that outlive a scene: the core prefabs loaded by the first cursor.
+        ((System.Collections.IDictionary)typeof(Resource_Master).GetField("coreObjects", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        Engine.PersistentDataPath = Directory.CreateTempSubdirectory().FullName;
     }
 
     public virtual void Dispose()
     {
         Engine.Reset();
+    }
+}
+
+/// <summary>A test that runs the boot scene against the stand-in server on this machine.</summary>
+public abstract class ServerTest : EngineTest
+{
+    protected static readonly string Address = Environment.GetEnvironmentVariable("GAME_SERVER_ADDRESS") ?? "127.0.0.1";
+    protected StandInServer Server;
+    protected BootScene Scene;
+
+    protected StandInServer StartServer(Action<StandInServer> set = null)
+    {
+        Server = new StandInServer(new ServerOptions { Address = Address });
+        set?.Invoke(Server);
+        Server.Start();
+        return Server;
+    }
+
+    /// <summary>Runs frames, a little slower than real time so the server's replies keep up, until done or the time is out.</summary>
+    protected static bool RunUntil(Func<bool> done, float seconds = 20)
+    {
+        var clock = Stopwatch.StartNew();
+        while (!done())
+        {
+            if (clock.Elapsed.TotalSeconds > seconds) return false;
+            Engine.Step();
+            Thread.Sleep(1);
+        }
+        return true;
+    }
+
+    public override void Dispose()
+    {
+        if (Scene?.Client?.stream != null) Application.Quit();  // closes the client's connection
+        Server?.Dispose();
+        base.Dispose();
     }
 }

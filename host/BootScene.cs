@@ -1,0 +1,149 @@
+using System;
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// What the boot scene holds, built as Unity would load it: the kept systems (data library, audio,
+/// notices, cursor, client), the boot canvas and its login interfaces, the reply table that joins the
+/// server's replies to their handlers, and the prefabs the boot instantiates. The start and the tests
+/// build the same objects from here.
+/// </summary>
+public class BootScene
+{
+    /// <summary>The build number shipped in the boot scene's DevBuildNum; the server must report the same version.</summary>
+    public const string BuildNumber = "1.0.0";
+    /// <summary>Scenes in build order: SceneManager.LoadScene(int) and the loading canvas use these indices.</summary>
+    public static readonly string[] Scenes = { Sydavik_Client_System.BOOT_SCENE, "MainMenu" };
+
+    public System_Scriptable_Data_Library Library;
+    public Sydavik_Client_System Client;
+    public Sydavik_ClientSetup_Interface ClientSetup;
+    public Method_Processor_Syetem Replies;
+    public Login_Menu_Interface Login;
+    public Boot_Login_Interface BootLogin;
+    public Boot_Animation_Canvas BootCanvas;
+    public NotificationMaster Notices;
+
+    /// <summary>Sets up the scene list and builds the boot scene, its client pointed at serverAddress.</summary>
+    public static BootScene Load(string serverAddress)
+    {
+        Engine.BuildScenes.Clear();
+        Engine.BuildScenes.AddRange(Scenes);
+        var scene = new BootScene();
+        Engine.SceneBuilders[Sydavik_Client_System.BOOT_SCENE] = () => scene.Build(serverAddress);
+        UnityEngine.SceneManagement.SceneManager.LoadScene(Sydavik_Client_System.BOOT_SCENE);
+        Engine.Step();
+        return scene;
+    }
+
+    void Build(string serverAddress)
+    {
+        // Kept across scenes: a second copy from a reloaded boot scene removes itself.
+        Library = SceneWiring.Build<System_Scriptable_Data_Library>("Data Library");
+        Library = System_Scriptable_Data_Library.instance;
+        SceneWiring.Shared[typeof(PlayerSaveObj)] = Library.UI_PlayerSave;
+        SceneWiring.Shared[typeof(LocalSave)] = Library.UI_LocalSave;
+        SceneWiring.Shared[typeof(DevBuildNum)] = Library.buildNum;
+        Library.buildNum.initialValue.value = BuildNumber;
+        Client = SceneWiring.Asset<Sydavik_Client_System>("Network_Client");
+        Client.serverAddress = serverAddress;
+        SceneWiring.Shared[typeof(Sydavik_Client_System)] = Client;
+        SceneWiring.Shared[typeof(NetworKPacket_Queue_Data)] = SceneWiring.Asset<NetworKPacket_Queue_Data>("PacketQueue");
+        SceneWiring.Shared[typeof(MethodInfoQue_Data)] = SceneWiring.Asset<MethodInfoQue_Data>("MethodQueue");
+
+        SceneWiring.Build<Camera>("Main Camera", c => c.gameObject.tag = "MainCamera");
+        SceneWiring.Build<EventSystem>("EventSystem");
+        SceneWiring.Build<UnityMainThreadDispatcher>("Dispatcher");
+        SceneWiring.Build<AudioControlSystem>("Audio");
+        Notices = SceneWiring.Build<NotificationMaster>("Notifications", BuildNoticeParts);
+        SceneWiring.Build<UI_Cursor>("Cursor");
+        SceneWiring.Prefab<LoadingCanvasComponent>("LoadingCanvas");
+        SceneWiring.Prefab<SpashScreenCanvas>("SplashCanvas");
+
+        SceneWiring.Build<PacketMaker>("PacketMaker");
+        SceneWiring.Build<SendPacket_System>("SendPacket");
+        ClientSetup = SceneWiring.Build<Sydavik_ClientSetup_Interface>("ClientSetup");
+        Login = SceneWiring.Build<Login_Menu_Interface>("Login");
+        BootLogin = SceneWiring.Build<Boot_Login_Interface>("BootLogin");
+        Replies = SceneWiring.Build<Method_Processor_Syetem>("MethodProcessor", p => p.methodEvents = ReplyTable());
+        BootCanvas = SceneWiring.Build<Boot_Animation_Canvas>("Boot Canvas");
+    }
+
+    /// <summary>The boot scene's part of the reply table: the ids Sydavik_ClientSetup_Interface queues each reply under.</summary>
+    List<Method_Processor_Syetem.Method_Event> ReplyTable()
+    {
+        var table = new List<Method_Processor_Syetem.Method_Event>();
+        void On(int id, string name, params Action<object>[] handlers)
+        {
+            var e = new Method_Processor_Syetem.ObjectEvent();
+            foreach (Action<object> h in handlers) e.AddListener(o => h(o));
+            table.Add(new Method_Processor_Syetem.Method_Event { id = id, name = name, someEvent = e });
+        }
+        On(14, "SignUp", o => Login.SignUpCallback(o));
+        On(16, "GetCloudSave", o => ClientSetup.ResyncTransactions(o));
+        On(17, "SignInFailed", o => BootLogin.NotifyLoginError(o));
+        On(18, "SignIn", o => Login.extractLoginToken(o), o => ClientSetup.InitLoadPlayerSave());
+        On(20, "CheckVersion", o => Login.CheckVersionCallback(o));
+        On(23, "CheckUsername", o => BootLogin.AcceptUsernameCheckCallback(o));
+        On(25, "UpdatePassword", o => BootLogin.UpdatePasswordCallback(o));
+        On(26, "UpdateEmail", o => BootLogin.UpdateEmailCallback(o));
+        On(47, "GetWhitelists", o => Login.GetWhitelistCallback(o));
+        return table;
+    }
+
+    /// <summary>The notice pieces NotificationMaster reaches by child index.</summary>
+    static void BuildNoticeParts(NotificationMaster notices)
+    {
+        var fields = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+        GameObject notice = Engine.NewPrefab("Notice", typeof(RectTransform));
+        Node(notice, "Frame");
+        Node(Node(Node(notice, "Heading"), "Bar"), "Text", typeof(TextMeshProUGUI));
+        Node(notice, "Line", typeof(TextMeshProUGUI));
+        GameObject buttons = Node(notice, "Buttons");
+        foreach (string name in new[] { "Yes", "No" })
+        {
+            GameObject button = Node(buttons, name, typeof(UIButtonUWP));
+            Node(button, "Icon");
+            Node(button, "Text", typeof(TextMeshProUGUI));
+            Node(button, "Picture", typeof(TextMeshProUGUI));
+        }
+        typeof(NotificationMaster).GetField("Notice", fields).SetValue(notices, notice);
+        foreach (string name in new[] { "Push", "Verbrose", "ResourceCoin" })
+        {
+            var panel = (GameObject)typeof(NotificationMaster).GetField(name, fields).GetValue(notices);
+            GameObject body = Node(panel, "Body");
+            Node(Node(Node(body, "Bar"), "Scroll"), "Fill");
+            for (int i = 1; i <= 3; i++) Node(body, "Text" + i, typeof(TextMeshProUGUI));
+            panel.SetActive(false);
+        }
+    }
+
+    static GameObject Node(GameObject parent, string name, params Type[] components)
+    {
+        var go = new GameObject(name, typeof(RectTransform), typeof(CanvasGroup));
+        go.transform.SetParent(parent.transform, false);
+        foreach (Type t in components) go.AddComponent(t);
+        if (components.Length == 0) go.AddComponent<UnityEngine.UI.Image>();
+        return go;
+    }
+
+    /// <summary>The splash, once it has faded in; null before.</summary>
+    public static SpashScreenCanvas OpenSplash()
+    {
+        var splash = Object.FindObjectOfType<SpashScreenCanvas>();
+        return splash != null && splash.transform.Find("group").GetComponent<CanvasGroup>().alpha >= 1f ? splash : null;
+    }
+
+    /// <summary>The notice on show: its heading and line, or null.</summary>
+    public static string ShownNotice()
+    {
+        if (NotificationMaster.instance == null) return null;
+        foreach (Transform child in NotificationMaster.instance.transform)
+            if (child.name == "Notice(Clone)")
+                return child.GetChild(1).GetChild(0).GetChild(0).GetComponent<TMP_Text>().text + ": " + child.GetChild(2).GetComponent<TMP_Text>().text;
+        return null;
+    }
+}

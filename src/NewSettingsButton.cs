@@ -130,9 +130,9 @@ public partial class NewSettingsButton : MonoBehaviour, IPointerExitHandler, IPo
         // Up to four values become separate buttons; five or more use the cycling list with
         // previous and next arrows.
         if (valuesToDisplay.Count <= 4)
-            optionDetails.type = settingBase.settingType.selection;
+            this.optionDetails.type = settingBase.settingType.selection;
         else
-            optionDetails.type = settingBase.settingType.list;
+            this.optionDetails.type = settingBase.settingType.list;
         this.valuesToDisplay = valuesToDisplay;
         // tNo needs at least as many entries as valuesToDisplay, since each selection button is
         // renamed from it.

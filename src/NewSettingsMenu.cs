@@ -28,7 +28,7 @@ public class NewSettingsMenu : MonoBehaviour
     private float musicVolume;
     private float effectsVolume;
     private int localeNumber;
-    private List<int> graphicSetting;
+    private List<int> graphicSetting = new List<int> { 0, 0, 0, 0 };
     private Resolution[] resolutions;
     private int initLang;
     private bool optionSelected;
@@ -287,9 +287,8 @@ public class NewSettingsMenu : MonoBehaviour
         {
             EventManager.TriggerEvent("closeButton");
         });
-        // Focus moves to the licences row, which is the last row and so sits at childCount - 2
-        // counting from the end.
-        itemList.transform.GetChild(itemList.transform.childCount - 2).GetChild(0).GetComponent<Button>().Select();
+        // Focus moves to the licences row, which is the last row.
+        itemList.transform.GetChild(itemList.transform.childCount - 1).GetChild(0).GetComponent<Button>().Select();
     }
 
     void RefreshMenuText()
@@ -535,6 +534,9 @@ public class NewSettingsMenu : MonoBehaviour
         List<int> settingList = new List<int>();
         settingList.Add(Mathf.RoundToInt(musicVolume * 100));
         settingList.Add(Mathf.RoundToInt(effectsVolume * 100));
+        // The local save keeps each volume as 0 to 10.
+        localSave.GetSetting("SETTING_MUSIC").value = settingList[0] / 10;
+        localSave.GetSetting("SETTING_SOUND").value = settingList[1] / 10;
 
         // Both save objects are written each time; the locale is set before the player save is
         // written.
@@ -545,6 +547,8 @@ public class NewSettingsMenu : MonoBehaviour
 
     public void LoadPreferences()
     {
+        musicVolume = localSave.GetAudioSetting(0) / 10f;
+        effectsVolume = localSave.GetAudioSetting(1) / 10f;
         UpdateMusic(musicVolume);
         Debug.Log("MUSIC VOLUME GET: " + musicVolume);
         UpdateEffects(effectsVolume);

@@ -27,6 +27,7 @@ public class Utility_FontSwitch : MonoBehaviour
         if (prevFont != GetFontName(currentLocale, type))
         {
             currentFont = Resources.Load<TMP_FontAsset>(GetFontName(currentLocale, type));
+            prevFont = GetFontName(currentLocale, type);
 
             EventManager.TriggerEvent("updateFonts");
         }
@@ -57,16 +58,17 @@ public class Utility_FontSwitch : MonoBehaviour
     }
 
     /// <summary>
-    /// Reloads the font without raising updateFonts, so only this instance is set directly.
+    /// Reloads the font without raising updateFonts; each listening instance sets itself.
     /// </summary>
     void ForceUpdateFont()
     {
         if (prevFont != GetFontName(currentLocale, "null"))
         {
             currentFont = Resources.Load<TMP_FontAsset>(GetFontName(currentLocale, "null"));
-
-            UpdateFont();
+            prevFont = GetFontName(currentLocale, "null");
         }
+
+        UpdateFont();
     }
 
     private void OnDestroy()

@@ -446,8 +446,6 @@ public class Settings_Master : MonoBehaviour
 
     private void RevertChanges()
     {
-        // Closes the confirm notice when the timer runs out.
-        EventManager.TriggerEvent("NotificationDone");
         LeanTween.cancel(applyButton.transform.GetChild(0).gameObject);
         applyButton.SetActive(false);
         askChanges = false;
@@ -461,6 +459,9 @@ public class Settings_Master : MonoBehaviour
                 localSave.tabs[i].options[j].value = localSave.tabs[i].options[j].tempValue;
             }
         }
+        // Closes the confirm notice when the timer runs out. Its close runs the keep step
+        // (WriteTest), so it comes after the old values are back.
+        EventManager.TriggerEvent("NotificationDone");
 
         localSave.ApplySettings();
         localSave.WriteFile();

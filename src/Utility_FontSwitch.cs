@@ -37,8 +37,10 @@ public class Utility_FontSwitch : MonoBehaviour
 
     private void Start()
     {
-        // The first instance to start loads the saved locale's font for all others.
+        // The first instance to start loads the saved locale's font for all others; each instance
+        // then takes it, as its own broadcast came before it listened.
         SwitchFontLocale(System_Scriptable_Data_Library.instance.UI_PlayerSave.GetLocale(), "fontSwitch");
+        UpdateFont();
 
         EventManager.StartListening("updateFonts", UpdateFont);
         EventManager.StartListening("forceUpdateFonts", ForceUpdateFont);

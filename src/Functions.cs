@@ -65,7 +65,7 @@ public class Functions
         return (CardGroup[CardNo]);
     }
 
-    public bool CompareSuit (Card Card_1, Card Card_2)
+    public bool CompareSuit (CardData Card_1, CardData Card_2)
     {
         if (Card_1.CardSuit == Card_2.CardSuit)
         {

@@ -50,12 +50,8 @@ public class Game
         for (int i = 0; i < NumberOfPlayers; i++)
         {
             var TempList = StateMachine.CurrentStates.PlayerTable[PlayerList[i]].Hand;
-            var TempList1 = StateMachine.CurrentStates.PlayerTable[PlayerList[i]].Hand;
-            // Both temp lists refer to the same hand, so each eligible spell is added to
-            // Hand_Eligible twice. The list is never cleared here and grows across calls.
+            // The list is never cleared here and grows across calls.
             EligibleSpell = functions.AskSpell(TempList);//小括号里是单个player的手牌。
-            StateMachine.CurrentStates.PlayerTable[PlayerList[i]].Hand_Eligible.AddRange(EligibleSpell);
-            EligibleSpell = functions.AskSpell(TempList1);//小括号里是单个player的手牌。
             StateMachine.CurrentStates.PlayerTable[PlayerList[i]].Hand_Eligible.AddRange(EligibleSpell);
             if (StateMachine.CurrentStates.PlayerTable[PlayerList[i]].Hand_Eligible.Count != 0) { StateMachine.CurrentStates.PlayerTable[PlayerList[i]].Marker_AskSpell = true; }
         }

@@ -28,11 +28,10 @@ public class Heroes
             {
                 var CardPicked = new List<int>();
                 var PlayerHand = Player.Hand;
-                // The picked values are passed to RemoveCard as hand positions, not card IDs.
-                CardPicked = Functions.PickCards(PlayerHand, 2,0);
+                CardPicked = new List<int>(Functions.PickCards(PlayerHand, 2,0));
                 foreach (var CardID in CardPicked)
                 {
-                    Functions.RemoveCard(1, Player, CardID);
+                    Functions.RemoveCard(1, Player, PlayerHand.IndexOf(CardID));
                 }
             }
         }

@@ -10,6 +10,7 @@ public class DataBase_MVP : MonoBehaviour
     public TextMeshProUGUI username;
     public TextMeshProUGUI password;
     public int Id;
+    public string webAddress = "http://203.0.113.10:8080/";
 
     //What you will use to determine whare to take the player after the connect screen
     public UnityEvent UserConnected;
@@ -35,7 +36,7 @@ public class DataBase_MVP : MonoBehaviour
         form.AddField("user", username.text.Substring(0, username.text.Length - 1));
         form.AddField("pwd", password.text.Substring(0, password.text.Length - 1));
 
-        WWW www = new WWW("http://203.0.113.10:8080/login.php", form);
+        WWW www = new WWW(webAddress + "login.php", form);
 
         yield return www;
         while (!www.isDone && string.IsNullOrEmpty(www.error)) { yield return null; }
@@ -55,7 +56,7 @@ public class DataBase_MVP : MonoBehaviour
         form.AddField("user", username.text.Substring(0, username.text.Length - 1));
         form.AddField("pwd", password.text.Substring(0, password.text.Length - 1));
 
-        WWW www = new WWW("http://203.0.113.10:8080/signUp.php", form);
+        WWW www = new WWW(webAddress + "signUp.php", form);
 
         yield return www;
         while (!www.isDone && string.IsNullOrEmpty(www.error)) { yield return null; }

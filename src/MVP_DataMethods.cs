@@ -101,12 +101,13 @@ public class MVP_DataMethods
         symmetricKey.IV = iv;
         byte[] decrypted;
         ICryptoTransform decryptor = symmetricKey.CreateDecryptor(symmetricKey.Key, symmetricKey.IV);
-        using (MemoryStream msEncrypt = new MemoryStream())
+        using (MemoryStream msEncrypt = new MemoryStream(data))
         {
             using (CryptoStream csDecrypt = new CryptoStream(msEncrypt, decryptor, CryptoStreamMode.Read))
             {
-                csDecrypt.Read(data, 0, data.Length);
-                decrypted = msEncrypt.ToArray();
+                MemoryStream msPlain = new MemoryStream();
+                csDecrypt.CopyTo(msPlain);
+                decrypted = msPlain.ToArray();
             }
         }
 

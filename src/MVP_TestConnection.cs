@@ -21,6 +21,7 @@ public class MVP_TestConection : MonoBehaviour
     public static MVP_TestConection mainClientInterface;
     
     public InputField Input;
+    public string serverAddress = "127.0.0.1";
     AsyncClient _client;
 
 
@@ -203,6 +204,7 @@ public class MVP_TestConection : MonoBehaviour
     }
     public void Connect()
     {
+        _client.serverAddress = serverAddress;
         _client.StartClient();
     }
 
@@ -292,6 +294,7 @@ public class AsyncClient : IDisposable
 {
 
     private const int port = 26000;
+    public string serverAddress = "127.0.0.1";
 
     
     public Socket client;
@@ -330,7 +333,7 @@ public class AsyncClient : IDisposable
 
     public void StartClient()
     {
-        IPAddress localHost = IPAddress.Parse("127.0.0.1");
+        IPAddress localHost = IPAddress.Parse(serverAddress);
         IPEndPoint localEndPoint = new IPEndPoint(localHost, port);
         try
         {

@@ -80,6 +80,7 @@ public class MVP_WebUI : MonoBehaviour
     public MVP_TestConection web;
     public Image myPlayerIcon;
     public TextMeshProUGUI userText;
+    public string webAddress = "http://203.0.113.10:8080/";
     private void Start()
     {
         Image[] ImageObjects = FindObjectsOfType<Image>();
@@ -145,7 +146,7 @@ public class MVP_WebUI : MonoBehaviour
     {
         WWWForm form = new WWWForm();
         form.AddField("id", Id.ToString());
-        WWW www = new WWW("http://203.0.113.10:8080/getUsername.php", form);
+        WWW www = new WWW(webAddress + "getUsername.php", form);
         yield return www;
         while (!www.isDone && string.IsNullOrEmpty(www.error)) { yield return null; }
 
@@ -166,7 +167,7 @@ public class MVP_WebUI : MonoBehaviour
         
         WWWForm form = new WWWForm();
         form.AddField("id", MVP_TestConection.mainClientInterface.myID);
-        WWW www = new WWW("http://203.0.113.10:8080/getUsername.php", form);
+        WWW www = new WWW(webAddress + "getUsername.php", form);
         yield return www;
         while (!www.isDone && string.IsNullOrEmpty(www.error)) { yield return null; }
 
@@ -208,7 +209,7 @@ public class MVP_WebUI : MonoBehaviour
     {
         WWWForm form = new WWWForm();
         form.AddField("id", i);
-        WWW www = new WWW("http://203.0.113.10:8080/getUserIcon.php", form);
+        WWW www = new WWW(webAddress + "getUserIcon.php", form);
         yield return www;
         while (!www.isDone && string.IsNullOrEmpty(www.error)) { yield return null; }
 
@@ -226,7 +227,7 @@ public class MVP_WebUI : MonoBehaviour
     {
         WWWForm form = new WWWForm();
         form.AddField("id", i);
-        WWW www = new WWW("http://203.0.113.10:8080/getUserIcon.php", form);
+        WWW www = new WWW(webAddress + "getUserIcon.php", form);
         yield return www;
         while (!www.isDone && string.IsNullOrEmpty(www.error)) { yield return null; }
 
@@ -252,7 +253,7 @@ public class MVP_WebUI : MonoBehaviour
         WWWForm form = new WWWForm();
         form.AddField("id", id);
         form.AddField("icon", profile);
-        WWW www = new WWW("http://203.0.113.10:8080/setUserIcon.php", form);
+        WWW www = new WWW(webAddress + "setUserIcon.php", form);
         yield return www;
         while (!www.isDone && string.IsNullOrEmpty(www.error)) { yield return null; }
 

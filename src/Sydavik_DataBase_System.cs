@@ -24,6 +24,8 @@ public class Sydavik_DataBase_System : MonoBehaviour
     public String_Data savedUser;
 
     public String_Reference lastDataString;
+    public string webAddress = "http://203.0.113.10/";
+    public string profileAddress = "http://203.0.113.20:8080/";
 
 
 
@@ -35,7 +37,7 @@ public class Sydavik_DataBase_System : MonoBehaviour
         //uses php to connect to a database and checkk inputed username
         WWWForm form = new WWWForm();
         form.AddField("username", username);
-        WWW www = new WWW("http://203.0.113.10/NewUser.php", form);
+        WWW www = new WWW(webAddress + "NewUser.php", form);
 
         yield return www;
 
@@ -74,7 +76,7 @@ public class Sydavik_DataBase_System : MonoBehaviour
         WWWForm form = new WWWForm();
         form.AddField("username", username);
         form.AddField("password", password);
-        WWW www = new WWW("http://203.0.113.10/NewUser.php", form);
+        WWW www = new WWW(webAddress + "NewUser.php", form);
         yield return www;
 
         while (www.isDone == false && string.IsNullOrEmpty(www.error) == true)
@@ -107,7 +109,7 @@ public class Sydavik_DataBase_System : MonoBehaviour
         //calls php  getUserByID.php for infromation
         WWWForm form = new WWWForm();
         form.AddField("id", id);
-        WWW www = new WWW("http://203.0.113.10/GetUserByID.php", form);
+        WWW www = new WWW(webAddress + "GetUserByID.php", form);
         yield return www;
 
         while (www.isDone == false && string.IsNullOrEmpty(www.error) == true)
@@ -125,12 +127,12 @@ public class Sydavik_DataBase_System : MonoBehaviour
             Debug.LogWarning(www.error);
         }
     }
-    public IEnumerator getUser(int id,string outPut)
+    public IEnumerator getUser(int id,String_Data outPut)
     {
         //calls php  getUserByID.php for infromation
         WWWForm form = new WWWForm();
         form.AddField("id", id);
-        WWW www = new WWW("http://203.0.113.10/GetUserByID.php", form);
+        WWW www = new WWW(webAddress + "GetUserByID.php", form);
         yield return www;
 
         while (www.isDone == false && string.IsNullOrEmpty(www.error) == true)
@@ -141,7 +143,7 @@ public class Sydavik_DataBase_System : MonoBehaviour
         if (string.IsNullOrEmpty(www.error))
         {
             Debug.Log(www.text);
-            outPut = www.text;
+            outPut.runtimeValue = www.text;
         }
         else
         {
@@ -160,7 +162,7 @@ public class Sydavik_DataBase_System : MonoBehaviour
         WWWForm form = new WWWForm();
         form.AddField("username", username);
         form.AddField("password", password);
-        WWW www = new WWW("http://203.0.113.10/LoginUser.php", form);
+        WWW www = new WWW(webAddress + "LoginUser.php", form);
         yield return www;
 
         while (www.isDone == false && string.IsNullOrEmpty(www.error) == true)
@@ -200,7 +202,7 @@ public class Sydavik_DataBase_System : MonoBehaviour
         form.AddField("password", savedPass.runtimeValue);
         Debug.Log("Send Icon of: " + IconName);
         form.AddField("NewICON", IconName);
-        WWW www = new WWW("http://203.0.113.10/UpdateIcon.php", form);
+        WWW www = new WWW(webAddress + "UpdateIcon.php", form);
         yield return www;
 
         while (www.isDone == false && string.IsNullOrEmpty(www.error) == true)
@@ -230,7 +232,7 @@ public class Sydavik_DataBase_System : MonoBehaviour
         //calls php  getUsername.php for infromation
         WWWForm form = new WWWForm();
         form.AddField("id", Id);
-        WWW www = new WWW("http://203.0.113.20:8080/getUsername.php", form);
+        WWW www = new WWW(profileAddress + "getUsername.php", form);
         yield return www;
 
         while (www.isDone == false && string.IsNullOrEmpty(www.error) == true)
@@ -257,7 +259,7 @@ public class Sydavik_DataBase_System : MonoBehaviour
 
         WWWForm form = new WWWForm();
         form.AddField("id", i);
-        WWW www = new WWW("http://203.0.113.20:8080/getUserIcon.php", form);
+        WWW www = new WWW(profileAddress + "getUserIcon.php", form);
         yield return www;
 
         while (www.isDone == false && string.IsNullOrEmpty(www.error) == true)
@@ -283,7 +285,7 @@ public class Sydavik_DataBase_System : MonoBehaviour
         WWWForm form = new WWWForm();
         form.AddField("user", username);
         form.AddField("pwd", password);
-        WWW www = new WWW("http://203.0.113.20:8080/login.php", form);
+        WWW www = new WWW(profileAddress + "login.php", form);
         yield return www;
 
         while (www.isDone == false && string.IsNullOrEmpty(www.error) == true)

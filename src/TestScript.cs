@@ -10,10 +10,11 @@ public class TestScript : MonoBehaviour
 {
     public PacketMaker packetMaker;
     public Image image;
+    public string imageUrl = "https://game-server.example/test.png";
 
     private void Start()
     {
-        StartCoroutine(setImage("https://game-server.example/test.png"));
+        StartCoroutine(setImage(imageUrl));
     }
 
     IEnumerator setImage(string url)

@@ -11,6 +11,7 @@ public class Test_ChatText : MonoBehaviour
     public MVP_TestConection con;
 
     public int count;
+    public string webAddress = "http://203.0.113.10:8080/";
     public TextMeshProUGUI chatText;
     
     public void Update()
@@ -33,7 +34,7 @@ public class Test_ChatText : MonoBehaviour
     {
         WWWForm form = new WWWForm();
         form.AddField("id", Id );
-        WWW www = new WWW("http://203.0.113.10:8080/getUsername.php", form);
+        WWW www = new WWW(webAddress + "getUsername.php", form);
         yield return www;
         while (!www.isDone && string.IsNullOrEmpty(www.error))
         {

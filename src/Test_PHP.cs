@@ -4,6 +4,7 @@ using UnityEngine;
 
 public class Test_PHP : MonoBehaviour
 {
+    public string webAddress = "http://203.0.113.10/";
     // Start is called before the first frame update
     void Start()
     {
@@ -22,7 +23,7 @@ public class Test_PHP : MonoBehaviour
         form.AddField("id", Id);
 
         // WWW is a legacy Unity API. The request posts the form with the given id.
-        WWW www = new WWW("http://203.0.113.10/GetUserByID.php", form);
+        WWW www = new WWW(webAddress + "GetUserByID.php", form);
 
         yield return www;
 

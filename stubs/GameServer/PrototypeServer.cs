@@ -56,11 +56,8 @@ namespace GameServer
             }) { IsBackground = true, Name = "PrototypeServer accept" }.Start();
         }
 
-        public void Dispose()
-        {
-            this.listener.Stop();
-            lock (this.Sync) foreach (Client c in this.Clients) c.Tcp.Close();
-        }
+        /// <summary>Stops listening. Connections stay open: AsyncClient reads a closed one again and again.</summary>
+        public void Dispose() { this.listener.Stop(); }
 
         void Serve(TcpClient tcp)
         {

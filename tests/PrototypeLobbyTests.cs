@@ -166,3 +166,21 @@ public class PrototypeLobbyTests : EngineTest
         Assert.True(Wait(() => number.runtimeValue == 7));
     }
 }
+
+public class TestScriptButtonsTests : EngineTest
+{
+    [Fact]
+    public void TestScriptButtonsQueueWhatTheyName()
+    {
+        var go = new GameObject("Tests");
+        var script = go.AddComponent<TestScript>();
+        script.packetMaker = go.AddComponent<PacketMaker>();
+        script.packetMaker.data = ScriptableObject.CreateInstance<NetworKPacket_Queue_Data>();
+        script.SignInB();
+        script.QuickMatch();
+        script.EndGame();
+        var sent = script.packetMaker.data.Value.Select(p => p.Type + " " + System.Text.Encoding.UTF8.GetString(p.Data.data)).ToArray();
+        Assert.Equal(new[] { "SignIn b&b", "FindFirstRoom 8&0", "RecordGameEvent EOGROUNDS&0&10", "RecordGameEvent EOGTRIAL&0&21,10|22,10|23,10",
+            "RecordGameEvent EOGENERGY&0&21,10|22,10|23,10", "RecordGameEvent FINISH&1&" }, sent);
+    }
+}

@@ -15,8 +15,10 @@ public abstract class EngineTest : IDisposable
     protected EngineTest()
     {
         Engine.Reset();
-        // The game's own statics that outlive a scene: the core prefabs loaded by the first cursor.
+        // The game's own statics that outlive a scene: the core prefabs loaded by the first cursor,
+        // the notice texts loaded by the first notice.
         ((System.Collections.IDictionary)typeof(Resource_Master).GetField("coreObjects", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        typeof(NotificationMaster).GetField("notificationText", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         Engine.PersistentDataPath = Directory.CreateTempSubdirectory().FullName;
     }
 

@@ -46,7 +46,12 @@ public class UI_SmallPlayerProfile : MonoBehaviour
         Friend_Send_Request,
         Remove_Friend,
         Friends_Online_Invite,
-        Invite_Friend
+        Invite_Friend,
+        // The names the friends menu and the victory screen use for the states above.
+        Friends_InGame = Friends_Online_Invite,
+        Friend_Accept_Request = Friend_Pending_Request,
+        Friend_List = Normal,
+        Friend_Remove = Remove_Friend
     }
 
     int playerID = -1;
@@ -61,7 +66,7 @@ public class UI_SmallPlayerProfile : MonoBehaviour
     /// Looks the player up by id in listOverride when given, else in the shared friends list. side
     /// picks the dark background and the unshifted icon number.
     /// </summary>
-    public void Show_Menu(int playerID, UI_SmallPlayerProfile.profileState state, bool side, UnityEngine.Events.UnityAction ButtonAction, UnityEngine.Events.UnityAction ButtonActionB, List<FriendInfo> listOverride = null)
+    public void Show_Menu(int playerID, UI_SmallPlayerProfile.profileState state, bool side, UnityEngine.Events.UnityAction ButtonAction, UnityEngine.Events.UnityAction ButtonActionB = null, List<FriendInfo> listOverride = null)
     {
         dataBaseID = System_Scriptable_Data_Library.instance.Get_Int("DataBaseId");
         friendsList = System_Scriptable_Data_Library.instance.friendsList;
@@ -283,7 +288,7 @@ public class UI_SmallPlayerProfile : MonoBehaviour
     /// Builds the card straight from a PlayerInfo, with no friends list lookup, so listOverride is
     /// not read in this overload.
     /// </summary>
-    public void Show_Menu(PlayerInfo player, profileState state, UnityEngine.Events.UnityAction ButtonAction, UnityEngine.Events.UnityAction ButtonActionB, List<FriendInfo> listOverride = null)
+    public void Show_Menu(PlayerInfo player, profileState state = profileState.Normal, UnityEngine.Events.UnityAction ButtonAction = null, UnityEngine.Events.UnityAction ButtonActionB = null, List<FriendInfo> listOverride = null)
     {
         dataBaseID = System_Scriptable_Data_Library.instance.Get_Int("DataBaseId");
         friendsList = System_Scriptable_Data_Library.instance.friendsList;

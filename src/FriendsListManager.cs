@@ -78,7 +78,7 @@ public class FriendsListManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Splits the reply into lines and each line into '|' fields. Lines with fewer than 5 fields
+    /// Splits the reply into lines and each line into '|' fields. Lines with fewer than 9 fields
     /// are skipped. Parsed values, in order: id, username, icon, elo, exp, side, title, online
     /// flag, relation.
     /// </summary>
@@ -92,7 +92,7 @@ public class FriendsListManager : MonoBehaviour
         foreach (var s in tempSplit)
         {
             var information = s.Split('|');
-            if (information.Length >= 5)
+            if (information.Length >= 9)
             {
                 //Row format idString|username|icon
                 var id = int.Parse(information[0]);

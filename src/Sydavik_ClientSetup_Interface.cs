@@ -542,6 +542,12 @@ public class Sydavik_ClientSetup_Interface : MonoBehaviour
         return;
     }
 
+    // Save-slot replies (ids 39-42) handed on to the static StorySave.
+    public void GetSaveSLotListReturn(object o) => story.StorySave.GetSaveSLotListReturn(o.ToString());
+    public void SaveSlotLoadReturn(object o) => story.StorySave.SaveSlotLoadReturn(o.ToString());
+    public void CheckSlotCount() => story.StorySave.CheckSlotCount();
+    public void StorySavePushComplete() => EventManager.TriggerEvent("StorySavePushComplete");
+
     public void CheckVersion()
     {
         packetMaker.makePacket(PacketType.CheckVersion,"");

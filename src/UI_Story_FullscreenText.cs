@@ -649,7 +649,7 @@ public class UI_Story_FullscreenText : MonoBehaviour {
                 newVertexColors[vertexIndex + 3] *= ColorTint;
 
 
-                if (alpha == 0)
+                if (alpha == 255)
                 {
                     startingCharacterRange += 1;
 

@@ -986,9 +986,7 @@ namespace story
                 return null;
             }
 
-            // A slot equal to the length still passes this check and then fails on the array
-            // index.
-            if (slotIDs.Length < slot)
+            if (slotIDs.Length <= slot)
             {
                 Debug.LogError("Trying to generate a story save slot string for a slot value that doesn't exist yet. Slot: " + slot);
                 return null;

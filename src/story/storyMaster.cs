@@ -312,7 +312,7 @@ namespace story
             // null first, as Start_Interlude_Topic does.
             if (storyText == null)
             {
-                Csv.TryReadFromFile(Resources.Load<TextAsset>(Source), 7, out storyText);
+                Csv.TryReadFromFile(Resources.Load<TextAsset>(Source), 8, out storyText);
             }
             Csv.TryReadFromFile(Resources.Load<TextAsset>("CharacterData"), 8, out Csv charData);
             charDatabase = Story_Character_Data.CreateData(charData);
@@ -354,7 +354,7 @@ namespace story
 
             if (storyText == null)
             {
-                Csv.TryReadFromFile(Resources.Load<TextAsset>(Source), 7, out storyText);
+                Csv.TryReadFromFile(Resources.Load<TextAsset>(Source), 8, out storyText);
             }
 
             // GetFlagPos returns 0 for "not found", which is why the numeric parse only runs on 0.
@@ -414,7 +414,7 @@ namespace story
 
             if (storyText == null)
             {
-                Csv.TryReadFromFile(Resources.Load<TextAsset>(Source), 7, out storyText);
+                Csv.TryReadFromFile(Resources.Load<TextAsset>(Source), 8, out storyText);
             }
             if (charDatabase == null)
             {
@@ -2775,7 +2775,7 @@ namespace story
                     if (skip)
                     {
                         skip = false;
-                        ShowActionTooltip(false, 2);
+                        ShowActionTooltip(false, 1);
                     }
                     skipDecisionLock = true;
                 }
@@ -3268,7 +3268,7 @@ namespace story
         }
 
         /// <summary>
-        /// A finished scene stores scriptPos -1 rather than a row. Otherwise it stores the row
+        /// A finished scene stores bookmark position -1 rather than a row. Otherwise it stores the row
         /// before the cursor, which is the row being shown, because the cursor was advanced on
         /// read.
         /// </summary>
@@ -3285,7 +3285,7 @@ namespace story
             tempBookmark.subChapterName = scriptInfo.name;
             if (endReached == true)
             {
-                scriptPos = -1;
+                tempBookmark.bookmarkPos = -1;
             }
             else
             {

@@ -10,11 +10,11 @@ public class BootTests : ServerTest
     {
         StartServer();
         Scene = BootScene.Load(Address);
-        Assert.True(RunUntil(() => BootScene.OpenSplash() != null));
+        // The server logs what it reads on its own thread: wait for the whitelist request too.
+        Assert.True(RunUntil(() => BootScene.OpenSplash() != null && Server.Received.Any(p => p.Type == PacketKind.GetWhitelists)));
         Assert.False(Scene.Library.UI_PlayerSave.isLoggedIn);
         var asked = Server.Received.Select(p => p.Type).ToList();
         Assert.Contains(PacketKind.CheckVersion, asked);
-        Assert.Contains(PacketKind.GetWhitelists, asked);
         Assert.DoesNotContain(PacketKind.SignIn, asked);
     }
 

@@ -70,9 +70,7 @@ public class UIIconMenuIconElement : MonoBehaviour, ISelectHandler, IDeselectHan
         CheckIcon();
 
         EventManager.StartListening("updateIcon", CheckIcon);
-        // This listener is a new lambda, and so is the one OnDestroy tries to remove; the two are
-        // separate delegates.
-        EventManager.StartListening("updateSkin", () => { StartCoroutine(SwapIcon()); });
+        EventManager.StartListening("updateSkin", SwapSkin);
 
         // Load on click
         gameObject.GetComponent<Button>().onClick.AddListener(OnClick);
@@ -226,8 +224,10 @@ public class UIIconMenuIconElement : MonoBehaviour, ISelectHandler, IDeselectHan
 
     private void OnDestroy() {
         EventManager.StopListening("updateIcon", CheckIcon);
-        EventManager.StopListening("updateSkin", () => { StartCoroutine(SwapIcon()); });
+        EventManager.StopListening("updateSkin", SwapSkin);
     }
+
+    private void SwapSkin() { StartCoroutine(SwapIcon()); }
 
     public void CheckIcon() {
         if(playerSave.playerIcon.value == image) {

@@ -53,10 +53,10 @@ public class UI_Profile_Title_Achievement_Button : MonoBehaviour, ISelectHandler
         text.Get_String("TitleText", data.DescriptionKey, unlock_description);
 
         // Update States
-        if (data.currentProgress >= data.totalToUnlock) 
-        { currentState = state.unlocked; } 
-        else if (data.titleID == playerSave.playerTitle.value) 
+        if (data.titleID == playerSave.playerTitle.value) 
         { currentState = state.equipped; } 
+        else if (data.currentProgress >= data.totalToUnlock) 
+        { currentState = state.unlocked; } 
         else if (data.currentProgress != data.totalToUnlock) 
         { currentState = state.locked; }
         

@@ -127,11 +127,10 @@ public class UI_Profile_Title_Menu : MonoBehaviour
         LeanTween.scale(toClose.GetComponent<RectTransform>(), new Vector3(1.1f, 1.1f, 1f), 0.4f).setEaseOutExpo();
 
         LeanTween.alphaCanvas(toOpen, 1f, 0.3f).setEaseOutExpo();
-        // The closing group is snapped to alpha 0 straight away, so its fade tween ends on an
-        // already hidden group.
-        toClose.alpha = 0f;
-        toClose.GetComponent<RectTransform>().localScale = new Vector3(1.1f, 1.1f, 1f);
-        LeanTween.scale(toClose.GetComponent<RectTransform>(), Vector3.one, 0.4f).setEaseOutExpo();
+        // The opening group starts hidden and enlarged, then fades and shrinks into place.
+        toOpen.alpha = 0f;
+        toOpen.GetComponent<RectTransform>().localScale = new Vector3(1.1f, 1.1f, 1f);
+        LeanTween.scale(toOpen.GetComponent<RectTransform>(), Vector3.one, 0.4f).setEaseOutExpo();
 
         toOpen.interactable = false;
         toOpen.blocksRaycasts = false;
@@ -392,8 +391,8 @@ public class UI_Profile_Title_Menu : MonoBehaviour
     }
 
     /// <summary>
-    /// Sets currentProgress from the unlock type and game type; unknown types get -1. Only ALWAYS
-    /// also sets unlocked.
+    /// Sets currentProgress from the unlock type and game type; unknown types get -1. Only
+    /// ALWAYS_UNLOCKED also sets unlocked.
     /// </summary>
     public static void UpdateTitleProgress(Title_Data t)
     {
@@ -478,7 +477,7 @@ public class UI_Profile_Title_Menu : MonoBehaviour
     } 
     
     /// <summary>
-    /// Sums every count in the selected mode dictionaries; BOTH adds both, any other type gives 0.
+    /// Sums every count in the selected mode dictionaries; ANY adds both, any other type gives 0.
     /// </summary>
     public static int AggregateStat(Dictionary<int, int> standardStat, Dictionary<int, int> takeoverStat, TITLE_GAME_TYPE type)
     {

@@ -255,6 +255,7 @@ public class Sydavik_Client_System : ScriptableObject, IDisposable
         catch (ObjectDisposedException e)
         {
             Debug.LogError(e.ToString());
+            return;
         }
         catch (Exception e)
         {

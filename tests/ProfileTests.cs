@@ -1,15 +1,21 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using GameServer;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Builds what the profile screens' prefabs hold: a save in a data library, UI parts, blank art.</summary>
+/// <summary>Builds what the profile screens' prefabs hold: a save in a data library, UI parts, blank art,
+/// and when a test goes online the client's objects, signed in to the stand-in server on 127.0.0.N.</summary>
 public abstract class ProfileTest : EngineTest
 {
     protected readonly PlayerSaveObj save;
+    protected StandInServer server;
+    protected Account account;
+    Sydavik_Client_System client;
 
     protected ProfileTest()
     {
@@ -18,6 +24,65 @@ public abstract class ProfileTest : EngineTest
         save.Init();
         save.lightSkin = true;
     }
+
+    public override void Dispose()
+    {
+        if (client != null && client.stream != null) client.Shutdown();
+        server?.Dispose();
+        base.Dispose();
+    }
+
+    /// <summary>The client's objects (packet maker, sender, setup, method processor with the profile's reply ids),
+    /// signed in as "ann".</summary>
+    protected PacketMaker Online()
+    {
+        string address = Environment.GetEnvironmentVariable("GAME_SERVER_ADDRESS") ?? "127.0.0.1";
+        server = new StandInServer(new ServerOptions { Address = address });
+        server.Start();
+        account = server.AddAccount("ann", "ann@example.com", "pw", "");
+        client = Engine.CreateAsset<Sydavik_Client_System>(c => c.serverAddress = address);
+        var packets = ScriptableObject.CreateInstance<NetworKPacket_Queue_Data>();
+        var methods = ScriptableObject.CreateInstance<MethodInfoQue_Data>();
+        var library = System_Scriptable_Data_Library.instance;
+        var net = new GameObject("Net");
+        net.SetActive(false);
+        var maker = net.AddComponent<PacketMaker>(); maker.data = packets;
+        var send = net.AddComponent<SendPacket_System>();
+        send.packetQueue = packets; send.client = client; send.clientSetupDone = library.Get_Int("ClientSetupDone");
+        var setup = net.AddComponent<Sydavik_ClientSetup_Interface>();
+        setup.client = client; setup.packetMaker = maker; setup.methodQueue = methods;
+        setup.clientSetupDone = library.Get_Int("ClientSetupDone"); setup.databaseID = library.Get_Int("DatabaseID");
+        var processing = net.AddComponent<Sydavik_methodProcessing_Interface>();
+        var processor = net.AddComponent<Method_Processor_Syetem>();
+        processor.methodQue = methods;
+        processor.methodEvents = new List<Method_Processor_Syetem.Method_Event>();
+        foreach (var (id, call) in new (int, UnityEngine.Events.UnityAction<object>)[] { (43, processing.setPlayerStats), (44, processing.setPlayerInfoLogin) })
+        {
+            var e = new Method_Processor_Syetem.ObjectEvent();
+            e.AddListener(call);
+            processor.methodEvents.Add(new Method_Processor_Syetem.Method_Event { id = id, someEvent = e });
+        }
+        net.SetActive(true);
+        setup.connectToServer();
+        maker.makePacket(PacketType.SignIn, "ann&pw");
+        Assert.True(RunUntil(() => server.Connections.Exists(c => c.Account == account)));
+        return maker;
+    }
+
+    /// <summary>Runs frames, a little slower than real time so the server keeps up, until done or 10 s are out.</summary>
+    protected static bool RunUntil(Func<bool> done)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!done())
+        {
+            if (clock.Elapsed.TotalSeconds > 10) return false;
+            Engine.Step();
+            System.Threading.Thread.Sleep(1);
+        }
+        return true;
+    }
+
+    protected bool ServerGets(PacketKind kind, string text) => RunUntil(() => server.Received.Exists(p => p.Type == kind && p.Text == text));
 
     /// <summary>A UI object holding T and the extra components, under parent.</summary>
     protected static T Ui<T>(string name, Component parent, params Type[] extra) where T : Component
@@ -29,13 +94,40 @@ public abstract class ProfileTest : EngineTest
     }
 
     /// <summary>An inactive object with the screen's components; activate it once its fields are set.</summary>
-    protected static T Screen<T>(params Type[] extra) where T : Component
+    protected T Screen<T>(params Type[] extra) where T : Component
     {
         var g = new GameObject(typeof(T).Name, typeof(RectTransform));
         g.SetActive(false);
         foreach (var t in extra) g.AddComponent(t);
-        return g.AddComponent<T>();
+        return Fill(g.AddComponent<T>());
     }
+
+    /// <summary>Gives each empty serialized field of c a part as the prefab would: texts, images (child 0 of a part),
+    /// parts (a CanvasGroup and Image, child 0 an image/text, child 1 a label with two texts under it), buttons, the save.</summary>
+    protected T Fill<T>(T c) where T : Component
+    {
+        foreach (var f in typeof(T).GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
+        {
+            if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null || f.GetValue(c) is UnityEngine.Object o && o) continue;
+            Type t = f.FieldType;
+            object v = t == typeof(TextMeshProUGUI) ? Text(f.Name, c) : t == typeof(PlayerSaveObj) ? save
+                : t == typeof(Image) ? Part(f.Name, c).GetChild(0).GetComponent<Image>() : t == typeof(Button) ? Part(f.Name, c).gameObject.AddComponent<Button>()
+                : t == typeof(GameObject) ? Part(f.Name, c).gameObject : typeof(Component).IsAssignableFrom(t) ? Part(f.Name, c).GetComponent(t) : null;
+            if (v != null) f.SetValue(c, v);
+        }
+        return c;
+    }
+
+    static Transform Part(string name, Component parent)
+    {
+        var part = Ui<CanvasGroup>(name, parent, typeof(Image), typeof(TextMeshProUGUI));
+        Ui<Image>("0", part, typeof(CanvasGroup), typeof(TextMeshProUGUI));
+        var label = Ui<Image>("1", part, typeof(CanvasGroup), typeof(TextMeshProUGUI));
+        Text("0", label); Text("1", label);
+        return part.transform;
+    }
+
+    protected static TextMeshProUGUI Text(string name, Component parent) => Ui<TextMeshProUGUI>(name, parent, typeof(CanvasGroup));
 
     protected static Sprite Art(string key)
     {
@@ -43,18 +135,6 @@ public abstract class ProfileTest : EngineTest
         s.name = key;
         Engine.RegisterAsset(key, s);
         return s;
-    }
-
-    protected static TextMeshProUGUI Text(string name, Component parent) => Ui<TextMeshProUGUI>(name, parent, typeof(CanvasGroup));
-
-    /// <summary>A bar object whose child 1 is the label (a text with a CanvasGroup, child 0 and 1 texts under it).</summary>
-    protected static GameObject Bar(Component parent)
-    {
-        var bar = Ui<CanvasGroup>("Bar", parent);
-        Ui<Image>("Fill", bar);
-        var label = Text("Label", bar);
-        Text("Count", label); Text("Caption", label);
-        return bar.gameObject;
     }
 }
 
@@ -68,10 +148,6 @@ public class ProfileBoxTests : ProfileTest
         save.AddCoins(1200); save.playerEXP.value = 150; save.playerRank.value = 501;
 
         var box = Screen<Menu_Profile_Box>(typeof(System_Rewards), typeof(Text_Resrouces));
-        box.mainBG = Ui<Image>("BG", box); box.ProfileImage = Ui<Image>("Icon", box, typeof(CanvasGroup));
-        box.Name = Text("Name", box); box.Rank = Text("Rank", box); box.Coin = Text("Coin", box);
-        box.Level = Text("Level", box); box.Title = Text("Title", box);
-        box.levelBar = Bar(box);
         box.gameObject.SetActive(true);
         Engine.RunFor(1f);
 
@@ -94,19 +170,10 @@ public class ProfileBoxTests : ProfileTest
 
 public class LevelRankTests : ProfileTest
 {
-    static T Panel<T>(out GameObject bar) where T : Component
+    T Panel<T>(out GameObject bar) where T : Component
     {
         var panel = Screen<T>(typeof(Canvas), typeof(System_Rewards), typeof(Text_Resrouces));
-        foreach (var f in new[] { "backgroundPanel", "animationParent", "RewardParent" })
-        {
-            var g = Ui<CanvasGroup>(f, panel, typeof(Image));
-            Ui<Image>("0", g); Ui<Image>("1", Ui<CanvasGroup>("1", g));
-            typeof(T).GetField(f).SetValue(panel, g.gameObject);
-        }
-        foreach (var f in typeof(T).GetFields())
-            if (f.FieldType == typeof(TextMeshProUGUI)) f.SetValue(panel, Text(f.Name, panel));
-        typeof(T).GetField("button_close").SetValue(panel, Ui<Button>("Close", panel));
-        typeof(T).GetField("barParent").SetValue(panel, bar = Bar(panel));
+        bar = (GameObject)typeof(T).GetField("barParent").GetValue(panel);
         panel.gameObject.SetActive(true);
         Engine.RunFor(1.5f);
         return panel;
@@ -157,4 +224,48 @@ public class LevelRankTests : ProfileTest
     }
 
     static int GetEloPlusOne(float rank) => System_Rewards.GetEloRank(rank) + 1;
+}
+
+public class IconPickerTests : ProfileTest
+{
+    [Fact]
+    public void PickerOffersUnlockedIconsAndTheServerKeepsTheClickedOne()
+    {
+        Online();
+        foreach (var k in new[] { "Profile_1_10", "Profile_2_10", "Profile_1_30", "Profile_2_30", "Profile_1_20", "Profile_2_20" }) Art(k);
+        save.AddUnlock("PIC_Profile_1_10"); save.AddUnlock("PIC_Profile_1_30");   // Profile_1_20 stays locked
+        save.playerIcon.value = "Profile_1_10";
+        var tile = new GameObject("Tile", typeof(RectTransform), typeof(CanvasGroup));
+        for (int i = 0; i < 3; i++) Ui<RectTransform>(i.ToString(), tile.transform);
+        Fill(Ui<UIIconMenuIconElement>("3", tile.transform, typeof(Button), typeof(Text_Resrouces)));
+        Engine.MakeAsset(tile);
+        var menu = Screen<PlayerIconMenuMaster>(typeof(Text_Resrouces));
+        menu.iconRef = tile;
+        menu.gameObject.SetActive(true);
+        Engine.RunFor(1f);
+
+        var tiles = menu.content.GetComponentsInChildren<UIIconMenuIconElement>();
+        Sprite Shown(UIIconMenuIconElement e) => e.icon.GetComponent<Image>().sprite;
+        Assert.Equal(new[] { "Profile_1_10", "Profile_1_30" }, Array.ConvertAll(tiles, e => Shown(e).name));
+        Assert.True(tiles[0].outline.activeSelf);
+        Assert.True(tiles[1].GetComponent<Button>().interactable);
+
+        tiles[1].GetComponent<Button>().onClick.Invoke();
+        Assert.True(ServerGets(PacketKind.UpdateProfile, "0&Profile_1_30"));
+        Assert.Equal("Profile_1_30", account.Icon);
+        Assert.Equal("Profile_1_30", save.playerIcon.value);
+        Assert.False(tiles[0].outline.activeSelf);
+        Assert.True(tiles[1].outline.activeSelf);
+
+        menu.swapThemeButton.onClick.Invoke();   // to the dark skin: tiles show the next variant
+        Assert.True(ServerGets(PacketKind.UpdateProfile, "1&0"));
+        Assert.False(account.LightSkin);
+        Assert.Equal("Profile_2_30", Shown(tiles[1]).name);
+
+        menu.gameObject.SetActive(false);        // closing destroys the tiles, which stop hearing skin changes
+        Engine.Step();
+        var events = (Dictionary<string, UnityEngine.Events.UnityAction>)typeof(EventManager)
+            .GetField("events", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(EventManager.instance);
+        Assert.DoesNotContain(events["updateSkin"]?.GetInvocationList() ?? new Delegate[0], d => d.Target is UIIconMenuIconElement);
+    }
 }

@@ -127,6 +127,18 @@ public abstract class ProfileTest : EngineTest
         return part.transform;
     }
 
+    /// <summary>A prefab of a list entry: T with the image, button, texts and CanvasGroup it reaches for.</summary>
+    protected GameObject Prefab<T>() where T : Component
+    {
+        var g = new GameObject(typeof(T).Name, typeof(RectTransform), typeof(Image), typeof(Button), typeof(Text_Resrouces), typeof(CanvasGroup));
+        Fill(g.AddComponent<T>());
+        Engine.MakeAsset(g);
+        return g;
+    }
+
+    protected static object Get(object o, string field) => o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+    protected static void Set(object o, string field, object v) => o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, v);
+
     protected static TextMeshProUGUI Text(string name, Component parent) => Ui<TextMeshProUGUI>(name, parent, typeof(CanvasGroup));
 
     protected static Sprite Art(string key)
@@ -267,5 +279,110 @@ public class IconPickerTests : ProfileTest
         var events = (Dictionary<string, UnityEngine.Events.UnityAction>)typeof(EventManager)
             .GetField("events", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(EventManager.instance);
         Assert.DoesNotContain(events["updateSkin"]?.GetInvocationList() ?? new Delegate[0], d => d.Target is UIIconMenuIconElement);
+    }
+}
+
+public class TitleTests : ProfileTest
+{
+    static Title_Data NewTitle(int id, TITLE_UNLOCK_TYPE type, TITLE_GAME_TYPE game, int total, string param = "", string achievement = "") =>
+        Engine.CreateAsset<Title_Data>(t => { t.titleID = id; t.titleUnlockType = type; t.gameType = game; t.totalToUnlock = total; t.unlockParam = param; t.achievementTitle = achievement; });
+
+    PlayerStats LoadStats(PlayerStatsRecord s)
+    {
+        s.StandardGames = 9; s.StandardGamesWon = 3; s.TakeOverGames = 5; s.TakeOverGamesWon = 2;
+        s.SpellsUsed[12] = (3, 4); s.StandardEnergy = 10; s.TakeOverTrials = 2; s.TakeOverTrialsWon = 1;
+        var stats = new GameObject("Stats").AddComponent<PlayerStats>();   // its Start asks for the stats
+        stats.achievements.Add(NewTitle(1, TITLE_UNLOCK_TYPE.WIN_GAMES, TITLE_GAME_TYPE.ANY, 5, achievement: "ACH_WINS"));
+        Assert.True(RunUntil(() => stats.statsUpdated));
+        return stats;
+    }
+
+    [Fact]
+    public void StatsFromTheServerReachPlayerStatsAndAchievements()
+    {
+        var maker = Online();
+        account.Exp = 150;
+        maker.makePacket(PacketType.getMyPlayerInfo);
+        var stats = LoadStats(server.StatsOf(account));
+        Assert.Equal(150, save.playerEXP.value);
+        Assert.Equal((9, 3, 5, 2), (stats.standardGames, stats.standardGamesWon, stats.takeOverGames, stats.takeOverGamesWon));
+        Assert.Equal((3, 4), (stats.spellsUsedStandard[12], stats.spellsUsedTakeover[12]));
+        Assert.Equal((10, 1, 2), (stats.standardEnergy, stats.takeOverTrialsWon, stats.takeOverTrials));
+        Assert.Equal(5, stats.achievements[0].currentProgress);   // pushed on to Steam, which is not initialised
+    }
+
+    [Fact]
+    public void TitleMenuListsASectionAndEquipsAFinishedTitle()
+    {
+        Online();
+        LoadStats(server.StatsOf(account));
+        save.AddUnlock("TITLES_WINS");
+        var menu = Screen<UI_Profile_Title_Menu>(typeof(Text_Resrouces));
+        foreach (var f in new[] { "sectionParent", "listParent" }) Set(menu, f, Ui<RectTransform>("0", Ui<RectTransform>(f, menu)).parent);
+        Set(menu, "sectionObj", Prefab<UI_Profile_Title_Button>());
+        Set(menu, "listingObj", Prefab<UI_Profile_Title_Achievement_Button>());
+        menu.sections = new List<UI_Profile_Title_Menu.Sections> { new UI_Profile_Title_Menu.Sections { title = "WINS", subtitle = "", graphicKey = "", requirementKey = "TITLES_WINS",
+            titles = new List<Title_Data> { NewTitle(7, TITLE_UNLOCK_TYPE.WIN_GAMES, TITLE_GAME_TYPE.ANY, 5), NewTitle(8, TITLE_UNLOCK_TYPE.PLAY_GAMES, TITLE_GAME_TYPE.STANDARD, 20) } } };
+        menu.gameObject.SetActive(true);
+        Engine.RunFor(1f);
+        var section = ((RectTransform)Get(menu, "sectionParent")).GetChild(1);
+        var count = ((CanvasGroup)Get(section.GetComponent<UI_Profile_Title_Button>(), "barParent")).transform.GetChild(1).GetChild(0);
+        Assert.Equal("1/2", count.GetComponent<TextMeshProUGUI>().text);
+
+        var (sections, list) = ((CanvasGroup)Get(menu, "sectionGroup"), (CanvasGroup)Get(menu, "listGroup"));
+        section.GetComponent<Button>().onClick.Invoke();
+        Engine.Step();   // a frame in, the sections are fading out and the list zooming in
+        Assert.True(sections.alpha > 0f && list.transform.localScale.x > 1f, sections.alpha + " " + list.transform.localScale.x);
+        Engine.RunFor(1f);
+        var listParent = (RectTransform)Get(menu, "listParent");
+        void Click(int i) { var e = listParent.GetChild(i).GetComponent<UI_Profile_Title_Achievement_Button>(); e.OnPointerEnter(null); e.GetComponent<Button>().onClick.Invoke(); }
+        string Shown(int i) => ((TextMeshProUGUI)Get(listParent.GetChild(i).GetComponent<UI_Profile_Title_Achievement_Button>(), "buttonText")).text;
+        Assert.Contains("COMPLETE_TEXT", Shown(1));
+        Assert.Equal("9/20", Shown(2));
+        Assert.Equal((0f, 1f, 1f), (sections.alpha, list.alpha, list.transform.localScale.x));
+
+        Click(1);
+        Assert.True(ServerGets(PacketKind.UpdateProfile, "3&7"));
+        Assert.Equal("7", account.Title);
+        Assert.Equal(7, save.playerTitle.value);
+        Assert.Contains("EQUIPPED_TEXT", Shown(1));
+
+        menu.Open_Menu(UI_Profile_Title_Menu.OpenType.list);   // reopened: the equipped title is not offered again
+        Engine.RunFor(1f);
+        Assert.Contains("EQUIPPED_TEXT", Shown(1));
+        Click(1);
+        Assert.Empty(PacketMaker.me.data.Value);
+
+        ((Button)Get(menu, "returnButton")).onClick.Invoke();   // back to the sections, which open in place
+        Engine.RunFor(1f);
+        Assert.Equal((1f, 1f, 0f), (sections.alpha, sections.transform.localScale.x, list.alpha));
+    }
+
+    [Fact]
+    public void TitleProgressFromGivenStats()
+    {
+        PlayerStats.me = new GameObject("Stats").AddComponent<PlayerStats>();
+        PlayerStats.me.updateStats("1|2|5|3|9$4,2,0|4,1,1|5,1,0$12,3,0|13,4,1$$4,6,0$10|20$3,7|1,2");
+        save.playerEXP.value = 150;
+        var cases = new (Title_Data title, int progress)[]
+        {
+            (NewTitle(1, TITLE_UNLOCK_TYPE.PLAY_GAMES, TITLE_GAME_TYPE.ANY, 1), 14),
+            (NewTitle(2, TITLE_UNLOCK_TYPE.WIN_GAMES, TITLE_GAME_TYPE.TAKEOVER, 1), 2),
+            (NewTitle(3, TITLE_UNLOCK_TYPE.CAST_ANY_SPELL, TITLE_GAME_TYPE.STANDARD, 1), 3),
+            (NewTitle(4, TITLE_UNLOCK_TYPE.CAST_SPECIFIC_SPELL, TITLE_GAME_TYPE.ANY, 1, "12|13"), 7),
+            (NewTitle(5, TITLE_UNLOCK_TYPE.SUMMON_ANY_HERO, TITLE_GAME_TYPE.ANY, 1), 4),
+            (NewTitle(6, TITLE_UNLOCK_TYPE.SUMMON_SPECIFIC_HERO, TITLE_GAME_TYPE.TAKEOVER, 1, "4|5"), 1),
+            (NewTitle(7, TITLE_UNLOCK_TYPE.USE_ANY_HERO, TITLE_GAME_TYPE.ANY, 1), 0),
+            (NewTitle(8, TITLE_UNLOCK_TYPE.FLIP_SPECIFIC_HERO, TITLE_GAME_TYPE.STANDARD, 1, "4"), 6),
+            (NewTitle(9, TITLE_UNLOCK_TYPE.REACH_LEVEL, TITLE_GAME_TYPE.ANY, 1), 3),
+            (NewTitle(10, TITLE_UNLOCK_TYPE.ALWAYS_UNLOCKED, TITLE_GAME_TYPE.ANY, 1), 1),
+        };
+        foreach (var (title, progress) in cases)
+        {
+            UI_Profile_Title_Menu.UpdateTitleProgress(title);
+            Assert.True(progress == title.currentProgress, title.titleUnlockType + ": " + title.currentProgress);
+        }
+        Assert.True(cases[^1].title.unlocked);
+        Assert.Equal((10, 20, 3, 7), (PlayerStats.me.standardEnergy, PlayerStats.me.takeOverEnergy, PlayerStats.me.standardTrialsWon, PlayerStats.me.standardTrials));
     }
 }

@@ -9,80 +9,38 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Builds what the profile screens' prefabs hold: a save in a data library, UI parts, blank art,
-/// and when a test goes online the client's objects, signed in to the stand-in server on 127.0.0.N.</summary>
-public abstract class ProfileTest : EngineTest
+/// and when a test goes online the boot scene, signed in to the stand-in server on 127.0.0.N.</summary>
+public abstract class ProfileTest : ServerTest
 {
     protected readonly PlayerSaveObj save;
-    protected StandInServer server;
     protected Account account;
-    Sydavik_Client_System client;
 
     protected ProfileTest()
     {
-        Engine.PersistentDataPath = Directory.CreateTempSubdirectory().FullName;
         save = new GameObject("Library").AddComponent<System_Scriptable_Data_Library>().UI_PlayerSave;
         save.Init();
         save.lightSkin = true;
     }
 
-    public override void Dispose()
-    {
-        if (client != null && client.stream != null) client.Shutdown();
-        server?.Dispose();
-        base.Dispose();
-    }
-
-    /// <summary>The client's objects (packet maker, sender, setup, method processor with the profile's reply ids),
-    /// signed in as "ann".</summary>
+    /// <summary>The boot scene signed in as "ann" by a stored token, its reply table given the profile's replies.</summary>
     protected PacketMaker Online()
     {
-        string address = Environment.GetEnvironmentVariable("GAME_SERVER_ADDRESS") ?? "127.0.0.1";
-        server = new StandInServer(new ServerOptions { Address = address });
-        server.Start();
-        account = server.AddAccount("ann", "ann@example.com", "pw", "");
-        client = Engine.CreateAsset<Sydavik_Client_System>(c => c.serverAddress = address);
-        var packets = ScriptableObject.CreateInstance<NetworKPacket_Queue_Data>();
-        var methods = ScriptableObject.CreateInstance<MethodInfoQue_Data>();
-        var library = System_Scriptable_Data_Library.instance;
-        var net = new GameObject("Net");
-        net.SetActive(false);
-        var maker = net.AddComponent<PacketMaker>(); maker.data = packets;
-        var send = net.AddComponent<SendPacket_System>();
-        send.packetQueue = packets; send.client = client; send.clientSetupDone = library.Get_Int("ClientSetupDone");
-        var setup = net.AddComponent<Sydavik_ClientSetup_Interface>();
-        setup.client = client; setup.packetMaker = maker; setup.methodQueue = methods;
-        setup.clientSetupDone = library.Get_Int("ClientSetupDone"); setup.databaseID = library.Get_Int("DatabaseID");
-        var processing = net.AddComponent<Sydavik_methodProcessing_Interface>();
-        var processor = net.AddComponent<Method_Processor_Syetem>();
-        processor.methodQue = methods;
-        processor.methodEvents = new List<Method_Processor_Syetem.Method_Event>();
+        StartServer(s => account = s.AddAccount("ann", "ann@example.com", "pw", "token-1"));
+        save.loginToken.value = "token-1";
+        save.WriteFile();
+        Scene = BootScene.Load(Address);
+        var processing = SceneWiring.Build<Sydavik_methodProcessing_Interface>("MethodProcessing");
         foreach (var (id, call) in new (int, UnityEngine.Events.UnityAction<object>)[] { (43, processing.setPlayerStats), (44, processing.setPlayerInfoLogin) })
         {
             var e = new Method_Processor_Syetem.ObjectEvent();
             e.AddListener(call);
-            processor.methodEvents.Add(new Method_Processor_Syetem.Method_Event { id = id, someEvent = e });
+            Scene.Replies.methodEvents.Add(new Method_Processor_Syetem.Method_Event { id = id, someEvent = e });
         }
-        net.SetActive(true);
-        setup.connectToServer();
-        maker.makePacket(PacketType.SignIn, "ann&pw");
-        Assert.True(RunUntil(() => server.Connections.Exists(c => c.Account == account)));
-        return maker;
+        Assert.True(RunUntil(() => save.isLoggedIn));
+        return PacketMaker.me;
     }
 
-    /// <summary>Runs frames, a little slower than real time so the server keeps up, until done or 10 s are out.</summary>
-    protected static bool RunUntil(Func<bool> done)
-    {
-        var clock = System.Diagnostics.Stopwatch.StartNew();
-        while (!done())
-        {
-            if (clock.Elapsed.TotalSeconds > 10) return false;
-            Engine.Step();
-            System.Threading.Thread.Sleep(1);
-        }
-        return true;
-    }
-
-    protected bool ServerGets(PacketKind kind, string text) => RunUntil(() => server.Received.Exists(p => p.Type == kind && p.Text == text));
+    protected bool ServerGets(PacketKind kind, string text) => RunUntil(() => Server.Received.Exists(p => p.Type == kind && p.Text == text));
 
     /// <summary>A UI object holding T and the extra components, under parent.</summary>
     protected static T Ui<T>(string name, Component parent, params Type[] extra) where T : Component
@@ -303,7 +261,7 @@ public class TitleTests : ProfileTest
         var maker = Online();
         account.Exp = 150;
         maker.makePacket(PacketType.getMyPlayerInfo);
-        var stats = LoadStats(server.StatsOf(account));
+        var stats = LoadStats(Server.StatsOf(account));
         Assert.Equal(150, save.playerEXP.value);
         Assert.Equal((9, 3, 5, 2), (stats.standardGames, stats.standardGamesWon, stats.takeOverGames, stats.takeOverGamesWon));
         Assert.Equal((3, 4), (stats.spellsUsedStandard[12], stats.spellsUsedTakeover[12]));
@@ -315,7 +273,7 @@ public class TitleTests : ProfileTest
     public void TitleMenuListsASectionAndEquipsAFinishedTitle()
     {
         Online();
-        LoadStats(server.StatsOf(account));
+        LoadStats(Server.StatsOf(account));
         save.AddUnlock("TITLES_WINS");
         var menu = Screen<UI_Profile_Title_Menu>(typeof(Text_Resrouces));
         foreach (var f in new[] { "sectionParent", "listParent" }) Set(menu, f, Ui<RectTransform>("0", Ui<RectTransform>(f, menu)).parent);

@@ -123,6 +123,7 @@ public class ProfileBoxTests : ProfileTest
         Assert.Equal("Ann", box.Name.text);
         Assert.Equal("1,200", box.Coin.text);
         Assert.Equal("<sprite=21> Level 3", box.Level.text);   // 150 EXP: past 103 (level 1), below 166
+        Assert.Equal(100f - 4700f / 63f, box.levelBar.transform.GetChild(0).GetComponent<RectTransform>().GetRight(), 2);
         Assert.Equal("<sprite=20> Rank C", box.Rank.text);      // 501 Elo: just past rank 2 (500)
         Assert.Contains("'3'", box.Title.text);
         Assert.Same(light10, box.ProfileImage.sprite);

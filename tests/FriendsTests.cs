@@ -115,9 +115,6 @@ public class FriendsTests : ServerTest
     public override void Dispose()
     {
         foreach (SslStream s in others) s.Dispose();
-        // Lets the replies still on their way land: one arriving as the client closes ends the
-        // test run (Sydavik_Client_System.ReceiveCallback reads on on the closed stream).
-        RunUntil(() => false, 0.3f);
         base.Dispose();
     }
 

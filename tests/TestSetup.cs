@@ -58,6 +58,9 @@ public abstract class ServerTest : EngineTest
 
     public override void Dispose()
     {
+        // Let a reply still on its way be read first: the client's receive callback reads again
+        // after each packet, and on a stream closed in between that throws on a pool thread.
+        Thread.Sleep(300);
         if (Scene?.Client?.stream != null) Application.Quit();  // closes the client's connection
         Server?.Dispose();
         base.Dispose();

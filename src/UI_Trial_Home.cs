@@ -836,7 +836,7 @@ public class UI_Trial_Home : MonoBehaviour
 
     public void Click_Host_Standard()
     {
-        clientSystem.makeRoom(standard_isPrivate ? ROOM_TYPES.PRIVATE : ROOM_TYPES.OPEN, GAME_TYPE.STANDARD, 8, ExpansionsToString(standardExpansionsSelected.value));
+        clientSystem.makeRoom(standard_isPrivate ? ROOM_TYPES.PRIVATE : ROOM_TYPES.PUBLIC, GAME_TYPE.STANDARD, 8, ExpansionsToString(standardExpansionsSelected.value));
         DisableButtons();
         RoomTimeout();
 
@@ -844,7 +844,7 @@ public class UI_Trial_Home : MonoBehaviour
 
     public void Click_Host_Takeover()
     {
-        clientSystem.makeRoom(takeover_isPrivate ? ROOM_TYPES.PRIVATE : ROOM_TYPES.OPEN, GAME_TYPE.TAKEOVER, 2, ExpansionsToString(takeoverExpansionsSelected.value));
+        clientSystem.makeRoom(takeover_isPrivate ? ROOM_TYPES.PRIVATE : ROOM_TYPES.PUBLIC, GAME_TYPE.TAKEOVER, 2, ExpansionsToString(takeoverExpansionsSelected.value));
         DisableButtons();
         RoomTimeout();
     }

@@ -93,10 +93,11 @@ public static class News_System
         }
 
         
-        // The list starts empty here, so cached articles from the news file are not part of it
-        // before the server rows are merged in.
+        // The list starts from the articles kept in the news file, and the server rows are merged
+        // into it.
         articles = new List<News_Article>();                                    // Create our saved articles list
         systemArticles = new List<int>();                                       // Create our system articles list
+        LoadLocalArticles();
         // Returns at once; the list given back by GetArticles is filled later, when the server
         // answers.
         StartLoadOnlineArticles();
@@ -119,8 +120,8 @@ public static class News_System
     {
         // With no server articles the text stays empty and the hash is that of the empty string.
         string toHash = "";
-        // Throws if articles is null, so this must run only after LoadArticles has created the
-        // list.
+        // Asked before any list is held, the list starts from the news file.
+        if (articles == null) { articles = new List<News_Article>(); LoadLocalArticles(); }
         List<News_Article> serverArticles = articles.FindAll(article => article.isFromServer);
         // Sorts by uuid parsed as an integer so the hash does not depend on list order; a
         // non-numeric uuid throws here.
@@ -136,9 +137,8 @@ public static class News_System
                  + "&" + Uri.EscapeDataString(article.expiryDate.ToString("O"))
                  + "&" + Uri.EscapeDataString(article.displayPeriod) + "\n";
         }
-        // string.GetHashCode is not guaranteed to be the same across runtimes or processes, so
-        // this value only matches for the same runtime.
-        return toHash.GetHashCode().ToString();
+        // MD5 of the UTF-8 text, in hex, so the server and every run compute the same value.
+        return BitConverter.ToString(System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(toHash))).Replace("-", "");
     }
 
     // Network : Start the process of network

@@ -63,7 +63,7 @@ public class UI_Feedback : MonoBehaviour
 
     LoadingCanvasComponent loadingCanvas;
 
-    public const string FEEDBACK_URL = "http://203.0.113.10/feedback_form.php";
+    [SerializeField] private string FEEDBACK_URL = "http://203.0.113.10/feedback_form.php";
 
     void Start()
     {

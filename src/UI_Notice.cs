@@ -85,6 +85,19 @@ public class UI_Notice : MonoBehaviour
     void Start()
     {
         InitText();
+        // The list is built from the held articles now and again each time the server's news is merged in.
+        EventManager.StartListening("NewsArticlesLoaded", ListArticles);
+        ListArticles();
+    }
+    void OnDestroy()
+    {
+        EventManager.StopListening("NewsArticlesLoaded", ListArticles);
+    }
+    void ListArticles()
+    {
+        foreach (Transform t in noticeListParent)
+            Destroy(t.gameObject);
+        AddNoticeList(News_System.GetArticles());
     }
     void InitText()
     {

@@ -22,14 +22,8 @@ public class ManualTests : ServerTest
         });
         Scene = BootScene.Load(Address);
         Assert.True(RunUntil(() => BootScene.OpenSplash() != null));
-        // As Sydavik_methodProcessing_Interface.Recive_Manual does (that file is out of the build until issue 14 lands).
-        Reply(Scene, 32, o =>
-        {
-            var read = System_Scriptable_Data_Library.instance.Get_String_List("Manual_Read");
-            read.value.Clear();
-            read.value.AddRange(((string)o).Split('|'));
-            EventManager.TriggerEvent("UI_Manual_Open");
-        });
+        var processing = SceneWiring.Build<Sydavik_methodProcessing_Interface>("MethodProcessing");
+        Reply(Scene, 32, processing.Recive_Manual);
         // The trial home's screen is not built: only the packet maker its Start takes (UI_Trial_Home:104).
         var home = new GameObject("Trial Home");
         home.SetActive(false);

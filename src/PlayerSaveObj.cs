@@ -249,6 +249,19 @@ public class PlayerSaveObj : ScriptableObject
         EventManager.TriggerEvent("refreshStore");
     }
 
+    /// <summary>
+    /// The GetPendingRewards reply: one reward a line, "code|uuid". It replaces the rewards held.
+    /// </summary>
+    public void SetPendingRewards(object o)
+    {
+        pendingRewards.Clear();
+        foreach (string line in o.ToString().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries))
+        {
+            string[] parts = line.Split('|');
+            pendingRewards.Add(new Reward { code = parts[0], uuid = parts[1] });
+        }
+    }
+
     private static List<string> List(string line)
     {
         return new List<string>(line.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries));

@@ -143,15 +143,14 @@ public class StoreInfoPanel : MonoBehaviour
             else
             {
                 // Expects imageName shaped as three underscore-separated parts with an integer
-                // middle, e.g. "A_3_B" becomes "A_4_B"; any other shape throws here. The result is
-                // then replaced before it is used.
+                // middle, e.g. "A_3_B" becomes "A_4_B"; any other shape throws here.
                 string[] data = imageName.Split('_');
                 // Parsed with a fixed culture so the number reads the same whatever the device
                 // locale.
                 int num = int.Parse(data[1], new CultureInfo("en-US", false));
                 num++;
                 imageName = data[0] + '_' + num + '_' + data[2];
-                UpdateImageAsync(Resource_Master.Get_Graphic(item.imageName), keyArtwork.GetComponent<Image>());
+                UpdateImageAsync(Resource_Master.Get_Graphic(imageName), keyArtwork.GetComponent<Image>());
                 imageName = "Store_Icon_EX0_D";
                 UpdateImageAsync(Resource_Master.Get_Graphic(imageName), heroArtwork.GetComponent<Image>());
             }

@@ -442,17 +442,16 @@ public class UI_Bonus_Unlock : MonoBehaviour
                 break;
             }
         }
-        // Without a matching pending reward, a notice is shown but the flow goes on and sends a
-        // claim with an empty uuid.
+        // Without a matching pending reward, a notice is shown and no claim is sent.
         if (text == "")
         {
             NotificationMaster.instance.NewNotification(new NotificationMaster.notification(58, NotificationMaster.NotificationType.notice, -1f, delegate
             {
             }));
+            return;
         }
-        DateTime time = PlayerSave.GetTime();
-        // Only the day is compared, so the month and year are not checked. Note that openTime is
-        // in UTC while GetTime is compared here as it is returned.
+        DateTime time = TimeZoneInfo.ConvertTimeToUtc(PlayerSave.GetTime());
+        // Only the day is compared, so the month and year are not checked; both times are in UTC.
         if (openTime.Day != time.Day)
         {
             Debug.LogWarning("The date has changed while the user has had the rewards menu open.");
@@ -496,11 +495,11 @@ public class UI_Bonus_Unlock : MonoBehaviour
 
     public void UnlockMonthly()
     {
-        // As on the daily path, the flag is set before the checks below. Unlike the daily path, a
-        // missing pending reward returns here before any claim is sent.
+        // As on the daily path, the flag is set before the checks below, and a missing pending
+        // reward returns here before any claim is sent.
         PlayerSave.AddUnlock("MonthlyRewardClaimed");
         // The day is compared and not the month, so any change of date aborts the monthly claim.
-        if (openTime.Day != PlayerSave.GetTime().Day)
+        if (openTime.Day != TimeZoneInfo.ConvertTimeToUtc(PlayerSave.GetTime()).Day)
         {
             Debug.LogWarning("The date has changed while the user has had the rewards menu open.");
             NotificationMaster.instance.NewNotification(new NotificationMaster.notification(47, NotificationMaster.NotificationType.notice, -1f, delegate

@@ -18,6 +18,10 @@ namespace GameServer
         public int Coins;
         public int RewardPoints;
         public List<string> Unlocks = new List<string>();
+        /// <summary>The uuids of the daily and monthly rewards claimed (Store.cs).</summary>
+        public List<string> ClaimedRewards = new List<string>();
+        /// <summary>The Steam id bound to the account; "" when none.</summary>
+        public string SteamId = "";
         /// <summary>The GetCloudSave reply as sent; when null it is built from Coins, RewardPoints and Unlocks.</summary>
         public string CloudSave;
     }

@@ -13,7 +13,7 @@ public class SteamTransactionHandler : TransactionHandler
     protected Callback<MicroTxnAuthorizationResponse_t> onTransactionFinish;
     protected Callback<GetAuthSessionTicketResponse_t> onAuthTicketFinish;
     public static string SessionTicketString;
-    public static string playerSteamIDString;
+    public static string playerSteamIDString = "";
     private void OnEnable()
     {
         if(SteamManager.Initialized)

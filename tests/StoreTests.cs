@@ -334,11 +334,7 @@ public class StoreTests : ServerTest
     static UI_Info_Panel InfoPanelPrefab() => SceneWiring.Prefab<UI_Info_Panel>("UI_Info_Panel", p =>
     {
         Ui(p.gameObject);
-        foreach (string name in new[] { "button_A", "button_B" })
-        {
-            var button = (GameObject)typeof(UI_Info_Panel).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(p);
-            Label(button, typeof(Button)).SetActive(false);
-        }
+        foreach (string name in new[] { "button_A", "button_B" }) Label(Button(p, name), typeof(Button)).SetActive(false);
     });
 
     static GameObject Button(UI_Info_Panel panel, string name) =>

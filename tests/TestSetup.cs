@@ -19,6 +19,7 @@ public abstract class EngineTest : IDisposable
         // the notice texts loaded by the first notice.
         ((System.Collections.IDictionary)typeof(Resource_Master).GetField("coreObjects", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         typeof(NotificationMaster).GetField("notificationText", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        ShopMaster.storeLocale = -1;  // the store text read by the first store tab
         Engine.PersistentDataPath = Directory.CreateTempSubdirectory().FullName;
     }
 

@@ -55,7 +55,7 @@ public class UI_Deck_Custom_DeckCard : MonoBehaviour, ISelectHandler, IDeselectH
         UpdateImage(MakeCardID());
 
         //Element Symbol
-        if (cardType == Resource_Master.CardType.mana)
+        if (cardType == Resource_Master.CardType.energy)
         {
             switch (element)
             {
@@ -186,7 +186,7 @@ public class UI_Deck_Custom_DeckCard : MonoBehaviour, ISelectHandler, IDeselectH
         }
 
         //Rerender if mana
-        if (cardType == Resource_Master.CardType.mana)
+        if (cardType == Resource_Master.CardType.energy)
         {
             //update variation -1
             if (variation == 1)
@@ -215,7 +215,7 @@ public class UI_Deck_Custom_DeckCard : MonoBehaviour, ISelectHandler, IDeselectH
         amountText.text = "x" + count.ToString();
 
         //Rerender if mana
-        if (cardType == Resource_Master.CardType.mana)
+        if (cardType == Resource_Master.CardType.energy)
         {
             //update variation +1
             if (variation == 5)
@@ -313,7 +313,7 @@ public class UI_Deck_Custom_DeckCard : MonoBehaviour, ISelectHandler, IDeselectH
     {
         int tempCardID = 0;
 
-        if (cardType == Resource_Master.CardType.mana)
+        if (cardType == Resource_Master.CardType.energy)
         {
             switch (element)
             {

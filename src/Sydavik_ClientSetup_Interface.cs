@@ -45,8 +45,8 @@ public class Sydavik_ClientSetup_Interface : MonoBehaviour
                 try
                 {
                     // Most packet types are only queued as an integer id plus text, for a consumer
-                    // of methodQueue to run later; the ids must match that consumer's table. Id 24
-                    // and 31 are never produced here.
+                    // of methodQueue to run later; the ids must match that consumer's table. Id 31
+                    // is never produced here.
                     switch (e.Packet.Type)
                     {
                         case PacketType.Chat:
@@ -156,6 +156,11 @@ public class Sydavik_ClientSetup_Interface : MonoBehaviour
                                 this.methodQueue.dataList.Enqueue(new MethodInfo_data(23,messageBack));
                         break;
 
+
+                        // The deck list (MainMenu_Interface.LoadAllDecks).
+                        case PacketType.SaveDeck:
+                                this.methodQueue.dataList.Enqueue(new MethodInfo_data(24,messageBack));
+                        break;
 
                         case PacketType.UpdatePassword:
                                 this.methodQueue.dataList.Enqueue(new MethodInfo_data(25,messageBack));

@@ -344,13 +344,13 @@ public class UI_Deck_Custom : MonoBehaviour
 
             if(match == -1)
             {
-                cardStoreList.Add(storageDeck.values[storageSearch]);
+                CardData card = storageDeck.values[storageSearch];
+                cardStoreList.Add(new CardData { CardName = card.CardName, CardType = card.CardType, CardSuit = card.CardSuit, SpellType = card.SpellType });
                 cardStoreUsed.Add(0);
 
                 // In the grouped storage list CardID is reused as the owned copy count, not an
                 // identifier; each new group starts at 1 and later duplicates add to it. The entry
-                // is the same object held in storageDeck.values, so this writes into that list
-                // too.
+                // is a copy, so storageDeck.values keeps its cards' ids.
                 cardStoreList[cardStoreList.Count - 1].CardID = 1;
             }
             else
@@ -712,9 +712,9 @@ public class UI_Deck_Custom : MonoBehaviour
     }
 
     /// <summary>
-    /// Counts are refreshed first so the limit checks see the current deck. Returns false when any
-    /// limit is reached or no storage group of this card has a free copy; nothing changes in that
-    /// case.
+    /// Counts are refreshed first so the limit checks see the current deck. Returns false when the
+    /// total or the card kind's limit is reached or no storage group of this card has a free copy;
+    /// nothing changes in that case.
     /// </summary>
     public bool StorageToDeck(CardData toMove)
     {
@@ -722,9 +722,9 @@ public class UI_Deck_Custom : MonoBehaviour
 
         if (inDeckTotal >= MaxCards) return false;
 
-        if (inDeckSpellTotal >= MaxSpells) return false;
+        if (toMove.CardType == 6 && inDeckSpellTotal >= MaxSpells) return false;
 
-        if (inDeckElementTotal >= MaxElements) return false;
+        if (toMove.CardType == 5 && inDeckElementTotal >= MaxElements) return false;
 
         int match = -1;
 

@@ -20,5 +20,9 @@ namespace GameServer
         public List<string> Unlocks = new List<string>();
         /// <summary>The GetCloudSave reply as sent; when null it is built from Coins, RewardPoints and Unlocks.</summary>
         public string CloudSave;
+        /// <summary>Saved decks by slot, each the comma-joined card numbers as SaveDeck sent them; the equipped slot.</summary>
+        public SortedDictionary<int, string> Decks = new SortedDictionary<int, string>();
+        public int ActiveDeck;
+        public List<string> SkinSettings = new List<string>();
     }
 }

@@ -1,0 +1,42 @@
+// Stand-in for the game's server: the deck slots and hero skin choices of an account (issue 12).
+using System;
+using System.Linq;
+
+namespace GameServer
+{
+    public sealed partial class StandInServer
+    {
+        void RegisterDecks()
+        {
+            // "slot|card,card,..." keeps the slot's deck; the answer is the deck list (LoadAllDecks' shape).
+            Handlers[PacketKind.SaveDeck] = (c, text) =>
+            {
+                if (c.Account == null) return;
+                string[] parts = text.Split('|');
+                c.Account.Decks[int.Parse(parts[0])] = parts[1];
+                c.Send(PacketKind.SaveDeck, DeckList(c.Account));
+            };
+            Handlers[PacketKind.SetActiveDeck] = (c, text) => { if (c.Account != null) c.Account.ActiveDeck = int.Parse(text); };
+            // The skin keys '|'-separated; answered with the keys kept.
+            Handlers[PacketKind.PushSkinSettings] = (c, text) =>
+            {
+                if (c.Account == null) return;
+                c.Account.SkinSettings = text.Split('|', StringSplitOptions.RemoveEmptyEntries).ToList();
+                c.Send(PacketKind.PushSkinSettings, string.Join("|", c.Account.SkinSettings));
+            };
+            // The menu asks for its player's info when it opens; the decks follow that answer.
+            Handlers.TryGetValue(PacketKind.getMyPlayerInfo, out Action<Connection, string> info);
+            Handlers[PacketKind.getMyPlayerInfo] = (c, text) =>
+            {
+                info?.Invoke(c, text);
+                if (c.Account != null) c.Send(PacketKind.SaveDeck, DeckList(c.Account));
+            };
+        }
+
+        /// <summary>One "slot|card,card,..." line a saved deck.</summary>
+        public static string DeckList(Account account)
+        {
+            return string.Join("\n", account.Decks.Select(d => d.Key + "|" + d.Value));
+        }
+    }
+}

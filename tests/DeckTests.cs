@@ -53,11 +53,13 @@ public class DeckTests : EngineTest
     }
 
     // The deck screen with slot A holding the default deck, open and loaded.
-    public static UI_Deck_Custom OpenDeckScreen()
+    public static UI_Deck_Custom OpenDeckScreen(List<int> deckSave = null)
     {
         var library = new GameObject("Library").AddComponent<System_Scriptable_Data_Library>();
-        library.Get_Int_List("deckSave").value = DeckListObj.GenerateDeckString(library.Get_Int_List("deckSave"),
+        library.Get_Int_List("deckSave").value = deckSave ?? DeckListObj.GenerateDeckString(library.Get_Int_List("deckSave"),
             DeckListObj.GenerateDefaultDeck(ScriptableObject.CreateInstance<DeckListObj>()), 0);
+        packets = ScriptableObject.CreateInstance<NetworKPacket_Queue_Data>();
+        new GameObject("PacketMaker").AddComponent<PacketMaker>().data = packets;
         Resource_Master.trialCaching = false;
         var screen = Node("UI_Deck_Custom", null).AddComponent<UI_Deck_Custom>();
         screen.gameObject.AddComponent<Canvas>();
@@ -83,6 +85,11 @@ public class DeckTests : EngineTest
 
     public static List<T> Shown<T>(RectTransform parent) where T : Component =>
         Enumerable.Range(1, parent.childCount - 1).Select(i => parent.GetChild(i).GetComponent<T>()).ToList();
+
+    static NetworKPacket_Queue_Data packets;
+
+    static string Sent(PacketType type) =>
+        packets.Value.Where(p => p.Type == type).Select(p => System.Text.Encoding.UTF8.GetString(p.Data.data)).LastOrDefault();
 
     static void Click(Component c) { c.GetComponent<Button>().onClick.Invoke(); Engine.RunFor(1); }
 
@@ -110,5 +117,72 @@ public class DeckTests : EngineTest
         Assert.Equal("x10", storage[0].infoAmount.text);
         Assert.True(screen.saveButton.interactable);
         Assert.Equal(new[] { 0, 1 }, screen.storageDeck.values.Take(2).Select(c => c.CardID));  // the owned cards keep their ids
+    }
+
+    [Fact]
+    public void ADeckOfEightyIsSavedAndEquipped()
+    {
+        UI_Deck_Custom screen = OpenDeckScreen();
+        var storage = Shown<UI_Deck_Custom_StorageCard>(screen.storageParent);
+        Click(Shown<UI_Deck_Custom_DeckCard>(screen.deckParent)[5]);  // a red spell A out: 79
+        Click(storage[0]);                                              // a red energy in: 80
+        Click(screen.saveButton);
+        int[] saved = Sent(PacketType.SaveDeck).Split('|')[1].Split(',').Select(int.Parse).ToArray();
+        Assert.Equal("0", Sent(PacketType.SaveDeck).Split('|')[0]);
+        Assert.Equal(80, saved.Length);
+        Assert.Equal(11, saved.Count(code => code == 61));
+        Assert.Equal(saved, DeckListObj.DeckToSave(DeckListObj.GetSlotFromSave(System_Scriptable_Data_Library.instance.Get_Int_List("deckSave"), 0)));
+        Assert.False(screen.saveButton.interactable);
+
+        screen.slotButtonB.Select();
+        Engine.RunFor(2);
+        Assert.Equal("0", screen.totalCurrent.text);
+        Click(screen.equipButton);
+        Assert.Equal("1", Sent(PacketType.SetActiveDeck));
+        Assert.Equal(1, System_Scriptable_Data_Library.instance.Get_Int("CurrentDeckSlot").value);
+        Assert.True(screen.slotButtonB.transform.GetChild(1).gameObject.activeSelf);
+        Assert.False(screen.slotButtonA.transform.GetChild(1).gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void SaveNeedsExactlyEightyCards()
+    {
+        var save = new List<int> { 0 };
+        save.AddRange(DeckListObj.DeckToSave(DeckListObj.GenerateDefaultDeck(ScriptableObject.CreateInstance<DeckListObj>())));
+        save.AddRange(new[] { 61, 61, -1 });  // 82 cards held
+        UI_Deck_Custom screen = OpenDeckScreen(save);
+        var deckCard = Shown<UI_Deck_Custom_DeckCard>(screen.deckParent)[0];
+        Click(deckCard);
+        Assert.Equal("81", screen.totalCurrent.text);
+        Assert.False(screen.saveButton.interactable);
+        Click(deckCard);
+        Assert.True(screen.saveButton.interactable);
+        Click(deckCard);
+        Assert.Equal("79", screen.totalCurrent.text);
+        Assert.False(screen.saveButton.interactable);
+    }
+
+    [Fact]
+    public void TheSaveListKeepsEachSlotsDeck()
+    {
+        var save = new IntList_Reference { UseConstant = true, constantValue = new List<int>() };
+        DeckListObj deck = DeckListObj.GenerateDefaultDeck(ScriptableObject.CreateInstance<DeckListObj>());
+        Assert.Equal(80, deck.values.Count);
+        Assert.Equal(40, deck.values.Count(c => c.CardType == 6));
+        save.value = DeckListObj.GenerateDeckString(save, deck, 2);
+        var small = ScriptableObject.CreateInstance<DeckListObj>();
+        small.values = Cards(11, 25, 63, 84);
+        save.value = DeckListObj.GenerateDeckString(save, small, 0);
+        Assert.Equal(new[] { 0, 11, 25, 63, 84, -1 }, save.value.Skip(82));
+
+        DeckListObj back = DeckListObj.GetSlotFromSave(save, 0);
+        Assert.Equal(new[] { (6, 3, 1), (6, 1, 5), (5, 1, 3), (5, 4, 4) }, back.values.Select(c => (c.CardType, c.CardSuit, c.SpellType)));
+        Assert.Equal(new[] { 0, 1, 2, 3 }, back.values.Select(c => c.CardID));
+        Assert.Equal(DeckListObj.DeckToSave(deck), DeckListObj.DeckToSave(DeckListObj.GetSlotFromSave(save, 2)));
+        Assert.Empty(DeckListObj.GetSlotFromSave(save, 1).values);
+
+        small.values.RemoveAt(0);
+        save.value = DeckListObj.GenerateDeckString(save, small, 2);  // replaced in place
+        Assert.Equal(new[] { 2, 25, 63, 84, -1, 0, 11, 25, 63, 84, -1 }, save.value);
     }
 }

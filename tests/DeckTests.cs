@@ -55,11 +55,14 @@ public class DeckTests : EngineTest
     // The deck screen with slot A holding the default deck, open and loaded.
     public static UI_Deck_Custom OpenDeckScreen(List<int> deckSave = null)
     {
-        var library = new GameObject("Library").AddComponent<System_Scriptable_Data_Library>();
+        var library = System_Scriptable_Data_Library.instance ?? new GameObject("Library").AddComponent<System_Scriptable_Data_Library>();
         library.Get_Int_List("deckSave").value = deckSave ?? DeckListObj.GenerateDeckString(library.Get_Int_List("deckSave"),
             DeckListObj.GenerateDefaultDeck(ScriptableObject.CreateInstance<DeckListObj>()), 0);
-        packets = ScriptableObject.CreateInstance<NetworKPacket_Queue_Data>();
-        new GameObject("PacketMaker").AddComponent<PacketMaker>().data = packets;
+        if (PacketMaker.me == null)
+        {
+            packets = ScriptableObject.CreateInstance<NetworKPacket_Queue_Data>();
+            new GameObject("PacketMaker").AddComponent<PacketMaker>().data = packets;
+        }
         Resource_Master.trialCaching = false;
         var screen = Node("UI_Deck_Custom", null).AddComponent<UI_Deck_Custom>();
         screen.gameObject.AddComponent<Canvas>();
@@ -184,5 +187,39 @@ public class DeckTests : EngineTest
         small.values.RemoveAt(0);
         save.value = DeckListObj.GenerateDeckString(save, small, 2);  // replaced in place
         Assert.Equal(new[] { 2, 25, 63, 84, -1, 0, 11, 25, 63, 84, -1 }, save.value);
+    }
+}
+
+// The deck screen against the stand-in server, signed in through the boot scene.
+public class DeckServerTests : ServerTest
+{
+    [Fact]
+    public void TheServerKeepsTheSavedDeckAndTheEquippedSlot()
+    {
+        GameServer.Account ann = null;
+        StartServer(s => ann = s.AddAccount("ann", "ann@example.com", "Password1", "token-1"));
+        var stored = ScriptableObject.CreateInstance<PlayerSaveObj>();
+        stored.loginToken.value = "token-1";
+        stored.WriteFile();
+        Scene = BootScene.Load(Address);
+        Assert.True(RunUntil(() => BootScene.OpenSplash() != null && Scene.Library.UI_PlayerSave.isLoggedIn));
+        var deckLists = new List<string>();  // what the menu's table hands to LoadAllDecks (id 24)
+        var loaded = new Method_Processor_Syetem.ObjectEvent();
+        loaded.AddListener(o => deckLists.Add((string)o));
+        Scene.Replies.methodEvents.Add(new Method_Processor_Syetem.Method_Event { id = 24, name = "LoadAllDecks", someEvent = loaded });
+
+        UI_Deck_Custom screen = DeckTests.OpenDeckScreen();
+        var deck = DeckTests.Shown<UI_Deck_Custom_DeckCard>(screen.deckParent);
+        deck[0].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        DeckTests.Shown<UI_Deck_Custom_StorageCard>(screen.storageParent)[0].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        screen.saveButton.onClick.Invoke();
+        Assert.True(RunUntil(() => deckLists.Count == 1));
+        Assert.Equal("0|" + string.Join(",", DeckListObj.DeckToSave(DeckListObj.GetSlotFromSave(Scene.Library.Get_Int_List("deckSave"), 0))), deckLists[0]);
+        Assert.Equal(80, ann.Decks[0].Split(',').Length);
+
+        screen.slotButtonC.Select();
+        Engine.RunFor(2);
+        screen.equipButton.onClick.Invoke();
+        Assert.True(RunUntil(() => ann.ActiveDeck == 2));
     }
 }

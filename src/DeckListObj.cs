@@ -83,7 +83,7 @@ public class DeckListObj : ScriptableObject
         for (int tens = 1; tens <= 4; tens++)
             for (int i = 0; i < 10; i++)
             {
-                save.Add((tens + 4) * 10 + 1);
+                save.Add((tens + 4) * 10);
                 save.Add(tens * 10 + 1 + i / 2);
             }
         deck.values = SaveToDeck(save.ToArray());

@@ -223,3 +223,50 @@ public class DeckServerTests : ServerTest
         Assert.True(RunUntil(() => ann.ActiveDeck == 2));
     }
 }
+
+// Hero skins and the artwork viewer (issue 12, job 3).
+public class HeroSkinTests : EngineTest
+{
+    // The hero's expansion data as the panel and the viewer read it (HeroData/<hero name>).
+    public static ExpansionPackObject HeroData(MainMenuHeroScoll.Heroes hero, int skins)
+    {
+        var pack = Engine.CreateAsset<ExpansionPackObject>(p =>
+        {
+            p.hero = hero;
+            p.heroNameKey = "NAME";
+            p.heroTitleKey = "TITLE";
+            p.nameReferences = Enumerable.Range(0, skins).Select(i => "SKIN_NAME_" + i).ToList();
+            p.artistReference = Enumerable.Range(0, skins).Select(i => "ARTIST_" + i).ToList();
+            p.deckMenuImagePos = Enumerable.Range(0, skins).Select(i => "0").ToList();
+        });
+        Engine.RegisterAsset("HeroData/" + Resource_Master.Get_Hero_Name(hero), pack);
+        return pack;
+    }
+
+    [Fact]
+    public void TheViewerShowsTheChosenSkinsArtworkOnItsSide()
+    {
+        new GameObject("Library").AddComponent<System_Scriptable_Data_Library>();
+        SceneWiring.Build<Camera>("Main Camera", c => c.gameObject.tag = "MainCamera");
+        SceneWiring.Build<CameraManager>("UI Camera", m => m.gameObject.AddComponent<Camera>());
+        HeroData(MainMenuHeroScoll.Heroes.base_krokos, 2);
+        var art = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
+        Engine.RegisterAsset(Resource_Master.Get_Hero_File(MainMenuHeroScoll.Heroes.base_krokos, 4), art);
+
+        var viewer = SceneWiring.Build<UI_Deck_Artwork_View>("UI_Artwork_Viewer", v =>
+        {
+            v.gameObject.AddComponent<Text_Resrouces>();
+            v.gameObject.AddComponent<CanvasScaleHelper>();
+            for (int i = 0; i < 2; i++)
+            {
+                v.transform.GetChild(i).gameObject.AddComponent<Canvas>();
+                DeckTests.Node("layer", v.transform.GetChild(i));
+            }
+        });
+        viewer.Show_Menu_Deck(MainMenuHeroScoll.Heroes.base_krokos, false, 3);  // skin 1, dark side
+        Engine.RunFor(2);
+        var fields = BindingFlags.Instance | BindingFlags.NonPublic;
+        Assert.Same(art, ((Image)typeof(UI_Deck_Artwork_View).GetField("heroCard", fields).GetValue(viewer)).sprite);
+        Assert.Contains("'ARTIST_1'", ((TMP_Text)typeof(UI_Deck_Artwork_View).GetField("artist", fields).GetValue(viewer)).text);
+    }
+}

@@ -74,8 +74,8 @@ public class DeckListObj : ScriptableObject
     }
 
     /// <summary>
-    /// The starting deck, within UI_Deck_Custom's limits: for each element ten energy cards and two
-    /// of each spell A to E, 80 cards with 40 spells.
+    /// The starting deck, within UI_Deck_Custom's limits: for each element two energy cards of each
+    /// variation 1 to 5 and two of each spell A to E, 80 cards with 40 spells.
     /// </summary>
     public static DeckListObj GenerateDefaultDeck(DeckListObj deck)
     {
@@ -83,7 +83,7 @@ public class DeckListObj : ScriptableObject
         for (int tens = 1; tens <= 4; tens++)
             for (int i = 0; i < 10; i++)
             {
-                save.Add((tens + 4) * 10);
+                save.Add((tens + 4) * 10 + 1 + i / 2);
                 save.Add(tens * 10 + 1 + i / 2);
             }
         deck.values = SaveToDeck(save.ToArray());

@@ -46,7 +46,7 @@ public class DeckTests : EngineTest
         var storage = ScriptableObject.CreateInstance<DeckListObj>();
         for (int tens = 1; tens <= 4; tens++)
         {
-            storage.values.AddRange(Cards(Enumerable.Repeat((tens + 4) * 10, 20).ToArray()));
+            storage.values.AddRange(Cards(Enumerable.Repeat((tens + 4) * 10 + 1, 20).ToArray()));
             for (int spell = 1; spell <= 5; spell++) storage.values.AddRange(Cards(Enumerable.Repeat(tens * 10 + spell, 3).ToArray()));
         }
         return storage;
@@ -133,7 +133,7 @@ public class DeckTests : EngineTest
         int[] saved = Sent(PacketType.SaveDeck).Split('|')[1].Split(',').Select(int.Parse).ToArray();
         Assert.Equal("0", Sent(PacketType.SaveDeck).Split('|')[0]);
         Assert.Equal(80, saved.Length);
-        Assert.Equal(11, saved.Count(code => code == 60));
+        Assert.Equal(11, saved.Count(code => code == 61));
         Assert.Equal(saved, DeckListObj.DeckToSave(DeckListObj.GetSlotFromSave(System_Scriptable_Data_Library.instance.Get_Int_List("deckSave"), 0)));
         Assert.False(screen.saveButton.interactable);
 

@@ -194,33 +194,37 @@ public class DeckTests : EngineTest
 public class DeckServerTests : ServerTest
 {
     [Fact]
-    public void TheServerKeepsTheSavedDeckAndTheEquippedSlot()
+    public void TheMenuLoadsTheServersDecksAndTheServerKeepsTheSavedOne()
     {
         GameServer.Account ann = null;
-        StartServer(s => ann = s.AddAccount("ann", "ann@example.com", "Password1", "token-1"));
+        string defaultDeck = string.Join(",", DeckListObj.DeckToSave(DeckListObj.GenerateDefaultDeck(ScriptableObject.CreateInstance<DeckListObj>())));
+        StartServer(s => { ann = s.AddAccount("ann", "ann@example.com", "Password1", "token-1"); ann.Decks[1] = defaultDeck; });
         var stored = ScriptableObject.CreateInstance<PlayerSaveObj>();
         stored.loginToken.value = "token-1";
         stored.WriteFile();
         Scene = BootScene.Load(Address);
         Assert.True(RunUntil(() => BootScene.OpenSplash() != null && Scene.Library.UI_PlayerSave.isLoggedIn));
-        var deckLists = new List<string>();  // what the menu's table hands to LoadAllDecks (id 24)
+        IntList_Reference deckSave = Scene.Library.Get_Int_List("deckSave");
+        var menu = SceneWiring.Build<MainMenu_Interface>("MainMenu", m =>  // its deck list is the saved decks' list
+            typeof(MainMenu_Interface).GetField("deckLists", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(m, deckSave));
         var loaded = new Method_Processor_Syetem.ObjectEvent();
-        loaded.AddListener(o => deckLists.Add((string)o));
+        loaded.AddListener(menu.LoadAllDecks);
         Scene.Replies.methodEvents.Add(new Method_Processor_Syetem.Method_Event { id = 24, name = "LoadAllDecks", someEvent = loaded });
+        Assert.True(RunUntil(() => deckSave.value.Count > 0));
+        Assert.Equal("1|" + defaultDeck, "1|" + string.Join(",", DeckListObj.DeckToSave(DeckListObj.GetSlotFromSave(deckSave, 1))));
 
-        UI_Deck_Custom screen = DeckTests.OpenDeckScreen();
-        var deck = DeckTests.Shown<UI_Deck_Custom_DeckCard>(screen.deckParent);
-        deck[0].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-        DeckTests.Shown<UI_Deck_Custom_StorageCard>(screen.storageParent)[0].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-        screen.saveButton.onClick.Invoke();
-        Assert.True(RunUntil(() => deckLists.Count == 1));
-        Assert.Equal("0|" + string.Join(",", DeckListObj.DeckToSave(DeckListObj.GetSlotFromSave(Scene.Library.Get_Int_List("deckSave"), 0))), deckLists[0]);
-        Assert.Equal(80, ann.Decks[0].Split(',').Length);
-
-        screen.slotButtonC.Select();
+        UI_Deck_Custom screen = DeckTests.OpenDeckScreen(deckSave.value);
+        screen.slotButtonB.Select();
         Engine.RunFor(2);
+        Assert.Equal("80", screen.totalCurrent.text);
+        DeckTests.Shown<UI_Deck_Custom_DeckCard>(screen.deckParent)[0].GetComponent<Button>().onClick.Invoke();
+        DeckTests.Shown<UI_Deck_Custom_StorageCard>(screen.storageParent)[0].GetComponent<Button>().onClick.Invoke();
+        screen.saveButton.onClick.Invoke();
+        List<int> saved = DeckListObj.DeckToSave(DeckListObj.GetSlotFromSave(deckSave, 1));
+        Assert.True(RunUntil(() => ann.Decks[1] != defaultDeck));
+        Assert.Equal(string.Join(",", saved), ann.Decks[1]);
         screen.equipButton.onClick.Invoke();
-        Assert.True(RunUntil(() => ann.ActiveDeck == 2));
+        Assert.True(RunUntil(() => ann.ActiveDeck == 1));
     }
 }
 

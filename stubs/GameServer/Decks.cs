@@ -24,13 +24,6 @@ namespace GameServer
                 c.Account.SkinSettings = text.Split('|', StringSplitOptions.RemoveEmptyEntries).ToList();
                 c.Send(PacketKind.PushSkinSettings, string.Join("|", c.Account.SkinSettings));
             };
-            // The menu asks for its player's info when it opens; the decks follow that answer.
-            Handlers.TryGetValue(PacketKind.getMyPlayerInfo, out Action<Connection, string> info);
-            Handlers[PacketKind.getMyPlayerInfo] = (c, text) =>
-            {
-                info?.Invoke(c, text);
-                if (c.Account != null) c.Send(PacketKind.SaveDeck, DeckList(c.Account));
-            };
         }
 
         /// <summary>One "slot|card,card,..." line a saved deck.</summary>

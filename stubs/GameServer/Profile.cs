@@ -46,6 +46,7 @@ namespace GameServer
             {
                 Account a = c.Account;
                 if (a != null) c.Send(PacketKind.getMyPlayerInfo, string.Join("|", a.Id, a.Username, a.Icon, a.Rank, a.Exp, a.LightSkin ? 1 : 0, a.Title));
+                if (a != null) c.Send(PacketKind.SaveDeck, DeckList(a));  // then the decks the menu loads (Decks.cs)
             };
             this.Handlers[PacketKind.GetPlayerStats] = (c, text) =>
             {

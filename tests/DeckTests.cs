@@ -231,29 +231,12 @@ public class DeckServerTests : ServerTest
 // Hero skins and the artwork viewer (issue 12, job 3).
 public class HeroSkinTests : EngineTest
 {
-    // The hero's expansion data as the panel and the viewer read it (HeroData/<hero name>).
-    public static ExpansionPackObject HeroData(MainMenuHeroScoll.Heroes hero, int skins)
-    {
-        var pack = Engine.CreateAsset<ExpansionPackObject>(p =>
-        {
-            p.hero = hero;
-            p.heroNameKey = "NAME";
-            p.heroTitleKey = "TITLE";
-            p.nameReferences = Enumerable.Range(0, skins).Select(i => "SKIN_NAME_" + i).ToList();
-            p.artistReference = Enumerable.Range(0, skins).Select(i => "ARTIST_" + i).ToList();
-            p.deckMenuImagePos = Enumerable.Range(0, skins).Select(i => "0").ToList();
-        });
-        Engine.RegisterAsset("HeroData/" + Resource_Master.Get_Hero_Name(hero), pack);
-        return pack;
-    }
-
     [Fact]
     public void TheViewerShowsTheChosenSkinsArtworkOnItsSide()
     {
         new GameObject("Library").AddComponent<System_Scriptable_Data_Library>();
         SceneWiring.Build<Camera>("Main Camera", c => c.gameObject.tag = "MainCamera");
         SceneWiring.Build<CameraManager>("UI Camera", m => m.gameObject.AddComponent<Camera>());
-        HeroData(MainMenuHeroScoll.Heroes.base_krokos, 2);
         var art = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
         Engine.RegisterAsset(Resource_Master.Get_Hero_File(MainMenuHeroScoll.Heroes.base_krokos, 4), art);
 
@@ -271,6 +254,6 @@ public class HeroSkinTests : EngineTest
         Engine.RunFor(2);
         var fields = BindingFlags.Instance | BindingFlags.NonPublic;
         Assert.Same(art, ((Image)typeof(UI_Deck_Artwork_View).GetField("heroCard", fields).GetValue(viewer)).sprite);
-        Assert.Contains("'ARTIST_1'", ((TMP_Text)typeof(UI_Deck_Artwork_View).GetField("artist", fields).GetValue(viewer)).text);
+        Assert.Contains("'BASE_KROKOS_ARTIST_1'", ((TMP_Text)typeof(UI_Deck_Artwork_View).GetField("artist", fields).GetValue(viewer)).text);
     }
 }

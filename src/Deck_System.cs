@@ -882,7 +882,7 @@ public class Deck_System : MonoBehaviour
                     {
                         Debug.LogError("CardIndex discard is not compatible with the preDone value.");
                     }
-                    if(clientsHand.value.Count >= cardIndex)
+                    if(clientsHand.value.Count > cardIndex)
                     {
                         temp.Add(cardDeck.value[clientsHand.value[cardIndex]].CardSuit);
                         Debug.Log("B discarding suit: "+ (UI_Trial_Pick.elements)cardDeck.value[clientsHand.value[cardIndex]].CardSuit);
@@ -923,7 +923,7 @@ public class Deck_System : MonoBehaviour
                     {
                         Debug.LogError("CardIndex discard is not compatible with the preDone value.");
                     }
-                    if(Trial_Bot_Hand.instance.GetBotCardCount(playerID.ToString()) >= cardIndex)
+                    if(Trial_Bot_Hand.instance.GetBotCardCount(playerID.ToString()) > cardIndex)
                     {
                         CardData botCard = Trial_Bot_Hand.instance.RemoveCardIndexFromBot(playerID.ToString(), cardIndex);
                          if(botCard != null)
@@ -956,7 +956,7 @@ public class Deck_System : MonoBehaviour
                         temp2.Add(0);
                         handInfoPoint.data = temp2;
                     }
-                    else if(clientsHand.value.Count >= cardIndex)
+                    else if(botCardSuit != 0)
                     {
                         temp2.Add(botCardSuit);
                         temp2.Add(0);

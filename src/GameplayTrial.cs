@@ -675,7 +675,7 @@ public class GameplayTrial : MonoBehaviour
                     // A Hero has been picked.
 
                     // minus energy from the chosen
-                    int matID = heroStage.CardToMatID(id.Item2);
+                    int matID = heroStage.CardToMatID(id.Item2 + 1);
 
                     // Energy is taken only while the hero still has some, so it never goes below
                     // zero from this spell.

@@ -591,7 +591,7 @@ public class Seal_Stage : MonoBehaviour
         UI_Trial_Mat matUI = UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Mat).GetComponent<UI_Trial_Mat>();
         // The hero id is cast to the MainMenuHeroScoll.Heroes enum; an id with no card on the mat
         // only logs an error.
-        UI_Trial_Hero_Context_Card activatedHero = matUI.Get_Hero((MainMenuHeroScoll.Heroes)heroID);
+        UI_Mat_Card activatedHero = matUI.Get_Hero((MainMenuHeroScoll.Heroes)heroID);
         if (activatedHero != null)
         {
             activatedHero.Hide_Ability_Token();

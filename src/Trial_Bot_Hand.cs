@@ -343,7 +343,7 @@ public class Trial_Bot_Hand : MonoBehaviour
             }
             else if (botPlayer.trialPower == 2)
             {
-                if (cardsList.Count > 1)
+                if (cardsList.Count > 0)
                 {
                     selectedCardID = cardsList[UnityEngine.Random.Range(0, cardsList.Count)];
                 }

@@ -417,6 +417,7 @@ public class Trial_Bot_Hero_Stage : MonoBehaviour
                         }
                     }
                 }
+            }
                 // ------------------ Unsummoned Threat ------------------ - //
                 else if (input.opponentHeroes.Contains((int)h)) {
                     if (input.bot.EnergyLevel > 0) {
@@ -484,7 +485,6 @@ public class Trial_Bot_Hero_Stage : MonoBehaviour
                         }
                     }
                 }
-            }
         }
 
         // ---------------- Compare All Lists, -1 if they are empty --------------------- //
@@ -576,7 +576,7 @@ public class Trial_Bot_Hero_Stage : MonoBehaviour
         if (input.bot.heroPower >= 7) {
             if (bestGiveThreatsum > bestWant || bestGiveThreatsum > bestGive) {
                 if (yourThreatList.Count > 0) {
-                    output = 2;
+                    output = 3;
                 }
             }
         }

@@ -274,7 +274,7 @@ public class Trial_To_UI : MonoBehaviour
                 {
                     passedPlayers.value.Add(id);
                 }
-                Players_To_UI.me.ShowIconNotice(id, true);
+                Players_To_UI.me.ShowIconNotice(id, true, false, false);
                 Players_To_UI.me.LocalEnergyUpdate(id, 0, 1);
                 if (id == myId.value)
                 {
@@ -1076,7 +1076,7 @@ public class Trial_To_UI : MonoBehaviour
     /// </summary>
     public IEnumerator auto_handOut(int playerId, bool deckDraw)
     {
-        int[] idArray = Hand_To_UI.me.getCardIDList(submitedCards.value);
+        int[] idArray = submitedCards.value.ToArray();
         foreach (var id in idArray)
         {
 

@@ -44,7 +44,7 @@ public class UI_Trial_Hand : MonoBehaviour {
 		/// Values start at 1 and are cast straight to Resource_Master.EnergyElement in Add_Card, so
 		/// the numbering has to match that enum.
 		/// </summary>
-		public enum Element { blue = 1, red = 2, yellow = 3, green = 4 }
+		public enum Element { none = 0, blue = 1, red = 2, yellow = 3, green = 4 }
 		public enum Type { energy, spell}
 
 		public int systemHandIndex;

@@ -27,6 +27,7 @@ public class Utility_FontSwitch : MonoBehaviour
         if (prevFont != GetFontName(currentLocale, type))
         {
             currentFont = Resources.Load<TMP_FontAsset>(GetFontName(currentLocale, type));
+            prevFont = GetFontName(currentLocale, type);
 
             EventManager.TriggerEvent("updateFonts");
         }
@@ -36,8 +37,10 @@ public class Utility_FontSwitch : MonoBehaviour
 
     private void Start()
     {
-        // The first instance to start loads the saved locale's font for all others.
+        // The first instance to start loads the saved locale's font for all others; each instance
+        // then takes it, as its own broadcast came before it listened.
         SwitchFontLocale(System_Scriptable_Data_Library.instance.UI_PlayerSave.GetLocale(), "fontSwitch");
+        UpdateFont();
 
         EventManager.StartListening("updateFonts", UpdateFont);
         EventManager.StartListening("forceUpdateFonts", ForceUpdateFont);
@@ -57,16 +60,17 @@ public class Utility_FontSwitch : MonoBehaviour
     }
 
     /// <summary>
-    /// Reloads the font without raising updateFonts, so only this instance is set directly.
+    /// Reloads the font without raising updateFonts; each listening instance sets itself.
     /// </summary>
     void ForceUpdateFont()
     {
         if (prevFont != GetFontName(currentLocale, "null"))
         {
             currentFont = Resources.Load<TMP_FontAsset>(GetFontName(currentLocale, "null"));
-
-            UpdateFont();
+            prevFont = GetFontName(currentLocale, "null");
         }
+
+        UpdateFont();
     }
 
     private void OnDestroy()

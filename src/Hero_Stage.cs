@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
@@ -28,6 +29,7 @@ public class Hero_Stage : MonoBehaviour
     public int VariusHeroCountAtMax;
     public New_SOLTERIO_WebData openWebPoint, summonWebPoint, energyWebPoint, abilityWebPoint, readyWebPoint;
     public UnityEvent heroStageDone;
+    public int botMoves = 3;
 
     List<int> heroQueue = new List<int>();
 
@@ -94,17 +96,24 @@ public class Hero_Stage : MonoBehaviour
             return;
         }
         Mat.EnableHeroes(true);
-        Trial_Timer_System.me.Start_Timer("HeroStage", () => auto_skip(), true, true, new List<int>(ActivePlayers));
+        Trial_Timer_System.me.Start_Timer("HeroStage", () => auto_skip(), true, true, players.value.FindAll(p => !p.disconected).ConvertAll(Id));
         if (myID.value == HostID.value)
         {
-            foreach (int id in ActivePlayers.ToArray())
+            StartCoroutine(RunBots(ActivePlayers.FindAll(IsBot)));
+        }
+    }
+
+    /// <summary>The host plays the side's bots: each acts while it has energy (one move a half second, so each move comes back first), then is ready.</summary>
+    IEnumerator RunBots(List<int> bots)
+    {
+        foreach (int id in bots)
+        {
+            for (int move = 0; move < botMoves && GetPlayer(id).EnergyLevel > 0; move++)
             {
-                if (IsBot(id))
-                {
-                    Trial_Bot_Hero_Stage.instance.RunBot(id.ToString());
-                    sendReady(id);
-                }
+                Trial_Bot_Hero_Stage.instance.RunBot(id.ToString());
+                yield return new WaitForSeconds(0.5f);
             }
+            sendReady(id);
         }
     }
 
@@ -121,7 +130,8 @@ public class Hero_Stage : MonoBehaviour
 
     void ReceiveReady(int playerID)
     {
-        if (!readyToEnd.value.Contains(playerID)) readyToEnd.value.Add(playerID);
+        if (!herosActive || !ActivePlayers.Contains(playerID) || readyToEnd.value.Contains(playerID)) return;
+        readyToEnd.value.Add(playerID);
         if (readyToEnd.value.Count >= ActivePlayers.Count) refund_and_start_hero();
     }
 
@@ -131,7 +141,7 @@ public class Hero_Stage : MonoBehaviour
     /// </summary>
     public void refund_and_start_hero()
     {
-        Trial_Timer_System.me.Stop_Timer("HeroStage");
+        if (Trial_Timer_System.me.timers != null) Trial_Timer_System.me.Stop_Timer("HeroStage");
         foreach (int hero in new List<int>(herosEnergyTracker.Keys))
         {
             int[] playersOn = Summon.Get_Player_List(hero);
@@ -236,7 +246,11 @@ public class Hero_Stage : MonoBehaviour
     {
         UI_Mat_Card card = getMatHero(heroID);
         if (card == null) return;
-        if (playerID != -1) GetPlayer(playerID).EnergyLevel -= amount;
+        if (playerID != -1)
+        {
+            if (GetPlayer(playerID).EnergyLevel < amount) return;
+            GetPlayer(playerID).EnergyLevel -= amount;
+        }
         card.Set_Energy(Mathf.Max(0, card.energy + amount));
     }
 

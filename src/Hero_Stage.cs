@@ -44,6 +44,13 @@ public class Hero_Stage : MonoBehaviour
         energyWebPoint.OnDataRecived.AddListener(() => { List<int> d = (List<int>)energyWebPoint.data; ReceiveEnergyChange(d[0], d[1], d[2]); });
         abilityWebPoint.OnDataRecived.AddListener(() => { List<int> d = (List<int>)abilityWebPoint.data; ReceiveToggleAbility(d[0], d[1]); });
         readyWebPoint.OnDataRecived.AddListener(() => ReceiveReady((int)readyWebPoint.data));
+        // The local player's moves, as the screens report them: a summon card clicked, a mat hero
+        // clicked (energy to it) or long-tapped (its ability on or off).
+        System_Scriptable_Data_Library lib = System_Scriptable_Data_Library.instance;
+        Int_Reference summonID = lib.Get_Int("SummonID"), matHeroID = lib.Get_Int("MatHeroClickedID");
+        lib.Get_Event_Data("SummonEvent").value.AddListener(() => BuyHero(myID.value, summonID.value));
+        lib.Get_Event_Data("MatHeroClickedEvent").value.AddListener(() => sendAddEnergy(myID.value, matHeroID.value));
+        lib.Get_Event_Data("UnityLongEvent").value.AddListener(() => sendToggleAbility(matHeroID.value));
     }
 
     UI_Trial_Mat Mat => UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Mat).GetComponent<UI_Trial_Mat>();

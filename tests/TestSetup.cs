@@ -19,6 +19,7 @@ public abstract class EngineTest : IDisposable
         // the notice texts loaded by the first notice.
         ((System.Collections.IDictionary)typeof(Resource_Master).GetField("coreObjects", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         typeof(NotificationMaster).GetField("notificationText", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        ShopMaster.storeLocale = -1;  // the store text read by the first store tab
         Engine.PersistentDataPath = Directory.CreateTempSubdirectory().FullName;
     }
 
@@ -58,6 +59,9 @@ public abstract class ServerTest : EngineTest
 
     public override void Dispose()
     {
+        // Let a reply still on its way be read first: the client's receive callback reads again
+        // after each packet, and on a stream closed in between that throws on a pool thread.
+        Thread.Sleep(300);
         if (Scene?.Client?.stream != null) Application.Quit();  // closes the client's connection
         Server?.Dispose();
         base.Dispose();

@@ -70,18 +70,18 @@ public class Disconection_System : MonoBehaviour
 
             // The leaver is removed from the wait list, so a timer that was only waiting on them
             // fires once, guarded by done.
-            foreach (string key in Trial_Timer_System.me.timers.Keys)
+            foreach (string key in new List<string>(Trial_Timer_System.me.timers.Keys))
             {
                 Trial_Timer_System.countdownData timer = Trial_Timer_System.me.timers[key];
                 if (timer.waitForPlayers.Contains(leftId))
                 {
                     timer.waitForPlayers.Remove(leftId);
-                    // Setting timer.done here goes through the dictionary value, so the guard only
-                    // holds if countdownData is a reference type.
+                    // countdownData is a struct: the copy with done set goes back into the table.
                     if (timer.waitForPlayers.Count <= timer.playersDone.Count && !timer.done)
                     {
                         timer.action.Invoke();
                         timer.done = true;
+                        Trial_Timer_System.me.timers[key] = timer;
                     }
                 }
             }
@@ -145,7 +145,7 @@ public class Disconection_System : MonoBehaviour
                 }
             }
 
-            foreach (string key in Trial_Timer_System.me.timers.Keys)
+            foreach (string key in new List<string>(Trial_Timer_System.me.timers.Keys))
             {
                 Trial_Timer_System.countdownData timer = Trial_Timer_System.me.timers[key];
                 foreach (int waiting in timer.waitForPlayers)
@@ -161,6 +161,7 @@ public class Disconection_System : MonoBehaviour
                     {
                         timer.action.Invoke();
                         timer.done = true;
+                        Trial_Timer_System.me.timers[key] = timer;
                     }
                 }
             }
@@ -596,7 +597,7 @@ public class Disconection_System : MonoBehaviour
                 // Hero 5 on the light team decides which side the draw resumes on.
                 bool onLight = hero_stage.lightHeros.value.Contains(5);
                 Debug.Log(onLight ? "start on light" : "start on dark");
-                StartCoroutine(deckSys.Continu_zermesDrawPhase(onLight, int.Parse(player.id, parseCulture), false));
+                StartCoroutine(deckSys.Continu_zermesDrawPhase(onLight, i, false));
                 zermesStarted = true;
                 break;
             }

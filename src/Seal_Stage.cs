@@ -145,10 +145,10 @@ public class Seal_Stage : MonoBehaviour
             }
             else
             {
-                if (godSide)
+                if (!godSide)
                 {
                     sealCount++;
-                    UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Mat).GetComponent<UI_Trial_Mat>().Draw_Seal_Card(1);
+                    UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Mat).GetComponent<UI_Trial_Mat>().Draw_Seal_Card(2);
                     if (sealCount >= maxSeals.value)
                     {
                         if (godSide)
@@ -164,19 +164,18 @@ public class Seal_Stage : MonoBehaviour
                 else
                 {
                     sealCount--;
-                    UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Mat).GetComponent<UI_Trial_Mat>().Return_Seal_Card(2);
+                    UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Mat).GetComponent<UI_Trial_Mat>().Return_Seal_Card(1);
                     if (sealCount <= 0)
                     {
-                        // When godSide is false and a dark hero is activated, the count still
-                        // drops and the track ends up with the dark side, mirroring the light
-                        // branch above it.
+                        // The light side held the track and lost its last seal: the track passes
+                        // to the dark side, mirroring the light branch above it.
                         godSide = false;
                         sealCount = 1;
-                        UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Mat).GetComponent<UI_Trial_Mat>().Draw_Seal_Card(1);
+                        UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Mat).GetComponent<UI_Trial_Mat>().Draw_Seal_Card(2);
                     }
                 }
 
-                UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Takeover_Bar).GetComponent<UI_Trial_Takeover_Bar>().UpdateHealth(true, true, 1);
+                UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Takeover_Bar).GetComponent<UI_Trial_Takeover_Bar>().UpdateHealth(false, true, 1);
             }
         }
         else if (GameType.value == 0)

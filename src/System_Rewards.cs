@@ -22,35 +22,35 @@ public class System_Rewards : MonoBehaviour
         // clamp.
         float toReturn = 1;
         bool isPunishList = false;
-        if (rounds <= 3)
-        {
-            isPunishList = true;
-            toReturn *= 0.5f;
-        }
-        else if (rounds <= 2)
+        if (rounds <= 2)
         {
             isPunishList = true;
             toReturn *= 0.3f;
         }
-        if (trialsPassed <= 2)
+        else if (rounds <= 3)
         {
             isPunishList = true;
             toReturn *= 0.5f;
         }
-        else if (trialsPassed <= 1)
+        if (trialsPassed <= 1)
         {
             isPunishList = true;
             toReturn *= 0.3f;
         }
-        if (energyUsed <= 2)
+        else if (trialsPassed <= 2)
         {
             isPunishList = true;
             toReturn *= 0.5f;
         }
-        else if (energyUsed <= 1)
+        if (energyUsed <= 1)
         {
             isPunishList = true;
             toReturn *= 0.3f;
+        }
+        else if (energyUsed <= 2)
+        {
+            isPunishList = true;
+            toReturn *= 0.5f;
         }
         // Integer division: with 12 rounds, 12 / 6 = 2, so only 0 or 1 trials passed triggers
         // this.
@@ -132,8 +132,8 @@ public class System_Rewards : MonoBehaviour
     {
         Debug.Log(expTotal + "EXP");
         int levelToReturn = 0;
-        float expThreashold = 0f;
-        // Returns the first level whose cumulative threshold is at least expTotal, so expTotal 0
+        float expThreashold = Get_Exp_Level(0);
+        // Returns the first level whose cumulative threshold is at least expTotal, so expTotal 45
         // or less gives 0 and 50 gives 1.
         while (expThreashold < expTotal)
         {

@@ -20,6 +20,7 @@ public abstract class EngineTest : IDisposable
         ((System.Collections.IDictionary)typeof(Resource_Master).GetField("coreObjects", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         typeof(NotificationMaster).GetField("notificationText", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         ShopMaster.storeLocale = -1;  // the store text read by the first store tab
+        Resource_Master.objectCache.Clear(); Resource_Master.trialCaching = false;  // the trial scene's menu cache
         Engine.PersistentDataPath = Directory.CreateTempSubdirectory().FullName;
     }
 

@@ -51,7 +51,7 @@ namespace GameServer
                 foreach (Connection m in this.RoomOf(c)) m.Send(PacketKind.GameStart, "");
             };
             this.Handlers[PacketKind.UpdateGameInfo] = (c, text) => this.MatchRoomOf(c).Sides = text;
-            this.Handlers[PacketKind.RecordGameEvent] = (c, text) => this.MatchRoomOf(c).Events.Add(text);
+            this.Handlers[PacketKind.RecordGameEvent] = (c, text) => { this.MatchRoomOf(c).Events.Add(text); if (text.StartsWith("FINISH&")) this.FinishMatch(this.MatchRoomOf(c), text); };
         }
     }
 }

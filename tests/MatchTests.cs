@@ -1,0 +1,351 @@
+using System.Collections.Generic;
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The match scene's systems and screens, built on the boot scene's client, joined as the scene joins them.</summary>
+public class MatchScene
+{
+    public Web_System_Interface Web;
+    public Hero_Stage Heroes;
+    public King_System King;
+    public Deck_System Deck;
+    public GameplayTrial Trial;
+    public Core_Hook_System Core;
+    public List<PlayerInfo> Players;
+    public Timer_Definition TimerLengths = Load<Timer_Definition>("Timer_Definition");
+
+
+    /// <summary>A menu prefab (a Canvas holding T) under its trial-menu address.</summary>
+    static T Menu<T>(UI_Trial_Manager.Trial_Menus menu, System.Action<T> set = null) where T : Component
+    {
+        string key = UI_Trial_Manager.Get_Trial_Menu_Address(menu);
+        T c = SceneWiring.Prefab<T>(key, m => { m.gameObject.AddComponent<Canvas>(); set?.Invoke(m); });
+        Resource_Master.objectCache[key] = c.gameObject;   // as the match's loading caches its screens
+        return c;
+    }
+
+    /// <summary>A web point: an id on the room's data channel, of the given kind.</summary>
+    New_SOLTERIO_WebData Point(DataTypes kind)
+    {
+        var point = SceneWiring.Build<New_SOLTERIO_WebData>("Point", p => { p.dataType = kind; p.dataID = Web.SOLTERIO_Data_List.Length + 1; p.packetMaker = PacketMaker.me; });
+        Web.SOLTERIO_Data_List = Web.SOLTERIO_Data_List.Append(point).ToArray();
+        return point;
+    }
+
+    public static MatchScene Build(BootScene boot, int myId, params PlayerInfo[] players)
+    {
+        var m = new MatchScene { Players = players.ToList() };
+        var lib = System_Scriptable_Data_Library.instance;
+        Resource_Master.objectCache.Clear();
+        Resource_Master.trialCaching = true;
+        lib.Get_Player_List("PlayersInGame").value = m.Players;
+        lib.Get_Int("DataBaseId").value = myId;
+        m.Web = SceneWiring.Build<Web_System_Interface>("Web");
+        var onData = new Method_Processor_Syetem.ObjectEvent();
+        onData.AddListener(o => m.Web.processData(o));
+        boot.Replies.methodEvents.Add(new Method_Processor_Syetem.Method_Event { id = 4, name = "ReceiveGameData", someEvent = onData });
+
+        Menu<UI_Trial_Player_Parent>(UI_Trial_Manager.Trial_Menus.UI_Trial_Players, BuildPlayers);
+        Menu<UI_Trial_Popup>(UI_Trial_Manager.Trial_Menus.UI_Trial_Popup, BuildPopup);
+        Menu<UI_Trial_Summon>(UI_Trial_Manager.Trial_Menus.UI_Trial_Summon);
+        Menu<UI_Trial_Mat>(UI_Trial_Manager.Trial_Menus.UI_Trial_Mat, BuildMat);
+        Menu<UI_Trial_Timer>(UI_Trial_Manager.Trial_Menus.UI_Timer);
+        SceneWiring.Build<Input_Master>("Input");
+        SceneWiring.Build<UI_Trial_Manager>("Trial UI");
+        SceneWiring.Build<Trial_Cooldown_Manager>("Cooldowns");
+        m.Deck = SceneWiring.Build<Deck_System>("Deck", d =>
+        {
+            d.players = lib.Get_Player_List("PlayersInGame");
+            d.isHost = lib.Get_Int("isHost");
+            d.isHost.value = 1;
+            d.deck = m.Point(DataTypes.IntLists);
+            d.deck.OnDataRecived.AddListener(() => d.setDeckFromWeb(d.deck));
+            d.deckReady.AddListener(d.syncDecks);
+        });
+        SceneWiring.Build<Players_To_UI>("Players", p => { p.players = lib.Get_Player_List("PlayersInGame"); p.myPlayerId = lib.Get_Int("DataBaseId"); p.energyPoint = m.Point(DataTypes.IntLists); p.gameType = lib.Get_Int("roomType"); });
+        SceneWiring.Build<Seal_Stage>("Seals", st => { st.maxSeals.value = 5; Set(st, "playersInGame", lib.Get_Player_List("PlayersInGame")); Set(st, "packetMaker", PacketMaker.me); });
+        SceneWiring.Build<Trial_Bot_Hand>("Bot Hand", b => Set(b, "players", lib.Get_Player_List("PlayersInGame")));
+        SceneWiring.Build<Trial_Bot_Hero_Stage>("Bot Heroes", b =>
+        {
+            Set(b, "players", lib.Get_Player_List("PlayersInGame"));
+            Set(b, "heroCost", lib.Get_Int("heroCost"));
+            Set(b, "aiBaseList", Load<BotHeroAI>("BotHeroAI"));
+            b.lightActiveHeros = lib.Get_Int_List("LightActive");
+            b.darkActiveHeros = lib.Get_Int_List("ActiveDark");
+        });
+        SceneWiring.Build<Trial_Timer_System>("Timers", t =>
+        {
+            t.timerWebPoint = m.Point(DataTypes.String);
+            t.timerWebPoint.OnDataRecived.AddListener(t.recivedTimerEnd);
+            t.myId = lib.Get_Int("DataBaseId");
+            Set(t, "definitionList", m.TimerLengths);
+        });
+        // The hero cards as shipped (Resources/HeroData), one asset each.
+        var heroList = lib.Get_Hero_Data("heros");
+        heroList.value = Newtonsoft.Json.Linq.JObject.Parse(((TextAsset)Resources.Load("HeroData")).text)["heroes"].Select(entry =>
+        {
+            var hero = ScriptableObject.CreateInstance<HeroData>();
+            JsonUtility.FromJsonOverwrite(entry.ToString(), hero);
+            return hero;
+        }).ToList();
+        SceneWiring.Build<HeroProcessing>("Hero Processing", h => { h.continueWebPoint = m.Point(DataTypes.Int); h.heros = heroList; });
+        Menu<UI_Trial_Win>(UI_Trial_Manager.Trial_Menus.UI_Trial_Win, w => { w.gameObject.AddComponent<UnityEngine.Video.VideoPlayer>(); w.gameObject.AddComponent<Text_Resrouces>(); foreach (string side in new[] { "god", "devil" }) Fill((GameObject)Get(w, side), 3); });
+        m.Core = SceneWiring.Build<Core_Hook_System>("Core", c => c.CurrentGameState = lib.Get_Int("currentStage"));
+        SceneWiring.Build<Victory_System>("Victory");
+        m.Trial = SceneWiring.Build<GameplayTrial>("Trial", t =>
+        {
+            Set(t, "playerFullList", lib.Get_Player_List("PlayersInGame"));
+            t.playerID = lib.Get_Int("DataBaseId");
+            t.roomType = lib.Get_Int("roomType");
+        });
+        m.King = SceneWiring.Build<King_System>("King", k =>
+        {
+            k.players = lib.Get_Player_List("PlayersInGame");
+            k.amIhost = lib.Get_Int("isHost");
+            k.darkHeros = lib.Get_Int_List("darkHeros");
+            k.syncKingId = m.Point(DataTypes.Int);
+            k.syncKingId.OnDataRecived.AddListener(k.updateKing);
+        });
+        m.Heroes = SceneWiring.Build<Hero_Stage>("Hero Stage", h =>
+        {
+            h.players = lib.Get_Player_List("PlayersInGame");
+            h.myID = lib.Get_Int("DataBaseId");
+            h.heroCost = lib.Get_Int("heroCost");
+            h.summonWebPoint = m.Point(DataTypes.IntLists);
+            h.energyWebPoint = m.Point(DataTypes.IntLists);
+            h.abilityWebPoint = m.Point(DataTypes.IntLists);
+            h.readyWebPoint = m.Point(DataTypes.Int);
+            h.HostID = h.myID;
+            h.heros = heroList;
+            h.darkHeros = lib.Get_Int_List("darkHeros");
+            h.kingId = m.King.kingId;
+            h.lightActiveHeros = lib.Get_Int_List("LightActive");
+            h.darkActiveHeros = lib.Get_Int_List("ActiveDark");
+        });
+        return m;
+    }
+
+    static object Get(object o, string field) =>
+        o.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o);
+
+    static void Set(object o, string field, object value) =>
+        o.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(o, value);
+
+    /// <summary>A data asset as shipped in Resources (JSON of its serialized fields).</summary>
+    static T Load<T>(string name) where T : ScriptableObject
+    {
+        T asset = ScriptableObject.CreateInstance<T>();
+        JsonUtility.FromJsonOverwrite(((TextAsset)Resources.Load(name)).text, asset);
+        return asset;
+    }
+
+    /// <summary>The mat's hero card (child 1 holds the card, with its pictures and fade) and its seven slots and entry point per side.</summary>
+    static void BuildMat(UI_Trial_Mat mat)
+    {
+        var f = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+        GameObject card = Engine.NewPrefab("HeroCard", typeof(RectTransform), typeof(CanvasGroup));
+        Node(card, "Back");
+        GameObject face = Node(card, "Card", typeof(UI_Mat_Card), typeof(Button), typeof(Text_Resrouces));
+        Set(face.GetComponent<UI_Mat_Card>(), "abilityCost", System_Scriptable_Data_Library.instance.Get_Int("heroCost"));
+        for (int i = 0; i < 6; i++) Node(face, "Part" + i);
+        typeof(UI_Trial_Mat).GetField("HeroCard", f).SetValue(mat, card);
+        foreach (string side in new[] { "GodHeroLocatorParent", "DevilHeroLocatorParent" })
+        {
+            var slots = (GameObject)typeof(UI_Trial_Mat).GetField(side, f).GetValue(mat);
+            for (int i = 0; i < 8; i++) Node(slots, "Slot" + i);
+        }
+    }
+
+    /// <summary>The toast: its text (child 0) and log line (child 2).</summary>
+    static void BuildPopup(UI_Trial_Popup popup)
+    {
+        popup.gameObject.AddComponent<Text_Resrouces>();
+        var source = (GameObject)typeof(UI_Trial_Popup).GetField("PopupSource", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(popup);
+        for (int i = 0; i < 3; i++) Node(source, "Text" + i, typeof(TMPro.TextMeshProUGUI));
+    }
+
+    /// <summary>The player icons: slots 0-7 and the icon (child 8) the screen copies for each player.</summary>
+    static void BuildPlayers(UI_Trial_Player_Parent parent)
+    {
+        for (int i = 0; i < 8; i++) Node(parent.gameObject, "Slot" + i).transform.SetSiblingIndex(i);
+        GameObject icon = Node(parent.gameObject, "Icon", typeof(UI_Trial_PlayerIcon), typeof(Text_Resrouces));
+        icon.transform.SetSiblingIndex(8);
+        Fill(icon, 3);
+    }
+
+    /// <summary>A screen part the code reaches by child index: each node holds the parts the screens fetch, with children five across, depth levels down.</summary>
+    static void Fill(GameObject go, int depth)
+    {
+        foreach (System.Type t in new[] { typeof(CanvasGroup), typeof(Image), typeof(TMPro.TextMeshProUGUI), typeof(Text_Resrouces) })
+            if (go.GetComponent(t) == null) go.AddComponent(t);
+        if (depth == 0) return;
+        for (int i = go.transform.childCount; i < 5; i++) Node(go, "Part" + i);
+        foreach (Transform child in go.transform) Fill(child.gameObject, depth - 1);
+    }
+
+    static GameObject Node(GameObject parent, string name, params System.Type[] components)
+    {
+        var go = new GameObject(name, typeof(RectTransform), typeof(CanvasGroup));
+        go.transform.SetParent(parent.transform, false);
+        if (!components.Any(t => typeof(Graphic).IsAssignableFrom(t))) go.AddComponent<Image>();
+        foreach (System.Type t in components) SceneWiring.Wire(go.AddComponent(t));
+        return go;
+    }
+
+    public UI_Trial_Mat Mat => UI_Trial_Manager.me.Open_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Mat).GetComponent<UI_Trial_Mat>();
+}
+
+public class MatchTests : ServerTest
+{
+    static PlayerInfo Player(int id, bool dark, int energy, bool bot = false) =>
+        new PlayerInfo(id.ToString(), "P" + id) { Icon = "Profile_1_1", _Dark_DO_NOT_USE = dark, EnergyLevel = energy, bot = bot };
+
+    MatchScene Start(params PlayerInfo[] players)
+    {
+        StartServer();
+        Scene = BootScene.Load(Address);
+        Assert.True(RunUntil(() => BootScene.OpenSplash() != null || BootScene.ShownNotice() != null));
+        MatchScene match = MatchScene.Build(Scene, int.Parse(players[0].id), players);
+        Engine.Step();
+        foreach (var menu in new[] { UI_Trial_Manager.Trial_Menus.UI_Trial_Players, UI_Trial_Manager.Trial_Menus.UI_Trial_Mat, UI_Trial_Manager.Trial_Menus.UI_Trial_Summon, UI_Trial_Manager.Trial_Menus.UI_Trial_Popup, UI_Trial_Manager.Trial_Menus.UI_Timer })
+            UI_Trial_Manager.me.Open_Menu(menu);
+        Assert.True(RunUntil(() => UI_Trial_Manager.me.menuObjects.Count == 5));
+        Players_To_UI.me.startPlayers();
+        return match;
+    }
+
+    [Fact]
+    public void ASummonTakesTheCostFromThePlayersAndIsRefusedWhenEnergyIsShort()
+    {
+        MatchScene m = Start(Player(1, false, 2), Player(2, false, 0));
+        System_Scriptable_Data_Library.instance.Get_Int("heroCost").value = 3;
+        int makari = (int)MainMenuHeroScoll.Heroes.base_makari;
+
+        // The local player clicks the hero's summon card twice (UI_Trial_Summon_Card reports SummonID and SummonEvent).
+        var lib = System_Scriptable_Data_Library.instance;
+        lib.Get_Int("SummonID").value = makari;
+        lib.Get_Event_Data("SummonEvent").value.Invoke();
+        lib.Get_Event_Data("SummonEvent").value.Invoke();
+        Assert.True(RunUntil(() => m.Players[0].EnergyLevel == 0));
+        Assert.Null(m.Heroes.getMatHero(makari));   // 2 of 3 placed: not summoned yet
+        m.Heroes.BuyHero(2, makari);                // no energy: refused
+        m.Heroes.BuyHero(1, makari);                // none left: refused
+        Engine.RunFor(1);
+        Assert.Null(m.Heroes.getMatHero(makari));
+        Assert.Equal(2, m.Heroes.herosEnergyTracker[makari]);
+
+        m.Players[1].EnergyLevel = 1;
+        m.Heroes.BuyHero(2, makari);
+        Assert.True(RunUntil(() => m.Heroes.getMatHero(makari) != null));
+        Assert.Contains(makari, m.Heroes.lightHeros.value);
+        Assert.False(m.Heroes.herosEnergyTracker.ContainsKey(makari));
+    }
+
+    [Fact]
+    public void TheHeroStageRunsTheBotsAndItsTimerPassesTheIdlePlayer()
+    {
+        MatchScene m = Start(Player(1, false, 2), Player(-2, true, 3, bot: true));
+        System_Scriptable_Data_Library.instance.Get_Int("heroCost").value = 3;
+        bool done = false;
+        m.Heroes.heroStageDone.AddListener(() => done = true);
+
+        int i = System.Array.FindIndex(m.TimerLengths.definitions, d => d.key == "HeroStage");
+        m.TimerLengths.definitions[i].time = 6;
+        m.Heroes.startHeroStage();
+        Engine.RunFor(4);
+        Assert.Equal(1, m.Heroes.turnOrderInt.value);   // the light side's player has not moved
+        Assert.True(RunUntil(() => done));          // the timer passes them; then the bot's side plays
+        Assert.Equal(2, m.Heroes.turnOrderInt.value);
+        Assert.Equal(new[] { -2 }, m.Heroes.readyToEnd.value);  // the bot's side played and was ready
+        Assert.Equal(2, m.Players[0].EnergyLevel);
+        Assert.Contains(Server.Received, p => p.Type == PacketKind.ReceiveGameData && p.Text.EndsWith("$HeroStage|1"));
+    }
+
+    [Fact]
+    public void TheKingIsDrawnOnTheHostFromTheHerosSideAndTakenWhenItComesBack()
+    {
+        MatchScene m = Start(Player(1, false, 0), Player(2, true, 0), Player(3, true, 0));
+        int dark = (int)MainMenuHeroScoll.Heroes.base_mukaki, light = (int)MainMenuHeroScoll.Heroes.base_makari;
+        m.Heroes.darkHeros.value.Add(dark);
+        m.King.kingId.value = -1;
+
+        m.King.syncKing(dark);
+        Assert.Equal(-1, m.King.kingId.value);                 // taken only when the server passes it back
+        Assert.True(RunUntil(() => m.King.kingId.value != -1));
+        int first = m.King.kingId.value;
+        Assert.Contains(first, new[] { 2, 3 });
+        Assert.Equal(2, m.King.playerKingTurns[first]);        // a king's next chance is halved
+        Assert.Equal(1, m.King.playerKingTurns[5 - first]);
+
+        m.King.syncKing(light);
+        Assert.True(RunUntil(() => m.King.kingId.value == 1));  // the light side's only player
+    }
+
+    [Fact]
+    public void TheHostShufflesTheDeckAndEveryClientTakesItsOrder()
+    {
+        MatchScene m = Start(Player(1, false, 0), Player(-2, true, 0, bot: true));
+        List<int> shuffled = new List<int>(m.Deck.deckOrder.value);
+        Assert.Equal(80, m.Deck.cardDeck.value.Count);
+        Assert.Equal(Enumerable.Range(0, 80), shuffled.OrderBy(i => i));
+        Assert.NotEqual(Enumerable.Range(0, 80), shuffled);
+
+        m.Deck.deckOrder.value = new List<int>();   // what a client holds before the host's order arrives
+        Assert.True(RunUntil(() => m.Deck.deckOrder.value.Count == 80));
+        Assert.Equal(shuffled, m.Deck.deckOrder.value);
+        string sent = Server.Received.First(p => p.Type == PacketKind.ReceiveGameData).Text;
+        Assert.Equal(m.Deck.deck.dataID + "$" + string.Join("$", shuffled), sent);
+    }
+
+    [Fact]
+    public void AHerosAbilityRunsWhenItsSideIsDoneAndUnspentSummonEnergyGoesBack()
+    {
+        MatchScene m = Start(Player(1, false, 3), Player(2, false, 1));
+        var lib = System_Scriptable_Data_Library.instance;
+        lib.Get_Int("heroCost").value = 2;
+        int makari = (int)MainMenuHeroScoll.Heroes.base_makari, herclaus = (int)MainMenuHeroScoll.Heroes.base_herclaus;
+        var started = new List<int>();
+        HeroProcessing.me.currentHeroID.value = -1;
+        m.Heroes.startHeroStage();
+        m.Heroes.BuyHero(1, makari);
+        m.Heroes.BuyHero(1, makari);
+        m.Heroes.BuyHero(2, herclaus);
+        Assert.True(RunUntil(() => m.Heroes.getMatHero(makari) != null && m.Players[1].EnergyLevel == 0));
+
+        lib.Get_Int("MatHeroClickedID").value = makari;
+        lib.Get_Event_Data("MatHeroClickedEvent").value.Invoke();   // a click on the mat hero gives it energy
+        Assert.True(RunUntil(() => m.Heroes.getMatHero(makari).energy == 3));
+        lib.Get_Event_Data("UnityLongEvent").value.Invoke();        // a long tap turns its ability on
+        Assert.True(RunUntil(() => m.Heroes.lightActiveHeros.value.Contains(makari)));
+
+        m.Heroes.endMyTurn();
+        m.Heroes.sendReady(2);
+        Assert.True(RunUntil(() => !m.Heroes.herosActive));
+        Assert.Equal(makari, HeroProcessing.me.currentHeroID.value);  // the ability ran through HeroProcessing
+        Assert.Empty(m.Heroes.lightActiveHeros.value);
+        Assert.Equal(1, m.Players[1].EnergyLevel);                    // herclaus was not summoned: its energy is back
+        Assert.Equal(0, m.Players[0].EnergyLevel);
+    }
+
+    [Fact]
+    public void ALightPlayerWhoFailsTheTrialWithNoEnergyTurnsDarkAndTheLastOneGivesDarkTheWin()
+    {
+        MatchScene m = Start(Player(1, true, 2), Player(-2, false, 0, bot: true), Player(-3, false, 1, bot: true));
+        Trial_Timer_System.me.timers = new Dictionary<string, Trial_Timer_System.countdownData>();
+        m.Core.CurrentGameState.value = 2;
+        m.Trial.participatingList.value = new List<int> { -2, -3 };   // both light bots were in the trial; neither passed it
+        m.Trial.playersPassed();
+        Assert.True(m.Players[1]._Dark_DO_NOT_USE);                      // no energy left: to the dark side
+        Assert.False(m.Players[2]._Dark_DO_NOT_USE);                     // paid with its energy
+        Assert.Equal(0, m.Players[2].EnergyLevel);
+
+        m.Trial.participatingList.value = new List<int> { -3 };
+        m.Trial.playersPassed();
+        Assert.True(m.Players[2]._Dark_DO_NOT_USE);
+        Assert.True(RunUntil(() => m.Core.CurrentGameState.value == 12));  // no light player left: dark wins, the match ends
+        Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text == "FINISH&0&");
+    }
+}

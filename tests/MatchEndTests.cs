@@ -102,5 +102,6 @@ public class MatchEndTests : ServerTest
         Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu"));
         Assert.Equal(3, Scene.Library.Get_Int("MainMenuPanel").value);
         Assert.Contains(Server.Received, p => p.Type == PacketKind.PlayerLeftRoom);
+        Scene.Client.Shutdown();  // what closes it on quit (ClientSetup) went with the boot scene
     }
 }

@@ -36,6 +36,93 @@ public class MatchEndTests : ServerTest
         return component;
     }
 
+    MatchScene match;
+    System_Scriptable_Data_Library Lib => System_Scriptable_Data_Library.instance;
+
+    /// <summary>Ann (light unless dark) against a bot of the other side, in the match scene with its
+    /// end-of-match parts: the victory screen, state 12 starting it, the replies of the match's end.</summary>
+    void Match(int gameType, bool annDark = false)
+    {
+        Online();
+        Lib.Get_Int("Room_GameType").value = gameType;
+        match = MatchScene.Build(Scene, ann.Id, Player(ann.Id, annDark), Player(-2, !annDark, true));
+        Victory();
+        var victory = Object.FindObjectOfType<Victory_System>();
+        foreach (string f in new[] { "BonusCoinsEarned", "CoinsEarned", "ELOEarned", "EXPEarned", "PointsEarned" })
+            MenuParts.Set(victory, f, Lib.Get_Int(f));
+        victory.players = Lib.Get_Player_List("PlayersInGame");
+        victory.packetMaker = PacketMaker.me;
+        var gone = SceneWiring.Build<Disconection_System>("Disconnection", d => { d.playersInGame = victory.players; d.gameState = match.Core.CurrentGameState; d.hero_stage = match.Heroes; d.deckSys = match.Deck; });
+        MenuParts.Set(Seal_Stage.me ?? Object.FindObjectOfType<Seal_Stage>(), "GameType", Lib.Get_Int("Room_GameType"));
+        var end = new UnityEngine.Events.UnityEvent();
+        end.AddListener(victory.start_Victroy);
+        match.Core.gameStatesList = new[] { new Game_State { id = 12, OnStateStart = end, OnStateEnd = new UnityEngine.Events.UnityEvent() } };
+        MenuParts.Reply(Scene, 46, victory.ReadRewardsFromServer);
+        MenuParts.Reply(Scene, 36, victory.add_Player_to_rematch);
+        MenuParts.Reply(Scene, 22, gone.player_Left_Game);
+        MenuParts.Reply(Scene, 3, gone.host_Left_Game);
+        MenuParts.Reply(Scene, 53, gone.PlayerIsTimingOut);
+        Engine.Step();
+        foreach (var menu in new[] { UI_Trial_Manager.Trial_Menus.UI_Trial_Players, UI_Trial_Manager.Trial_Menus.UI_Trial_Mat, UI_Trial_Manager.Trial_Menus.UI_Trial_Summon, UI_Trial_Manager.Trial_Menus.UI_Trial_Popup, UI_Trial_Manager.Trial_Menus.UI_Timer })
+            UI_Trial_Manager.me.Open_Menu(menu);
+        Assert.True(RunUntil(() => UI_Trial_Manager.me.menuObjects.Count == 5));
+        Players_To_UI.me.startPlayers();
+        Trial_Timer_System.me.timers = new System.Collections.Generic.Dictionary<string, Trial_Timer_System.countdownData>();
+        // The host's sides, as the selection stage sends them.
+        PacketMaker.me.makePacket(PacketType.UpdateGameInfo, annDark ? "Dark&" + ann.Id + "&Light&-2" : "Dark&-2&Light&" + ann.Id);
+    }
+
+    static PlayerInfo Player(int id, bool dark, bool bot = false) =>
+        new PlayerInfo(id.ToString(), "P" + id) { Icon = "Profile_1_1", _Dark_DO_NOT_USE = dark, bot = bot };
+
+    /// <summary>The victory screen's prefab: its parts, the players' rows, the reward item and the timer.</summary>
+    static void Victory()
+    {
+        var v = Menu<UI_Trial_Victory>("UI_Trial_Victory");
+        GameObject rows = MenuParts.Get<GameObject>(v, "playerGroup"), items = MenuParts.Get<GameObject>(v, "rewardParent");
+        foreach (Transform part in v.transform) if (part.gameObject != rows && part.gameObject != items) Deep(part.gameObject, 2);
+        for (int i = 0; i < 4; i++)
+        {
+            GameObject row = MenuParts.Node(rows.transform, "Row" + i, typeof(Image), typeof(Text_Resrouces), typeof(System_Rewards));
+            row.SetActive(false);
+            SceneWiring.Wire(row.AddComponent<UI_SmallPlayerProfile>());
+            foreach (Transform part in row.transform) Deep(part.gameObject, 2);
+        }
+        SceneWiring.Wire(MenuParts.Get<GameObject>(v, "timer").AddComponent<UI_Trial_Timer>());
+    }
+
+    /// <summary>A part reached by child index: the pieces the screens fetch, children five across, depth levels down.</summary>
+    static void Deep(GameObject go, int depth)
+    {
+        foreach (System.Type t in new[] { typeof(CanvasGroup), typeof(Image), typeof(TextMeshProUGUI), typeof(Button) })
+            if (go.GetComponent(t) == null) go.AddComponent(t);
+        if (depth == 0) return;
+        for (int i = go.transform.childCount; i < 5; i++) MenuParts.Node(go.transform, "Part" + i);
+        foreach (Transform child in go.transform) Deep(child.gameObject, depth - 1);
+    }
+
+    UI_Trial_Victory Shown => UI_Trial_Manager.me.menuObjects.TryGetValue(UI_Trial_Manager.Trial_Menus.UI_Trial_Victory, out GameObject v) ? v.GetComponent<UI_Trial_Victory>() : null;
+
+    string[] Rewards() => MenuParts.Get<GameObject>(Shown, "rewardParent").transform.Cast<Transform>()
+        .Select(r => r.GetChild(2).GetChild(0).GetComponent<TMP_Text>().text + r.GetChild(2).GetChild(1).GetComponent<TMP_Text>().text.Split('\'')[1]).ToArray();  // the amount, the label's key
+
+    [Fact]
+    public void AWonMatchEndsOnTheVictoryScreenWithTheRewardsCredited()
+    {
+        Match(0);
+        PlayerSaveObj save = Lib.UI_PlayerSave;
+        int coins = save.GetCoins();
+        for (int i = 0; i < 5; i++) Seal_Stage.me.flipSeal(true);   // the fifth seal: the light side wins
+        Assert.True(RunUntil(() => Shown != null && Rewards().Length == 2, 30));
+        Assert.Equal(new[] { "x110 VICTORY_REWARD_MONERA", "x1 VICTORY_REWARD_POINTS" }, Rewards());
+        Assert.Equal(coins + 110, save.GetCoins());
+        Assert.Equal(40, save.playerEXP.value);
+        Assert.Equal(20, save.playerRank.value);
+        Assert.Equal(1, save.GetRewardPoints());
+        lock (Server.Sync) Assert.Equal((40, 20, 110), (ann.Exp, ann.Rank, ann.Coins));
+        Assert.Equal("+40 EXP", MenuParts.Get<TMP_Text>(Shown, "text_rank_value").transform.GetChild(0).GetComponent<TMP_Text>().text);
+    }
+
     [Fact]
     public void RewardScaleLevelsFromTheFirstExp()
     {

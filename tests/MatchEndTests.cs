@@ -13,9 +13,9 @@ public class MatchEndTests : ServerTest
     Account ann;
 
     /// <summary>The boot scene signed in as ann by a stored token, then the trial scene's manager.</summary>
-    void Online()
+    void Online(System.Action<StandInServer> set = null)
     {
-        StartServer(s => ann = s.AddAccount("ann", "ann@example.com", "pw", "token-ann"));
+        StartServer(s => { ann = s.AddAccount("ann", "ann@example.com", "pw", "token-ann"); set?.Invoke(s); });
         var stored = ScriptableObject.CreateInstance<PlayerSaveObj>();
         stored.loginToken.value = "token-ann";
         stored.WriteFile();
@@ -41,9 +41,9 @@ public class MatchEndTests : ServerTest
 
     /// <summary>Ann (light unless dark) against a bot of the other side, in the match scene with its
     /// end-of-match parts: the victory screen, state 12 starting it, the replies of the match's end.</summary>
-    void Match(int gameType, bool annDark = false)
+    void Match(int gameType, bool annDark = false, System.Action<StandInServer> set = null)
     {
-        Online();
+        Online(set);
         Lib.Get_Int("Room_GameType").value = gameType;
         match = MatchScene.Build(Scene, ann.Id, Player(ann.Id, annDark), Player(-2, !annDark, true));
         Victory();
@@ -121,6 +121,48 @@ public class MatchEndTests : ServerTest
         Assert.Equal(1, save.GetRewardPoints());
         lock (Server.Sync) Assert.Equal((40, 20, 110), (ann.Exp, ann.Rank, ann.Coins));
         Assert.Equal("+40 EXP", MenuParts.Get<TMP_Text>(Shown, "text_rank_value").transform.GetChild(0).GetComponent<TMP_Text>().text);
+    }
+
+    /// <summary>The takeover bar (its dash rows filled by Init) and the turn title it tells of each change.</summary>
+    static void TakeoverMenus()
+    {
+        var bar = Menu<UI_Trial_Takeover_Bar>("UI_Trial_Takeover_Bar");
+        GameObject godDashes = MenuParts.Get<GameObject>(bar, "GodDashParent"), devilDashes = MenuParts.Get<GameObject>(bar, "DevilDashParent");
+        foreach (Transform part in bar.transform) if (part.gameObject != godDashes && part.gameObject != devilDashes) Deep(part.gameObject, 2);
+        SceneWiring.Wire(MenuParts.Get<GameObject>(bar, "DashRef").AddComponent<UI_Trial_Takeover_Bar_Dash>());
+        foreach (Transform part in Menu<UI_Trial_Turn_Title>("UI_Trial_Turn_Title").transform) Deep(part.gameObject, 2);
+    }
+
+    [Fact]
+    public void TakeoverIsWonWhenOneSideHoldsEverySealAndTheLoserKeepsWithinTheCaps()
+    {
+        string day = System.DateTime.UtcNow.ToString("yyyy-MM-dd");
+        Match(1, set: s => { ann.Rank = 100; s.Today[ann.Id] = (day, 480, 3); });   // coins and points near today's caps
+        TakeoverMenus();
+        foreach (var menu in new[] { UI_Trial_Manager.Trial_Menus.UI_Trial_Takeover_Bar, UI_Trial_Manager.Trial_Menus.UI_Trial_Turn_Title })
+            UI_Trial_Manager.me.Open_Menu(menu);
+        var bar = UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Takeover_Bar).GetComponent<UI_Trial_Takeover_Bar>();
+        bar.Init(5, 5, true);
+        Lib.Get_Int("PlayerRank").value = 100;
+        Lib.Get_Int("TodaysRewardPoints").value = 3;
+        Seal_Stage.me.lightHerosActivated.value = new System.Collections.Generic.List<int> { 0 };
+        Int_Data light = ScriptableObject.CreateInstance<Int_Data>(), dark = ScriptableObject.CreateInstance<Int_Data>();
+        light.runtimeValue = 0;
+        dark.runtimeValue = 1;
+
+        Seal_Stage.me.flipSeal(light);
+        Seal_Stage.me.flipSeal(light);
+        Assert.Equal((2, 7), (Seal_Stage.me.sealCount, MenuParts.Get<int>(bar, "godHealth")));
+        for (int i = 0; i < 5; i++) Seal_Stage.me.flipSeal(dark);   // takes light's two back, then holds four of its own
+        Assert.False(Seal_Stage.me.godSide);
+        Assert.Equal((4, 2), (Seal_Stage.me.sealCount, MenuParts.Get<int>(bar, "godHealth")));
+        Seal_Stage.me.flipSeal(dark);
+        Assert.True(MenuParts.Get<bool>(bar, "gameWon"));           // the bar is dark's
+        Assert.True(RunUntil(() => Shown != null && Rewards().Length == 2, 30));
+        Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text == "FINISH&0&");
+        Assert.Equal(new[] { "x20 VICTORY_REWARD_MONERA", "x0 VICTORY_REWARD_POINTS_CAP" }, Rewards());
+        Assert.Equal(90, Lib.UI_PlayerSave.playerRank.value);
+        Assert.Contains("VICTORY_RANK_DECREASING", MenuParts.Get<TMP_Text>(Shown, "text_rank_value").transform.GetChild(0).GetComponent<TMP_Text>().text);
     }
 
     [Fact]

@@ -22,6 +22,8 @@ public class MatchEndTests : ServerTest
         Scene = BootScene.Load(Address);
         Assert.True(RunUntil(() => Scene.Library.UI_PlayerSave.isLoggedIn));
         SceneWiring.Build<UI_Trial_Manager>("Trial Manager");
+        // The menu scene's own packet maker and sender (what a packet sent after the switch goes through).
+        Engine.SceneBuilders["MainMenu"] = () => { SceneWiring.Build<PacketMaker>("PacketMaker"); SceneWiring.Build<SendPacket_System>("SendPacket"); };
     }
 
     /// <summary>The prefab of a menu: T on a canvas with its texts, parts made first (child 0, 1...).</summary>
@@ -52,6 +54,7 @@ public class MatchEndTests : ServerTest
             MenuParts.Set(victory, f, Lib.Get_Int(f));
         victory.players = Lib.Get_Player_List("PlayersInGame");
         victory.packetMaker = PacketMaker.me;
+        victory.roomData.roomId = Lib.Get_Int("RoomId").data;
         var gone = SceneWiring.Build<Disconection_System>("Disconnection", d => { d.playersInGame = victory.players; d.gameState = match.Core.CurrentGameState; d.hero_stage = match.Heroes; d.deckSys = match.Deck; });
         MenuParts.Set(Seal_Stage.me ?? Object.FindObjectOfType<Seal_Stage>(), "GameType", Lib.Get_Int("Room_GameType"));
         var end = new UnityEngine.Events.UnityEvent();
@@ -165,6 +168,51 @@ public class MatchEndTests : ServerTest
         Assert.Contains("VICTORY_RANK_DECREASING", MenuParts.Get<TMP_Text>(Shown, "text_rank_value").transform.GetChild(0).GetComponent<TMP_Text>().text);
     }
 
+    /// <summary>Ann's side wins; the victory screen is on show.</summary>
+    UI_Trial_Victory Won()
+    {
+        Match(0);
+        for (int i = 0; i < 5; i++) Seal_Stage.me.flipSeal(true);
+        Assert.True(RunUntil(() => Shown != null, 30));
+        Shown.rematchEvent.AddListener(Victory_System.me.send_rematch);  // as the screen's prefab joins its button
+        return Shown;
+    }
+
+    MatchRoom Room { get { lock (Server.Sync) return Server.MatchRooms.Values.SingleOrDefault(); } }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void ARematchStartsWhenEveryPlayerVotedInTime(bool anotherPlayerInTheRoom)
+    {
+        UI_Trial_Victory shown = Won();
+        if (anotherPlayerInTheRoom) lock (Server.Sync) Room.Members.Add(ann.Id + 1);   // a player who does not vote
+        shown.Click_Rematch();
+        Assert.True(RunUntil(() => Victory_System.me.playersWantingRematch.value.Contains(ann.Id)));   // the server passed the vote on
+        Assert.Equal(1f, MenuParts.Get<CanvasGroup>(shown.fetch_Victory_Player_Profile(ann.Id), "tick").alpha, 1);
+        Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 40));   // the 20 s are up
+        Assert.True(RunUntil(() => Server.Received.Exists(p => p.Type == PacketKind.Rematch && p.Text == ann.Id + "&")));
+        Assert.Equal(0, Lib.Get_Int("MainMenuPanel").value);
+        lock (Server.Sync) Assert.Equal(anotherPlayerInTheRoom, Room.Events.Count > 0);   // the match starts again only on every vote
+    }
+
+    [Fact]
+    public void LeavingTheVictoryScreenLeavesTheRoomForTheMenu()
+    {
+        Won().Click_Leave();
+        Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu"));
+        Assert.Equal(3, Lib.Get_Int("MainMenuPanel").value);
+        Assert.True(RunUntil(() => Room == null));
+        Assert.Contains(Server.Received, p => p.Type == PacketKind.PlayerLeftRoom);
+    }
+
+    public override void Dispose()
+    {
+        // What closes the client on quit (ClientSetup) went with the boot scene when the menu loaded.
+        if (Scene != null && SceneManager.GetActiveScene().name == "MainMenu") Scene.Client.Shutdown();
+        base.Dispose();
+    }
+
     [Fact]
     public void RewardScaleLevelsFromTheFirstExp()
     {
@@ -231,6 +279,5 @@ public class MatchEndTests : ServerTest
         Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu"));
         Assert.Equal(3, Scene.Library.Get_Int("MainMenuPanel").value);
         Assert.Contains(Server.Received, p => p.Type == PacketKind.PlayerLeftRoom);
-        Scene.Client.Shutdown();  // what closes it on quit (ClientSetup) went with the boot scene
     }
 }

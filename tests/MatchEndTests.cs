@@ -56,7 +56,7 @@ public class MatchEndTests : ServerTest
         victory.packetMaker = PacketMaker.me;
         victory.roomData.roomId = Lib.Get_Int("RoomId").data;
         var gone = SceneWiring.Build<Disconection_System>("Disconnection", d => { d.playersInGame = victory.players; d.gameState = match.Core.CurrentGameState; d.hero_stage = match.Heroes; d.deckSys = match.Deck; });
-        MenuParts.Set(Seal_Stage.me ?? Object.FindObjectOfType<Seal_Stage>(), "GameType", Lib.Get_Int("Room_GameType"));
+        MenuParts.Set(Object.FindObjectOfType<Seal_Stage>(), "GameType", Lib.Get_Int("Room_GameType"));
         var end = new UnityEngine.Events.UnityEvent();
         end.AddListener(victory.start_Victroy);
         match.Core.gameStatesList = new[] { new Game_State { id = 12, OnStateStart = end, OnStateEnd = new UnityEngine.Events.UnityEvent() } };

@@ -95,8 +95,13 @@ public class MatchScene
         Menu<UI_Trial_Win>(UI_Trial_Manager.Trial_Menus.UI_Trial_Win, w => { w.gameObject.AddComponent<UnityEngine.Video.VideoPlayer>(); w.gameObject.AddComponent<Text_Resrouces>(); foreach (string side in new[] { "god", "devil" }) Fill((GameObject)Get(w, side), 3); });
         m.Core = SceneWiring.Build<Core_Hook_System>("Core", c => c.CurrentGameState = lib.Get_Int("currentStage"));
         SceneWiring.Build<Victory_System>("Victory");
+        Menu<UI_Trial_Hand>(UI_Trial_Manager.Trial_Menus.UI_Trial_Hand, h => Fill(h.gameObject, 2));
+        SceneWiring.Build<Hand_To_UI>("Hand", h => { h.myId = lib.Get_Int("DataBaseId"); h.check_net_point = m.Point(DataTypes.IntLists); Object.DestroyImmediate(h.handUI.gameObject); });
         m.Trial = SceneWiring.Build<GameplayTrial>("Trial", t =>
         {
+            Object.DestroyImmediate(t.heroStage.gameObject);   // the scene's one hero stage is built below
+            t.doneNet = m.Point(DataTypes.Int);
+            t.doneNet.OnDataRecived.AddListener(() => t.playerDone(t.doneNet));
             Set(t, "playerFullList", lib.Get_Player_List("PlayersInGame"));
             t.playerID = lib.Get_Int("DataBaseId");
             t.roomType = lib.Get_Int("roomType");
@@ -125,10 +130,11 @@ public class MatchScene
             h.lightActiveHeros = lib.Get_Int_List("LightActive");
             h.darkActiveHeros = lib.Get_Int_List("ActiveDark");
         });
+        m.Trial.heroStage = m.Heroes;
         return m;
     }
 
-    static object Get(object o, string field) =>
+    public static object Get(object o, string field) =>
         o.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o);
 
     static void Set(object o, string field, object value) =>
@@ -179,10 +185,10 @@ public class MatchScene
     /// <summary>A screen part the code reaches by child index: each node holds the parts the screens fetch, with children five across, depth levels down.</summary>
     static void Fill(GameObject go, int depth)
     {
-        foreach (System.Type t in new[] { typeof(CanvasGroup), typeof(Image), typeof(TMPro.TextMeshProUGUI), typeof(Text_Resrouces) })
+        foreach (System.Type t in new[] { typeof(CanvasGroup), typeof(Image), typeof(TMPro.TextMeshProUGUI), typeof(Text_Resrouces), typeof(Button) })
             if (go.GetComponent(t) == null) go.AddComponent(t);
         if (depth == 0) return;
-        for (int i = go.transform.childCount; i < 5; i++) Node(go, "Part" + i);
+        for (int i = go.transform.childCount; i < 6; i++) Node(go, "Part" + i);
         foreach (Transform child in go.transform) Fill(child.gameObject, depth - 1);
     }
 
@@ -210,9 +216,10 @@ public class MatchTests : ServerTest
         Assert.True(RunUntil(() => BootScene.OpenSplash() != null || BootScene.ShownNotice() != null));
         MatchScene match = MatchScene.Build(Scene, int.Parse(players[0].id), players);
         Engine.Step();
-        foreach (var menu in new[] { UI_Trial_Manager.Trial_Menus.UI_Trial_Players, UI_Trial_Manager.Trial_Menus.UI_Trial_Mat, UI_Trial_Manager.Trial_Menus.UI_Trial_Summon, UI_Trial_Manager.Trial_Menus.UI_Trial_Popup, UI_Trial_Manager.Trial_Menus.UI_Timer })
+        foreach (var menu in new[] { UI_Trial_Manager.Trial_Menus.UI_Trial_Hand, UI_Trial_Manager.Trial_Menus.UI_Trial_Players, UI_Trial_Manager.Trial_Menus.UI_Trial_Mat, UI_Trial_Manager.Trial_Menus.UI_Trial_Summon, UI_Trial_Manager.Trial_Menus.UI_Trial_Popup, UI_Trial_Manager.Trial_Menus.UI_Timer })
             UI_Trial_Manager.me.Open_Menu(menu);
-        Assert.True(RunUntil(() => UI_Trial_Manager.me.menuObjects.Count == 5));
+        Assert.True(RunUntil(() => UI_Trial_Manager.me.menuObjects.Count == 6));
+        Engine.Step();   // the screens start
         Players_To_UI.me.startPlayers();
         return match;
     }
@@ -292,12 +299,14 @@ public class MatchTests : ServerTest
         Assert.Equal(80, m.Deck.cardDeck.value.Count);
         Assert.Equal(Enumerable.Range(0, 80), shuffled.OrderBy(i => i));
         Assert.NotEqual(Enumerable.Range(0, 80), shuffled);
-
-        m.Deck.deckOrder.value = new List<int>();   // what a client holds before the host's order arrives
-        Assert.True(RunUntil(() => m.Deck.deckOrder.value.Count == 80));
-        Assert.Equal(shuffled, m.Deck.deckOrder.value);
+        Assert.True(RunUntil(() => Server.Received.Any(p => p.Type == PacketKind.ReceiveGameData)));
         string sent = Server.Received.First(p => p.Type == PacketKind.ReceiveGameData).Text;
         Assert.Equal(m.Deck.deck.dataID + "$" + string.Join("$", shuffled), sent);
+
+        // A client holding no order takes the host's from what the server passes on.
+        m.Deck.deckOrder.value = new List<int>();
+        m.Web.processData(sent);
+        Assert.Equal(shuffled, m.Deck.deckOrder.value);
     }
 
     [Fact]
@@ -347,5 +356,25 @@ public class MatchTests : ServerTest
         Assert.True(m.Players[2]._Dark_DO_NOT_USE);
         Assert.True(RunUntil(() => m.Core.CurrentGameState.value == 12));  // no light player left: dark wins, the match ends
         Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text == "FINISH&0&");
+    }
+
+    [Fact]
+    public void ATrialEndsOnceTheLocalPlayerAndTheBotHaveBothPassed()
+    {
+        MatchScene m = Start(Player(1, false, 1), Player(-2, true, 1, bot: true));
+        bool over = false;
+        m.Trial.onTrialDone.AddListener(() => over = true);
+        Trial_Timer_System.me.timers = new Dictionary<string, Trial_Timer_System.countdownData>();
+        m.Trial.trialActive = true;
+        m.Trial.participatingList.value = new List<int> { 1, -2 };
+        var done = (IntList_Reference)MatchScene.Get(m.Trial, "playersDone");
+
+        m.Trial.passTurn();                          // the player's end-turn button
+        Assert.True(RunUntil(() => done.value.Contains(1)));
+        Assert.True(m.Trial.trialActive);
+        m.Trial.BotPassTurn(-2);
+        Assert.True(RunUntil(() => over));
+        Assert.False(m.Trial.trialActive);
+        Assert.Contains(Server.Received, p => p.Type == PacketKind.ReceiveGameData && p.Text == m.Trial.doneNet.dataID + "$1");
     }
 }

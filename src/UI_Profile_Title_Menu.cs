@@ -398,7 +398,7 @@ public class UI_Profile_Title_Menu : MonoBehaviour
     public static void UpdateTitleProgress(Title_Data t)
     {
         ///Check type first
-        if (t.titleUnlockType == TITLE_UNLOCK_TYPE.ALWAYS)
+        if (t.titleUnlockType == TITLE_UNLOCK_TYPE.ALWAYS_UNLOCKED)
         {
             t.unlocked = true;
             t.currentProgress = 1;
@@ -483,7 +483,7 @@ public class UI_Profile_Title_Menu : MonoBehaviour
     public static int AggregateStat(Dictionary<int, int> standardStat, Dictionary<int, int> takeoverStat, TITLE_GAME_TYPE type)
     {
         int cnt = 0;
-        if (type == TITLE_GAME_TYPE.STANDARD || type == TITLE_GAME_TYPE.BOTH)
+        if (type == TITLE_GAME_TYPE.STANDARD || type == TITLE_GAME_TYPE.ANY)
         {
             foreach (var standSkill in standardStat.Keys)
             {
@@ -491,7 +491,7 @@ public class UI_Profile_Title_Menu : MonoBehaviour
             }
         }
 
-        if (type == TITLE_GAME_TYPE.TAKEOVER || type == TITLE_GAME_TYPE.BOTH)
+        if (type == TITLE_GAME_TYPE.TAKEOVER || type == TITLE_GAME_TYPE.ANY)
         {
             foreach (var takeoverSkill in takeoverStat.Keys)
             {
@@ -512,13 +512,13 @@ public class UI_Profile_Title_Menu : MonoBehaviour
             // non-integer entry throws FormatException.
             int skillEntry = int.Parse(entry, new CultureInfo("en-US"));
 
-            if (type == TITLE_GAME_TYPE.STANDARD || type == TITLE_GAME_TYPE.BOTH)
+            if (type == TITLE_GAME_TYPE.STANDARD || type == TITLE_GAME_TYPE.ANY)
             {
                 // Ids absent from a dictionary add 0.
                 cnt += standardStat.ContainsKey(skillEntry) ? standardStat[skillEntry] : 0;
             }
             
-            if (type == TITLE_GAME_TYPE.TAKEOVER || type == TITLE_GAME_TYPE.BOTH)
+            if (type == TITLE_GAME_TYPE.TAKEOVER || type == TITLE_GAME_TYPE.ANY)
             {
                 cnt += takeoverStat.ContainsKey(skillEntry) ? takeoverStat[skillEntry] : 0;
             }

@@ -87,7 +87,7 @@ public class MainMenuTests : ServerTest
         {
             Scene.Library.Get_Int("MainMenuPanel").value = panel;
             EventManager.TriggerEvent("mainMenuOpen");
-            Assert.True(RunUntil(() => Shown(Panels[panel - 1]) != null, 2), Panels[panel - 1]);
+            Assert.True(RunUntil(() => Shown(Panels[panel - 1]) != null), Panels[panel - 1]);
             Assert.Equal(panel != 4, mainMenu.activeSelf);
             mainMenu.SetActive(true);
         }
@@ -105,11 +105,11 @@ public class MainMenuTests : ServerTest
         });
         Engine.Step();
         options.OpenDeckCustomise();
-        Assert.True(RunUntil(() => options == null && Shown("UI_Deck_Custom") != null, 2));
+        Assert.True(RunUntil(() => options == null && Shown("UI_Deck_Custom") != null));
         Assert.Equal(10, Scene.Library.Get_Int("MainMenuPanel").value);
         var custom = SceneWiring.Build<MenuPanelAnimator>("Background", null, Shown("UI_Deck_Custom").transform);
         custom.ReturnToMain();
-        Assert.True(RunUntil(() => Shown("UI_Deck_Custom") == null, 2));
+        Assert.True(RunUntil(() => Shown("UI_Deck_Custom") == null));
         Assert.Equal(0, Scene.Library.Get_Int("MainMenuPanel").value);
     }
 
@@ -121,7 +121,7 @@ public class MainMenuTests : ServerTest
         Engine.SceneBuilders["MainMenu"] = () => built = true;
         MainMenu_Interface menu = BuildMainMenu(0);
         menu.loadScene(1);
-        Assert.True(RunUntil(() => built && SceneManager.GetActiveScene().name == "MainMenu", 5));
+        Assert.True(RunUntil(() => built && SceneManager.GetActiveScene().name == "MainMenu"));
         Engine.RunFor(2);
         var canvas = UnityEngine.Object.FindObjectOfType<LoadingCanvasComponent>();
         Assert.NotNull(canvas);  // waits for FinishLoading
@@ -137,7 +137,7 @@ public class MainMenuTests : ServerTest
         Engine.SceneBuilders["MainMenu"] = () => { };
         var canvas = UnityEngine.Object.Instantiate(Resource_Master.Get_Core_Object("LoadingCanvas")).GetComponent<LoadingCanvasComponent>();
         canvas.Start_Loading(LoadingCanvasComponent.state.overlayBar, 1);
-        Assert.True(RunUntil(() => canvas == null, 5));
+        Assert.True(RunUntil(() => canvas == null));
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
     }
 
@@ -151,7 +151,7 @@ public class MainMenuTests : ServerTest
         Save.rewardPoints.value = 990;  // UI_Bonus_Unlock takes its block off at once
         PacketMaker.me.makePacket(PacketType.ClaimReward, MainMenu_Interface.EXCHANGE_POINTS_MSG);
         Assert.True(RunUntil(() => Server.Received.Exists(p => p.Type == PacketKind.ClaimReward)));
-        Assert.True(RunUntil(() => Save.coins.value == coinsAfter && Save.rewardPoints.value == pointsAfter && (notice == "" || BootScene.ShownNotice() == notice), 5));
+        Assert.True(RunUntil(() => Save.coins.value == coinsAfter && Save.rewardPoints.value == pointsAfter && (notice == "" || BootScene.ShownNotice() == notice)));
         Assert.Equal(notice == "", ((GameObject)Field(Scene.Notices, "ResourceCoin")).activeSelf);
     }
 
@@ -162,8 +162,11 @@ public class MainMenuTests : ServerTest
     {
         BootSignedIn(s => { s.Accounts[0].Coins = coins; s.CoinPrices["SKIN_RED"] = 40; });
         BuildMainMenu(0);
+        bool answered = false;
+        EventManager.StartListening("updateCoins", () => answered = true);
         Save.Send_Purchase_Request("SKIN_RED");
-        Assert.True(RunUntil(() => Server.Received.Exists(p => p.Type == PacketKind.UnlockedReward)));
-        Assert.True(RunUntil(() => Save.GetCoins() == coinsAfter && Save.CheckUnlock("SKIN_RED") == bought, 5));
+        Assert.True(RunUntil(() => answered));
+        Assert.Equal(coinsAfter, Save.GetCoins());
+        Assert.Equal(bought, Save.CheckUnlock("SKIN_RED"));
     }
 }

@@ -671,7 +671,7 @@ public class NotificationMaster : MonoBehaviour
             if (currentNotice == null)
                 Debug.Log(this + " is trying to access or destory the null notice.");
             else
-                LeanTween.delayedCall(currentNotice, 0.45f, () => Destroy(currentNotice));
+                LeanTween.delayedCall(currentNotice, 0.45f, () => { Destroy(currentNotice); ActiveNotification = false; });
 
             if (newItem.pass != null)
                 newItem.pass.Invoke();
@@ -679,6 +679,7 @@ public class NotificationMaster : MonoBehaviour
         else
         {
             NoticeBackground.alpha = 0;
+            ActiveNotification = false;
 
             if (currentNotice == null)
                 Debug.Log(this + " is trying to access or destory the null notice.");

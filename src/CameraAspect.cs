@@ -32,6 +32,8 @@ public class CameraAspect : MonoBehaviour
         // Polls the screen size every frame and refits the camera when it changes.
         if (width != Screen.width || height != Screen.height)
         {
+            width = Screen.width;
+            height = Screen.height;
             UpdateAspect();
             EventManager.TriggerEvent("ResolutionChanged");
         }

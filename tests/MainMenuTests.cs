@@ -91,6 +91,23 @@ public class MainMenuTests : ServerTest
             Assert.Equal(panel != 4, mainMenu.activeSelf);
             mainMenu.SetActive(true);
         }
+        ((TMP_InputField)Field(menu, "input")).text = "ab12";
+        menu.FindRoomByID();
+        Assert.True(RunUntil(() => Server.Received.Exists(p => p.Type == PacketKind.FindRoomByID && p.Text == "AB12")));
+    }
+
+    [Fact]
+    public void AfterTheWelcomeThePassIsCheckedUntilItIsKnown()
+    {
+        BootSignedIn();
+        BuildMainMenu(-1);
+        UI_Info_Panel welcome = null;
+        Assert.True(RunUntil(() => (welcome = UnityEngine.Object.FindObjectOfType<UI_Info_Panel>()) != null));
+        ((GameObject)Field(welcome, "button_A")).GetComponent<Button>().onClick.Invoke();
+        Assert.True(RunUntil(() => welcome == null && UnityEngine.Object.FindObjectOfType<LoadingCanvasComponent>() != null));
+        Save.gpState = PlayerSaveObj.GamePass.disabled;
+        EventManager.TriggerEvent("purchaseLoadClose");
+        Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<LoadingCanvasComponent>() == null && UnityEngine.Object.FindObjectOfType<UI_Info_Panel>() != null));
     }
 
     [Fact]

@@ -60,7 +60,7 @@ public class BootScene
         SceneWiring.Build<AudioControlSystem>("Audio");
         Notices = SceneWiring.Build<NotificationMaster>("Notifications", BuildNoticeParts);
         SceneWiring.Build<UI_Cursor>("Cursor");
-        SceneWiring.Prefab<LoadingCanvasComponent>("LoadingCanvas");
+        SceneWiring.Prefab<LoadingCanvasComponent>("LoadingCanvas", c => c.gameObject.AddComponent<Text_Resrouces>());
         SceneWiring.Prefab<SpashScreenCanvas>("SplashCanvas");
 
         SceneWiring.Build<PacketMaker>("PacketMaker");

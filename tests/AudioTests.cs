@@ -59,6 +59,22 @@ public class AudioTests : EngineTest
     }
 
     [Fact]
+    public void AButtonPlaysItsSoundByEventPathAndItsTrigger()
+    {
+        var button = SceneWiring.Build<UnityEngine.UI.Button>("Button", b =>
+        {
+            var sfx = b.gameObject.AddComponent<InterfaceSFXControl>();
+            (sfx.type, sfx.nameClick, sfx.nameTrigger) = ("Menu", "Agree", "ToLobby");
+        });
+        Engine.Step();
+        button.onClick.Invoke();
+        Assert.Single(Playing("event:/SFX_Menu/Astatos_Sfx_Menu_Agree_Play"));
+        Assert.Equal(Lobby, AudioControlSystem.GetCurrentlyPlayedMusicName());
+        RuntimeManager.StudioSystem.getParameterByName("LobbyTrialSection", out float section);
+        Assert.Equal(0f, section);
+    }
+
+    [Fact]
     public void TheStoryAudioQueueIsSavedAndRestored()
     {
         AudioControlSystem.StorySheduleMusic(Story);

@@ -158,14 +158,28 @@ public class MainMenuTests : ServerTest
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
     }
 
+    [Fact]
+    public void TheLoadingCanvasShowsItsTextAndFinishesOnTheEvent()
+    {
+        BootSignedIn();
+        bool loaded = false;
+        var canvas = UnityEngine.Object.Instantiate(Resource_Master.Get_Core_Object("LoadingCanvas")).GetComponent<LoadingCanvasComponent>();
+        canvas.loadEvent.AddListener(() => loaded = true);
+        canvas.Start_Loading(LoadingCanvasComponent.state.overlayBar, "MenuStringTable", "POPUP_BUTTON_CONTINUE");
+        Engine.RunFor(1);
+        Assert.Equal("Continue", ((TMP_Text)Field(canvas, "text")).text);
+        EventManager.TriggerEvent("FinishLoading");
+        Engine.RunFor(0.5f);
+        Assert.True(loaded && canvas == null);
+    }
+
     [Theory]
     [InlineData(1150, 1050, 30, "")]
-    [InlineData(1050, 990, 20, "NO REWARD: There is no reward to claim.")]
+    [InlineData(1050, 1050, 20, "NO REWARD: There is no reward to claim.")]
     public void ThePointsExchangeUpdatesTheSave(int points, int pointsAfter, int coinsAfter, string notice)
     {
         BootSignedIn(s => { s.Accounts[0].RewardPoints = points; s.Accounts[0].Coins = 20; s.MonthlyPointsCap = 1000; s.ExchangeMinimum = 100; s.ExchangeReturn = 10; });
         BuildMainMenu(0);
-        Save.rewardPoints.value = 990;  // UI_Bonus_Unlock takes its block off at once
         PacketMaker.me.makePacket(PacketType.ClaimReward, MainMenu_Interface.EXCHANGE_POINTS_MSG);
         Assert.True(RunUntil(() => Server.Received.Exists(p => p.Type == PacketKind.ClaimReward)));
         Assert.True(RunUntil(() => Save.coins.value == coinsAfter && Save.rewardPoints.value == pointsAfter && (notice == "" || BootScene.ShownNotice() == notice)));

@@ -7,12 +7,14 @@ using static NotificationMaster;
 public class NoticeTests : ServerTest
 {
     NotificationMaster Notices => Scene.Notices;
+    GameObject Push => (GameObject)typeof(NotificationMaster).GetField("Push", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Notices);
 
     public NoticeTests()
     {
         StartServer();
         Scene = BootScene.Load(Address);
         Assert.True(RunUntil(() => BootScene.OpenSplash() != null));
+        Assert.True(RunUntil(() => !Push.activeSelf, 6));  // a boot push (a packet error) closes first
         new GameObject("Input", typeof(Input_Master));
     }
 
@@ -37,7 +39,7 @@ public class NoticeTests : ServerTest
     public void APushNoticeShowsItsTextAndClosesByItself()
     {
         bool passed = false;
-        var push = (GameObject)typeof(NotificationMaster).GetField("Push", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Notices);
+        GameObject push = Push;
         Notices.NewNotification(new notification(53, NotificationType.push, 1f, () => passed = true));
         Assert.True(push.activeSelf);
         Assert.Equal("INVITE SENT", push.transform.GetChild(0).GetChild(1).GetComponent<TMPro.TMP_Text>().text);

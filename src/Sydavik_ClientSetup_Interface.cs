@@ -45,8 +45,8 @@ public class Sydavik_ClientSetup_Interface : MonoBehaviour
                 try
                 {
                     // Most packet types are only queued as an integer id plus text, for a consumer
-                    // of methodQueue to run later; the ids must match that consumer's table. Id 24
-                    // and 31 are never produced here.
+                    // of methodQueue to run later; the ids must match that consumer's table. Id 31
+                    // is never produced here.
                     switch (e.Packet.Type)
                     {
                         case PacketType.Chat:
@@ -156,6 +156,11 @@ public class Sydavik_ClientSetup_Interface : MonoBehaviour
                                 this.methodQueue.dataList.Enqueue(new MethodInfo_data(23,messageBack));
                         break;
 
+
+                        // The deck list (MainMenu_Interface.LoadAllDecks).
+                        case PacketType.SaveDeck:
+                                this.methodQueue.dataList.Enqueue(new MethodInfo_data(24,messageBack));
+                        break;
 
                         case PacketType.UpdatePassword:
                                 this.methodQueue.dataList.Enqueue(new MethodInfo_data(25,messageBack));
@@ -541,6 +546,12 @@ public class Sydavik_ClientSetup_Interface : MonoBehaviour
         Debug.LogError("Resync story flags called. Depreciated. " + (string)o);
         return;
     }
+
+    // Save-slot replies (ids 39-42) handed on to the static StorySave.
+    public void GetSaveSLotListReturn(object o) => story.StorySave.GetSaveSLotListReturn(o.ToString());
+    public void SaveSlotLoadReturn(object o) => story.StorySave.SaveSlotLoadReturn(o.ToString());
+    public void CheckSlotCount() => story.StorySave.CheckSlotCount();
+    public void StorySavePushComplete() => EventManager.TriggerEvent("StorySavePushComplete");
 
     public void CheckVersion()
     {

@@ -174,11 +174,11 @@ public class MainMenuTests : ServerTest
     }
 
     [Theory]
-    [InlineData(1150, 1050, 30, "")]
-    [InlineData(1050, 1050, 20, "NO REWARD: There is no reward to claim.")]
+    [InlineData(1700, 1100, 120, "")]
+    [InlineData(1500, 1500, 20, "NO REWARD: There is no reward to claim.")]
     public void ThePointsExchangeUpdatesTheSave(int points, int pointsAfter, int coinsAfter, string notice)
     {
-        BootSignedIn(s => { s.Accounts[0].RewardPoints = points; s.Accounts[0].Coins = 20; s.MonthlyPointsCap = 1000; s.ExchangeMinimum = 100; s.ExchangeReturn = 10; });
+        BootSignedIn(s => { s.Accounts[0].RewardPoints = points; s.Accounts[0].Coins = 20; s.MonthlyPointsCap = 1000; });
         BuildMainMenu(0);
         PacketMaker.me.makePacket(PacketType.ClaimReward, MainMenu_Interface.EXCHANGE_POINTS_MSG);
         Assert.True(RunUntil(() => Server.Received.Exists(p => p.Type == PacketKind.ClaimReward)));
@@ -191,7 +191,7 @@ public class MainMenuTests : ServerTest
     [InlineData(30, 30, false)]
     public void BuyingWithCoinsUnlocksTheItem(int coins, int coinsAfter, bool bought)
     {
-        BootSignedIn(s => { s.Accounts[0].Coins = coins; s.CoinPrices["SKIN_RED"] = 40; });
+        BootSignedIn(s => { s.Accounts[0].Coins = coins; s.Offers["SKIN_RED"] = new Offer { Price = 40, Key = "SKIN_RED" }; });
         BuildMainMenu(0);
         bool answered = false;
         EventManager.StartListening("updateCoins", () => answered = true);

@@ -48,6 +48,8 @@ public class BootScene
         SceneWiring.Shared[typeof(LocalSave)] = Library.UI_LocalSave;
         SceneWiring.Shared[typeof(DevBuildNum)] = Library.buildNum;
         Library.buildNum.initialValue.value = BuildNumber;
+        // The skin choice the account canvas keeps in slot 0 of the GodSkin list.
+        if (Library.Get_Bool_List("GodSkin").value.Count == 0) Library.Get_Bool_List("GodSkin").value.Add(true);
         Client = SceneWiring.Asset<Sydavik_Client_System>("Network_Client");
         Client.serverAddress = serverAddress;
         SceneWiring.Shared[typeof(Sydavik_Client_System)] = Client;
@@ -62,11 +64,14 @@ public class BootScene
         SceneWiring.Build<UI_Cursor>("Cursor");
         SceneWiring.Prefab<LoadingCanvasComponent>("LoadingCanvas");
         SceneWiring.Prefab<SpashScreenCanvas>("SplashCanvas");
+        AccountCanvasPrefab.Register();
 
         SceneWiring.Build<PacketMaker>("PacketMaker");
         SceneWiring.Build<SendPacket_System>("SendPacket");
         ClientSetup = SceneWiring.Build<Sydavik_ClientSetup_Interface>("ClientSetup");
-        Login = SceneWiring.Build<Login_Menu_Interface>("Login");
+        // The login panel takes an e-mail; a new account signs in with what was typed at sign-up.
+        Login = SceneWiring.Build<Login_Menu_Interface>("Login", l => typeof(Login_Menu_Interface).GetField("loginWithEmail", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(l, true));
+        ClientSetup.signUpSuccessful.AddListener(Login.LoginWithSignupFields);
         BootLogin = SceneWiring.Build<Boot_Login_Interface>("BootLogin");
         Replies = SceneWiring.Build<Method_Processor_Syetem>("MethodProcessor", p => p.methodEvents = ReplyTable());
         BootCanvas = SceneWiring.Build<Boot_Animation_Canvas>("Boot Canvas");

@@ -57,6 +57,7 @@ public class Login_Menu_Interface: MonoBehaviour
 
     [Tooltip("Login with email vs login with username")]
     [SerializeField] bool loginWithEmail;
+    public string emailConfirmUrl = "http://studio.example/email_confirm.php";
 
     const string DUP_USERNAME_ERR_MSG = "Duplicate username";
     const string DUP_EMAIL_ERR_MSG = "Duplicate email";
@@ -269,7 +270,7 @@ public class Login_Menu_Interface: MonoBehaviour
         form.AddField("email", emailSignUp.text);
 
         // Only network errors are logged; an HTTP error status passes silently.
-        using (UnityWebRequest webRequest = UnityWebRequest.Post("http://studio.example/email_confirm.php", form))
+        using (UnityWebRequest webRequest = UnityWebRequest.Post(emailConfirmUrl, form))
         {
             yield return webRequest.SendWebRequest();
 

@@ -148,6 +148,7 @@ public class UI_Account_Canvas : MonoBehaviour
     TMP_InputField forgot_Email_Field;
     [SerializeField]
     GameObject forgot_Email_Button;
+    public string passwordResetUrl = "https://accounts.example/request_pw_reset.php";
 
     //Management panel
     [HeaderAttribute("Account Management")]
@@ -215,6 +216,7 @@ public class UI_Account_Canvas : MonoBehaviour
         // The server's reply arrives through the event system under this name and sets
         // usernameGood.
         EventManager.StartListening("usernameCheckPacket", Check_Username_Availability_Callback);
+        EventManager.TriggerEvent("AccountCanvasOpen");
     }
 
     //NOTE: Each GameObject take up a well defined purpose
@@ -1326,7 +1328,7 @@ public class UI_Account_Canvas : MonoBehaviour
         WWWForm sendJson = new WWWForm();
         sendJson.AddField("email", forgot_Email_Field.text);
 
-        using (UnityWebRequest webRequest = UnityWebRequest.Post("https://accounts.example/request_pw_reset.php", sendJson))
+        using (UnityWebRequest webRequest = UnityWebRequest.Post(passwordResetUrl, sendJson))
         {
             yield return webRequest.SendWebRequest();
             LeanTween.delayedCall(2, () => { EventManager.TriggerEvent("FinishLoading"); });

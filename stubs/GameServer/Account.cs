@@ -14,6 +14,8 @@ namespace GameServer
         public int Rank;
         public int Exp;
         public bool LightSkin = true;
+        /// <summary>Whether the player takes the game's e-mails (asked at sign-up).</summary>
+        public bool OptIn;
         public string Title = "";
         public int Coins;
         public int RewardPoints;

@@ -69,8 +69,13 @@ public class BootScene
         SceneWiring.Build<PacketMaker>("PacketMaker");
         SceneWiring.Build<SendPacket_System>("SendPacket");
         ClientSetup = SceneWiring.Build<Sydavik_ClientSetup_Interface>("ClientSetup");
-        // The login panel takes an e-mail; a new account signs in with what was typed at sign-up.
-        Login = SceneWiring.Build<Login_Menu_Interface>("Login", l => typeof(Login_Menu_Interface).GetField("loginWithEmail", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(l, true));
+        // The login panel takes an e-mail; sign-up sends the picture the account canvas keeps in Player_Profile;
+        // a new account signs in with what was typed at sign-up.
+        Login = SceneWiring.Build<Login_Menu_Interface>("Login", l =>
+        {
+            SceneWiring.Set(l, "loginWithEmail", true);
+            SceneWiring.Set(l, "profilePic", Library.Get_String("Player_Profile"));
+        });
         ClientSetup.signUpSuccessful.AddListener(Login.LoginWithSignupFields);
         BootLogin = SceneWiring.Build<Boot_Login_Interface>("BootLogin");
         Replies = SceneWiring.Build<Method_Processor_Syetem>("MethodProcessor", p => p.methodEvents = ReplyTable());

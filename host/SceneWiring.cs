@@ -45,6 +45,10 @@ public static class SceneWiring
         return component;
     }
 
+    /// <summary>Sets a field as the scene's inspector would.</summary>
+    public static void Set(Object owner, string field, object value) =>
+        owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(owner, value);
+
     public static T Asset<T>(string name) where T : ScriptableObject => (T)Asset(typeof(T), name);
 
     static ScriptableObject Asset(Type type, string name)

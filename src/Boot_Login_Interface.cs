@@ -41,6 +41,7 @@ public class Boot_Login_Interface : MonoBehaviour
         var signupButton = accountCanvas.signUP2_Continue_Button.GetComponent<Button>();
         signupButton.onClick.AddListener(() =>
         {
+            menuInterface.godSkin = accountCanvas.UIskin;
             menuInterface.SignUpWrapper();
         });
         var loginButton = accountCanvas.logIn_Button.GetComponent<Button>();

@@ -1,0 +1,162 @@
+using System.Linq;
+using GameServer;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// The account jobs (sign up, sign in, sign out, e-mail and password changes, forgotten password,
+// Apple) through the boot scene, the splash and the AccountCanvas prefab, against the stand-in server.
+public class AccountTests : ServerTest
+{
+    UI_Account_Canvas canvas;
+    PlayerSaveObj Save => Scene.Library.UI_PlayerSave;
+
+    // The boot scene's ClientSetup closes the connection when the program quits; once the main menu
+    // has replaced it, the connection is closed here before the server goes.
+    public override void Dispose()
+    {
+        if (Scene?.Client?.stream != null && SceneManager.GetActiveScene().name != "Boot") Scene.Client.Shutdown();
+        base.Dispose();
+    }
+
+    /// <summary>Boots (with a stored token when given) and opens the account canvas from the splash's start button.</summary>
+    UI_Account_Canvas OpenCanvas(string token = null)
+    {
+        StartServer(s => s.AddAccount("ann", "ann@example.com", "Password1", "token-1"));
+        if (token != null)
+        {
+            var stored = ScriptableObject.CreateInstance<PlayerSaveObj>();
+            stored.loginToken.value = token;
+            stored.WriteFile();
+        }
+        Scene = BootScene.Load(Address);
+        Assert.True(RunUntil(() => BootScene.OpenSplash() != null));
+        Engine.RunFor(1);  // the splash shows at full alpha as it arrives; it opens (Open_Menu) half a second later
+        if (token != null) Object.Instantiate(Engine.TryGetAsset("AccountCanvas", out Object prefab) ? prefab : null);
+        else Press(Field<Button>(BootScene.OpenSplash(), "startButton").gameObject);
+        Assert.True(RunUntil(() => UI_Account_Canvas.instance != null));
+        canvas = UI_Account_Canvas.instance;
+        Engine.RunFor(0.6f);
+        return canvas;
+    }
+
+    /// <summary>The save as written to the device; null when there is no file.</summary>
+    static PlayerSaveObj Stored()
+    {
+        var stored = ScriptableObject.CreateInstance<PlayerSaveObj>();
+        return stored.TryLoadFromFile() ? stored : null;
+    }
+
+    static T Field<T>(object owner, string name) =>
+        (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
+
+    T Part<T>(string name) => Field<T>(canvas, name);
+
+    /// <summary>Clicks a button as the pointer would: nothing happens while it is not interactable.</summary>
+    static void Press(GameObject button) => button.GetComponent<Button>().OnPointerClick(new PointerEventData(EventSystem.current));
+
+    void Press(string button, float wait = 0.6f)
+    {
+        Press(Part<GameObject>(button));
+        Engine.RunFor(wait);
+    }
+
+    static bool Usable(GameObject button) => button.GetComponent<Button>().interactable;
+
+    static string Shown(GameObject text) => text.GetComponent<CanvasGroup>().alpha > 0 ? text.GetComponent<TMP_Text>().text : null;
+
+    void FillSignUp(string email, string email2, string password, string password2, bool terms)
+    {
+        Press("acc_Sign_Up_Button");
+        canvas.signUP_Email_Field.text = email;
+        canvas.signUP_Email_Field_Confirm.text = email2;
+        canvas.signUP_Password_Field.text = password;
+        canvas.signUP_Password_Field_Confirm.text = password2;
+        Part<Toggle>("signUP_Privacy_Toggle").isOn = terms;
+        Engine.RunFor(0.1f);
+    }
+
+    [Fact]
+    public void SignUpMakesTheAccountAndSignsIn()
+    {
+        OpenCanvas();
+        FillSignUp("bea@example.com", "bea@example.com", "Secret12", "Secret12", true);
+        Press("signUP_Continue_Button");
+        canvas.signUP2_Username_Field.text = "bea";
+        Assert.True(RunUntil(() => Usable(Part<GameObject>("signUP2_Continue_Button"))));
+        Press("signUP2_MakariSkin_Button");
+        Press(Part<GameObject>("signUP2_ProfileParent").transform.GetChild(2).gameObject);
+        Press("signUP2_Continue_Button", 0);
+
+        Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu"));
+        Account made = Server.Accounts.Single(a => a.Username == "bea");
+        Assert.Equal(("bea@example.com", "Secret12", true, "Profile_1_30", true), (made.Email, made.Password, made.LightSkin, made.Icon, made.OptIn));
+        Assert.True(Save.isLoggedIn);
+        Assert.Equal(("bea", made.LoginToken), (Save.playerName.value, Save.loginToken.value));
+        Assert.Equal(1, Scene.Login.newSignUp.value);
+    }
+
+    [Theory]
+    // A password pair that passes hides the e-mail error (the password check writes the same text), so these leave one out.
+    [InlineData("bea@example", "bea@example", "Secret12", "", true, "Enter a valid e-mail address.")]
+    [InlineData("bea@example.com", "bee@example.com", "Secret12", "", true, "The e-mail addresses do not match.")]
+    [InlineData("bea@example.com", "bea@example.com", "secret12", "secret12", true, "The password needs a number and a capital letter.")]
+    [InlineData("bea@example.com", "bea@example.com", "Secretxy", "Secretxy", true, "The password needs a number and a capital letter.")]
+    [InlineData("bea@example.com", "bea@example.com", "Secret12", "Secret13", true, "The passwords do not match.")]
+    [InlineData("bea@example.com", "bea@example.com", "Secret12", "Secret12", false, null)]
+    [InlineData("bea@example.com", "bea@example.com", "Secret12", "", true, null)]
+    public void EachSignUpRuleHoldsBackItsBadInput(string email, string email2, string password, string password2, bool terms, string error)
+    {
+        OpenCanvas();
+        FillSignUp(email, email2, password, password2, terms);
+        Assert.False(Usable(Part<GameObject>("signUP_Continue_Button")));
+        Assert.Equal(error, Shown(Part<GameObject>("signUP_Error_Text")));
+    }
+
+    [Theory]
+    [InlineData("ann", "This name is taken.")]
+    [InlineData("", "Enter a name.")]
+    public void ATakenOrEmptyNameIsRefused(string name, string error)
+    {
+        OpenCanvas();
+        FillSignUp("bea@example.com", "bea@example.com", "Secret12", "Secret12", true);
+        Press("signUP_Continue_Button");
+        canvas.signUP2_Username_Field.text = "x";
+        canvas.signUP2_Username_Field.text = name;
+        Assert.True(RunUntil(() => Shown(Part<GameObject>("signUP2_Error_Text")) == error));
+        Assert.False(Usable(Part<GameObject>("signUP2_Continue_Button")));
+        Assert.Equal(name, Server.Received.Last(p => p.Type == PacketKind.CheckUsername).Text);
+    }
+
+    [Fact]
+    public void SignInWithEmailKeepsTheTokenAndLoadsTheMenu()
+    {
+        OpenCanvas();
+        Press("acc_Log_In_Button");
+        canvas.logIN_Email_Field.text = "ann@example.com";
+        canvas.logIN_Password_Field.text = "Password1";
+        Engine.Step();
+        Press("logIn_Button", 0);
+        Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu"));
+        Assert.True(Save.isLoggedIn);
+        Assert.Equal("token-1", Stored()?.loginToken.value);
+        Assert.Contains(Server.Received, p => p.Type == PacketKind.SignInWithEmail && p.Text == "ann%40example.com&Password1");
+    }
+
+    [Theory]
+    [InlineData("ann", "Password1", null)]
+    [InlineData("ann", "Password2", "SIGN-IN FAILED")]
+    [InlineData("nobody@example.com", "Password1", "SIGN-IN FAILED")]
+    public void SignInByNameOrEmailSucceedsOnlyWithTheRightPassword(string who, string password, string notice)
+    {
+        OpenCanvas();
+        if (who.Contains("@")) Scene.ClientSetup.SignInEmail(who, password);
+        else Scene.ClientSetup.SignIn(who, password);
+        Assert.True(RunUntil(() => Save.isLoggedIn || BootScene.ShownNotice() != null));
+        Assert.Equal(notice == null, Save.isLoggedIn);
+        Assert.Equal(notice, BootScene.ShownNotice()?.Split(':')[0]);
+    }
+}

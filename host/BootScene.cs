@@ -26,6 +26,7 @@ public class BootScene
     public Boot_Login_Interface BootLogin;
     public Boot_Animation_Canvas BootCanvas;
     public NotificationMaster Notices;
+    public UI_Account_Canvas AccountCanvas;
 
     /// <summary>Sets up the scene list and builds the boot scene, its client pointed at serverAddress.</summary>
     public static BootScene Load(string serverAddress)
@@ -64,7 +65,7 @@ public class BootScene
         SceneWiring.Build<UI_Cursor>("Cursor");
         SceneWiring.Prefab<LoadingCanvasComponent>("LoadingCanvas");
         SceneWiring.Prefab<SpashScreenCanvas>("SplashCanvas");
-        AccountCanvasPrefab.Register();
+        AccountCanvas = AccountCanvasPrefab.Register();
 
         SceneWiring.Build<PacketMaker>("PacketMaker");
         SceneWiring.Build<SendPacket_System>("SendPacket");
@@ -80,6 +81,13 @@ public class BootScene
         BootLogin = SceneWiring.Build<Boot_Login_Interface>("BootLogin");
         Replies = SceneWiring.Build<Method_Processor_Syetem>("MethodProcessor", p => p.methodEvents = ReplyTable());
         BootCanvas = SceneWiring.Build<Boot_Animation_Canvas>("Boot Canvas");
+    }
+
+    /// <summary>Points the web pages the code posts to (.php) at the stand-in serving them at url.</summary>
+    public void UseWebPages(string url)
+    {
+        Login.emailConfirmUrl = url + "email_confirm.php";
+        AccountCanvas.passwordResetUrl = url + "request_pw_reset.php";
     }
 
     /// <summary>The boot scene's part of the reply table: the ids Sydavik_ClientSetup_Interface queues each reply under.</summary>

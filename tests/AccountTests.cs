@@ -12,6 +12,7 @@ using Xunit;
 public class AccountTests : ServerTest
 {
     UI_Account_Canvas canvas;
+    WebPages web;
     PlayerSaveObj Save => Scene.Library.UI_PlayerSave;
 
     // The boot scene's ClientSetup closes the connection when the program quits; once the main menu
@@ -19,13 +20,15 @@ public class AccountTests : ServerTest
     public override void Dispose()
     {
         if (Scene?.Client?.stream != null && SceneManager.GetActiveScene().name != "Boot") Scene.Client.Shutdown();
+        web?.Dispose();
         base.Dispose();
     }
 
-    /// <summary>Boots (with a stored token when given) and opens the account canvas from the splash's start button.</summary>
-    UI_Account_Canvas OpenCanvas(string token = null)
+    /// <summary>Boots to the splash, with a stored token when given; the web pages stand-in serves the .php addresses.</summary>
+    void Boot(string token)
     {
         StartServer(s => s.AddAccount("ann", "ann@example.com", "Password1", "token-1"));
+        web = new WebPages(Server, Address);
         if (token != null)
         {
             var stored = ScriptableObject.CreateInstance<PlayerSaveObj>();
@@ -33,9 +36,16 @@ public class AccountTests : ServerTest
             stored.WriteFile();
         }
         Scene = BootScene.Load(Address);
+        Scene.UseWebPages(web.Url);
         Assert.True(RunUntil(() => BootScene.OpenSplash() != null));
         Engine.RunFor(1);  // the splash shows at full alpha as it arrives; it opens (Open_Menu) half a second later
-        if (token != null) Object.Instantiate(Engine.TryGetAsset("AccountCanvas", out Object prefab) ? prefab : null);
+    }
+
+    /// <summary>Boots and opens the account canvas: from the splash's start button, or signed in (token) as the manage tab opens it.</summary>
+    UI_Account_Canvas OpenCanvas(string token = null)
+    {
+        Boot(token);
+        if (token != null) Object.Instantiate(Scene.AccountCanvas.gameObject);
         else Press(Field<Button>(BootScene.OpenSplash(), "startButton").gameObject);
         Assert.True(RunUntil(() => UI_Account_Canvas.instance != null));
         canvas = UI_Account_Canvas.instance;
@@ -158,5 +168,104 @@ public class AccountTests : ServerTest
         Assert.True(RunUntil(() => Save.isLoggedIn || BootScene.ShownNotice() != null));
         Assert.Equal(notice == null, Save.isLoggedIn);
         Assert.Equal(notice, BootScene.ShownNotice()?.Split(':')[0]);
+    }
+
+    [Fact]
+    public void SignOutFromTheMenuClearsTheSaveAndGoesBackToTheFirstScene()
+    {
+        Engine.SceneBuilders["MainMenu"] = () =>
+        {
+            SceneWiring.Build<PacketMaker>("PacketMaker");
+            SceneWiring.Build<SendPacket_System>("SendPacket");
+            SceneWiring.Build<UI_Manage_Tab>("Manage", tab =>
+            {
+                tab.gameObject.AddComponent<Text_Resrouces>();
+                tab.accountButton.AddComponent<Button>();
+                for (int i = 0; i < 4; i++) new GameObject("Label", typeof(TextMeshProUGUI)).transform.SetParent(tab.buttonParent.transform);
+            });
+        };
+        Boot("token-1");
+        Press(Field<Button>(BootScene.OpenSplash(), "startButton").gameObject);
+        Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu"));
+        Press(Object.FindObjectOfType<UI_Manage_Tab>().accountButton);
+        Assert.True(RunUntil(() => UI_Account_Canvas.instance != null));
+        canvas = UI_Account_Canvas.instance;
+        Engine.RunFor(0.6f);
+        Press("acc_Log_Out_Button", 0);
+
+        Assert.True(RunUntil(() => BootScene.OpenSplash() != null));
+        Assert.False(Save.isLoggedIn);
+        Assert.Null(Stored());
+        Assert.Contains(Server.Received, p => p.Type == PacketKind.Logout);
+        Assert.Equal(-1, Scene.Library.Get_Int("MainMenuPanel").value);
+    }
+
+    [Theory]
+    [InlineData(UI_Account_Canvas.state.updateEmail, "Password1", "E-MAIL CHANGED")]
+    [InlineData(UI_Account_Canvas.state.updateEmail, "Password9", "NOT CHANGED")]
+    [InlineData(UI_Account_Canvas.state.updatePassword, "Password1", "PASSWORD CHANGED")]
+    [InlineData(UI_Account_Canvas.state.updatePassword, "Password9", "NOT CHANGED")]
+    public void ChangingTheEmailOrPasswordNeedsTheCurrentPassword(UI_Account_Canvas.state panel, string current, string notice)
+    {
+        OpenCanvas("token-1");
+        Press("acc_Manage_Button");
+        canvas.Open_Panel((int)panel);
+        Engine.RunFor(0.6f);
+        bool email = panel == UI_Account_Canvas.state.updateEmail;
+        string prefix = email ? "updateEmail_" : "updatePassword_", value = email ? "ann@example.org" : "Password2";
+        Part<TMP_InputField>(prefix + "Field").text = value;
+        Part<TMP_InputField>(prefix + "Verify_Field").text = value;
+        Part<TMP_InputField>(email ? "updateEmail_Password_Field" : "updatePassword_Old_Field").text = current;
+        Engine.Step();
+        Press(prefix + "Continue_Button", 0);
+
+        Assert.True(RunUntil(() => BootScene.ShownNotice() != null));
+        Assert.StartsWith(notice + ":", BootScene.ShownNotice());
+        Account ann = Server.Accounts[0];
+        bool changed = notice != "NOT CHANGED";
+        Assert.Equal(changed, (email ? ann.Email : ann.Password) == value);
+        if (changed && !email)
+        {
+            Scene.BootLogin.WipeSaveStatus();
+            Scene.ClientSetup.SignIn("ann", "Password2");
+            Assert.True(RunUntil(() => Save.isLoggedIn));
+        }
+    }
+
+    [Theory]
+    [InlineData("ann@example.com", "E-MAIL SENT")]
+    [InlineData("nobody@example.com", "E-MAIL NOT SENT")]
+    public void AForgottenPasswordPostsTheResetRequest(string email, string notice)
+    {
+        OpenCanvas();
+        Press("acc_Log_In_Button");
+        canvas.Open_Panel((int)UI_Account_Canvas.state.forgotPassword);
+        Engine.RunFor(0.6f);
+        Part<TMP_InputField>("forgot_Email_Field").text = email;
+        Engine.Step();
+        Press("forgot_Email_Button", 0);
+        Assert.True(RunUntil(() => BootScene.ShownNotice() != null));
+        Assert.StartsWith(notice + ":", BootScene.ShownNotice());
+        Assert.Equal(notice == "E-MAIL SENT", web.Sent.Contains("request_pw_reset.php " + email));
+    }
+
+    [Fact]
+    public void TheEmailConfirmationPostsTheSignUpAddress()
+    {
+        OpenCanvas();
+        Press("acc_Sign_Up_Button");
+        canvas.signUP_Email_Field.text = "ann@example.com";
+        Scene.Login.SendEmailConfirmation();
+        Assert.True(RunUntil(() => web.Sent.Contains("email_confirm.php ann@example.com")));
+    }
+
+    [Fact]
+    public void WithoutAppleTheLoginKeepsNoAppleUser()
+    {
+        var log = new System.Collections.Generic.List<string>();
+        Application.logMessageReceived += (message, stack, type) => log.Add(message);
+        Boot(null);
+        Assert.Contains("current platform not suported", log);
+        Assert.False(PlayerPrefs.HasKey("AppleUserId"));
     }
 }

@@ -17,6 +17,8 @@ public abstract class EngineTest : IDisposable
         Engine.Reset();
         // The game's own statics that outlive a scene: the core prefabs loaded by the first cursor.
         ((System.Collections.IDictionary)typeof(Resource_Master).GetField("coreObjects", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        // ...and the notice texts, read once from the NotificationText a test's scene holds.
+        typeof(NotificationMaster).GetField("notificationText", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         Engine.PersistentDataPath = Directory.CreateTempSubdirectory().FullName;
     }
 

@@ -64,7 +64,8 @@ public class BootScene
         Notices = SceneWiring.Build<NotificationMaster>("Notifications", BuildNoticeParts);
         SceneWiring.Build<UI_Cursor>("Cursor");
         SceneWiring.Prefab<LoadingCanvasComponent>("LoadingCanvas");
-        SceneWiring.Prefab<SpashScreenCanvas>("SplashCanvas");
+        // The splash starts hidden: Open_Menu fades it in.
+        SceneWiring.Prefab<SpashScreenCanvas>("SplashCanvas", s => s.transform.Find("group").GetComponent<CanvasGroup>().alpha = 0);
         AccountCanvas = AccountCanvasPrefab.Register();
 
         SceneWiring.Build<PacketMaker>("PacketMaker");

@@ -15,11 +15,8 @@ public class AccountTests : ServerTest
     WebPages web;
     PlayerSaveObj Save => Scene.Library.UI_PlayerSave;
 
-    // The boot scene's ClientSetup closes the connection when the program quits; once the main menu
-    // has replaced it, the connection is closed here before the server goes.
     public override void Dispose()
     {
-        if (Scene?.Client?.stream != null && SceneManager.GetActiveScene().name != "Boot") Scene.Client.Shutdown();
         web?.Dispose();
         base.Dispose();
     }

@@ -64,12 +64,6 @@ public class MainMenuTests : ServerTest
     }
 
     // A scene load leaves no ClientSetup to close the connection on quit: close it here, before the server goes.
-    public override void Dispose()
-    {
-        if (Scene?.Client?.stream != null) Scene.Client.Shutdown();
-        base.Dispose();
-    }
-
     static GameObject Shown(string key) => GameObject.Find(key + "(Clone)");
 
     [Fact]

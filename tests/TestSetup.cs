@@ -62,7 +62,9 @@ public abstract class ServerTest : EngineTest
         // Let a reply still on its way be read first: the client's receive callback reads again
         // after each packet, and on a stream closed in between that throws on a pool thread.
         Thread.Sleep(300);
-        if (Scene?.Client?.stream != null) Application.Quit();  // closes the client's connection
+        // The client closes first: a server that closes first makes the client's receive callback
+        // read its closed connection again and again, until the stack overflows.
+        if (Scene?.Client?.stream != null) Scene.Client.Shutdown();
         Server?.Dispose();
         base.Dispose();
     }

@@ -26,6 +26,7 @@ public class BootScene
     public Boot_Login_Interface BootLogin;
     public Boot_Animation_Canvas BootCanvas;
     public NotificationMaster Notices;
+    public UI_Account_Canvas AccountCanvas;
 
     /// <summary>Sets up the scene list and builds the boot scene, its client pointed at serverAddress.</summary>
     public static BootScene Load(string serverAddress)
@@ -48,6 +49,8 @@ public class BootScene
         SceneWiring.Shared[typeof(LocalSave)] = Library.UI_LocalSave;
         SceneWiring.Shared[typeof(DevBuildNum)] = Library.buildNum;
         Library.buildNum.initialValue.value = BuildNumber;
+        // The skin choice the account canvas keeps in slot 0 of the GodSkin list.
+        if (Library.Get_Bool_List("GodSkin").value.Count == 0) Library.Get_Bool_List("GodSkin").value.Add(true);
         Client = SceneWiring.Asset<Sydavik_Client_System>("Network_Client");
         Client.serverAddress = serverAddress;
         SceneWiring.Shared[typeof(Sydavik_Client_System)] = Client;
@@ -60,16 +63,32 @@ public class BootScene
         SceneWiring.Build<AudioControlSystem>("Audio");
         Notices = SceneWiring.Build<NotificationMaster>("Notifications", BuildNoticeParts);
         SceneWiring.Build<UI_Cursor>("Cursor");
-        SceneWiring.Prefab<LoadingCanvasComponent>("LoadingCanvas");
-        SceneWiring.Prefab<SpashScreenCanvas>("SplashCanvas");
+        SceneWiring.Prefab<LoadingCanvasComponent>("LoadingCanvas", c => c.gameObject.AddComponent<Text_Resrouces>());
+        // The splash starts hidden: Open_Menu fades it in.
+        SceneWiring.Prefab<SpashScreenCanvas>("SplashCanvas", s => s.transform.Find("group").GetComponent<CanvasGroup>().alpha = 0);
+        AccountCanvas = AccountCanvasPrefab.Register();
 
         SceneWiring.Build<PacketMaker>("PacketMaker");
         SceneWiring.Build<SendPacket_System>("SendPacket");
         ClientSetup = SceneWiring.Build<Sydavik_ClientSetup_Interface>("ClientSetup");
-        Login = SceneWiring.Build<Login_Menu_Interface>("Login");
+        // The login panel takes an e-mail; sign-up sends the picture the account canvas keeps in Player_Profile;
+        // a new account signs in with what was typed at sign-up.
+        Login = SceneWiring.Build<Login_Menu_Interface>("Login", l =>
+        {
+            SceneWiring.Set(l, "loginWithEmail", true);
+            SceneWiring.Set(l, "profilePic", Library.Get_String("Player_Profile"));
+        });
+        ClientSetup.signUpSuccessful.AddListener(Login.LoginWithSignupFields);
         BootLogin = SceneWiring.Build<Boot_Login_Interface>("BootLogin");
         Replies = SceneWiring.Build<Method_Processor_Syetem>("MethodProcessor", p => p.methodEvents = ReplyTable());
         BootCanvas = SceneWiring.Build<Boot_Animation_Canvas>("Boot Canvas");
+    }
+
+    /// <summary>Points the web pages the code posts to (.php) at the stand-in serving them at url.</summary>
+    public void UseWebPages(string url)
+    {
+        Login.emailConfirmUrl = url + "email_confirm.php";
+        AccountCanvas.passwordResetUrl = url + "request_pw_reset.php";
     }
 
     /// <summary>The boot scene's part of the reply table: the ids Sydavik_ClientSetup_Interface queues each reply under.</summary>

@@ -183,7 +183,7 @@ public class UI_Trial_Victory : MonoBehaviour {
                 // A SENT_REQUEST entry is shown as accept, a mutual entry as a friend, and any
                 // other relation as remove. Players not in the friends list get a send-request
                 // button, except the local player.
-                state = (friend.relation == FRIEND_LIST_STATUS.SENT_REQUEST ? UI_SmallPlayerProfile.profileState.Friends_Recieve_Request : (friend.relation == FRIEND_LIST_STATUS.MUTUAL_FRIENDS ? UI_SmallPlayerProfile.profileState.Friends_Online : UI_SmallPlayerProfile.profileState.Remove_Friend));
+                state = (friend.relation == FRIEND_LIST_STATUS.SENT_REQUEST ? UI_SmallPlayerProfile.profileState.Friend_Accept_Request : (friend.relation == FRIEND_LIST_STATUS.MUTUAL_FRIENDS ? UI_SmallPlayerProfile.profileState.Friend_List : UI_SmallPlayerProfile.profileState.Friend_Remove));
             }
             else {
                 if (players[i] == playerSave.playerID.value) {
@@ -198,10 +198,10 @@ public class UI_Trial_Victory : MonoBehaviour {
                 profile.Show_Menu(playerToAdd, UI_SmallPlayerProfile.profileState.Friend_Send_Request, playerSide[i], () => {
                     profile.DisableSendRequestButton();
                     Add_Friend(playerToAdd);
-                }, null);
+                });
             }
             else {
-                profile.Show_Menu(players[i], state, playerSide[i], null, null);
+                profile.Show_Menu(players[i], state, playerSide[i], null);
             }
 
             switch ((GAME_TYPE)RoomGameType.value) {
@@ -284,7 +284,7 @@ public class UI_Trial_Victory : MonoBehaviour {
 
             UI_SmallPlayerProfile.profileState state = UI_SmallPlayerProfile.profileState.Friend_Send_Request;
             if (friend != null) {
-                state = (friend.relation == FRIEND_LIST_STATUS.SENT_REQUEST ? UI_SmallPlayerProfile.profileState.Friends_Recieve_Request : (friend.relation == FRIEND_LIST_STATUS.MUTUAL_FRIENDS ? UI_SmallPlayerProfile.profileState.Friends_Online : UI_SmallPlayerProfile.profileState.Remove_Friend));
+                state = (friend.relation == FRIEND_LIST_STATUS.SENT_REQUEST ? UI_SmallPlayerProfile.profileState.Friend_Accept_Request : (friend.relation == FRIEND_LIST_STATUS.MUTUAL_FRIENDS ? UI_SmallPlayerProfile.profileState.Friend_List : UI_SmallPlayerProfile.profileState.Friend_Remove));
             }
             else {
                 if (playerID == playerSave.playerID.value) {
@@ -297,10 +297,10 @@ public class UI_Trial_Victory : MonoBehaviour {
                 profile.Show_Menu(playerToAdd, state, () => {
                     profile.DisableSendRequestButton();
                     Add_Friend(int.Parse(playerToAdd.id, new System.Globalization.CultureInfo("en-US")));
-                }, null);
+                });
             }
             else {
-                profile.Show_Menu(players[i], state, null, null);
+                profile.Show_Menu(players[i], state);
             }
 
             switch ((GAME_TYPE)RoomGameType.value) {

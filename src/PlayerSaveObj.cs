@@ -410,12 +410,16 @@ public class PlayerSaveObj : ScriptableObject
     }
 
     /// <summary>
-    /// The hero's chosen skin key, "SKIN_[hero name]_[skin index]", or null if none is chosen.
+    /// The hero's chosen skin key, "SKIN_[hero name]_[skin index]". With none chosen, an owned hero
+    /// ("_0" unlocked) gets its default skin's key (as GetHeroVariationID), any other hero null.
     /// </summary>
     public string GetHeroSkinUnlockKey(MainMenuHeroScoll.Heroes hero)
     {
         string prefix = SkinPrefix(hero);
-        return skinSettings.Find(key => key.StartsWith(prefix) && key.LastIndexOf('_') == prefix.Length - 1);
+        string chosen = skinSettings.Find(key => key.StartsWith(prefix) && key.LastIndexOf('_') == prefix.Length - 1);
+        if (chosen == null && CheckUnlock(Resource_Master.Get_Hero_Name(hero) + "_0"))
+            chosen = prefix + ((int)hero < 6 ? "0" : "1");
+        return chosen;
     }
 
     /// <summary>

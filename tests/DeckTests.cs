@@ -55,7 +55,8 @@ public class DeckTests : EngineTest
     // The deck screen with slot A holding the default deck, open and loaded.
     public static UI_Deck_Custom OpenDeckScreen(List<int> deckSave = null)
     {
-        var library = System_Scriptable_Data_Library.instance ?? new GameObject("Library").AddComponent<System_Scriptable_Data_Library>();
+        var library = System_Scriptable_Data_Library.instance;
+        if (library == null) library = new GameObject("Library").AddComponent<System_Scriptable_Data_Library>();
         library.Get_Int_List("deckSave").value = deckSave ?? DeckListObj.GenerateDeckString(library.Get_Int_List("deckSave"),
             DeckListObj.GenerateDefaultDeck(ScriptableObject.CreateInstance<DeckListObj>()), 0);
         if (PacketMaker.me == null)

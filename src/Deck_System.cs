@@ -139,12 +139,15 @@ public class Deck_System : MonoBehaviour
     public List<CardData> UnshuffledDeck(IntList_Reference data_deck)
     {
         bool skip = true;
+        bool equipped = false;
         List<int> tempList = new List<int>();
         foreach (int card in data_deck.value)
         {
             if(skip)
             {
                 skip =false;
+                // Each deck starts with its slot: only the equipped slot's cards are dealt.
+                equipped = card == System_Scriptable_Data_Library.instance.Get_Int("CurrentDeckSlot").value;
                 continue;
             }
             if(card == -1)
@@ -152,7 +155,7 @@ public class Deck_System : MonoBehaviour
                 skip = true;
                 continue;
             }
-            else
+            else if (equipped)
             {
                 Debug.Log(card);
                 tempList.Add(card);

@@ -63,7 +63,7 @@ public class BootScene
         SceneWiring.Build<AudioControlSystem>("Audio");
         Notices = SceneWiring.Build<NotificationMaster>("Notifications", BuildNoticeParts);
         SceneWiring.Build<UI_Cursor>("Cursor");
-        SceneWiring.Prefab<LoadingCanvasComponent>("LoadingCanvas");
+        SceneWiring.Prefab<LoadingCanvasComponent>("LoadingCanvas", c => c.gameObject.AddComponent<Text_Resrouces>());
         // The splash starts hidden: Open_Menu fades it in.
         SceneWiring.Prefab<SpashScreenCanvas>("SplashCanvas", s => s.transform.Find("group").GetComponent<CanvasGroup>().alpha = 0);
         AccountCanvas = AccountCanvasPrefab.Register();

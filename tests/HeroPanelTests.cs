@@ -1,5 +1,3 @@
-// Waits for issue 7's match files (UI_Trial_Summon, Deck_System) to compile: then rename to .cs and
-// bring UI_Deck_Hero_Panel.cs and UI_Deck_Skin_Button.cs into the build.
 using System.Linq;
 using System.Reflection;
 using TMPro;

@@ -19,6 +19,9 @@ public abstract class EngineTest : IDisposable
         // the notice texts loaded by the first notice.
         ((System.Collections.IDictionary)typeof(Resource_Master).GetField("coreObjects", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         typeof(NotificationMaster).GetField("notificationText", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        // The story save kept in StorySave's statics (slots, flags, bookmarks, online state).
+        story.StorySave.ClearData();
+        foreach (string f in new[] { "online", "slotIDReceivedByServer" }) typeof(story.StorySave).GetField(f, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         Engine.PersistentDataPath = Directory.CreateTempSubdirectory().FullName;
     }
 

@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using story;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The story scene over the boot scene: the storyMaster and the objects it holds, the save-slot replies in the table.</summary>
+public abstract class StoryTest : ServerTest
+{
+    protected storyMaster Story;
+
+    protected void Boot(bool server = true)
+    {
+        if (server) StartServer();
+        Scene = BootScene.Load(Address);
+        void On(int id, params Action<object>[] handlers)
+        {
+            var e = new Method_Processor_Syetem.ObjectEvent();
+            foreach (Action<object> h in handlers) e.AddListener(o => h(o));
+            Scene.Replies.methodEvents.Add(new Method_Processor_Syetem.Method_Event { id = id, someEvent = e });
+        }
+        On(39, o => Scene.ClientSetup.GetSaveSLotListReturn(o), o => Scene.ClientSetup.CheckSlotCount());
+        On(40, o => Scene.ClientSetup.GetSaveSLotListReturn(o));
+        On(41, o => Scene.ClientSetup.SaveSlotLoadReturn(o));
+        On(42, o => Scene.ClientSetup.StorySavePushComplete());
+        SceneWiring.Build<Input_Master>("Input");
+        Scene.Library.UI_PlayerSave.SetLocale(0);  // English, as the first run's language choice sets it
+        // The story library: chapter 1 with C1-1 and C1-2 (opened by C1-1_Done); the interlude library: a topic opened by GateSeen.
+        ChapterInfo chapter = Engine.CreateAsset<ChapterInfo>(c => { c.name = "Chapter1"; c.TitleKey = "CHAPTER_1"; });
+        chapter.SubChapters = new[] { Sub("C1-1", "Chapter1/C1-1", "C1-1_Done", chapter), Sub("C1-2", "Chapter1/C1-2", "C1-2_Done", chapter, 0, "C1-1_Done") };
+        Scene.Library.storyChapterLibrary.Chapters = new List<ChapterInfo> { chapter };
+        ChapterInfo topics = Engine.CreateAsset<ChapterInfo>(c => c.name = "Interlude1");
+        topics.SubChapters = new[] { Sub("Topic-1-1", "Interlude/Topic-1-1", "Topic-1-1", topics, 25, "GateSeen") };
+        Scene.Library.interludeChapterLibrary.Chapters = new List<ChapterInfo> { topics };
+        // The story scene is scene 3 of the build (the loading screen opens it by index).
+        Engine.BuildScenes.AddRange(new[] { "Scene2", "Story" });
+        Engine.SceneBuilders["Story"] = () => BuildStory();
+    }
+
+    static SubChapterInfo Sub(string name, string file, string key, ChapterInfo parent, int cost = 0, params string[] unlock) => Engine.CreateAsset<SubChapterInfo>(s =>
+    { s.name = name; s.ScriptFileName = "Scripts/" + file; s.onCompleteUnlockKey = key; s.parentChapter = parent; s.CostToUnlock = cost; s.UnlockKeys = unlock; s.TitleKey = name; });
+
+    /// <summary>Opens a sub-chapter's scene as UI_Story_Begin leaves it: file, start flag and the save's current sub-chapter.</summary>
+    protected storyMaster Play(string sub, string flag = "")
+    {
+        StorySave.currentSubChapter = sub;
+        Scene.Library.Get_String("sceneFileName").value = Scene.Library.storyChapterLibrary.Chapters[0].SubChapters.First(s => s.name == sub).ScriptFileName;
+        Scene.Library.Get_String("sceneStartFlag").value = flag;
+        return BuildStory();
+    }
+
+    storyMaster BuildStory()
+    {
+        Story = SceneWiring.Build<storyMaster>("Story", s =>
+        {
+            // The two UI canvases come first under the scene root; the background canvas holds its wide and narrow backgrounds.
+            foreach (int i in new[] { 1, 0 }) Kids(s.transform, 1, typeof(CanvasScaler))[0].SetAsFirstSibling();
+            s.gameObject.AddComponent<Text_Resrouces>();
+            Field<GameObject>("backgroundCanvas", s).AddComponent<CanvasScaler>();
+            Kids(Field<GameObject>("backgroundCanvas", s).transform, 2);
+            Kids(Field<GameObject>("backgroundParentObj", s).transform, 1);
+            Kids(Field<GameObject>("characterParentObj", s).transform, 4);
+            foreach (Transform notice in Kids(Field<GameObject>("actionParent", s).transform, 3, typeof(HorizontalLayoutGroup))) Kids(notice, 1, typeof(TextMeshProUGUI));
+            foreach (string text in new[] { "sceneNameObj", "speakerNameObj", "dialogueLineObj", "newLineObj" }) Field<GameObject>(text, s).AddComponent<TextMeshProUGUI>();
+            SceneWiring.Shared[typeof(storyMaster)] = s;
+            var decisions = SceneWiring.Wire(Field<GameObject>("decisionObj", s).AddComponent<DecisionMaster>());
+            decisions.gameObject.AddComponent<ScrollRectEnsureVisible>();
+            Part(decisions, "decisionText", typeof(TextMeshProUGUI));
+            Kids(Part(decisions, "decisionGroup", typeof(VerticalLayoutGroup)).transform, 1);
+            GameObject option = Part(decisions, "decisionObjectRef", typeof(Button), typeof(DecisionButtonController));
+            Kids(Kids(option.transform, 1)[0], 1, typeof(TextMeshProUGUI));
+            SceneWiring.Wire(Field<GameObject>("fullScreenTextParent", s).AddComponent<UI_Story_FullscreenText>());
+            SceneWiring.Wire(Field<GameObject>("interludeParent", s).AddComponent<UI_Story_Interlude>());
+            SceneWiring.Wire(Field<GameObject>("interludePopupParent", s).AddComponent<UI_Story_Interlude_Popup>());
+        });
+        return Story;
+    }
+
+    /// <summary>n new children of parent, each with a canvas group, an image and the given parts.</summary>
+    protected static Transform[] Kids(Transform parent, int n, params Type[] parts) => Enumerable.Range(0, n).Select(i =>
+    {
+        var go = new GameObject(parent.name + i, new[] { typeof(RectTransform), typeof(CanvasGroup) }.Concat(parts.Length > 0 ? parts : new[] { typeof(Image) }).ToArray());
+        go.transform.SetParent(parent, false);
+        return go.transform;
+    }).ToArray();
+
+    /// <summary>The object held in owner's field, given the parts the scene's object has.</summary>
+    protected static GameObject Part(Component owner, string field, params Type[] parts)
+    {
+        object held = owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
+        GameObject go = held as GameObject ?? ((Component)held).gameObject;
+        foreach (Type t in parts) if (go.GetComponent(t) == null) go.AddComponent(t);
+        return go;
+    }
+
+    protected string Line => Text("dialogueLineObj");
+
+    /// <summary>Clicks on through the lines (as the player does, a click every few frames) until done.</summary>
+    protected bool ClickUntil(Func<bool> done, float seconds = 20) => RunUntil(() => { if (Time.frameCount % 8 == 0 && Story) Story.ButtonAdvanceText(); return done(); }, seconds);
+
+    /// <summary>The decision buttons on show.</summary>
+    protected DecisionButtonController[] Options => Field<GameObject>("decisionObj").GetComponentsInChildren<DecisionButtonController>().Where(b => b.name.EndsWith("(Clone)")).ToArray();
+
+    protected T Field<T>(string name, storyMaster s = null) => (T)typeof(storyMaster).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(s ?? Story);
+    protected string Text(string name) => Field<GameObject>(name).GetComponent<TextMeshProUGUI>().text;
+}
+
+
+public class StoryPlayTests : StoryTest
+{
+    [Theory]
+    [InlineData(1, "Onward!")]
+    [InlineData(2, "Carefully then.")]
+    public void TheSceneRunsItsRowsAndGoesOnFromTheChosenBranch(int choice, string after)
+    {
+        Boot();
+        Play("C1-1");
+        Assert.True(ClickUntil(() => Options.Length == 2));
+        Assert.Equal("The Gate", Text("sceneNameObj"));
+        Assert.Equal("(I must choose well.)", Line);
+        Assert.Equal("Take the left path", Options[0].transform.GetChild(0).GetChild(0).GetComponent<TextMeshProUGUI>().text);
+        Options[choice - 1].Clicked();
+        Assert.True(ClickUntil(() => Line == after));
+        // The branch's flag is kept in the save slot: C1-1-left or C1-1-right; courage rose only on the left.
+        Assert.True(StorySave.GetFlagExists("C1-1-" + (choice == 1 ? "left" : "right")));
+        Assert.Equal(choice == 1, StorySave.GetFlagExists("courage"));
+        Assert.Empty(Engine.Exceptions);
+    }
+}

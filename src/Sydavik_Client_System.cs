@@ -336,7 +336,7 @@ public class Sydavik_Client_System : ScriptableObject, IDisposable
         {
             Debug.LogError("Packet received but no bytes read.");
             state.Message.Clear();
-            stream.BeginRead(state.Buffer, 0, 256, this.ReceiveCallback, state);
+            // No bytes: the server closed the stream; reading it again returns at once, without end.
         }
     }
 

@@ -7,6 +7,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 /// <summary>The story scene over the boot scene: the storyMaster and the objects it holds, the save-slot replies in the table.</summary>
 public abstract class StoryTest : ServerTest
@@ -17,17 +18,11 @@ public abstract class StoryTest : ServerTest
     {
         if (server) StartServer();
         Scene = BootScene.Load(Address);
-        void On(int id, params Action<object>[] handlers)
-        {
-            var e = new Method_Processor_Syetem.ObjectEvent();
-            foreach (Action<object> h in handlers) e.AddListener(o => h(o));
-            Scene.Replies.methodEvents.Add(new Method_Processor_Syetem.Method_Event { id = id, someEvent = e });
-        }
-        On(39, o => Scene.ClientSetup.GetSaveSLotListReturn(o), o => Scene.ClientSetup.CheckSlotCount());
-        On(40, o => Scene.ClientSetup.GetSaveSLotListReturn(o));
-        On(41, o => Scene.ClientSetup.SaveSlotLoadReturn(o));
-        On(42, o => Scene.ClientSetup.StorySavePushComplete());
+        Assert.True(RunUntil(() => BootScene.OpenSplash() != null));
         SceneWiring.Build<Input_Master>("Input");
+        // The loading screen's saving text is looked up through its Text_Resrouces.
+        Engine.TryGetAsset("LoadingCanvas", out Object loading);
+        ((GameObject)loading).AddComponent<Text_Resrouces>();
         Scene.Library.UI_PlayerSave.SetLocale(0);  // English, as the first run's language choice sets it
         // The story library: chapter 1 with C1-1 and C1-2 (opened by C1-1_Done); the interlude library: a topic opened by GateSeen.
         ChapterInfo chapter = Engine.CreateAsset<ChapterInfo>(c => { c.name = "Chapter1"; c.TitleKey = "CHAPTER_1"; });
@@ -50,11 +45,30 @@ public abstract class StoryTest : ServerTest
         StorySave.currentSubChapter = sub;
         Scene.Library.Get_String("sceneFileName").value = Scene.Library.storyChapterLibrary.Chapters[0].SubChapters.First(s => s.name == sub).ScriptFileName;
         Scene.Library.Get_String("sceneStartFlag").value = flag;
-        return BuildStory();
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Story");
+        Engine.Step();
+        return Story;
     }
 
-    storyMaster BuildStory()
+    /// <summary>The story scene: its own event system and network objects (the save-slot replies in its reply table), and the storyMaster.</summary>
+    void BuildStory()
     {
+        SceneWiring.Build<UnityEngine.EventSystems.EventSystem>("EventSystem");
+        SceneWiring.Build<PacketMaker>("PacketMaker");
+        SceneWiring.Build<SendPacket_System>("SendPacket");
+        var setup = SceneWiring.Build<Sydavik_ClientSetup_Interface>("ClientSetup");
+        var table = new List<Method_Processor_Syetem.Method_Event>();
+        void On(int id, params Action<object>[] handlers)
+        {
+            var e = new Method_Processor_Syetem.ObjectEvent();
+            foreach (Action<object> h in handlers) e.AddListener(o => h(o));
+            table.Add(new Method_Processor_Syetem.Method_Event { id = id, someEvent = e });
+        }
+        On(39, o => setup.GetSaveSLotListReturn(o), o => setup.CheckSlotCount());
+        On(40, o => setup.GetSaveSLotListReturn(o));
+        On(41, o => setup.SaveSlotLoadReturn(o));
+        On(42, o => setup.StorySavePushComplete());
+        SceneWiring.Build<Method_Processor_Syetem>("MethodProcessor", p => p.methodEvents = table);
         Story = SceneWiring.Build<storyMaster>("Story", s =>
         {
             // The two UI canvases come first under the scene root; the background canvas holds its wide and narrow backgrounds.
@@ -66,6 +80,13 @@ public abstract class StoryTest : ServerTest
             Kids(Field<GameObject>("characterParentObj", s).transform, 4);
             foreach (Transform notice in Kids(Field<GameObject>("actionParent", s).transform, 3, typeof(HorizontalLayoutGroup))) Kids(notice, 1, typeof(TextMeshProUGUI));
             foreach (string text in new[] { "sceneNameObj", "speakerNameObj", "dialogueLineObj", "newLineObj" }) Field<GameObject>(text, s).AddComponent<TextMeshProUGUI>();
+            foreach (string wait in new[] { "waitIndicator", "autoNewineIndicator" })
+            {
+                // The glyph: the particle and its trail and second icon, each with its material.
+                GameObject particle = Part(Field<UI_Story_WaitIndicator>(wait, s), "particle", typeof(ParticleSystemRenderer), typeof(ParticleSystem));
+                Kids(particle.transform, 2, typeof(ParticleSystemRenderer));
+                foreach (var r in particle.GetComponentsInChildren<ParticleSystemRenderer>(true)) r.sharedMaterial = r.trailMaterial = new Material((Shader)null);
+            }
             SceneWiring.Shared[typeof(storyMaster)] = s;
             var decisions = SceneWiring.Wire(Field<GameObject>("decisionObj", s).AddComponent<DecisionMaster>());
             decisions.gameObject.AddComponent<ScrollRectEnsureVisible>();
@@ -73,11 +94,14 @@ public abstract class StoryTest : ServerTest
             Kids(Part(decisions, "decisionGroup", typeof(VerticalLayoutGroup)).transform, 1);
             GameObject option = Part(decisions, "decisionObjectRef", typeof(Button), typeof(DecisionButtonController));
             Kids(Kids(option.transform, 1)[0], 1, typeof(TextMeshProUGUI));
-            SceneWiring.Wire(Field<GameObject>("fullScreenTextParent", s).AddComponent<UI_Story_FullscreenText>());
+            var full = SceneWiring.Wire(Field<GameObject>("fullScreenTextParent", s).AddComponent<UI_Story_FullscreenText>());
+            foreach (string place in new[] { "centreParent", "leftParent", "rightParent", "trialParent" }) Kids(Part(full, place).transform, 2, typeof(TextMeshProUGUI));  // name, line
             SceneWiring.Wire(Field<GameObject>("interludeParent", s).AddComponent<UI_Story_Interlude>());
             SceneWiring.Wire(Field<GameObject>("interludePopupParent", s).AddComponent<UI_Story_Interlude_Popup>());
+            // Each panel reads its texts from the tables through its own Text_Resrouces.
+            foreach (string panel in new[] { "decisionObj", "fullScreenTextParent", "interludeParent", "interludePopupParent", "logParent", "pauseParent" })
+                Part(s, panel, typeof(Text_Resrouces));
         });
-        return Story;
     }
 
     /// <summary>n new children of parent, each with a canvas group, an image and the given parts.</summary>
@@ -99,8 +123,9 @@ public abstract class StoryTest : ServerTest
 
     protected string Line => Text("dialogueLineObj");
 
-    /// <summary>Clicks on through the lines (as the player does, a click every few frames) until done.</summary>
-    protected bool ClickUntil(Func<bool> done, float seconds = 20) => RunUntil(() => { if (Time.frameCount % 8 == 0 && Story) Story.ButtonAdvanceText(); return done(); }, seconds);
+    /// <summary>Clicks the advance button whenever it is shown, until done.</summary>
+    protected bool ClickUntil(Func<bool> done, float seconds = 20) =>
+        RunUntil(() => { if (Story && Field<GameObject>("advanceDialogueButton").activeSelf) Story.ButtonAdvanceText(); return done(); }, seconds);
 
     /// <summary>The decision buttons on show.</summary>
     protected DecisionButtonController[] Options => Field<GameObject>("decisionObj").GetComponentsInChildren<DecisionButtonController>().Where(b => b.name.EndsWith("(Clone)")).ToArray();
@@ -129,5 +154,31 @@ public class StoryPlayTests : StoryTest
         Assert.True(StorySave.GetFlagExists("C1-1-" + (choice == 1 ? "left" : "right")));
         Assert.Equal(choice == 1, StorySave.GetFlagExists("courage"));
         Assert.Empty(Engine.Exceptions);
+    }
+}
+
+public class StorySaveTests : StoryTest
+{
+    /// <summary>Slot 0's save string on the server: id|bookmark|persistent|game|count.</summary>
+    string[] ServerSlot() { lock (Server.StorySlots) return Server.StorySlots.Values.Single()[0].Value.Split('|'); }
+
+    [Fact]
+    public void PlayingToTheLinkKeepsTheSlotOnTheServerAndOpensTheNextScene()
+    {
+        Boot();
+        Play("C1-1");
+        Assert.True(ClickUntil(() => Options.Length == 2));
+        Options[0].Clicked();
+        // The link opens the next scene (the scene builder holds its new storyMaster in Story).
+        Assert.True(ClickUntil(() => Line == "Welcome to the hall.", 40));
+        Assert.Equal("The Hall", Text("sceneNameObj"));
+        // Persistent flags: unlocked (GateSeen), set then deleted (GateVisits), mementos, the scene's completion key.
+        Assert.True(StorySave.GetPersistentExists("GateSeen") && StorySave.GetPersistentExists("C1-1_Done"));
+        Assert.False(StorySave.GetPersistentExists("GateVisits"));
+        Assert.Equal(25, StorySave.GetPersistentValue("Mementos"));
+        string[] slot = ServerSlot();
+        Assert.StartsWith("C1-2,-1,", slot[1]);  // the next scene's bookmark, from its top
+        Assert.Contains("C1-1_Done,True", slot[2]);
+        Assert.Contains("C1-1-left,True", slot[3]);
     }
 }

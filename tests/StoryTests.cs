@@ -34,6 +34,7 @@ public abstract class StoryTest : ServerTest
         // The story scene is scene 3 of the build (the loading screen opens it by index).
         Engine.BuildScenes.AddRange(new[] { "Scene2", "Story" });
         Engine.SceneBuilders["Story"] = () => BuildStory();
+        Engine.SceneBuilders["MainMenu"] = () => SceneWiring.Build<UnityEngine.EventSystems.EventSystem>("EventSystem");
     }
 
     static SubChapterInfo Sub(string name, string file, string key, ChapterInfo parent, int cost = 0, params string[] unlock) => Engine.CreateAsset<SubChapterInfo>(s =>
@@ -75,8 +76,9 @@ public abstract class StoryTest : ServerTest
             foreach (int i in new[] { 1, 0 }) Kids(s.transform, 1, typeof(CanvasScaler))[0].SetAsFirstSibling();
             s.gameObject.AddComponent<Text_Resrouces>();
             Field<GameObject>("backgroundCanvas", s).AddComponent<CanvasScaler>();
-            Kids(Field<GameObject>("backgroundCanvas", s).transform, 2);
-            Kids(Field<GameObject>("backgroundParentObj", s).transform, 1);
+            Transform backgrounds = Kids(Field<GameObject>("backgroundCanvas", s).transform, 2)[0];
+            // The background (its image first) sits in the background canvas, where a change stacks its copy beside it.
+            Kids(Field<GameObject>("backgroundParentObj", s).transform, 1)[0].parent.SetParent(backgrounds, false);
             Kids(Field<GameObject>("characterParentObj", s).transform, 4);
             foreach (Transform notice in Kids(Field<GameObject>("actionParent", s).transform, 3, typeof(HorizontalLayoutGroup))) Kids(notice, 1, typeof(TextMeshProUGUI));
             foreach (string text in new[] { "sceneNameObj", "speakerNameObj", "dialogueLineObj", "newLineObj" }) Field<GameObject>(text, s).AddComponent<TextMeshProUGUI>();
@@ -98,6 +100,16 @@ public abstract class StoryTest : ServerTest
             foreach (string place in new[] { "centreParent", "leftParent", "rightParent", "trialParent" }) Kids(Part(full, place).transform, 2, typeof(TextMeshProUGUI));  // name, line
             SceneWiring.Wire(Field<GameObject>("interludeParent", s).AddComponent<UI_Story_Interlude>());
             SceneWiring.Wire(Field<GameObject>("interludePopupParent", s).AddComponent<UI_Story_Interlude_Popup>());
+            // The pause menu: its backdrop first, the exit and close buttons with their labels.
+            var pause = Field<UI_Story_Pause>("pauseParent", s);
+            Kids(pause.transform, 1)[0].SetAsFirstSibling();
+            foreach (string button in new[] { "exitScene", "closeMenu" }) Kids(Kids(Part(pause, button, typeof(DecisionButtonController)).transform, 1)[0], 1, typeof(TextMeshProUGUI));
+            // The log: its list (a first fixed row) in a viewport, and the entry it copies.
+            var log = Field<UI_Story_Log>("logParent", s);
+            Transform list = Part(log, "layoutParent").transform;
+            list.SetParent(Kids(log.transform, 1)[0], false);
+            Kids(list, 1);
+            var entry = SceneWiring.Wire(Part(log, "entryRef", typeof(Button)).AddComponent<UI_Story_Log_Button>());
             // Each panel reads its texts from the tables through its own Text_Resrouces.
             foreach (string panel in new[] { "decisionObj", "fullScreenTextParent", "interludeParent", "interludePopupParent", "logParent", "pauseParent" })
                 Part(s, panel, typeof(Text_Resrouces));
@@ -129,6 +141,10 @@ public abstract class StoryTest : ServerTest
 
     /// <summary>The decision buttons on show.</summary>
     protected DecisionButtonController[] Options => Field<GameObject>("decisionObj").GetComponentsInChildren<DecisionButtonController>().Where(b => b.name.EndsWith("(Clone)")).ToArray();
+
+    protected GameObject Notice(int i) => Field<GameObject>("actionParent").transform.GetChild(i).gameObject;
+
+    protected static void Press(KeyCode key) { Engine.PressKey(key); Engine.Step(); }
 
     protected T Field<T>(string name, storyMaster s = null) => (T)typeof(storyMaster).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(s ?? Story);
     protected string Text(string name) => Field<GameObject>(name).GetComponent<TextMeshProUGUI>().text;
@@ -180,5 +196,45 @@ public class StorySaveTests : StoryTest
         Assert.StartsWith("C1-2,-1,", slot[1]);  // the next scene's bookmark, from its top
         Assert.Contains("C1-1_Done,True", slot[2]);
         Assert.Contains("C1-1-left,True", slot[3]);
+        Assert.Empty(Engine.Exceptions);
+    }
+}
+
+public class StoryControlTests : StoryTest
+{
+    [Fact]
+    public void AutoAdvancesTheLinesTheLogKeepsThemAndPauseSavesAndExits()
+    {
+        Boot();
+        Play("C1-1");
+        Assert.True(ClickUntil(() => Line == "Then we go in."));
+        Press(KeyCode.A);
+        Engine.ReleaseKey(KeyCode.A);
+        Assert.True(storyMaster.auto && Notice(2).activeSelf);
+        Assert.True(RunUntil(() => Line == "What was that?!" && Field<GameObject>("advanceDialogueButton").activeSelf));  // no clicks
+        Story.Show_Log();
+        Assert.True(storyMaster.menuLock);
+        var entries = Object.FindObjectsOfType<UI_Story_Log_Button>().Where(b => b.name.EndsWith("(Clone)")).Select(b => b.GetComponentsInChildren<TextMeshProUGUI>(true)[1].text).ToList();
+        Assert.Equal(new[] { "We have reached the gate.", "Then we go in.", "Quickly!", "What was that?!" }, entries);
+        Assert.True(RunUntil(() => !storyMaster.auto));  // a menu ends auto mode
+        Story.Show_Pause();  // closes the log
+        Field<UI_Story_Pause>("pauseParent").GetComponentsInChildren<Button>()[0].onClick.Invoke();  // exit, saving
+        // The bookmark reaches the server, its reply closes the saving screen and the main menu opens.
+        Assert.True(RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "MainMenu"));
+        string bookmark; lock (Server.StorySlots) bookmark = Server.StorySlots.Values.Single()[0].Value.Split('|')[1];
+        Assert.StartsWith("C1-1,10,", bookmark);  // the row on show
+        Assert.Equal(1, Scene.Library.Get_Int("MainMenuPanel").value);
+        // From the menu the sub-chapter offers to continue from the bookmark, which opens the scene at that row.
+        var begin = SceneWiring.Build<UI_Story_Begin>("Begin", b =>
+        {
+            b.gameObject.AddComponent<Canvas>();
+            b.gameObject.AddComponent<Text_Resrouces>();
+            foreach (GameObject button in new[] { b.buttonA, b.buttonB, b.buttonC, b.buttonD, b.CloseButton }) { button.AddComponent<Button>(); Kids(button.transform, 1, typeof(TextMeshProUGUI)); }
+        });
+        begin.Init(Scene.Library.storyChapterLibrary.Chapters[0].SubChapters[0], true);
+        begin.buttonC.GetComponent<Button>().onClick.Invoke();
+        Assert.True(RunUntil(() => Story && Line == "What was that?!"));
+        Assert.Equal("10", Scene.Library.Get_String("sceneStartFlag").value);
+        Assert.Empty(Engine.Exceptions);
     }
 }

@@ -18,7 +18,7 @@ public abstract class StoryTest : ServerTest
     {
         if (server) StartServer();
         Scene = BootScene.Load(Address);
-        Assert.True(RunUntil(() => BootScene.OpenSplash() != null));
+        Assert.True(RunUntil(() => BootScene.OpenSplash() != null || !server && BootScene.ShownNotice() != null));
         SceneWiring.Build<Input_Master>("Input");
         // The loading screen's saving text is looked up through its Text_Resrouces.
         Engine.TryGetAsset("LoadingCanvas", out Object loading);
@@ -236,5 +236,40 @@ public class StoryControlTests : StoryTest
         Assert.True(RunUntil(() => Story && Line == "What was that?!"));
         Assert.Equal("10", Scene.Library.Get_String("sceneStartFlag").value);
         Assert.Empty(Engine.Exceptions);
+    }
+}
+
+public class StoryRuleTests : StoryTest
+{
+    [Fact]
+    public void WithoutTheServerThreeEmptySlotsAreUsedAfterThreeSeconds()
+    {
+        Boot(server: false);
+        Play("C1-1");
+        Engine.RunFor(2.9f);
+        Assert.Null(StorySave.slotIDs);
+        Engine.RunFor(0.2f);
+        Assert.Equal(new string[3], StorySave.slotIDs);
+        Assert.True(ClickUntil(() => Options.Length == 2));  // the scene plays on offline
+    }
+
+    [Fact]
+    public void SkipIsRefusedUntilASaveHasFinishedTheScene()
+    {
+        Boot();
+        Play("C1-1");
+        // Once the slots have come from the server.
+        Assert.True(ClickUntil(() => Line == "Then we go in." && typeof(StorySave).GetField("PersistentFlags", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null) != null));
+        Press(KeyCode.S);
+        Assert.False(storyMaster.skip);
+        Assert.True(Notice(0).activeSelf);  // "can't skip"
+        Engine.ReleaseKey(KeyCode.S);
+        StorySave.UnlockPersistent("C1-1_Done");
+        Press(KeyCode.S);
+        Assert.True(storyMaster.skip && Notice(1).activeSelf);
+        Assert.True(RunUntil(() => Options.Length == 2));  // held, it runs on to the decision, which ends it
+        Assert.False(storyMaster.skip);
+        Engine.ReleaseKey(KeyCode.S);
+        Assert.True(RunUntil(() => !Notice(1).activeSelf));
     }
 }

@@ -259,7 +259,8 @@ public class StoryRuleTests : StoryTest
         Boot();
         Play("C1-1");
         // Once the slots have come from the server.
-        Assert.True(ClickUntil(() => Line == "Then we go in." && typeof(StorySave).GetField("PersistentFlags", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null) != null));
+        Assert.True(RunUntil(() => typeof(StorySave).GetField("PersistentFlags", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null) != null));
+        Assert.True(ClickUntil(() => Line == "Then we go in."));
         Press(KeyCode.S);
         Assert.False(storyMaster.skip);
         Assert.True(Notice(0).activeSelf);  // "can't skip"

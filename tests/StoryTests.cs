@@ -29,7 +29,7 @@ public abstract class StoryTest : ServerTest
         chapter.SubChapters = new[] { Sub("C1-1", "Chapter1/C1-1", "C1-1_Done", chapter), Sub("C1-2", "Chapter1/C1-2", "C1-2_Done", chapter, 0, "C1-1_Done") };
         Scene.Library.storyChapterLibrary.Chapters = new List<ChapterInfo> { chapter };
         ChapterInfo topics = Engine.CreateAsset<ChapterInfo>(c => c.name = "Interlude1");
-        topics.SubChapters = new[] { Sub("Topic-1-1", "Interlude/Topic-1-1", "Topic-1-1", topics, 25, "GateSeen") };
+        topics.SubChapters = new[] { Sub("Topic-1-1", "Interlude/Topic-1-1", "Topic-1-1", topics, 50, "GateSeen") };
         Scene.Library.interludeChapterLibrary.Chapters = new List<ChapterInfo> { topics };
         // The story scene is scene 3 of the build (the loading screen opens it by index).
         Engine.BuildScenes.AddRange(new[] { "Scene2", "Story" });
@@ -98,7 +98,15 @@ public abstract class StoryTest : ServerTest
             Kids(Kids(option.transform, 1)[0], 1, typeof(TextMeshProUGUI));
             var full = SceneWiring.Wire(Field<GameObject>("fullScreenTextParent", s).AddComponent<UI_Story_FullscreenText>());
             foreach (string place in new[] { "centreParent", "leftParent", "rightParent", "trialParent" }) Kids(Part(full, place).transform, 2, typeof(TextMeshProUGUI));  // name, line
-            SceneWiring.Wire(Field<GameObject>("interludeParent", s).AddComponent<UI_Story_Interlude>());
+            var interlude = SceneWiring.Wire(Field<GameObject>("interludeParent", s).AddComponent<UI_Story_Interlude>());
+            interlude.master = s;
+            interlude.interludeLibrary = Scene.Library.interludeChapterLibrary;
+            // The interlude's panels are reached by child paths: each gets nested rows of the plain UI parts.
+            foreach (FieldInfo f in typeof(UI_Story_Interlude).GetFields().Where(f => typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType == typeof(GameObject)))
+                if (f.Name != "master") Deep(Part(interlude, f.Name, typeof(Button)).transform, 3);
+            SceneWiring.Wire(Part(interlude, "topicButtonRef", typeof(Button)).AddComponent<UI_Story_Interlude_TopicButton>());
+            interlude.mementosCount.text = "0";
+            s.interludeLibrary = Scene.Library.interludeChapterLibrary;
             SceneWiring.Wire(Field<GameObject>("interludePopupParent", s).AddComponent<UI_Story_Interlude_Popup>());
             // The pause menu: its backdrop first, the exit and close buttons with their labels.
             var pause = Field<UI_Story_Pause>("pauseParent", s);
@@ -123,6 +131,11 @@ public abstract class StoryTest : ServerTest
         go.transform.SetParent(parent, false);
         return go.transform;
     }).ToArray();
+
+    static void Deep(Transform parent, int depth)
+    {
+        if (depth > 0) foreach (Transform kid in Kids(parent, depth == 3 ? 6 : 3, typeof(Image), typeof(TextMeshProUGUI), typeof(Button))) Deep(kid, depth - 1);
+    }
 
     /// <summary>The object held in owner's field, given the parts the scene's object has.</summary>
     protected static GameObject Part(Component owner, string field, params Type[] parts)
@@ -272,5 +285,39 @@ public class StoryRuleTests : StoryTest
         Assert.False(storyMaster.skip);
         Engine.ReleaseKey(KeyCode.S);
         Assert.True(RunUntil(() => !Notice(1).activeSelf));
+    }
+}
+
+public class StoryInterludeTests : StoryTest
+{
+    [Fact]
+    public void ATopicOpenedByAFlagTakesMementosAndIsMarkedDoneOncePlayed()
+    {
+        Boot();
+        Scene.Library.Get_String("sceneFileName").value = "Interlude";
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Story");
+        Assert.True(RunUntil(() => typeof(StorySave).GetField("PersistentFlags", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null) != null));
+        StorySave.UnlockPersistent("GateSeen");
+        StorySave.UnlockPersistent("Mementos");
+        StorySave.SetPersistent("Mementos", 60);
+        // The intro's INT row opens the interlude; the topic opened by GateSeen is listed and shown.
+        Assert.True(ClickUntil(() => Object.FindObjectsOfType<UI_Story_Interlude_TopicButton>().Any(b => b.name.EndsWith("(Clone)"))));
+        var interlude = Object.FindObjectOfType<UI_Story_Interlude>();
+        Button action = interlude.actionButton.GetComponent<Button>();
+        Engine.RunFor(1);
+        int Mementos() => StorySave.GetPersistentValue("Mementos");
+        int Progress() => StorySave.GetPersistentValue("Topic-1-1_Progress");
+        action.onClick.Invoke();  // 25 spent
+        Assert.Equal((35, 25), (Mementos(), Progress()));
+        interlude.infoRefundButton.transform.GetChild(0).GetComponent<Button>().onClick.Invoke();
+        Assert.Equal((60, 0), (Mementos(), Progress()));
+        action.onClick.Invoke();
+        action.onClick.Invoke();  // the cost (50) is met: unlocked
+        Assert.Equal((10, -2), (Mementos(), Progress()));
+        Engine.RunFor(3.5f);
+        action.onClick.Invoke();  // play
+        Assert.True(ClickUntil(() => Line == "This map shows the gate."));
+        Assert.True(ClickUntil(() => Progress() == -3));  // played through: done
+        Assert.Empty(Engine.Exceptions);
     }
 }

@@ -34,7 +34,7 @@ public abstract class StoryTest : ServerTest
         // The story scene is scene 3 of the build (the loading screen opens it by index).
         Engine.BuildScenes.AddRange(new[] { "Scene2", "Story" });
         Engine.SceneBuilders["Story"] = () => BuildStory();
-        Engine.SceneBuilders["MainMenu"] = () => SceneWiring.Build<UnityEngine.EventSystems.EventSystem>("EventSystem");
+        Engine.SceneBuilders["MainMenu"] = () => BuildNetwork();
     }
 
     static SubChapterInfo Sub(string name, string file, string key, ChapterInfo parent, int cost = 0, params string[] unlock) => Engine.CreateAsset<SubChapterInfo>(s =>
@@ -51,8 +51,8 @@ public abstract class StoryTest : ServerTest
         return Story;
     }
 
-    /// <summary>The story scene: its own event system and network objects (the save-slot replies in its reply table), and the storyMaster.</summary>
-    void BuildStory()
+    /// <summary>A scene's event system and network objects, the save-slot replies in its reply table.</summary>
+    void BuildNetwork()
     {
         SceneWiring.Build<UnityEngine.EventSystems.EventSystem>("EventSystem");
         SceneWiring.Build<PacketMaker>("PacketMaker");
@@ -70,6 +70,12 @@ public abstract class StoryTest : ServerTest
         On(41, o => setup.SaveSlotLoadReturn(o));
         On(42, o => setup.StorySavePushComplete());
         SceneWiring.Build<Method_Processor_Syetem>("MethodProcessor", p => p.methodEvents = table);
+    }
+
+    /// <summary>The story scene: its own event system and network objects (the save-slot replies in its reply table), and the storyMaster.</summary>
+    void BuildStory()
+    {
+        BuildNetwork();
         Story = SceneWiring.Build<storyMaster>("Story", s =>
         {
             // The two UI canvases come first under the scene root; the background canvas holds its wide and narrow backgrounds.
@@ -132,7 +138,22 @@ public abstract class StoryTest : ServerTest
         return go.transform;
     }).ToArray();
 
-    static void Deep(Transform parent, int depth)
+    protected static void BeginParts(UI_Story_Begin b)
+    {
+        b.gameObject.AddComponent<Canvas>();
+        b.gameObject.AddComponent<Text_Resrouces>();
+        foreach (GameObject button in new[] { b.buttonA, b.buttonB, b.buttonC, b.buttonD, b.CloseButton }) { button.AddComponent<Button>(); Kids(button.transform, 1, typeof(TextMeshProUGUI)); }
+    }
+
+    /// <summary>Gives each object field of c nested rows of the plain UI parts.</summary>
+    protected static void DeepFields(Component c)
+    {
+        foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Where(f => f.IsPublic || f.IsDefined(typeof(SerializeField))))
+            if ((typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType == typeof(GameObject)) && f.GetValue(c) is Object o && o && o.name == f.Name)
+                Deep(Part(c, f.Name, typeof(Button), typeof(TextMeshProUGUI)).transform, 3);
+    }
+
+    protected static void Deep(Transform parent, int depth)
     {
         if (depth > 0) foreach (Transform kid in Kids(parent, depth == 3 ? 6 : 3, typeof(Image), typeof(TextMeshProUGUI), typeof(Button))) Deep(kid, depth - 1);
     }
@@ -238,12 +259,7 @@ public class StoryControlTests : StoryTest
         Assert.StartsWith("C1-1,10,", bookmark);  // the row on show
         Assert.Equal(1, Scene.Library.Get_Int("MainMenuPanel").value);
         // From the menu the sub-chapter offers to continue from the bookmark, which opens the scene at that row.
-        var begin = SceneWiring.Build<UI_Story_Begin>("Begin", b =>
-        {
-            b.gameObject.AddComponent<Canvas>();
-            b.gameObject.AddComponent<Text_Resrouces>();
-            foreach (GameObject button in new[] { b.buttonA, b.buttonB, b.buttonC, b.buttonD, b.CloseButton }) { button.AddComponent<Button>(); Kids(button.transform, 1, typeof(TextMeshProUGUI)); }
-        });
+        var begin = SceneWiring.Build<UI_Story_Begin>("Begin", BeginParts);
         begin.Init(Scene.Library.storyChapterLibrary.Chapters[0].SubChapters[0], true);
         begin.buttonC.GetComponent<Button>().onClick.Invoke();
         Assert.True(RunUntil(() => Story && Line == "What was that?!"));
@@ -318,6 +334,36 @@ public class StoryInterludeTests : StoryTest
         action.onClick.Invoke();  // play
         Assert.True(ClickUntil(() => Line == "This map shows the gate."));
         Assert.True(ClickUntil(() => Progress() == -3));  // played through: done
+        Assert.Empty(Engine.Exceptions);
+    }
+}
+
+public class StoryMenuTests : StoryTest
+{
+    [Fact]
+    public void WithNoSaveAtAllTheMenuStartsTheFirstSubChapter()
+    {
+        Boot();
+        UnityEngine.SceneManagement.SceneManager.LoadScene("MainMenu");
+        Engine.Step();
+        StorySave.Init();  // as the main menu loads the story save
+        Assert.True(RunUntil(() => typeof(StorySave).GetField("PersistentFlags", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null) != null));
+        SceneWiring.Prefab<UI_Story_Begin>("UI_Story_Begin", BeginParts);
+        SceneWiring.Build<ControlBarRemaster>("ControlBar");
+        SceneWiring.Build<UI_Story_Chapter>("StoryMenu", menu =>
+        {
+            menu.chapterInfo = Scene.Library.storyChapterLibrary;
+            DeepFields(menu);
+            DeepFields(SceneWiring.Wire(Part(menu, "chapterButton").AddComponent<UI_Story_Chapter_Button>()));
+            DeepFields(SceneWiring.Wire(Part(menu, "subChapterButton").AddComponent<UI_Story_SubChapter_Button>()));
+            // The chapter and sub-chapter lists each sit in a scroll view.
+            menu.chapterGroupParent.transform.GetChild(0).gameObject.AddComponent<ScrollRectEnsureVisible>();
+            Transform view = Kids(menu.transform, 1, typeof(ScrollRectEnsureVisible))[0];
+            menu.subChapterButtonParent.SetParent(view, false);
+            foreach (var t in menu.GetComponentsInChildren<Transform>(true)) if (!t.GetComponent<Text_Resrouces>()) t.gameObject.AddComponent<Text_Resrouces>();
+        });
+        Assert.True(ClickUntil(() => Story && Line == "We have reached the gate."));
+        Assert.Equal("C1-1", StorySave.currentSubChapter);
         Assert.Empty(Engine.Exceptions);
     }
 }

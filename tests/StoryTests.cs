@@ -107,9 +107,7 @@ public abstract class StoryTest : ServerTest
             var interlude = SceneWiring.Wire(Field<GameObject>("interludeParent", s).AddComponent<UI_Story_Interlude>());
             interlude.master = s;
             interlude.interludeLibrary = Scene.Library.interludeChapterLibrary;
-            // The interlude's panels are reached by child paths: each gets nested rows of the plain UI parts.
-            foreach (FieldInfo f in typeof(UI_Story_Interlude).GetFields().Where(f => typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType == typeof(GameObject)))
-                if (f.Name != "master") Deep(Part(interlude, f.Name, typeof(Button)).transform, 3);
+            DeepFields(interlude);  // its panels are reached by child paths
             SceneWiring.Wire(Part(interlude, "topicButtonRef", typeof(Button)).AddComponent<UI_Story_Interlude_TopicButton>());
             interlude.mementosCount.text = "0";
             s.interludeLibrary = Scene.Library.interludeChapterLibrary;

@@ -20,6 +20,9 @@ public abstract class EngineTest : IDisposable
         ((System.Collections.IDictionary)typeof(Resource_Master).GetField("coreObjects", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         typeof(NotificationMaster).GetField("notificationText", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         ShopMaster.storeLocale = -1;  // the store text read by the first store tab
+        // The story save kept in StorySave's statics (slots, flags, bookmarks, online state).
+        story.StorySave.ClearData();
+        foreach (string f in new[] { "online", "slotIDReceivedByServer" }) typeof(story.StorySave).GetField(f, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         Engine.PersistentDataPath = Directory.CreateTempSubdirectory().FullName;
     }
 

@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// A deck: its cards in order, each CardID being the card's index. A deck is saved as one number a
+/// A deck: its cards in order, each CardID the card's kind as UnshuffledDeck numbers it (spells
+/// (suit-1)*5 + spell-1, energy 20 more), which the hand and the bots read. A deck is saved as one number a
 /// card, UI_Deck_Custom.MakeCardID's (tens: spell 1-4 or energy 5-8 for blue, red, yellow, green;
 /// units: SpellType). The deck save list holds each slot as its number, its cards, then -1, as
 /// MainMenu_Interface.LoadAllDecks writes it.
@@ -20,7 +21,7 @@ public class DeckListObj : ScriptableObject
         foreach (int code in save)
         {
             int tens = code / 10;
-            deck.Add(new CardData { CardType = tens > 4 ? 5 : 6, CardSuit = suitOfTens[(tens + 3) % 4], SpellType = code % 10, CardID = deck.Count });
+            deck.Add(new CardData { CardType = tens > 4 ? 5 : 6, CardSuit = suitOfTens[(tens + 3) % 4], SpellType = code % 10, CardID = (tens > 4 ? 20 : 0) + (suitOfTens[(tens + 3) % 4] - 1) * 5 + code % 10 - 1 });
         }
         return deck;
     }

@@ -120,7 +120,7 @@ public class DeckTests : EngineTest
         Assert.Equal(new[] { "80", "40", "40" }, new[] { screen.totalCurrent.text, screen.elementCurrent.text, screen.spellCurrent.text });
         Assert.Equal("x10", storage[0].infoAmount.text);
         Assert.True(screen.saveButton.interactable);
-        Assert.Equal(new[] { 0, 1 }, screen.storageDeck.values.Take(2).Select(c => c.CardID));  // the owned cards keep their ids
+        Assert.Equal(new[] { 30, 30 }, screen.storageDeck.values.Take(2).Select(c => c.CardID));  // the owned cards keep their kind ids
     }
 
     [Fact]
@@ -181,7 +181,7 @@ public class DeckTests : EngineTest
 
         DeckListObj back = DeckListObj.GetSlotFromSave(save, 0);
         Assert.Equal(new[] { (6, 3, 1), (6, 1, 5), (5, 1, 3), (5, 4, 4) }, back.values.Select(c => (c.CardType, c.CardSuit, c.SpellType)));
-        Assert.Equal(new[] { 0, 1, 2, 3 }, back.values.Select(c => c.CardID));
+        Assert.Equal(new[] { 10, 4, 22, 38 }, back.values.Select(c => c.CardID));  // kinds as UnshuffledDeck numbers them
         Assert.Equal(DeckListObj.DeckToSave(deck), DeckListObj.DeckToSave(DeckListObj.GetSlotFromSave(save, 2)));
         Assert.Empty(DeckListObj.GetSlotFromSave(save, 1).values);
 

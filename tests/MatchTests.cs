@@ -131,7 +131,29 @@ public class MatchScene
             h.darkActiveHeros = lib.Get_Int_List("ActiveDark");
         });
         m.Trial.heroStage = m.Heroes;
+        m.Deck.playerDrawLink = m.Point(DataTypes.Int);
+        m.Deck.playerDrawLink.OnDataRecived.AddListener(() => m.Deck.drawCardMsg(m.Deck.playerDrawLink));
+        m.Deck.openPoint = m.Point(DataTypes.IntLists);
+        m.Deck.discardWebPoint = m.Point(DataTypes.Int);
+        m.Deck.discardWebPoint.OnDataRecived.AddListener(() => m.Deck.dropCardMsg(m.Deck.discardWebPoint));
+        m.Deck.specificCardDiscardWebPoint = m.Point(DataTypes.IntLists);
+        m.Deck.specificCardDiscardWebPoint.OnDataRecived.AddListener(() => m.Deck.dropSpecificCardMsg(m.Deck.specificCardDiscardWebPoint));
+        m.Deck.handInfoPoint = m.Point(DataTypes.IntLists);
+        m.Deck.handInfoPoint.OnDataRecived.AddListener(() => m.Deck.ReceiveSuitUpdate(m.Deck.handInfoPoint));
+        Menu<UI_Trial_Mulligan>(UI_Trial_Manager.Trial_Menus.UI_Trial_Mulligan, u => { u.gameObject.AddComponent<Text_Resrouces>(); Fill(u.cardRef, 3); });
+        m.PostDraw = SceneWiring.Build<Post_Draw>("Post Draw");
+        SceneWiring.Build<Trial_To_UI>("Trial To UI", t => { t.myId = lib.Get_Int("DataBaseId"); t.players = lib.Get_Player_List("PlayersInGame"); });
         return m;
+    }
+
+    public Post_Draw PostDraw;
+
+    /// <summary>A state of the core's list: what starts it.</summary>
+    public void State(int id, UnityEngine.Events.UnityAction start)
+    {
+        var state = new Game_State { id = id, eventName = "State " + id, OnStateStart = new UnityEngine.Events.UnityEvent(), OnStateEnd = new UnityEngine.Events.UnityEvent() };
+        state.OnStateStart.AddListener(start);
+        Core.gameStatesList = Core.gameStatesList.Append(state).ToArray();
     }
 
     public static object Get(object o, string field) =>
@@ -158,6 +180,8 @@ public class MatchScene
         Set(face.GetComponent<UI_Mat_Card>(), "abilityCost", System_Scriptable_Data_Library.instance.Get_Int("heroCost"));
         for (int i = 0; i < 6; i++) Node(face, "Part" + i);
         typeof(UI_Trial_Mat).GetField("HeroCard", f).SetValue(mat, card);
+        for (int i = 0; i < 11; i++) Node((GameObject)typeof(UI_Trial_Mat).GetField("DeckLocatorParent", f).GetValue(mat), "Locator" + i);  // deck, draw, own hand, the players'
+        ((GameObject)typeof(UI_Trial_Mat).GetField("DeckCard", f).GetValue(mat)).AddComponent<Trial_Mat_Card_Wobble>();
         foreach (string side in new[] { "GodHeroLocatorParent", "DevilHeroLocatorParent" })
         {
             var slots = (GameObject)typeof(UI_Trial_Mat).GetField(side, f).GetValue(mat);

@@ -206,13 +206,6 @@ public class MatchEndTests : ServerTest
         Assert.Contains(Server.Received, p => p.Type == PacketKind.PlayerLeftRoom);
     }
 
-    public override void Dispose()
-    {
-        // What closes the client on quit (ClientSetup) went with the boot scene when the menu loaded.
-        if (Scene != null && SceneManager.GetActiveScene().name == "MainMenu") Scene.Client.Shutdown();
-        base.Dispose();
-    }
-
     [Fact]
     public void RewardScaleLevelsFromTheFirstExp()
     {

@@ -43,11 +43,14 @@ public class MatchEndTests : ServerTest
 
     /// <summary>Ann (light unless dark) against a bot of the other side, in the match scene with its
     /// end-of-match parts: the victory screen, state 12 starting it, the replies of the match's end.</summary>
-    void Match(int gameType, bool annDark = false, System.Action<StandInServer> set = null)
+    void Match(int gameType, bool annDark = false, System.Action<StandInServer> set = null, bool bobHosts = false)
     {
         Online(set);
         Lib.Get_Int("Room_GameType").value = gameType;
-        match = MatchScene.Build(Scene, ann.Id, Player(ann.Id, annDark), Player(-2, !annDark, true));
+        var players = new System.Collections.Generic.List<PlayerInfo> { Player(ann.Id, annDark), Player(-2, !annDark, true) };
+        players[0].player = true;
+        if (bobHosts) players.Insert(0, Player(ann.Id + 1, annDark));   // another player, the match's host
+        match = MatchScene.Build(Scene, ann.Id, players.ToArray());
         Victory();
         var victory = Object.FindObjectOfType<Victory_System>();
         foreach (string f in new[] { "BonusCoinsEarned", "CoinsEarned", "ELOEarned", "EXPEarned", "PointsEarned" })
@@ -55,7 +58,8 @@ public class MatchEndTests : ServerTest
         victory.players = Lib.Get_Player_List("PlayersInGame");
         victory.packetMaker = PacketMaker.me;
         victory.roomData.roomId = Lib.Get_Int("RoomId").data;
-        var gone = SceneWiring.Build<Disconection_System>("Disconnection", d => { d.playersInGame = victory.players; d.gameState = match.Core.CurrentGameState; d.hero_stage = match.Heroes; d.deckSys = match.Deck; });
+        var gone = SceneWiring.Build<Disconection_System>("Disconnection", d => { d.playersInGame = victory.players; d.gameState = match.Core.CurrentGameState; d.hero_stage = match.Heroes; d.deckSys = match.Deck; d.hostID.value = int.Parse(players[0].id); d.amHost = Lib.Get_Int("isHost"); });
+        gone.amHost.value = bobHosts ? 0 : 1;
         MenuParts.Set(Object.FindObjectOfType<Seal_Stage>(), "GameType", Lib.Get_Int("Room_GameType"));
         var end = new UnityEngine.Events.UnityEvent();
         end.AddListener(victory.start_Victroy);
@@ -204,6 +208,34 @@ public class MatchEndTests : ServerTest
         Assert.Equal(3, Lib.Get_Int("MainMenuPanel").value);
         Assert.True(RunUntil(() => Room == null));
         Assert.Contains(Server.Received, p => p.Type == PacketKind.PlayerLeftRoom);
+    }
+
+    [Fact]
+    public void WhenTheHostAndThenTheBotDropTheHostMovesOnAndTheLastPlayerWins()
+    {
+        Match(0, bobHosts: true);
+        int bob = ann.Id + 1, fired = 0;
+        var gone = Object.FindObjectOfType<Disconection_System>();
+        match.Core.CurrentGameState.value = 3;
+        // The stage's timer, waiting on bob (ann is done).
+        Trial_Timer_System.me.timers["HeroStage"] = new Trial_Timer_System.countdownData { action = () => fired++, waitForPlayers = new System.Collections.Generic.List<int> { bob, ann.Id }, playersDone = new System.Collections.Generic.List<int> { ann.Id } };
+        Assert.True(RunUntil(() => Room != null));
+        lock (Server.Sync) { Room.Members.Insert(0, bob); Room.Members.Add(-2); }   // the room as its host made it, with the bot
+
+        Server.Drop(bob);
+        Assert.True(RunUntil(() => gone.hostID.value == ann.Id));   // the next connected player hosts
+        Assert.Equal(1, gone.amHost.value);
+        Assert.True(match.Players[0].disconected);
+        Assert.Equal(1, fired);
+        Assert.True(Trial_Timer_System.me.timers["HeroStage"].done);
+
+        UI_Trial_Player_Parent icons = UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Players).GetComponent<UI_Trial_Player_Parent>();
+        CanvasGroup Mark(int id, int child) => MenuParts.Get<GameObject>(icons.getPlayer(id), "profileImage").transform.parent.GetChild(child).GetComponent<CanvasGroup>();
+        Server.TimingOut(-2, true);
+        Assert.True(RunUntil(() => Mark(-2, 2).alpha == 1));        // the bot may be gone
+        Server.Drop(-2);
+        Assert.True(RunUntil(() => Server.Received.Exists(p => p.Type == PacketKind.RecordGameEvent && p.Text == "FINISH&1&")));   // ann is the last: light wins
+        Assert.True(RunUntil(() => Shown != null, 30));
     }
 
     [Fact]

@@ -216,7 +216,11 @@ public class MatchEndTests : ServerTest
         Match(0, bobHosts: true);
         int bob = ann.Id + 1, fired = 0;
         var gone = Object.FindObjectOfType<Disconection_System>();
-        match.Core.CurrentGameState.value = 3;
+        // Herclaus's ability is waiting on its chooser, bob.
+        match.Core.CurrentGameState.value = 5;
+        match.Heroes.herosActive = HeroProcessing.me.wait = true;
+        HeroProcessing.me.currentHeroID.value = 2;
+        match.King.kingId.value = bob;
         // The stage's timer, waiting on bob (ann is done).
         Trial_Timer_System.me.timers["HeroStage"] = new Trial_Timer_System.countdownData { action = () => fired++, waitForPlayers = new System.Collections.Generic.List<int> { bob, ann.Id }, playersDone = new System.Collections.Generic.List<int> { ann.Id } };
         Assert.True(RunUntil(() => Room != null));
@@ -228,6 +232,8 @@ public class MatchEndTests : ServerTest
         Assert.True(match.Players[0].disconected);
         Assert.Equal(1, fired);
         Assert.True(Trial_Timer_System.me.timers["HeroStage"].done);
+        Assert.Equal(ann.Id, match.King.kingId.value);              // the new host chooses, and finishes the step for bob
+        Assert.True(RunUntil(() => Server.Received.Exists(p => p.Type == PacketKind.ReceiveGameData && p.Text == HeroProcessing.me.continueWebPoint.dataID + "$1")));
 
         UI_Trial_Player_Parent icons = UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Players).GetComponent<UI_Trial_Player_Parent>();
         CanvasGroup Mark(int id, int child) => MenuParts.Get<GameObject>(icons.getPlayer(id), "profileImage").transform.parent.GetChild(child).GetComponent<CanvasGroup>();

@@ -12,7 +12,7 @@ public class MatchEndTests : ServerTest
 {
     Account ann;
 
-    /// <summary>The boot scene signed in as ann by a stored token, then the trial scene's manager.</summary>
+    /// <summary>The boot scene signed in as ann by a stored token.</summary>
     void Online(System.Action<StandInServer> set = null)
     {
         StartServer(s => { ann = s.AddAccount("ann", "ann@example.com", "pw", "token-ann"); set?.Invoke(s); });
@@ -21,7 +21,6 @@ public class MatchEndTests : ServerTest
         stored.WriteFile();
         Scene = BootScene.Load(Address);
         Assert.True(RunUntil(() => Scene.Library.UI_PlayerSave.isLoggedIn));
-        SceneWiring.Build<UI_Trial_Manager>("Trial Manager");
         // The menu scene's own packet maker and sender (what a packet sent after the switch goes through).
         Engine.SceneBuilders["MainMenu"] = () => { SceneWiring.Build<PacketMaker>("PacketMaker"); SceneWiring.Build<SendPacket_System>("SendPacket"); };
     }
@@ -41,15 +40,15 @@ public class MatchEndTests : ServerTest
     MatchScene match;
     System_Scriptable_Data_Library Lib => System_Scriptable_Data_Library.instance;
 
-    /// <summary>Ann (light unless dark) against a bot of the other side, in the match scene with its
+    /// <summary>Ann (light) against a dark bot, in the match scene with its
     /// end-of-match parts: the victory screen, state 12 starting it, the replies of the match's end.</summary>
-    void Match(int gameType, bool annDark = false, System.Action<StandInServer> set = null, bool bobHosts = false)
+    void Match(int gameType, System.Action<StandInServer> set = null, bool bobHosts = false)
     {
         Online(set);
         Lib.Get_Int("Room_GameType").value = gameType;
-        var players = new System.Collections.Generic.List<PlayerInfo> { Player(ann.Id, annDark), Player(-2, !annDark, true) };
+        var players = new System.Collections.Generic.List<PlayerInfo> { Player(ann.Id, false), Player(-2, true, true) };
         players[0].player = true;
-        if (bobHosts) players.Insert(0, Player(ann.Id + 1, annDark));   // another player, the match's host
+        if (bobHosts) players.Insert(0, Player(ann.Id + 1, false));   // another player, the match's host
         match = MatchScene.Build(Scene, ann.Id, players.ToArray());
         Victory();
         var victory = Object.FindObjectOfType<Victory_System>();
@@ -76,7 +75,7 @@ public class MatchEndTests : ServerTest
         Players_To_UI.me.startPlayers();
         Trial_Timer_System.me.timers = new System.Collections.Generic.Dictionary<string, Trial_Timer_System.countdownData>();
         // The host's sides, as the selection stage sends them.
-        PacketMaker.me.makePacket(PacketType.UpdateGameInfo, annDark ? "Dark&" + ann.Id + "&Light&-2" : "Dark&-2&Light&" + ann.Id);
+        PacketMaker.me.makePacket(PacketType.UpdateGameInfo, "Dark&-2&Light&" + ann.Id);
     }
 
     static PlayerInfo Player(int id, bool dark, bool bot = false) =>
@@ -283,6 +282,7 @@ public class MatchEndTests : ServerTest
     public void PauseResumesOrLeavesTheMatch()
     {
         Online();
+        SceneWiring.Build<UI_Trial_Manager>("Trial Manager");
         var pause = Menu<UI_Trial_Pause>("UI_Trial_Pause", "Blocker", "Panel");
         foreach (string b in new[] { "exitScene", "closeMenu" })
         {

@@ -27,9 +27,8 @@ public class Lobby_UI_Interface : MonoBehaviour
         // Boxes are redrawn only when the player count changes, not every frame.
         if(myCount != players.value.Count)
         {
-            // The loop runs over playerList's count but reads players.value. Both lists need at
-            // least that many entries, and profileList needs at least that many boxes.
-            for(int c = 0; c < playerList.runtimeValue.Count; c++)
+            // profileList needs at least as many boxes as there are players.
+            for(int c = 0; c < players.value.Count; c++)
             {
                 profileList[c].gameObject.SetActive(true);
                 profileList[c].updateNameText(players.value[c].name);
@@ -42,11 +41,11 @@ public class Lobby_UI_Interface : MonoBehaviour
     public void updateLobby()
     {
         // Hides the boxes beyond the current player count before filling the used ones.
-        for(int c = playerList.runtimeValue.Count; c < profileList.Length; c++)
+        for(int c = players.value.Count; c < profileList.Length; c++)
         {
             profileList[c].gameObject.SetActive(false);
         }
-        for(int c = 0; c < playerList.runtimeValue.Count; c++)
+        for(int c = 0; c < players.value.Count; c++)
         {
             profileList[c].gameObject.SetActive(true);
             profileList[c].updateNameText(players.value[c].name);

@@ -65,7 +65,7 @@ public class Sydavik_ClientSetup_Interface : MonoBehaviour
                         // Answered straight away with the current room id instead of being queued.
                         case PacketType.TimeCheck:
                             //respond to host time check
-                            packetMaker.makePacket(PacketType.TimeCheck, this.roomData.roomId.ToString());
+                            packetMaker.makePacket(PacketType.TimeCheck, this.roomData.roomId.runtimeValue.ToString());
                             break;
                         case PacketType.HostLeft:
                             this.methodQueue.dataList.Enqueue(new MethodInfo_data(3, messageBack));

@@ -227,11 +227,11 @@ public class Sydavik_methodProcessing_Interface : MonoBehaviour
                 players.value.RemoveAt(index);
 
                 // If the host left, the first remaining player becomes host; an empty list throws
-                // here. isHost is set from hostId, not the new roomData value.
+                // here. isHost is set from the new roomData value.
                 if(roomData.hostId.runtimeValue == int.Parse(id, new CultureInfo("en-US"))){
                     Debug.Log("host left, swap host");
                     roomData.hostId.runtimeValue = int.Parse(players.value[0].id,new CultureInfo("en-US"));
-                    if (this.hostId.value == playerID.value)
+                    if (roomData.hostId.runtimeValue == playerID.value)
                     {
                         this.isHost.value = 1;    
                     }else{
@@ -285,7 +285,7 @@ public class Sydavik_methodProcessing_Interface : MonoBehaviour
         isHost.value = i;
     }
 
-    async void OpenLobby()
+    public async void OpenLobby()
     {
         Instantiate(await Resource_Master.Get_GameObject("UI_Lobby"));
 

@@ -101,8 +101,8 @@ public class UI_Invite_Notification : MonoBehaviour
 			foreground.GetComponent<Image>().color = bkgColor;
 		}
 
-		// Only the main menu and story scenes can show an invite; any other scene declines at once
-		// with inGame, without showing anything or setting showingNotice.
+		// Only the main menu and story scenes can show an invite; any other scene declines this one
+		// at once with inGame, without showing anything or setting showingNotice.
 		if (SceneManager.GetActiveScene().name == "MainMenu_Secene")
 		{
 			textRes.Get_String("MenuStringTable", "INVITE_NOTICE", notice);
@@ -112,6 +112,7 @@ public class UI_Invite_Notification : MonoBehaviour
 			textRes.Get_String("MenuStringTable", "INVITE_NOTICE_BOOKMARK", notice);
 			inStory = true;
 		} else {
+			this.declineAction = declineAction;
 			Decline(RejectionReason.inGame);
 			return;
 		}

@@ -45,7 +45,7 @@ namespace GameServer
     {
         public int Id;
         public Account Account;
-        /// <summary>The room this connection is in; 0 for none. Rooms come with a later issue.</summary>
+        /// <summary>The room this connection is in (StandInServer.Rooms); 0 for none.</summary>
         public int RoomId;
         internal TcpClient Tcp;
         internal SslStream Stream;
@@ -172,7 +172,7 @@ namespace GameServer
             return account.CloudSave ?? account.Coins + "|" + account.RewardPoints + "\n" + string.Join("|", account.Unlocks);
         }
 
-        /// <summary>The members of the sender's room, the sender included (only the sender while rooms are not kept).</summary>
+        /// <summary>The members of the sender's room (Rooms.cs), the sender included; only the sender when it is in none.</summary>
         List<Connection> RoomOf(Connection c)
         {
             if (c.RoomId == 0) return new List<Connection> { c };

@@ -63,6 +63,7 @@ public class RoomTests : ServerTest
     void BuildMenu()
     {
         SceneWiring.Build<Camera>("Main Camera", c => c.gameObject.tag = "MainCamera");
+        SceneWiring.Build<UnityEngine.EventSystems.EventSystem>("EventSystem");
         SceneWiring.Build<PacketMaker>("PacketMaker");
         SceneWiring.Build<SendPacket_System>("SendPacket");
         client = SceneWiring.Build<Sydavik_ClientSetup_Interface>("ClientSetup");
@@ -167,10 +168,26 @@ public class RoomTests : ServerTest
     {
         var stream = new SslStream(new TcpClient(Address, 26000).GetStream());
         stream.AuthenticateAsClient("game-server.example");
+        stream.ReadTimeout = 15000;
         others.Add(stream);
         Ask(stream, PacketKind.SignIn, who.LoginToken);
         return stream;
     }
+
+    /// <summary>Another player hosts a room (type&amp;max&amp;game type&amp;expansions): its id and code.</summary>
+    protected string[] Host(SslStream stream, string room)
+    {
+        Send(stream, PacketKind.NewRoom, room);
+        return Next(stream, PacketKind.RoomReady).Split('&');
+    }
+
+    protected void Search(string code)
+    {
+        Get<TMP_InputField>(home, "roomCode_input_field").text = code;
+        home.Search_With_Room_Code();
+    }
+
+    protected int Int(string name) => Library.Get_Int(name).value;
 
     protected static void Send(SslStream stream, PacketKind kind, string text) => stream.Write(Wire.Write((int)kind, text));
 
@@ -219,5 +236,234 @@ public class RoomTests : ServerTest
         Assert.True(RunUntil(() => gameStarts == 1));
         Assert.Equal(RoomOf(ann).Id.ToString(), Sent(PacketKind.StartRoom).Single());
         Assert.True(RoomOf(ann).Started);
+    }
+
+    [Fact]
+    public void MadePublicTheRoomStartsByItselfAfterTheCountdown()
+    {
+        Boot();
+        home.Set_Privacy_Toggle(true);
+        home.Click_Host_Standard();
+        Assert.True(RunUntil(() => OpenLobby != null && Shown().Length == 1));
+        Bot_System.me.add_bot(1, 1);
+        Bot_System.me.add_bot(2, 2);
+        Assert.True(RunUntil(() => Shown().Length == 3));
+        OpenLobby.MatchmakingSwitch();
+        Assert.True(RunUntil(() => Int("RoomType") == 0));
+        Assert.Equal("&2", Sent(PacketKind.ChangeRoomState).Single());
+        Assert.Equal(0, RoomOf(ann).Type);
+        Assert.False(StartAllowed);
+        Assert.True(RunUntil(() => gameStarts == 1));
+        Assert.Single(Sent(PacketKind.StartRoom));
+    }
+
+    [Fact]
+    public void QuickPlayPutsTwoTakeoverPlayersInOneRoomThatStartsAtOnce()
+    {
+        Boot();
+        home.Click_Quick_Play_Takeover();
+        Assert.True(RunUntil(() => OpenLobby != null && Shown().Length == 1));
+        Assert.Equal("2&1&", Sent(PacketKind.FindFirstRoom).Single());
+        SslStream other = Other(bob);
+        Send(other, PacketKind.FindFirstRoom, "2&1&");
+        Assert.Equal(RoomOf(ann).Id.ToString(), Next(other, PacketKind.RoomReady).Split('&')[0]);
+        Assert.True(RunUntil(() => gameStarts == 1 && Shown().Length == 2));
+        Assert.Equal(new[] { "ann", "bob" }, Shown());
+        Next(other, PacketKind.GameStart);
+    }
+
+    [Fact]
+    public void ASearchTheServerDoesNotAnswerGivesNotice63AfterTenSeconds()
+    {
+        Boot();
+        Server.Handlers.Remove(PacketKind.FindFirstRoom);
+        home.Click_Quick_Play_Standard();
+        Engine.RunFor(9.5f);
+        Assert.Null(BootScene.ShownNotice());
+        Engine.RunFor(1);
+        Assert.StartsWith("NO ANSWER:", BootScene.ShownNotice());
+    }
+
+    [Fact]
+    public void AWrongCodeFindsNoRoomAndTheRightOneJoinsIt()
+    {
+        Boot();
+        SslStream other = Other(bob);
+        string[] room = Host(other, "1&8&0&");
+        Search("ZZZZZ");
+        Assert.True(RunUntil(() => BootScene.ShownNotice() != null));
+        Assert.StartsWith("ROOM NOT FOUND:", BootScene.ShownNotice());
+        Search(room[1].ToLower());
+        Assert.True(RunUntil(() => OpenLobby != null && Shown().Length == 2));
+        Assert.Equal(new[] { "bob", "ann" }, Shown());
+        Assert.Equal(0, Int("Player_Host"));
+        Assert.Equal(room[1], Get<TextMeshProUGUI>(OpenLobby, "roomCode").text);
+        Assert.False(Get<GameObject>(OpenLobby, "startButton").activeSelf);
+        // The client answers the server's time check with its room's id.
+        Server.SendToAll(PacketKind.TimeCheck, "");
+        Assert.True(RunUntil(() => Sent(PacketKind.TimeCheck).Count == 1));
+        Assert.Equal(room[0], Sent(PacketKind.TimeCheck)[0]);
+    }
+
+    [Fact]
+    public void AFullRoomIsRefused()
+    {
+        Boot();
+        SslStream b = Other(bob), c = Other(cy);
+        string[] room = Host(b, "1&2&1&");
+        Send(c, PacketKind.FindRoomByID, room[1]);
+        Next(c, PacketKind.RoomReady);
+        Search(room[1]);
+        Assert.True(RunUntil(() => BootScene.ShownNotice() != null));
+        Assert.StartsWith("ROOM FULL:", BootScene.ShownNotice());
+        Assert.Equal(new[] { bob.Id, cy.Id }, RoomOf(bob).Members);
+        Assert.Null(OpenLobby);
+    }
+
+    [Fact]
+    public void WhenTheHostLeavesTheNextPlayerHostsAndLeavingClosesTheLobby()
+    {
+        Boot();
+        SslStream other = Other(bob);
+        string[] room = Host(other, "1&8&0&");
+        Send(other, PacketKind.AddBotToRoom, "-107101");
+        Search(room[1]);
+        Assert.True(RunUntil(() => OpenLobby != null && Shown().Length == 3));
+        Send(other, PacketKind.PlayerLeftRoom, room[0]);
+        Assert.True(RunUntil(() => Int("Player_Host") == 1 && Shown().Length == 2));
+        Assert.Equal(new[] { "Ada the Bold", "ann" }, Shown());
+        Assert.Equal(new[] { ann.Id, -107101 }, RoomOf(ann).Members);
+
+        Click(Get<GameObject>(OpenLobby, "leaveButton").transform);
+        Assert.True(RunUntil(() => OpenLobby == null));
+        Assert.Equal(room[0], Sent(PacketKind.PlayerLeftRoom).Single());
+        Assert.Empty(Server.Rooms);
+    }
+
+    UI_Invite_Notification Invite => UI_Invite_Notification.instance;
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void AnInvitationIsAcceptedOrDeclinedByItsTimer(bool accept)
+    {
+        Boot();
+        SslStream other = Other(bob);
+        string[] room = Host(other, "1&8&1&");
+        Send(other, PacketKind.InviteFriend, ann.Id.ToString());
+        Assert.True(RunUntil(() => Get<TextMeshProUGUI>(Invite, "playerName").text == "bob"));
+        Assert.Equal(1f, Invite.transform.GetChild(0).GetComponent<CanvasGroup>().alpha);
+        if (accept)
+        {
+            Click(Get<Button>(Invite, "accept"));
+            Assert.True(RunUntil(() => OpenLobby != null && Shown().Length == 2));
+            Assert.Equal(room[0], Sent(PacketKind.FindRoomByID).Single());
+            Assert.Equal(new[] { bob.Id, ann.Id }, RoomOf(bob).Members);
+        }
+        else
+        {
+            Engine.RunFor(11.5f);
+            Assert.Empty(Sent(PacketKind.RespondToFriendInvite));
+            Engine.RunFor(1);
+            Assert.Equal(ann.Id.ToString(), Next(other, PacketKind.RespondToFriendInvite));
+            Assert.Equal(room[0], Sent(PacketKind.RespondToFriendInvite).Single());
+        }
+        Assert.Empty(Server.Invites.Where(i => !accept).ToList());
+    }
+
+    [Fact]
+    public void AnInvitationOutsideTheMenuAndStoryIsDeclinedAtOnce()
+    {
+        Boot(menu: false);
+        MenuParts.Reply(Scene, 28, Scene.ClientSetup.OnPlayerInvite);
+        SslStream other = Other(bob);
+        Host(other, "1&8&0&");
+        Send(other, PacketKind.InviteFriend, ann.Id.ToString());
+        Assert.True(RunUntil(() => Sent(PacketKind.RespondToFriendInvite).Count == 1));
+        Assert.Equal(ann.Id.ToString(), Next(other, PacketKind.RespondToFriendInvite));
+        Assert.Equal("", Get<TextMeshProUGUI>(Invite, "playerName").text);
+    }
+
+    [Fact]
+    public void ThePlayersOnlineAreAskedForEveryTenSeconds()
+    {
+        Boot();
+        Assert.True(RunUntil(() => Int("numLoggedInPlayers") == 1));
+        SslStream other = Other(bob);
+        Host(other, "0&2&1&");
+        Engine.RunFor(10);
+        Assert.True(RunUntil(() => Int("numLoggedInPlayers") == 2));
+        Assert.Equal(new[] { 0, 0, 0, 1 }, new[] { "standardGames", "takeoverGames", "openStandardGames", "openTakeoverGames" }.Select(Int));
+        Assert.Equal(new[] { "", "" }, Sent(PacketKind.GetNumberOfOnlinePlayers));
+    }
+
+    [Fact]
+    public void TheExpansionChipsAndThePrivacyToggleSetWhatTheSearchSends()
+    {
+        Boot();
+        Library.UI_PlayerSave.unlocks.Add("EX1");
+        UI_Menu_Trial_Expansion_Button Chip(int expansion)
+        {
+            GameObject go = Label(new GameObject("Chip", typeof(RectTransform), typeof(Button), typeof(Text_Resrouces)), 1, typeof(Image));
+            go.SetActive(false);
+            Label(go, 0, typeof(Image));
+            var chip = go.AddComponent<UI_Menu_Trial_Expansion_Button>();
+            Set(chip, "EXP_VAL", expansion);
+            go.SetActive(true);
+            return chip;
+        }
+        UI_Menu_Trial_Expansion_Button ex1 = Chip(1), ex2 = Chip(2);
+        Assert.False(ex2.GetComponent<Button>().interactable);
+        ex1.OnClick();
+        ex2.OnClick();
+        var toggle = SceneWiring.Build<Button>("Privacy", b => b.gameObject.AddComponent<Text_Resrouces>()).gameObject.AddComponent<UI_Menu_Trial_Toggle>();
+        SceneWiring.Wire(toggle);
+        Get<UnityEngine.Events.UnityEvent>(toggle, "EventOnChange").AddListener(() => home.Set_Privacy_Toggle(true));
+        Engine.Step();
+        Click(toggle);
+        home.Click_Host_Standard();
+        home.Click_Quick_Play_Standard();
+        Assert.True(RunUntil(() => Sent(PacketKind.FindFirstRoom).Count == 1));
+        Assert.Equal(new[] { 0, 1, 0, 0, 0 }, home.standardExpansionsSelected.value);
+        Assert.Equal("1&8&0&EX1", Sent(PacketKind.NewRoom).Single());
+        Assert.Equal("8&0&EX1", Sent(PacketKind.FindFirstRoom).Single());
+    }
+
+    [Theory]
+    [InlineData(GAME_TYPE.STANDARD, 2, false)]
+    [InlineData(GAME_TYPE.STANDARD, 3, true)]
+    [InlineData(GAME_TYPE.TAKEOVER, 2, true)]
+    [InlineData(GAME_TYPE.TAKEOVER, 3, false)]
+    public void TheHostMayStartAStandardRoomOfThreeOrMoreAndATakeoverRoomOfTwo(GAME_TYPE game, int players, bool allowed)
+    {
+        Boot();
+        Library.Get_Int("RoomType").value = (int)ROOM_TYPES.PRIVATE;
+        Library.Get_Int("Room_GameType").value = (int)game;
+        Library.Get_Int("RoomMaxPlayers").value = 8;
+        Library.Get_Int("Player_Host").value = 1;
+        Library.Get_Player_List("PlayersInGame").value.AddRange(Enumerable.Range(1, players).Select(i => new PlayerInfo(i.ToString(), "p" + i)));
+        processing.OpenLobby();
+        Engine.RunFor(0.6f);
+        Assert.Equal(allowed, StartAllowed);
+    }
+}
+
+public class BotTests : EngineTest
+{
+    [Fact]
+    public void ABotsIdCarriesItsPowersAndDecodesToItsNameAndTitle()
+    {
+        PacketMaker maker = SceneWiring.Build<PacketMaker>("PacketMaker");
+        Bot_System bots = SceneWiring.Build<Bot_System>("Bots", b => { b.names = new List<string> { "Ada", "Bram" }; b.title = new List<string> { "Bold", "Calm", "Wise" }; });
+        Engine.Step();
+        bots.add_bot(12, 2);
+        bots.add_bot(12, 2);
+        bots.add_bot(3, 2);
+        string[] ids = maker.data.Value.Select(p => System.Text.Encoding.UTF8.GetString(p.Data.data)).ToArray();
+        Assert.Equal(new[] { "-112102", "-212202", "-103302" }, ids);
+        Assert.All(maker.data.Value, p => Assert.Equal(PacketType.AddBotToRoom, p.Type));
+        PlayerInfo bot = bots.getBotInfo(ids[1]);
+        Assert.Equal(("Bram the Calm", 12, 2, "Profile_1_2", true), (bot.name, bot.heroPower, bot.trialPower, bot.Icon, bot.bot));
+        Assert.Equal("Ada the Calm", bots.getBotInfo(ids[0]).name);
     }
 }

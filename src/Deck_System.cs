@@ -139,12 +139,15 @@ public class Deck_System : MonoBehaviour
     public List<CardData> UnshuffledDeck(IntList_Reference data_deck)
     {
         bool skip = true;
+        bool equipped = false;
         List<int> tempList = new List<int>();
         foreach (int card in data_deck.value)
         {
             if(skip)
             {
                 skip =false;
+                // Each deck starts with its slot: only the equipped slot's cards are dealt.
+                equipped = card == System_Scriptable_Data_Library.instance.Get_Int("CurrentDeckSlot").value;
                 continue;
             }
             if(card == -1)
@@ -152,7 +155,7 @@ public class Deck_System : MonoBehaviour
                 skip = true;
                 continue;
             }
-            else
+            else if (equipped)
             {
                 Debug.Log(card);
                 tempList.Add(card);
@@ -882,7 +885,7 @@ public class Deck_System : MonoBehaviour
                     {
                         Debug.LogError("CardIndex discard is not compatible with the preDone value.");
                     }
-                    if(clientsHand.value.Count >= cardIndex)
+                    if(clientsHand.value.Count > cardIndex)
                     {
                         temp.Add(cardDeck.value[clientsHand.value[cardIndex]].CardSuit);
                         Debug.Log("B discarding suit: "+ (UI_Trial_Pick.elements)cardDeck.value[clientsHand.value[cardIndex]].CardSuit);
@@ -923,7 +926,7 @@ public class Deck_System : MonoBehaviour
                     {
                         Debug.LogError("CardIndex discard is not compatible with the preDone value.");
                     }
-                    if(Trial_Bot_Hand.instance.GetBotCardCount(playerID.ToString()) >= cardIndex)
+                    if(Trial_Bot_Hand.instance.GetBotCardCount(playerID.ToString()) > cardIndex)
                     {
                         CardData botCard = Trial_Bot_Hand.instance.RemoveCardIndexFromBot(playerID.ToString(), cardIndex);
                          if(botCard != null)
@@ -956,7 +959,7 @@ public class Deck_System : MonoBehaviour
                         temp2.Add(0);
                         handInfoPoint.data = temp2;
                     }
-                    else if(clientsHand.value.Count >= cardIndex)
+                    else if(botCardSuit != 0)
                     {
                         temp2.Add(botCardSuit);
                         temp2.Add(0);

@@ -249,6 +249,19 @@ public class PlayerSaveObj : ScriptableObject
         EventManager.TriggerEvent("refreshStore");
     }
 
+    /// <summary>
+    /// The GetPendingRewards reply: one reward a line, "code|uuid". It replaces the rewards held.
+    /// </summary>
+    public void SetPendingRewards(object o)
+    {
+        pendingRewards.Clear();
+        foreach (string line in o.ToString().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries))
+        {
+            string[] parts = line.Split('|');
+            pendingRewards.Add(new Reward { code = parts[0], uuid = parts[1] });
+        }
+    }
+
     private static List<string> List(string line)
     {
         return new List<string>(line.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries));
@@ -410,12 +423,16 @@ public class PlayerSaveObj : ScriptableObject
     }
 
     /// <summary>
-    /// The hero's chosen skin key, "SKIN_[hero name]_[skin index]", or null if none is chosen.
+    /// The hero's chosen skin key, "SKIN_[hero name]_[skin index]". With none chosen, an owned hero
+    /// ("_0" unlocked) gets its default skin's key (as GetHeroVariationID), any other hero null.
     /// </summary>
     public string GetHeroSkinUnlockKey(MainMenuHeroScoll.Heroes hero)
     {
         string prefix = SkinPrefix(hero);
-        return skinSettings.Find(key => key.StartsWith(prefix) && key.LastIndexOf('_') == prefix.Length - 1);
+        string chosen = skinSettings.Find(key => key.StartsWith(prefix) && key.LastIndexOf('_') == prefix.Length - 1);
+        if (chosen == null && CheckUnlock(Resource_Master.Get_Hero_Name(hero) + "_0"))
+            chosen = prefix + ((int)hero < 6 ? "0" : "1");
+        return chosen;
     }
 
     /// <summary>

@@ -19,6 +19,10 @@ public abstract class EngineTest : IDisposable
         // the notice texts loaded by the first notice.
         ((System.Collections.IDictionary)typeof(Resource_Master).GetField("coreObjects", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         typeof(NotificationMaster).GetField("notificationText", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        ShopMaster.storeLocale = -1;  // the store text read by the first store tab
+        // The story save kept in StorySave's statics (slots, flags, bookmarks, online state).
+        story.StorySave.ClearData();
+        foreach (string f in new[] { "online", "slotIDReceivedByServer" }) typeof(story.StorySave).GetField(f, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         Engine.PersistentDataPath = Directory.CreateTempSubdirectory().FullName;
     }
 
@@ -61,7 +65,9 @@ public abstract class ServerTest : EngineTest
         // Let a reply still on its way be read first: the client's receive callback reads again
         // after each packet, and on a stream closed in between that throws on a pool thread.
         Thread.Sleep(300);
-        if (Scene?.Client?.stream != null) Application.Quit();  // closes the client's connection
+        // The client closes first: a server that closes first makes the client's receive callback
+        // read its closed connection again and again, until the stack overflows.
+        if (Scene?.Client?.stream != null) Scene.Client.Shutdown();
         Server?.Dispose();
         base.Dispose();
     }

@@ -1,5 +1,5 @@
-// Stand-in for the game's server: the packet kinds of a match (bots added to the room, the room
-// started, the sides and the game's events recorded). ReceiveGameData is passed on to every member
+// Stand-in for the game's server: the packet kinds of a match (the sides and the game's events
+// recorded; bots are added and the room started in Rooms.cs). ReceiveGameData is passed on to every member
 // of the room in StandInServer. The room of a connection without one (RoomId 0) is its own.
 using System.Collections.Generic;
 using System.Linq;
@@ -35,21 +35,6 @@ namespace GameServer
 
         void RegisterMatch()
         {
-            // The members' ids, '/'-separated, go to every member as PlayerJoinedRoom.
-            this.Handlers[PacketKind.AddBotToRoom] = (c, text) =>
-            {
-                MatchRoom room = this.MatchRoomOf(c);
-                if (!int.TryParse(text, out int bot) || room.Started || room.Members.Contains(bot)) return;
-                room.Members.Add(bot);
-                foreach (Connection m in this.RoomOf(c)) m.Send(PacketKind.PlayerJoinedRoom, string.Join("/", room.Members));
-            };
-            this.Handlers[PacketKind.StartRoom] = (c, text) =>
-            {
-                MatchRoom room = this.MatchRoomOf(c);
-                if (room.Started) return;
-                room.Started = true;
-                foreach (Connection m in this.RoomOf(c)) m.Send(PacketKind.GameStart, "");
-            };
             this.Handlers[PacketKind.UpdateGameInfo] = (c, text) => this.MatchRoomOf(c).Sides = text;
             this.Handlers[PacketKind.RecordGameEvent] = (c, text) => { this.MatchRoomOf(c).Events.Add(text); if (text.StartsWith("FINISH&")) this.FinishMatch(this.MatchRoomOf(c), text); };
         }

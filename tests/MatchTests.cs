@@ -61,6 +61,7 @@ public class MatchScene
             d.players = lib.Get_Player_List("PlayersInGame");
             d.isHost = lib.Get_Int("isHost");
             d.isHost.value = 1;
+            d.myID = lib.Get_Int("DataBaseId");
             d.deck = m.Point(DataTypes.IntLists);
             d.deck.OnDataRecived.AddListener(() => d.setDeckFromWeb(d.deck));
             d.deckReady.AddListener(d.syncDecks);
@@ -95,8 +96,8 @@ public class MatchScene
         Menu<UI_Trial_Win>(UI_Trial_Manager.Trial_Menus.UI_Trial_Win, w => { w.gameObject.AddComponent<UnityEngine.Video.VideoPlayer>(); w.gameObject.AddComponent<Text_Resrouces>(); foreach (string side in new[] { "god", "devil" }) Fill((GameObject)Get(w, side), 3); });
         m.Core = SceneWiring.Build<Core_Hook_System>("Core", c => c.CurrentGameState = lib.Get_Int("currentStage"));
         SceneWiring.Build<Victory_System>("Victory");
-        Menu<UI_Trial_Hand>(UI_Trial_Manager.Trial_Menus.UI_Trial_Hand, h => Fill(h.gameObject, 2));
-        SceneWiring.Build<Hand_To_UI>("Hand", h => { h.myId = lib.Get_Int("DataBaseId"); h.check_net_point = m.Point(DataTypes.IntLists); Object.DestroyImmediate(h.handUI.gameObject); });
+        Menu<UI_Trial_Hand>(UI_Trial_Manager.Trial_Menus.UI_Trial_Hand, h => { Fill(h.gameObject, 3); SceneWiring.Wire(((GameObject)Get(h, "referenceCard")).AddComponent<UI_Trial_Hand_Card>()); });
+        SceneWiring.Build<Hand_To_UI>("Hand", h => { h.myId = lib.Get_Int("DataBaseId"); h.Cards = m.Deck.cardDeck; h.hand = m.Deck.clientsHand; h.check_net_point = m.Point(DataTypes.IntLists); Object.DestroyImmediate(h.handUI.gameObject); });
         m.Trial = SceneWiring.Build<GameplayTrial>("Trial", t =>
         {
             Object.DestroyImmediate(t.heroStage.gameObject);   // the scene's one hero stage is built below
@@ -140,7 +141,7 @@ public class MatchScene
         m.Deck.specificCardDiscardWebPoint.OnDataRecived.AddListener(() => m.Deck.dropSpecificCardMsg(m.Deck.specificCardDiscardWebPoint));
         m.Deck.handInfoPoint = m.Point(DataTypes.IntLists);
         m.Deck.handInfoPoint.OnDataRecived.AddListener(() => m.Deck.ReceiveSuitUpdate(m.Deck.handInfoPoint));
-        Menu<UI_Trial_Mulligan>(UI_Trial_Manager.Trial_Menus.UI_Trial_Mulligan, u => { u.gameObject.AddComponent<Text_Resrouces>(); Fill(u.cardRef, 3); });
+        Menu<UI_Trial_Mulligan>(UI_Trial_Manager.Trial_Menus.UI_Trial_Mulligan, u => { u.gameObject.AddComponent<Text_Resrouces>(); Fill(u.cardRef, 3); SceneWiring.Wire(u.cardRef.AddComponent<UI_Trial_Mulligan_Card>()); });
         m.PostDraw = SceneWiring.Build<Post_Draw>("Post Draw");
         SceneWiring.Build<Trial_To_UI>("Trial To UI", t => { t.myId = lib.Get_Int("DataBaseId"); t.players = lib.Get_Player_List("PlayersInGame"); });
         return m;
@@ -245,6 +246,7 @@ public class MatchTests : ServerTest
         Assert.True(RunUntil(() => UI_Trial_Manager.me.menuObjects.Count == 6));
         Engine.Step();   // the screens start
         Players_To_UI.me.startPlayers();
+        Hand_To_UI.me.getHand();
         return match;
     }
 
@@ -401,4 +403,26 @@ public class MatchTests : ServerTest
         Assert.False(m.Trial.trialActive);
         Assert.Contains(Server.Received, p => p.Type == PacketKind.ReceiveGameData && p.Text == m.Trial.doneNet.dataID + "$1");
     }
+
+    [Fact]
+    public void TheFirstDrawDealsEveryPlayerAndTheMulliganRedrawsTheCardsPicked()
+    {
+        MatchScene m = Start(Player(1, false, 2), Player(-2, true, 2, bot: true));
+        m.State(3, () => m.Deck.startDraw(5));
+        m.Deck.cardsDrawDone.AddListener(() => m.Core.changeState(10));
+        m.State(10, m.PostDraw.startPostDraw);
+        m.PostDraw.postDrawDone.AddListener(() => m.Core.changeState(2));
+        Trial_Timer_System.me.timers = new Dictionary<string, Trial_Timer_System.countdownData>();   // as the side pick's timer leaves them
+        m.Core.changeState(3);
+        Assert.True(RunUntil(() => m.Core.CurrentGameState.value == 10 && m.Deck.clientsHand.value.Count == 5 && m.Deck.cardCount.value == 10));
+        List<int> hand = new List<int>(m.Deck.clientsHand.value);
+
+        var mulligan = UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Mulligan).GetComponent<UI_Trial_Mulligan>();
+        ((List<int>)MatchScene.Get(mulligan, "redrawList")).Add(hand[0]);   // the player picks the first card to redraw
+        UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Hand).transform.GetChild(4).GetChild(0).GetComponent<Button>().onClick.Invoke();
+        Assert.True(RunUntil(() => m.Core.CurrentGameState.value == 2, 40));  // the bot's pick comes in; the host deals the redraws
+        Assert.Equal(5, m.Deck.clientsHand.value.Count);
+        Assert.DoesNotContain(hand[0], m.Deck.clientsHand.value);
+    }
+
 }

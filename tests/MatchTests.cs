@@ -32,6 +32,7 @@ public class MatchScene
     {
         var point = SceneWiring.Build<New_SOLTERIO_WebData>("Point", p => { p.dataType = kind; p.dataID = Web.SOLTERIO_Data_List.Length + 1; p.packetMaker = PacketMaker.me; });
         Web.SOLTERIO_Data_List = Web.SOLTERIO_Data_List.Append(point).ToArray();
+        SceneWiring.Shared.Remove(typeof(New_SOLTERIO_WebData));   // each point is its own
         return point;
     }
 
@@ -92,12 +93,12 @@ public class MatchScene
             JsonUtility.FromJsonOverwrite(entry.ToString(), hero);
             return hero;
         }).ToList();
-        SceneWiring.Build<HeroProcessing>("Hero Processing", h => { h.continueWebPoint = m.Point(DataTypes.Int); h.heros = heroList; });
+        SceneWiring.Build<HeroProcessing>("Hero Processing", h => { h.continueWebPoint = m.Point(DataTypes.Int); h.continueWebPoint.OnDataRecived.AddListener(h.continue_Hero); h.heros = heroList; });
         Menu<UI_Trial_Win>(UI_Trial_Manager.Trial_Menus.UI_Trial_Win, w => { w.gameObject.AddComponent<UnityEngine.Video.VideoPlayer>(); w.gameObject.AddComponent<Text_Resrouces>(); foreach (string side in new[] { "god", "devil" }) Fill((GameObject)Get(w, side), 3); });
         m.Core = SceneWiring.Build<Core_Hook_System>("Core", c => c.CurrentGameState = lib.Get_Int("currentStage"));
         SceneWiring.Build<Victory_System>("Victory");
         Menu<UI_Trial_Hand>(UI_Trial_Manager.Trial_Menus.UI_Trial_Hand, h => { Fill(h.gameObject, 3); SceneWiring.Wire(((GameObject)Get(h, "referenceCard")).AddComponent<UI_Trial_Hand_Card>()); });
-        SceneWiring.Build<Hand_To_UI>("Hand", h => { h.myId = lib.Get_Int("DataBaseId"); h.Cards = m.Deck.cardDeck; h.hand = m.Deck.clientsHand; h.check_net_point = m.Point(DataTypes.IntLists); Object.DestroyImmediate(h.handUI.gameObject); });
+        var hand = SceneWiring.Build<Hand_To_UI>("Hand", h => { h.myId = lib.Get_Int("DataBaseId"); h.Cards = m.Deck.cardDeck; h.hand = m.Deck.clientsHand; h.check_net_point = m.Point(DataTypes.IntLists); Object.DestroyImmediate(h.handUI.gameObject); });
         m.Trial = SceneWiring.Build<GameplayTrial>("Trial", t =>
         {
             Object.DestroyImmediate(t.heroStage.gameObject);   // the scene's one hero stage is built below
@@ -141,18 +142,39 @@ public class MatchScene
         m.Deck.specificCardDiscardWebPoint.OnDataRecived.AddListener(() => m.Deck.dropSpecificCardMsg(m.Deck.specificCardDiscardWebPoint));
         m.Deck.handInfoPoint = m.Point(DataTypes.IntLists);
         m.Deck.handInfoPoint.OnDataRecived.AddListener(() => m.Deck.ReceiveSuitUpdate(m.Deck.handInfoPoint));
-        Menu<UI_Trial_Mulligan>(UI_Trial_Manager.Trial_Menus.UI_Trial_Mulligan, u => { u.gameObject.AddComponent<Text_Resrouces>(); Fill(u.cardRef, 3); SceneWiring.Wire(u.cardRef.AddComponent<UI_Trial_Mulligan_Card>()); });
+        Menu<UI_Trial_Mulligan>(UI_Trial_Manager.Trial_Menus.UI_Trial_Mulligan, u => { u.gameObject.AddComponent<Text_Resrouces>(); Fill(u.cardRef, 3); Fill(SceneWiring.Wire(u.cardRef.AddComponent<UI_Trial_Mulligan_Card>()).spellInfoParent.gameObject, 2); });
         m.PostDraw = SceneWiring.Build<Post_Draw>("Post Draw");
         SceneWiring.Build<Trial_To_UI>("Trial To UI", t => { t.myId = lib.Get_Int("DataBaseId"); t.players = lib.Get_Player_List("PlayersInGame"); });
+        m.Trial.openWebPoint = m.Point(DataTypes.IntLists);
+        m.Trial.trialSpell = m.Point(DataTypes.IntLists);
+        m.Trial.trialSpell.OnDataRecived.AddListener(() => m.Trial.reciveSpell(m.Trial.trialSpell));
+        m.Trial.cardDropPoint = m.Point(DataTypes.IntLists);
+        m.Trial.popupWebpoint = m.Point(DataTypes.IntLists);
+        hand.check_net_point.OnDataRecived.AddListener(() => hand.setCheckFromMSG(hand.check_net_point));
+        
+        Menu<UI_Trial_Trial>(UI_Trial_Manager.Trial_Menus.UI_Trial_Trial, t => Fill(t.gameObject, 3));
+        Menu<UI_Trial_Takeover_Bar>(UI_Trial_Manager.Trial_Menus.UI_Trial_Takeover_Bar, t => Fill(t.gameObject, 3));
+        m.PostHero = SceneWiring.Build<Post_Hero>("Post Hero");
+        SceneWiring.Build<ControlBarRemaster>("Control Bar", c => c.gameObject.AddComponent<Text_Resrouces>());
+        m.PreDraw = SceneWiring.Build<PreDraw>("Pre Draw", p => { p.myID = lib.Get_Int("DataBaseId"); p.players = lib.Get_Player_List("PlayersInGame"); p.State = lib.Get_Int("currentStage"); p.kingId = m.King.kingId; p.eventDonePoint = m.Point(DataTypes.Int); });
+        // Points the scene shares by name: a field left unset takes the set one of its name, or a new one.
+        var fields = Object.FindObjectsOfType<MonoBehaviour>().SelectMany(c => c.GetType().GetFields().Where(f => f.FieldType == typeof(New_SOLTERIO_WebData)).Select(f => (c, f))).ToList();
+        var named = fields.Where(x => m.Web.SOLTERIO_Data_List.Contains(x.f.GetValue(x.c))).GroupBy(x => x.f.Name).ToDictionary(g => g.Key, g => (New_SOLTERIO_WebData)g.First().f.GetValue(g.First().c));
+        foreach (var (c, f) in fields.Where(x => !m.Web.SOLTERIO_Data_List.Contains(x.f.GetValue(x.c))))
+            f.SetValue(c, named.TryGetValue(f.Name, out var point) ? point : named[f.Name] = m.Point(DataTypes.IntLists));
         return m;
     }
 
     public Post_Draw PostDraw;
+    public List<int> Started = new List<int>();
+    public Post_Hero PostHero;
+    public PreDraw PreDraw;
 
     /// <summary>A state of the core's list: what starts it.</summary>
     public void State(int id, UnityEngine.Events.UnityAction start)
     {
         var state = new Game_State { id = id, eventName = "State " + id, OnStateStart = new UnityEngine.Events.UnityEvent(), OnStateEnd = new UnityEngine.Events.UnityEvent() };
+        state.OnStateStart.AddListener(() => Started.Add(id));
         state.OnStateStart.AddListener(start);
         Core.gameStatesList = Core.gameStatesList.Append(state).ToArray();
     }
@@ -247,6 +269,7 @@ public class MatchTests : ServerTest
         Engine.Step();   // the screens start
         Players_To_UI.me.startPlayers();
         Hand_To_UI.me.getHand();
+        Trial_Bot_Hand.instance.InitaliseBotHands();   // the scene's loading events call these
         return match;
     }
 
@@ -425,4 +448,39 @@ public class MatchTests : ServerTest
         Assert.DoesNotContain(hand[0], m.Deck.clientsHand.value);
     }
 
+
+    [Fact]
+    public void AMatchWithTwoBotsRunsFromTheDrawToAWinner()
+    {
+        MatchScene m = Start(Player(1, false, 1), Player(-2, true, 2, bot: true), Player(-3, false, 1, bot: true));
+        System_Scriptable_Data_Library.instance.Get_Int("heroCost").value = 3;
+        for (int i = 0; i < m.TimerLengths.definitions.Length; i++) m.TimerLengths.definitions[i].time = 2;   // short timers: the idle local player is passed quickly
+        Trial_Timer_System.me.timers = new Dictionary<string, Trial_Timer_System.countdownData>();
+        m.Core.CurrentGameState.value = 0;
+        m.State(3, () => m.Deck.startDraw(5));
+        m.Deck.cardsDrawDone.AddListener(() => m.Core.changeState(10));
+        m.State(10, m.PostDraw.startPostDraw);
+        m.PostDraw.postDrawDone.AddListener(() => m.Core.changeState(2));
+        m.State(2, () => { m.Trial.allIn(); m.Trial.DrawTrial(); });
+        m.Trial.onTrailDraw.AddListener(m.Trial.startTiral);
+        m.Trial.onTrialDone.AddListener(() => m.Trial.playersPassed(() => m.Core.changeState(5)));
+        m.State(5, m.Heroes.startHeroStage);
+        m.Heroes.heroStageDone.AddListener(() => m.Core.changeState(11));
+        m.State(11, m.PostHero.startPostHero);
+        m.PostHero.postHeroDone.AddListener(() => m.Core.changeState(6));
+        m.State(6, Seal_Stage.me.startSealStage);
+        Seal_Stage.me.noWin.AddListener(() => m.Core.changeState(9));
+        m.State(9, m.PreDraw.preDrawStageStart);
+        m.PreDraw.PreDrawDone.AddListener(() => m.Core.changeState(3));
+        m.State(12, () => { });
+        m.Core.changeState(3);
+        Assert.True(RunUntil(() => m.Core.CurrentGameState.value == 12, 120));
+        // Two rounds of every stage; the light players fail both trials (the idle local player passed by the timer): energy, then the side.
+        Assert.Equal(new[] { 3, 10, 2, 5, 11, 6, 9, 3, 10, 2 }, m.Started.Take(10));
+        Assert.All(m.Players, p => Assert.True(p._Dark_DO_NOT_USE));
+        Assert.Equal(0, Seal_Stage.me.sideThatWon.value);   // dark won
+        Assert.Contains(Server.Received, p => p.Type == PacketKind.ReceiveGameData && p.Text == m.Trial.doneNet.dataID + "$1");
+        Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text.StartsWith("PLAYERFLIPED"));
+        Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text == "FINISH&0&");
+    }
 }

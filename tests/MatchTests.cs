@@ -449,10 +449,12 @@ public class MatchTests : ServerTest
     }
 
 
-    [Fact]
-    public void AMatchWithTwoBotsRunsFromTheDrawToAWinner()
+    [Theory]
+    [InlineData(2)]
+    [InlineData(3)]
+    public void AMatchWithBotsRunsFromTheDrawToAWinner(int bots)
     {
-        MatchScene m = Start(Player(1, false, 1), Player(-2, true, 2, bot: true), Player(-3, false, 1, bot: true));
+        MatchScene m = Start(new[] { Player(1, false, 1), Player(-2, true, 2, bot: true), Player(-3, false, 1, bot: true), Player(-4, true, 2, bot: true) }.Take(bots + 1).ToArray());
         System_Scriptable_Data_Library.instance.Get_Int("heroCost").value = 3;
         for (int i = 0; i < m.TimerLengths.definitions.Length; i++) m.TimerLengths.definitions[i].time = 2;   // short timers: the idle local player is passed quickly
         Trial_Timer_System.me.timers = new Dictionary<string, Trial_Timer_System.countdownData>();

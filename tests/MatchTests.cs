@@ -68,7 +68,7 @@ public class MatchScene
             d.deckReady.AddListener(d.syncDecks);
         });
         SceneWiring.Build<Players_To_UI>("Players", p => { p.players = lib.Get_Player_List("PlayersInGame"); p.myPlayerId = lib.Get_Int("DataBaseId"); p.energyPoint = m.Point(DataTypes.IntLists); p.gameType = lib.Get_Int("roomType"); });
-        SceneWiring.Build<Seal_Stage>("Seals", st => { st.maxSeals.value = 5; Set(st, "playersInGame", lib.Get_Player_List("PlayersInGame")); Set(st, "packetMaker", PacketMaker.me); });
+        SceneWiring.Build<Seal_Stage>("Seals", st => { st.maxSeals.value = 5; Set(st, "playersInGame", lib.Get_Player_List("PlayersInGame")); Set(st, "packetMaker", PacketMaker.me); Set(st, "GameTurn", lib.Get_Int("GameTurn")); });
         SceneWiring.Build<Trial_Bot_Hand>("Bot Hand", b => Set(b, "players", lib.Get_Player_List("PlayersInGame")));
         SceneWiring.Build<Trial_Bot_Hero_Stage>("Bot Heroes", b =>
         {
@@ -483,6 +483,7 @@ public class MatchTests : ServerTest
         Assert.Equal(0, Seal_Stage.me.sideThatWon.value);   // dark won
         Assert.Contains(Server.Received, p => p.Type == PacketKind.ReceiveGameData && p.Text == m.Trial.doneNet.dataID + "$1");
         Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text.StartsWith("PLAYERFLIPED"));
+        Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text == "EOGROUNDS&0&2");
         Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text == "FINISH&0&");
     }
 }

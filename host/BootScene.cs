@@ -16,7 +16,8 @@ public class BootScene
     /// <summary>The build number shipped in the boot scene's DevBuildNum; the server must report the same version.</summary>
     public const string BuildNumber = "1.0.0";
     /// <summary>Scenes in build order: SceneManager.LoadScene(int) and the loading canvas use these indices.</summary>
-    public static readonly string[] Scenes = { Sydavik_Client_System.BOOT_SCENE, "MainMenu" };
+    /// The names are those the code compares against; the match scene (2) is named by nothing in the code.
+    public static readonly string[] Scenes = { Sydavik_Client_System.BOOT_SCENE, "MainMenu_Secene", "Trial_Scene", "Story_Scene" };
 
     public System_Scriptable_Data_Library Library;
     public Sydavik_Client_System Client;

@@ -98,7 +98,7 @@ public class AccountTests : ServerTest
         Press(Part<GameObject>("signUP2_ProfileParent").transform.GetChild(2).gameObject);
         Press("signUP2_Continue_Button", 0);
 
-        Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu"));
+        Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu_Secene"));
         Account made = Server.Accounts.Single(a => a.Username == "bea");
         Assert.Equal(("bea@example.com", "Secret12", true, "Profile_1_30", true), (made.Email, made.Password, made.LightSkin, made.Icon, made.OptIn));
         Assert.True(Save.isLoggedIn);
@@ -147,7 +147,7 @@ public class AccountTests : ServerTest
         canvas.logIN_Password_Field.text = "Password1";
         Engine.Step();
         Press("logIn_Button", 0);
-        Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu"));
+        Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu_Secene"));
         Assert.True(Save.isLoggedIn);
         Assert.Equal("token-1", Stored()?.loginToken.value);
         Assert.Contains(Server.Received, p => p.Type == PacketKind.SignInWithEmail && p.Text == "ann%40example.com&Password1");
@@ -170,7 +170,7 @@ public class AccountTests : ServerTest
     [Fact]
     public void SignOutFromTheMenuClearsTheSaveAndGoesBackToTheFirstScene()
     {
-        Engine.SceneBuilders["MainMenu"] = () =>
+        Engine.SceneBuilders["MainMenu_Secene"] = () =>
         {
             SceneWiring.Build<PacketMaker>("PacketMaker");
             SceneWiring.Build<SendPacket_System>("SendPacket");
@@ -183,7 +183,7 @@ public class AccountTests : ServerTest
         };
         Boot("token-1");
         Press(Field<Button>(BootScene.OpenSplash(), "startButton").gameObject);
-        Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu"));
+        Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu_Secene"));
         Press(Object.FindObjectOfType<UI_Manage_Tab>().accountButton);
         Assert.True(RunUntil(() => UI_Account_Canvas.instance != null));
         canvas = UI_Account_Canvas.instance;

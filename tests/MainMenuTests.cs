@@ -129,10 +129,10 @@ public class MainMenuTests : ServerTest
     {
         BootSignedIn();
         bool built = false;
-        Engine.SceneBuilders["MainMenu"] = () => built = true;
+        Engine.SceneBuilders["MainMenu_Secene"] = () => built = true;
         MainMenu_Interface menu = BuildMainMenu(0);
         menu.loadScene(1);
-        Assert.True(RunUntil(() => built && SceneManager.GetActiveScene().name == "MainMenu"));
+        Assert.True(RunUntil(() => built && SceneManager.GetActiveScene().name == "MainMenu_Secene"));
         Engine.RunFor(2);
         var canvas = UnityEngine.Object.FindObjectOfType<LoadingCanvasComponent>();
         Assert.NotNull(canvas);  // waits for FinishLoading
@@ -145,11 +145,11 @@ public class MainMenuTests : ServerTest
     public void TheLoadingCanvasWithoutWaitFinishesByItself()
     {
         BootSignedIn();
-        Engine.SceneBuilders["MainMenu"] = () => { };
+        Engine.SceneBuilders["MainMenu_Secene"] = () => { };
         var canvas = UnityEngine.Object.Instantiate(Resource_Master.Get_Core_Object("LoadingCanvas")).GetComponent<LoadingCanvasComponent>();
         canvas.Start_Loading(LoadingCanvasComponent.state.overlayBar, 1);
         Assert.True(RunUntil(() => canvas == null));
-        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        Assert.Equal("MainMenu_Secene", SceneManager.GetActiveScene().name);
     }
 
     [Fact]

@@ -22,7 +22,7 @@ public class MatchEndTests : ServerTest
         Scene = BootScene.Load(Address);
         Assert.True(RunUntil(() => Scene.Library.UI_PlayerSave.isLoggedIn));
         // The menu scene's own packet maker and sender (what a packet sent after the switch goes through).
-        Engine.SceneBuilders["MainMenu"] = () => { SceneWiring.Build<PacketMaker>("PacketMaker"); SceneWiring.Build<SendPacket_System>("SendPacket"); };
+        Engine.SceneBuilders["MainMenu_Secene"] = () => { SceneWiring.Build<PacketMaker>("PacketMaker"); SceneWiring.Build<SendPacket_System>("SendPacket"); };
     }
 
     /// <summary>The prefab of a menu: T on a canvas with its texts, parts made first (child 0, 1...).</summary>
@@ -193,7 +193,7 @@ public class MatchEndTests : ServerTest
         shown.Click_Rematch();
         Assert.True(RunUntil(() => Victory_System.me.playersWantingRematch.value.Contains(ann.Id)));   // the server passed the vote on
         Assert.Equal(1f, MenuParts.Get<CanvasGroup>(shown.fetch_Victory_Player_Profile(ann.Id), "tick").alpha, 1);
-        Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 40));   // the 20 s are up
+        Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu_Secene", 40));   // the 20 s are up
         Assert.True(RunUntil(() => Server.Received.Exists(p => p.Type == PacketKind.Rematch && p.Text == ann.Id + "&")));
         Assert.Equal(0, Lib.Get_Int("MainMenuPanel").value);
         lock (Server.Sync) Assert.Equal(anotherPlayerInTheRoom, Room.Events.Count > 0);   // the match starts again only on every vote
@@ -203,7 +203,7 @@ public class MatchEndTests : ServerTest
     public void LeavingTheVictoryScreenLeavesTheRoomForTheMenu()
     {
         Won().Click_Leave();
-        Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu"));
+        Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu_Secene"));
         Assert.Equal(3, Lib.Get_Int("MainMenuPanel").value);
         Assert.True(RunUntil(() => Room == null));
         Assert.Contains(Server.Received, p => p.Type == PacketKind.PlayerLeftRoom);
@@ -307,7 +307,7 @@ public class MatchEndTests : ServerTest
         Assert.True(shown == null);
 
         MenuParts.Click(MenuParts.Get<Button>(Open(), "exitScene"));
-        Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu"));
+        Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu_Secene"));
         Assert.Equal(3, Scene.Library.Get_Int("MainMenuPanel").value);
         Assert.Contains(Server.Received, p => p.Type == PacketKind.PlayerLeftRoom);
     }

@@ -32,9 +32,8 @@ public abstract class StoryTest : ServerTest
         topics.SubChapters = new[] { Sub("Topic-1-1", "Interlude/Topic-1-1", "Topic-1-1", topics, 50, "GateSeen") };
         Scene.Library.interludeChapterLibrary.Chapters = new List<ChapterInfo> { topics };
         // The story scene is scene 3 of the build (the loading screen opens it by index).
-        Engine.BuildScenes.AddRange(new[] { "Scene2", "Story" });
-        Engine.SceneBuilders["Story"] = () => BuildStory();
-        Engine.SceneBuilders["MainMenu"] = () => BuildNetwork();
+        Engine.SceneBuilders["Story_Scene"] = () => BuildStory();
+        Engine.SceneBuilders["MainMenu_Secene"] = () => BuildNetwork();
     }
 
     static SubChapterInfo Sub(string name, string file, string key, ChapterInfo parent, int cost = 0, params string[] unlock) => Engine.CreateAsset<SubChapterInfo>(s =>
@@ -46,7 +45,7 @@ public abstract class StoryTest : ServerTest
         StorySave.currentSubChapter = sub;
         Scene.Library.Get_String("sceneFileName").value = Scene.Library.storyChapterLibrary.Chapters[0].SubChapters.First(s => s.name == sub).ScriptFileName;
         Scene.Library.Get_String("sceneStartFlag").value = flag;
-        UnityEngine.SceneManagement.SceneManager.LoadScene("Story");
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Story_Scene");
         Engine.Step();
         return Story;
     }
@@ -252,7 +251,7 @@ public class StoryControlTests : StoryTest
         Story.Show_Pause();  // closes the log
         Field<UI_Story_Pause>("pauseParent").GetComponentsInChildren<Button>()[0].onClick.Invoke();  // exit, saving
         // The bookmark reaches the server, its reply closes the saving screen and the main menu opens.
-        Assert.True(RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "MainMenu"));
+        Assert.True(RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "MainMenu_Secene"));
         string bookmark; lock (Server.StorySlots) bookmark = Server.StorySlots.Values.Single()[0].Value.Split('|')[1];
         Assert.StartsWith("C1-1,10,", bookmark);  // the row on show
         Assert.Equal(1, Scene.Library.Get_Int("MainMenuPanel").value);
@@ -309,7 +308,7 @@ public class StoryInterludeTests : StoryTest
     {
         Boot();
         Scene.Library.Get_String("sceneFileName").value = "Interlude";
-        UnityEngine.SceneManagement.SceneManager.LoadScene("Story");
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Story_Scene");
         Assert.True(RunUntil(() => typeof(StorySave).GetField("PersistentFlags", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null) != null));
         StorySave.UnlockPersistent("GateSeen");
         StorySave.UnlockPersistent("Mementos");
@@ -342,7 +341,7 @@ public class StoryMenuTests : StoryTest
     public void WithNoSaveAtAllTheMenuStartsTheFirstSubChapter()
     {
         Boot();
-        UnityEngine.SceneManagement.SceneManager.LoadScene("MainMenu");
+        UnityEngine.SceneManagement.SceneManager.LoadScene("MainMenu_Secene");
         Engine.Step();
         StorySave.Init();  // as the main menu loads the story save
         Assert.True(RunUntil(() => typeof(StorySave).GetField("PersistentFlags", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null) != null));

@@ -36,7 +36,6 @@ namespace GameServer
                 room.Events.Clear();
                 foreach (Connection m in this.Members(room)) m.Send(PacketKind.PlayerJoinedRoom, string.Join("/", room.Members));
             };
-            this.Handlers[PacketKind.PlayerLeftRoom] = (c, text) => { if (c.Account != null) this.Drop(this.MatchRoomOf(c), c.Account.Id); };
         }
 
         /// <summary>Called for RecordGameEvent "FINISH&amp;side&amp;" (1: the light side won).</summary>

@@ -106,7 +106,8 @@ namespace GameServer
                 room.Started = true;
                 this.ToRoom(room, PacketKind.GameStart, "");
             };
-            Handlers[PacketKind.PlayerLeftRoom] = (c, text) => this.Leave(c);
+            // A player in a lobby room leaves it; one in a match only (no lobby room) leaves the match.
+            Handlers[PacketKind.PlayerLeftRoom] = (c, text) => { if (this.RoomOfConnection(c) != null) this.Leave(c); else if (c.Account != null) this.Drop(this.MatchRoomOf(c), c.Account.Id); };
             Handlers[PacketKind.HostLeft] = (c, text) => this.Leave(c);
             // A friend's id: the invitation (room id&game type&the host's user record) goes to them when they are online.
             Handlers[PacketKind.InviteFriend] = (c, text) =>

@@ -330,8 +330,7 @@ public class RoomTests : ServerTest
         Search(room[1]);
         Assert.True(RunUntil(() => OpenLobby != null && Shown().Length == 3));
         Send(other, PacketKind.PlayerLeftRoom, room[0]);
-        Assert.True(RunUntil(() => Int("Player_Host") == 1 && Shown().Length == 2));
-        Assert.Equal(new[] { "Ada the Bold", "ann" }, Shown());
+        Assert.True(RunUntil(() => Int("Player_Host") == 1 && Shown().SequenceEqual(new[] { "Ada the Bold", "ann" })));
         Assert.Equal(new[] { ann.Id, -107101 }, RoomOf(ann).Members);
 
         Click(Get<GameObject>(OpenLobby, "leaveButton").transform);

@@ -12,7 +12,7 @@ using Xunit;
 public class AccountTests : ServerTest
 {
     UI_Account_Canvas canvas;
-    WebPages web;
+    WebStandIn web;
     PlayerSaveObj Save => Scene.Library.UI_PlayerSave;
 
     public override void Dispose()
@@ -25,7 +25,7 @@ public class AccountTests : ServerTest
     void Boot(string token)
     {
         StartServer(s => s.AddAccount("ann", "ann@example.com", "Password1", "token-1"));
-        web = new WebPages(Server, Address);
+        web = new WebStandIn(Address, server: Server);
         if (token != null)
         {
             var stored = ScriptableObject.CreateInstance<PlayerSaveObj>();

@@ -330,7 +330,8 @@ public class RoomTests : ServerTest
         Search(room[1]);
         Assert.True(RunUntil(() => OpenLobby != null && Shown().Length == 3));
         Send(other, PacketKind.PlayerLeftRoom, room[0]);
-        Assert.True(RunUntil(() => Int("Player_Host") == 1 && Shown().SequenceEqual(new[] { "Ada the Bold", "ann" })));
+        // The cards' order follows which of the leave, the new host and the users' reply is shown first.
+        Assert.True(RunUntil(() => Int("Player_Host") == 1 && Shown().OrderBy(n => n).SequenceEqual(new[] { "Ada the Bold", "ann" })));
         Assert.Equal(new[] { ann.Id, -107101 }, RoomOf(ann).Members);
 
         Click(Get<GameObject>(OpenLobby, "leaveButton").transform);

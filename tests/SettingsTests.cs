@@ -7,8 +7,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The settings screen (Settings_Master, its tabs and rows), its notices, fonts and first run, built as the
-// scene and prefabs would hold them.
+// The settings screen (Settings_Master, its tabs and rows), its notices, fonts, first run and the older menu
+// (NewSettingsMenu), built as the scene and prefabs would hold them.
 public class SettingsTests : EngineTest
 {
     readonly LocalSave save;
@@ -281,5 +281,110 @@ public class SettingsTests : EngineTest
         Engine.Step(4);
         Assert.Equal(10, Saved("SETTING_MUSIC"));
         Assert.NotEqual("", loader.GetComponent<System_Save_Loader>().dummyText.text);
+    }
+
+    // The older settings menu as its prefab holds it: the panel first, the rows' list three levels
+    // under the scroll, the template row (title, slider, toggle, four options, arrows, description).
+    static NewSettingsMenu OlderMenu()
+    {
+        System_Scriptable_Data_Library.instance.UI_PlayerSave.SetLocale(0);
+        SceneWiring.Build<Input_Master>("Input");
+        SceneWiring.Prefab<UI_Text_Display>("UI_Text_Display", d => { d.gameObject.AddComponent<Text_Resrouces>();
+            MenuParts.InButton(MenuParts.Get<TMP_Text>(d, "license_prev")); MenuParts.InButton(MenuParts.Get<TMP_Text>(d, "license_next")); });
+        return SceneWiring.Build<NewSettingsMenu>("Settings Menu", m =>
+        {
+            m.gameObject.AddComponent<Canvas>();
+            Part<MenuPanelAnimator>(m.transform, typeof(CanvasGroup)).transform.SetAsFirstSibling();
+            var list = MenuParts.Get<GameObject>(m, "itemList").transform;
+            list.SetParent(Part<RectTransform>(Part<RectTransform>(Part<ScrollRectEnsureVisible>(m.transform).transform)), false);
+            var option = MenuParts.Get<GameObject>(m, "firstOption");
+            option.transform.SetParent(list, false);
+            var row = SceneWiring.Wire(Node("Row", option.transform, true, typeof(Button)).AddComponent<NewSettingsButton>());
+            var slider = MenuParts.Get<GameObject>(row, "slider");
+            slider.AddComponent<Slider>();
+            Part<Image>(slider.transform); Part<Image>(Part<RectTransform>(slider.transform)); Part<Image>(Part<RectTransform>(slider.transform));
+            Part<TextMeshProUGUI>(MenuParts.Get<GameObject>(row, "toggle").transform, typeof(Button));
+            for (int i = 0; i < 4; i++)
+                Part<TextMeshProUGUI>(MenuParts.Get<GameObject>(row, "selection").transform, typeof(Button), typeof(NewSettingsSelectionButton));
+            var arrows = MenuParts.Get<GameObject>(row, "list").transform;
+            Part<Button>(arrows, typeof(Image)); Part<TextMeshProUGUI>(arrows); Part<Button>(arrows, typeof(Image));
+            MenuParts.Get<GameObject>(row, "description").AddComponent<TextMeshProUGUI>();
+            Part<TextMeshProUGUI>(Part<RectTransform>(MenuParts.Get<GameObject>(m, "applyButton").transform));
+        });
+    }
+
+    static NewSettingsButton MenuRow(NewSettingsMenu m, int i) =>
+        MenuParts.Get<GameObject>(m, "itemList").transform.GetChild(i).GetChild(0).GetComponent<NewSettingsButton>();
+
+    static string RowText(NewSettingsMenu m, int row, int child) =>
+        MenuRow(m, row).transform.GetChild(child).GetComponent<TextMeshProUGUI>().text;
+
+    // Opens a row and picks one of its options, as a click on each would.
+    static void Pick(NewSettingsMenu m, int row, int option)
+    {
+        MenuRow(m, row).GetComponent<Button>().onClick.Invoke();
+        MenuRow(m, row).transform.GetChild(4).GetChild(option).GetComponent<Button>().onClick.Invoke();
+        Engine.RunFor(0.5f);
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void TheOlderMenuKeepsTheLanguageOnlyWhenApplied(bool applied)
+    {
+        var m = OlderMenu();
+        Engine.RunFor(1f);
+        Assert.Equal(8, MenuParts.Get<GameObject>(m, "itemList").transform.childCount);
+        Assert.Equal(new[] { "Music volume", "Effects volume", "Language", "Resolution", "Window mode", "Vsync", "Reset to defaults", "Licences" },
+            Enumerable.Range(0, 8).Select(i => RowText(m, i, 1)));
+        Assert.Equal("1280x720", MenuRow(m, 3).transform.GetChild(5).GetChild(1).GetComponent<TextMeshProUGUI>().text);
+
+        Pick(m, 2, 3);
+        Assert.Equal("Language [fr]", RowText(m, 2, 1));
+        Assert.Equal("Fullscreen [fr]", MenuRow(m, 4).transform.GetChild(4).GetChild(0).GetComponent<TextMeshProUGUI>().text);
+        if (applied) m.AskApplyChanges();
+        m.Close_Menu();
+        if (!applied) PressYes();
+        Engine.RunFor(1f);
+        Assert.False(m);
+        Assert.Equal(applied ? "fr" : "en", UnityEngine.Localization.Settings.LocalizationSettings.SelectedLocale.Identifier.Code);
+        Assert.Equal(applied ? 3 : 0, System_Scriptable_Data_Library.instance.UI_PlayerSave.GetLocale());
+        Assert.Equal(applied, File.Exists(Path.Combine(Application.persistentDataPath, "PlayerSave.json")));
+    }
+
+    [Fact]
+    public void TheOlderMenuSetsVolumesResetsThemAndOpensTheLicences()
+    {
+        var m = OlderMenu();
+        Engine.RunFor(1f);
+        MenuRow(m, 0).GetComponent<Button>().onClick.Invoke();
+        MenuRow(m, 0).transform.GetChild(2).GetComponent<Slider>().value = 0.5f;
+        Assert.Equal(0.5f, Vca("Music Trial"));
+        m.AskApplyChanges();
+        Assert.Equal(5, Saved("SETTING_MUSIC"));
+
+        MenuRow(m, 6).GetComponent<Button>().onClick.Invoke();
+        PressYes();
+        Assert.Equal(10, Saved("SETTING_MUSIC"));
+        Assert.Equal(1f, Vca("Music Trial"));
+        Assert.Equal(1f, MenuRow(m, 0).transform.GetChild(2).GetComponent<Slider>().value);
+
+        MenuRow(m, 7).GetComponent<Button>().onClick.Invoke();
+        Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<UI_Text_Display>() != null));
+        Assert.Equal("1/5", MenuParts.Get<TMP_Text>(UnityEngine.Object.FindObjectOfType<UI_Text_Display>(), "license_count").text);
+    }
+
+    [Fact]
+    public void AWindowModeChangeIsWrittenOnlyOnceConfirmed()
+    {
+        var m = OlderMenu();
+        Engine.RunFor(1f);
+        Pick(m, 4, 2);
+        m.AskApplyChanges();
+        Engine.RunFor(0.5f);
+        Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "LocalSave.json")));
+        PressYes();
+        Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "LocalSave.json")));
+        Assert.False(MenuParts.Get<GameObject>(m, "applyButton").GetComponent<CanvasGroup>().interactable);
     }
 }

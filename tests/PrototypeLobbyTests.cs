@@ -184,3 +184,39 @@ public class TestScriptButtonsTests : EngineTest
             "RecordGameEvent EOGENERGY&0&21,10|22,10|23,10", "RecordGameEvent FINISH&1&" }, sent);
     }
 }
+
+/// <summary>The test scripts that drive the game's own client against the stand-in server.</summary>
+public class ClientTestScriptsTests : ServerTest
+{
+    T Script<T>() where T : Component
+    {
+        StartServer();
+        Scene = new BootScene { Client = SceneWiring.Asset<Sydavik_Client_System>("Network_Client") };
+        Scene.Client.serverAddress = Address;
+        SceneWiring.Shared[typeof(Sydavik_Client_System)] = Scene.Client;
+        return SceneWiring.Build<T>(typeof(T).Name);
+    }
+
+    [Fact]
+    public void ClientTestConnectsThenChangesScene()
+    {
+        var test = Script<ClientTest_Interface>();
+        Engine.BuildScenes.Clear();
+        Engine.BuildScenes.AddRange(BootScene.Scenes);
+        test.EstablishConnection();
+        Assert.True(RunUntil(() => Server.Connections.Count == 1));
+        test.changeScene(1);
+        Engine.Step();
+        Assert.Equal("MainMenu_Secene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.True(Scene.Client.canSend);
+    }
+
+    [Fact]
+    public void WebCommunicationTestBSendsItsTextAsChat()
+    {
+        var test = Script<WebCommunicationTestB_Interface>();
+        Scene.Client.StartClient();
+        test.sendWrapper("hello");
+        Assert.True(RunUntil(() => Server.Received.Any(p => p.Type == PacketKind.Chat && p.Text == "hello")));
+    }
+}

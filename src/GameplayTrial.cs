@@ -571,8 +571,10 @@ public class GameplayTrial : MonoBehaviour
 
 
 
-        // Collect the opposing heroes and players that still have energy.
-        if (myPlayerInfo._Dark_DO_NOT_USE)
+        // Collect the opposing heroes and players that still have energy: the caster's opponents
+        // (on the host a bot's spell runs here too).
+        PlayerInfo caster = Trial_Bot_Hand.instance.PlayerIsBot(data[0]) ? Trial_Bot_Hand.instance.GetBotPlayer(data[0].ToString()) : myPlayerInfo;
+        if (caster._Dark_DO_NOT_USE)
         {
             foreach (int i in lightHeros.value)
             {

@@ -130,7 +130,7 @@ public class MatchEndTests : ServerTest
     }
 
     /// <summary>The takeover bar (its dash rows filled by Init) and the turn title it tells of each change.</summary>
-    static void TakeoverMenus()
+    internal static void TakeoverMenus()
     {
         var bar = Menu<UI_Trial_Takeover_Bar>("UI_Trial_Takeover_Bar");
         GameObject godDashes = MenuParts.Get<GameObject>(bar, "GodDashParent"), devilDashes = MenuParts.Get<GameObject>(bar, "DevilDashParent");

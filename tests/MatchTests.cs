@@ -162,11 +162,6 @@ public class MatchScene
         var named = fields.Where(x => m.Web.SOLTERIO_Data_List.Contains(x.f.GetValue(x.c))).GroupBy(x => x.f.Name).ToDictionary(g => g.Key, g => (New_SOLTERIO_WebData)g.First().f.GetValue(g.First().c));
         foreach (var (c, f) in fields.Where(x => !m.Web.SOLTERIO_Data_List.Contains(x.f.GetValue(x.c))))
             f.SetValue(c, named.TryGetValue(f.Name, out var point) ? point : named[f.Name] = m.Point(DataTypes.IntLists));
-        // The trial's cards: a played element card joins the card queue; a card handed back goes to its player's hand.
-        var toUI = Object.FindObjectOfType<Trial_To_UI>();
-        toUI.deck = m.Deck.cardDeck;
-        m.Trial.trialCardDataLink.OnDataRecived.AddListener(() => toUI.sendViaSOLTERIO(m.Trial.trialCardDataLink));
-        toUI.cardGivePoint.OnDataRecived.AddListener(() => hand.reciveCard(toUI.cardGivePoint));
         Menu<UI_Trial_Spell_Notice>(UI_Trial_Manager.Trial_Menus.UI_Trial_Spell_Notice, n => { foreach (string side in new[] { "popupGod", "popupDevil" }) Fill((GameObject)Get(n, side), 3); Fill(n.gameObject, 1); });
         Menu<UI_Trial_Ability>(UI_Trial_Manager.Trial_Menus.UI_Trial_AbilityNotice, a => Fill(a.gameObject, 3));
         return m;

@@ -486,4 +486,53 @@ public class MatchTests : ServerTest
         Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text == "EOGROUNDS&0&2");
         Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text == "FINISH&0&");
     }
+    /// <summary>
+    /// The trial's calls that the scene sets in the inspector (the stand-in's events hold runtime
+    /// listeners only): the picked card and the lists under the scene's names, the played card's
+    /// point to the spell queue, a returned card to the hand, the end-turn button to the pass.
+    /// Then the trial card is drawn and the trial started; the hand's pick goes to the trial after
+    /// startTiral cleared the pick listeners (Unity keeps the scene's call).
+    /// </summary>
+    static void StartTrial(MatchScene m)
+    {
+        var lib = System_Scriptable_Data_Library.instance;
+        Trial_To_UI ui = Trial_To_UI.me;
+        m.Trial.submitedCard = ui.submitedCard = lib.Get_Int("SelectedCard");
+        ui.passedPlayers = (IntList_Reference)MatchScene.Get(m.Trial, "passList");
+        ui.deck = m.Deck.cardDeck;
+        m.Trial.trialCardDataLink.OnDataRecived.AddListener(() => ui.sendViaSOLTERIO(m.Trial.trialCardDataLink));
+        ui.cardGivePoint.OnDataRecived.AddListener(() => Hand_To_UI.me.reciveCard(ui.cardGivePoint));
+        Hand_To_UI.me.turnPassEvent.AddListener(m.Trial.passTurn);
+        Trial_Timer_System.me.timers = new Dictionary<string, Trial_Timer_System.countdownData>();
+        m.Core.CurrentGameState.value = 2;
+        m.Trial.onTrailDraw.AddListener(m.Trial.startTiral);
+        m.Trial.allIn();
+        m.Trial.DrawTrial();
+        Assert.True(RunUntil(() => m.Trial.trialActive));
+        ui.cardSubmited.AddListener(m.Trial.processTrialCard);
+        Hand_To_UI.me.endTurnButtonOn();
+    }
+
+    [Fact]
+    public void ACardPlayedFromTheHandLeavesItAndComesBackPlayedForEveryone()
+    {
+        MatchScene m = Start(Player(1, false, 1), Player(-2, true, 1, bot: true));
+        StartTrial(m);
+        int suit = Trial_To_UI.me.trialCards.value[0].CardSuit;
+        int card = m.Deck.cardDeck.value.FindIndex(c => c.CardType == (int)TypeOfCards.Energy && c.CardSuit == suit);
+        m.Deck.clientsHand.value.Add(card);
+        Hand_To_UI.me.checkHandCards();
+        Engine.Step();
+        Trial_To_UI.me.updateTrialPlayerClicks();   // the trial's rules: a card of the trial's element is playable
+
+        UI_Trial_Hand hand = UI_Trial_Hand.me;
+        hand.cards[0].cardInHand.GetComponent<Button>().onClick.Invoke();
+        Assert.Empty(hand.cards);
+        Assert.DoesNotContain(card, m.Deck.clientsHand.value);
+        Assert.True(RunUntil(() => m.Trial.submitedList.value.Contains(card)));   // back from the server: played
+        Assert.Contains(Server.Received, p => p.Type == PacketKind.ReceiveGameData && p.Text == m.Trial.trialCardDataLink.dataID + "$1$" + card);
+        Assert.Contains(1, ((IntList_Reference)MatchScene.Get(m.Trial, "passList")).value);   // the element card passes the trial
+        Assert.Equal(2, m.Players[0].EnergyLevel);
+        Assert.Equal(1, m.Players[0].cardsPlayed);
+    }
 }

@@ -535,4 +535,18 @@ public class MatchTests : ServerTest
         Assert.Equal(2, m.Players[0].EnergyLevel);
         Assert.Equal(1, m.Players[0].cardsPlayed);
     }
+    [Fact]
+    public void ThePlayerPassesWithTheEndTurnButtonAndTheOthersSeeItWhenItComesBack()
+    {
+        MatchScene m = Start(Player(1, false, 1), Player(2, true, 1));
+        StartTrial(m);
+        var done = (IntList_Reference)MatchScene.Get(m.Trial, "playersDone");
+        var icon = UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Players).GetComponent<UI_Trial_Player_Parent>().getPlayer(1);
+
+        UI_Trial_Hand.me.transform.GetChild(4).GetChild(0).GetComponent<Button>().onClick.Invoke();
+        Assert.Empty(done.value);                                     // taken only when it comes back
+        Assert.True(RunUntil(() => done.value.Contains(1) && (bool)MatchScene.Get(icon, "isCancel")));
+        Assert.True(m.Trial.trialActive);                             // player 2 has not passed
+        Assert.Contains(Server.Received, p => p.Type == PacketKind.ReceiveGameData && p.Text == m.Trial.doneNet.dataID + "$1");
+    }
 }

@@ -103,6 +103,7 @@ public class Hero_Stage : MonoBehaviour
             return;
         }
         Mat.EnableHeroes(true);
+        if (ActivePlayers.Contains(myID.value)) Mat.Enable_Summon(turnOrderInt.value == 1); else Mat.Disable_Summon(turnOrderInt.value != 1);  // the summon button on the local player's turn
         Trial_Timer_System.me.Start_Timer("HeroStage", () => auto_skip(), true, true, players.value.FindAll(p => !p.disconected).ConvertAll(Id));
         if (myID.value == HostID.value)
         {
@@ -185,6 +186,7 @@ public class Hero_Stage : MonoBehaviour
         }
         herosActive = false;
         Mat.EnableHeroes(false);
+        Mat.Disable_Summon(false);
         heroStageDone.Invoke();
     }
 

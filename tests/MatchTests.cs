@@ -51,7 +51,7 @@ public class MatchScene
 
         Menu<UI_Trial_Player_Parent>(UI_Trial_Manager.Trial_Menus.UI_Trial_Players, BuildPlayers);
         Menu<UI_Trial_Popup>(UI_Trial_Manager.Trial_Menus.UI_Trial_Popup, BuildPopup);
-        Menu<UI_Trial_Summon>(UI_Trial_Manager.Trial_Menus.UI_Trial_Summon);
+        Menu<UI_Trial_Summon>(UI_Trial_Manager.Trial_Menus.UI_Trial_Summon, BuildSummon);
         Menu<UI_Trial_Mat>(UI_Trial_Manager.Trial_Menus.UI_Trial_Mat, BuildMat);
         Menu<UI_Trial_Timer>(UI_Trial_Manager.Trial_Menus.UI_Timer);
         SceneWiring.Build<Input_Master>("Input");
@@ -205,11 +205,33 @@ public class MatchScene
         typeof(UI_Trial_Mat).GetField("HeroCard", f).SetValue(mat, card);
         for (int i = 0; i < 11; i++) Node((GameObject)typeof(UI_Trial_Mat).GetField("DeckLocatorParent", f).GetValue(mat), "Locator" + i);  // deck, draw, own hand, the players'
         ((GameObject)typeof(UI_Trial_Mat).GetField("DeckCard", f).GetValue(mat)).AddComponent<Trial_Mat_Card_Wobble>();
+        foreach (string button in new[] { "godSummonButton", "devilSummonButton" })
+        {
+            var go = (GameObject)typeof(UI_Trial_Mat).GetField(button, f).GetValue(mat);
+            go.AddComponent<Button>();
+            go.AddComponent<UI_Mat_Summon_Button>();
+        }
         foreach (string side in new[] { "GodHeroLocatorParent", "DevilHeroLocatorParent" })
         {
             var slots = (GameObject)typeof(UI_Trial_Mat).GetField(side, f).GetValue(mat);
             for (int i = 0; i < 8; i++) Node(slots, "Slot" + i);
         }
+    }
+
+    /// <summary>The summon screen: its texts (children 7 and 8 of its first child), five card slots, the tooltip, the hero card it copies.</summary>
+    static void BuildSummon(UI_Trial_Summon summon)
+    {
+        summon.gameObject.AddComponent<GraphicRaycaster>();
+        summon.gameObject.AddComponent<Text_Resrouces>();
+        for (int i = 0; i < 9; i++) Node(summon.transform.GetChild(0).gameObject, "Text" + i, typeof(TMPro.TextMeshProUGUI));
+        for (int i = 0; i < 5; i++) Node((GameObject)Get(summon, "locatorParent"), "Slot" + i);
+        SceneWiring.Wire(((GameObject)Get(summon, "toolTip")).AddComponent<UI_Trial_Tooltip>());
+        var card = (GameObject)Get(summon, "cardRef");
+        card.AddComponent<Button>();
+        Fill(card, 2);
+        var placed = (GameObject)Get(SceneWiring.Wire(card.AddComponent<UI_Trial_Summon_Card>()), "SubmissionObjectRef");
+        placed.transform.SetParent(((GameObject)Get(card.GetComponent<UI_Trial_Summon_Card>(), "SubmissionParent")).transform, false);  // the placed-energy mark the card copies (child 0)
+        Fill(placed, 3);
     }
 
     /// <summary>The toast: its text (child 0) and log line (child 2).</summary>
@@ -220,13 +242,15 @@ public class MatchScene
         for (int i = 0; i < 3; i++) Node(source, "Text" + i, typeof(TMPro.TextMeshProUGUI));
     }
 
-    /// <summary>The player icons: slots 0-7 and the icon (child 8) the screen copies for each player.</summary>
+    /// <summary>The player icons: slots 0-7, the icon (child 8) the screen copies for each player, the energy trail (child 11).</summary>
     static void BuildPlayers(UI_Trial_Player_Parent parent)
     {
         for (int i = 0; i < 8; i++) Node(parent.gameObject, "Slot" + i).transform.SetSiblingIndex(i);
         GameObject icon = Node(parent.gameObject, "Icon", typeof(UI_Trial_PlayerIcon), typeof(Text_Resrouces));
         icon.transform.SetSiblingIndex(8);
         Fill(icon, 3);
+        while (parent.transform.childCount < 11) Node(parent.gameObject, "Part");
+        Node(parent.gameObject, "Energy Trail", typeof(UiFx_TrailTravel));   // child 11
     }
 
     /// <summary>A screen part the code reaches by child index: each node holds the parts the screens fetch, with children five across, depth levels down.</summary>
@@ -548,5 +572,27 @@ public class MatchTests : ServerTest
         Assert.True(RunUntil(() => done.value.Contains(1) && (bool)MatchScene.Get(icon, "isCancel")));
         Assert.True(m.Trial.trialActive);                             // player 2 has not passed
         Assert.Contains(Server.Received, p => p.Type == PacketKind.ReceiveGameData && p.Text == m.Trial.doneNet.dataID + "$1");
+    }
+    [Fact]
+    public void ThePlayerSummonsAHeroThroughTheSummonButtonAndScreen()
+    {
+        MatchScene m = Start(Player(1, false, 3), Player(-2, true, 0, bot: true));
+        System_Scriptable_Data_Library.instance.Get_Int("heroCost").value = 3;
+        UI_Trial_Mat mat = m.Mat;
+        Button button = ((GameObject)MatchScene.Get(mat, "godSummonButton")).GetComponent<Button>();
+        button.onClick.AddListener(() => mat.Open_Summon_Menu(true));   // the scene's call
+        m.Heroes.startHeroStage();
+        Assert.True(button.enabled);                                     // the light player's turn
+
+        button.onClick.Invoke();
+        var summon = UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Summon).GetComponent<UI_Trial_Summon>();
+        Assert.True(summon.menuVisible);
+        int hero = (int)MatchScene.Get(summon, "SelectedCardID");       // the middle card
+        Engine.RunFor(1);                                                // its click lock
+        for (int i = 0; i < 3; i++) summon.cards[hero].GetComponent<Button>().onClick.Invoke();
+        Assert.True(RunUntil(() => m.Heroes.getMatHero(hero) != null));
+        Assert.Contains(hero, m.Heroes.lightHeros.value);
+        Assert.Equal(0, m.Players[0].EnergyLevel);
+        Assert.Equal(3, Server.Received.Count(p => p.Type == PacketKind.ReceiveGameData && p.Text == m.Heroes.summonWebPoint.dataID + "$1$" + hero));
     }
 }

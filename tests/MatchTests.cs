@@ -52,6 +52,7 @@ public class MatchScene
         Menu<UI_Trial_Player_Parent>(UI_Trial_Manager.Trial_Menus.UI_Trial_Players, BuildPlayers);
         Menu<UI_Trial_Popup>(UI_Trial_Manager.Trial_Menus.UI_Trial_Popup, BuildPopup);
         Menu<UI_Trial_Summon>(UI_Trial_Manager.Trial_Menus.UI_Trial_Summon, BuildSummon);
+        Menu<UI_Trial_Pick>(UI_Trial_Manager.Trial_Menus.UI_Trial_Pick, BuildPick);
         Menu<UI_Trial_Mat>(UI_Trial_Manager.Trial_Menus.UI_Trial_Mat, BuildMat);
         Menu<UI_Trial_Timer>(UI_Trial_Manager.Trial_Menus.UI_Timer);
         SceneWiring.Build<Input_Master>("Input");
@@ -232,6 +233,23 @@ public class MatchScene
         var placed = (GameObject)Get(SceneWiring.Wire(card.AddComponent<UI_Trial_Summon_Card>()), "SubmissionObjectRef");
         placed.transform.SetParent(((GameObject)Get(card.GetComponent<UI_Trial_Summon_Card>(), "SubmissionParent")).transform, false);  // the placed-energy mark the card copies (child 0)
         Fill(placed, 3);
+    }
+
+    /// <summary>The pick screen: its badges (a count at child 0) and two rows of seven buttons, each an arrow (child 0) and a player icon (child 1).</summary>
+    static void BuildPick(UI_Trial_Pick pick)
+    {
+        pick.gameObject.AddComponent<Text_Resrouces>();
+        foreach (string group in new[] { "cardLeftGroup", "cardImageGroup", "energyImageGroup", "selectImageGroup" }) Fill((GameObject)Get(pick, group), 1);
+        for (int i = 0; i < 14; i++)
+        {
+            GameObject slot = Node((GameObject)Get(pick, "PlayerGroup"), "Button" + i, typeof(Button));
+            GameObject arrow = Node(slot, "Arrow"), icon = Node(slot, "Icon", typeof(UI_Trial_PlayerIcon), typeof(Text_Resrouces));
+            Fill(icon, 3);
+            var button = slot.AddComponent<UI_Trial_Distribute_Cards_Button>();
+            Set(button, "PlayerIcon", icon);
+            Set(button, "SelectionArrow", arrow);
+            SceneWiring.Wire(button);
+        }
     }
 
     /// <summary>The toast: its text (child 0) and log line (child 2).</summary>
@@ -594,5 +612,29 @@ public class MatchTests : ServerTest
         Assert.Contains(hero, m.Heroes.lightHeros.value);
         Assert.Equal(0, m.Players[0].EnergyLevel);
         Assert.Equal(3, Server.Received.Count(p => p.Type == PacketKind.ReceiveGameData && p.Text == m.Heroes.summonWebPoint.dataID + "$1$" + hero));
+    }
+    [Fact]
+    public void TheKingHandsOutTheCollectedCardsAsEnergyByPickingPlayers()
+    {
+        MatchScene m = Start(Player(1, false, 0), Player(2, false, 0), Player(-3, true, 0, bot: true));
+        Trial_Timer_System.me.timers = new Dictionary<string, Trial_Timer_System.countdownData>();
+        m.King.kingId.value = 1;
+        Trial_To_UI ui = Trial_To_UI.me;
+        ui.submitedCards.value = new List<int> { 0, 1, 2 };               // three cards collected by the ability
+        ui.playersToDistrabute.value = new List<int> { 1, 2 };
+        ui.hand_out_cards_as_Energy(ScriptableObject.CreateInstance<Int_Data>());   // the ability's step
+        Assert.True(HeroProcessing.me.wait);
+        Engine.Step();                                                      // the screen starts
+
+        var pick = UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Pick).GetComponent<UI_Trial_Pick>();
+        Button player2 = pick.transform.GetComponentsInChildren<UI_Trial_Distribute_Cards_Button>().Single(b => (int)MatchScene.Get(b, "PlayerID") == 2).GetComponent<Button>();
+        Button player1 = pick.transform.GetComponentsInChildren<UI_Trial_Distribute_Cards_Button>().Single(b => (int)MatchScene.Get(b, "PlayerID") == 1).GetComponent<Button>();
+        player2.onClick.Invoke();
+        player2.onClick.Invoke();
+        player1.onClick.Invoke();                                           // the last pick closes the screen
+        Assert.True(RunUntil(() => !HeroProcessing.me.wait));             // the screen closed and the ability goes on
+        Assert.Null(UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Pick));
+        Assert.Equal(new[] { 1, 2, 0 }, m.Players.Select(p => p.EnergyLevel));
+        Assert.Equal(2, Server.Received.Count(p => p.Type == PacketKind.ReceiveGameData && p.Text.EndsWith("$1$2$1$1")));   // sent to every client
     }
 }

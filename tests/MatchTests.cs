@@ -53,6 +53,7 @@ public class MatchScene
         Menu<UI_Trial_Popup>(UI_Trial_Manager.Trial_Menus.UI_Trial_Popup, BuildPopup);
         Menu<UI_Trial_Summon>(UI_Trial_Manager.Trial_Menus.UI_Trial_Summon, BuildSummon);
         Menu<UI_Trial_Pick>(UI_Trial_Manager.Trial_Menus.UI_Trial_Pick, BuildPick);
+        Menu<UI_Trial_Distribute_Cards>(UI_Trial_Manager.Trial_Menus.UI_Trial_Distribute_Card, BuildDistribute);
         Menu<UI_Trial_Mat>(UI_Trial_Manager.Trial_Menus.UI_Trial_Mat, BuildMat);
         Menu<UI_Trial_Timer>(UI_Trial_Manager.Trial_Menus.UI_Timer);
         SceneWiring.Build<Input_Master>("Input");
@@ -235,16 +236,30 @@ public class MatchScene
         Fill(placed, 3);
     }
 
-    /// <summary>The pick screen: its badges (a count at child 0) and two rows of seven buttons, each an arrow (child 0) and a player icon (child 1).</summary>
+    /// <summary>The pick screen: its badges (a count at child 0) and two rows of seven player buttons, each an arrow (child 0) and a player icon (child 1).</summary>
     static void BuildPick(UI_Trial_Pick pick)
     {
         pick.gameObject.AddComponent<Text_Resrouces>();
         foreach (string group in new[] { "cardLeftGroup", "cardImageGroup", "energyImageGroup", "selectImageGroup" }) Fill((GameObject)Get(pick, group), 1);
+        PlayerButtons((GameObject)Get(pick, "PlayerGroup"));
+    }
+
+    /// <summary>The hand-out screen: the player buttons, the card slots (child 0 the card it copies), the spell text.</summary>
+    static void BuildDistribute(UI_Trial_Distribute_Cards screen)
+    {
+        screen.gameObject.AddComponent<Text_Resrouces>();
+        PlayerButtons((GameObject)Get(screen, "PlayerGroup"));
+        Fill((GameObject)Get(screen, "CardGroup"), 3);
+        Fill((GameObject)Get(screen, "SpellParent"), 1);
+    }
+
+    static void PlayerButtons(GameObject group)
+    {
         for (int i = 0; i < 14; i++)
         {
-            GameObject slot = Node((GameObject)Get(pick, "PlayerGroup"), "Button" + i, typeof(Button));
+            GameObject slot = Node(group, "Button" + i, typeof(Button));
             GameObject arrow = Node(slot, "Arrow"), icon = Node(slot, "Icon", typeof(UI_Trial_PlayerIcon), typeof(Text_Resrouces));
-            Fill(icon, 3);
+            Fill(icon, 2);
             var button = slot.AddComponent<UI_Trial_Distribute_Cards_Button>();
             Set(button, "PlayerIcon", icon);
             Set(button, "SelectionArrow", arrow);
@@ -537,6 +552,19 @@ public class MatchTests : ServerTest
     /// </summary>
     static void StartTrial(MatchScene m)
     {
+        Join(m);
+        Trial_Timer_System.me.timers = new Dictionary<string, Trial_Timer_System.countdownData>();
+        m.Core.CurrentGameState.value = 2;
+        m.Trial.onTrailDraw.AddListener(m.Trial.startTiral);
+        m.Trial.allIn();
+        m.Trial.DrawTrial();
+        Assert.True(RunUntil(() => m.Trial.trialActive));
+        Trial_To_UI.me.cardSubmited.AddListener(m.Trial.processTrialCard);
+        Hand_To_UI.me.endTurnButtonOn();
+    }
+
+    static void Join(MatchScene m)
+    {
         var lib = System_Scriptable_Data_Library.instance;
         Trial_To_UI ui = Trial_To_UI.me;
         m.Trial.submitedCard = ui.submitedCard = lib.Get_Int("SelectedCard");
@@ -545,14 +573,6 @@ public class MatchTests : ServerTest
         m.Trial.trialCardDataLink.OnDataRecived.AddListener(() => ui.sendViaSOLTERIO(m.Trial.trialCardDataLink));
         ui.cardGivePoint.OnDataRecived.AddListener(() => Hand_To_UI.me.reciveCard(ui.cardGivePoint));
         Hand_To_UI.me.turnPassEvent.AddListener(m.Trial.passTurn);
-        Trial_Timer_System.me.timers = new Dictionary<string, Trial_Timer_System.countdownData>();
-        m.Core.CurrentGameState.value = 2;
-        m.Trial.onTrailDraw.AddListener(m.Trial.startTiral);
-        m.Trial.allIn();
-        m.Trial.DrawTrial();
-        Assert.True(RunUntil(() => m.Trial.trialActive));
-        ui.cardSubmited.AddListener(m.Trial.processTrialCard);
-        Hand_To_UI.me.endTurnButtonOn();
     }
 
     [Fact]
@@ -636,5 +656,26 @@ public class MatchTests : ServerTest
         Assert.Null(UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Pick));
         Assert.Equal(new[] { 1, 2, 0 }, m.Players.Select(p => p.EnergyLevel));
         Assert.Equal(2, Server.Received.Count(p => p.Type == PacketKind.ReceiveGameData && p.Text.EndsWith("$1$2$1$1")));   // sent to every client
+    }
+    [Fact]
+    public void TheKingHandsOutTheCollectedCardsToThePlayersHePicks()
+    {
+        MatchScene m = Start(Player(1, false, 0), Player(2, false, 0), Player(-3, true, 0, bot: true));
+        Join(m);
+        Trial_Timer_System.me.timers = new Dictionary<string, Trial_Timer_System.countdownData>();
+        m.King.kingId.value = 1;
+        Trial_To_UI ui = Trial_To_UI.me;
+        ui.submitedCards.value = new List<int> { 10, 11 };                  // two cards collected by the ability
+        ui.playersToDistrabute.value = new List<int> { 1, 2 };
+        ui.hand_out_cards(false);                                           // the ability's step
+        Engine.Step();                                                      // the screen starts
+
+        var buttons = UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Distribute_Card).GetComponentsInChildren<UI_Trial_Distribute_Cards_Button>();
+        buttons.Single(b => (int)MatchScene.Get(b, "PlayerID") == 2).GetComponent<Button>().onClick.Invoke();
+        buttons.Single(b => (int)MatchScene.Get(b, "PlayerID") == 1).GetComponent<Button>().onClick.Invoke();
+        Assert.True(RunUntil(() => !HeroProcessing.me.wait && m.Deck.clientsHand.value.Contains(11)));   // given when it comes back; then the ability goes on
+        Assert.Equal(new[] { 11 }, m.Deck.clientsHand.value);
+        Assert.Equal(new[] { 1, 1, 0 }, m.Players.Select(p => p.cardCount));
+        Assert.Contains(Server.Received, p => p.Type == PacketKind.ReceiveGameData && p.Text == ui.cardGivePoint.dataID + "$2$10$-1");
     }
 }

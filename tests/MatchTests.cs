@@ -151,7 +151,7 @@ public class MatchScene
         m.Trial.trialSpell = m.Point(DataTypes.IntLists);
         m.Trial.trialSpell.OnDataRecived.AddListener(() => m.Trial.reciveSpell(m.Trial.trialSpell));
         m.Trial.cardDropPoint = m.Point(DataTypes.IntLists);
-        m.Trial.popupWebpoint = m.Point(DataTypes.IntLists);
+        m.Trial.popupWebpoint = m.Point(DataTypes.String);   // the log line of a spell's target
         hand.check_net_point.OnDataRecived.AddListener(() => hand.setCheckFromMSG(hand.check_net_point));
         
         Menu<UI_Trial_Trial>(UI_Trial_Manager.Trial_Menus.UI_Trial_Trial, t => Fill(t.gameObject, 3));
@@ -677,5 +677,26 @@ public class MatchTests : ServerTest
         Assert.Equal(new[] { 11 }, m.Deck.clientsHand.value);
         Assert.Equal(new[] { 1, 1, 0 }, m.Players.Select(p => p.cardCount));
         Assert.Contains(Server.Received, p => p.Type == PacketKind.ReceiveGameData && p.Text == ui.cardGivePoint.dataID + "$2$10$-1");
+    }
+    [Fact]
+    public void ThePlayerPicksTheHeroASpellTargetsOnThePickScreen()
+    {
+        MatchScene m = Start(Player(1, false, 1), Player(-2, true, 0, bot: true));
+        var mukaki = MainMenuHeroScoll.Heroes.base_mukaki;
+        m.Mat.Add_Hero(mukaki, false, 0, m.Players[1]);
+        m.Heroes.getMatHero((int)mukaki).Set_Energy(2);
+        ((IntList_Reference)MatchScene.Get(m.Trial, "darkHeros")).value.Add((int)mukaki);
+        m.Trial.trialActive = true;
+        m.Trial.myPlayerInfo = m.Trial.getMyPlayerData();
+        int spellC = m.Deck.cardDeck.value.FindIndex(c => c.CardType == 6 && c.SpellType == 3);
+        m.Trial.spellC(new[] { 1, spellC });                              // the player's spell C, back from the server: pick a target
+        Engine.Step();                                                      // the screen starts
+
+        var buttons = UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Pick).GetComponentsInChildren<UI_Trial_Distribute_Cards_Button>();
+        Assert.Single(buttons, b => b.GetActive());                         // the bot has no energy: only the hero
+        buttons.Single(b => b.GetActive()).GetComponent<Button>().onClick.Invoke();
+        Assert.True(RunUntil(() => m.Heroes.getMatHero((int)mukaki).energy == 1 && UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Pick) == null));
+        Assert.Contains(Server.Received, p => p.Type == PacketKind.ReceiveGameData && p.Text == m.Heroes.energyWebPoint.dataID + "$-1$0$-1");
+        Assert.Contains(Server.Received, p => p.Type == PacketKind.ReceiveGameData && p.Text == m.Trial.popupWebpoint.dataID + "$LOG_SPELL_C/spell/P1/base_mukaki");   // the log line every player sees
     }
 }

@@ -210,7 +210,7 @@ public class MatchScene
         foreach (string button in new[] { "godSummonButton", "devilSummonButton" })
         {
             var go = (GameObject)typeof(UI_Trial_Mat).GetField(button, f).GetValue(mat);
-            go.AddComponent<Button>();
+            go.AddComponent<Button>().enabled = false;   // hidden until a side's turn
             go.AddComponent<UI_Mat_Summon_Button>();
         }
         foreach (string side in new[] { "GodHeroLocatorParent", "DevilHeroLocatorParent" })

@@ -543,12 +543,10 @@ public class MatchTests : ServerTest
         Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text == "EOGROUNDS&0&2");
         Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text == "FINISH&0&");
     }
+
     /// <summary>
-    /// The trial's calls that the scene sets in the inspector (the stand-in's events hold runtime
-    /// listeners only): the picked card and the lists under the scene's names, the played card's
-    /// point to the spell queue, a returned card to the hand, the end-turn button to the pass.
-    /// Then the trial card is drawn and the trial started; the hand's pick goes to the trial after
-    /// startTiral cleared the pick listeners (Unity keeps the scene's call).
+    /// The trial card drawn and the trial started, as the trial state does; the hand's pick goes
+    /// to the trial after startTiral cleared the pick listeners (Unity keeps the scene's call).
     /// </summary>
     static void StartTrial(MatchScene m)
     {
@@ -563,6 +561,11 @@ public class MatchTests : ServerTest
         Hand_To_UI.me.endTurnButtonOn();
     }
 
+    /// <summary>
+    /// The trial's calls that the scene sets in the inspector (the stand-in's events hold runtime
+    /// listeners only): the picked card and the lists under the scene's names, the played card's
+    /// point to the spell queue, a returned card to the hand, the end-turn button to the pass.
+    /// </summary>
     static void Join(MatchScene m)
     {
         var lib = System_Scriptable_Data_Library.instance;

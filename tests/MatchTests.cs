@@ -51,7 +51,9 @@ public class MatchScene
 
         Menu<UI_Trial_Player_Parent>(UI_Trial_Manager.Trial_Menus.UI_Trial_Players, BuildPlayers);
         Menu<UI_Trial_Popup>(UI_Trial_Manager.Trial_Menus.UI_Trial_Popup, BuildPopup);
-        Menu<UI_Trial_Summon>(UI_Trial_Manager.Trial_Menus.UI_Trial_Summon);
+        Menu<UI_Trial_Summon>(UI_Trial_Manager.Trial_Menus.UI_Trial_Summon, BuildSummon);
+        Menu<UI_Trial_Pick>(UI_Trial_Manager.Trial_Menus.UI_Trial_Pick, BuildPick);
+        Menu<UI_Trial_Distribute_Cards>(UI_Trial_Manager.Trial_Menus.UI_Trial_Distribute_Card, BuildDistribute);
         Menu<UI_Trial_Mat>(UI_Trial_Manager.Trial_Menus.UI_Trial_Mat, BuildMat);
         Menu<UI_Trial_Timer>(UI_Trial_Manager.Trial_Menus.UI_Timer);
         SceneWiring.Build<Input_Master>("Input");
@@ -149,7 +151,7 @@ public class MatchScene
         m.Trial.trialSpell = m.Point(DataTypes.IntLists);
         m.Trial.trialSpell.OnDataRecived.AddListener(() => m.Trial.reciveSpell(m.Trial.trialSpell));
         m.Trial.cardDropPoint = m.Point(DataTypes.IntLists);
-        m.Trial.popupWebpoint = m.Point(DataTypes.String);
+        m.Trial.popupWebpoint = m.Point(DataTypes.String);   // the log line of a spell's target
         hand.check_net_point.OnDataRecived.AddListener(() => hand.setCheckFromMSG(hand.check_net_point));
         
         Menu<UI_Trial_Trial>(UI_Trial_Manager.Trial_Menus.UI_Trial_Trial, t => Fill(t.gameObject, 3));
@@ -207,10 +209,63 @@ public class MatchScene
         typeof(UI_Trial_Mat).GetField("HeroCard", f).SetValue(mat, card);
         for (int i = 0; i < 11; i++) Node((GameObject)typeof(UI_Trial_Mat).GetField("DeckLocatorParent", f).GetValue(mat), "Locator" + i);  // deck, draw, own hand, the players'
         ((GameObject)typeof(UI_Trial_Mat).GetField("DeckCard", f).GetValue(mat)).AddComponent<Trial_Mat_Card_Wobble>();
+        foreach (string button in new[] { "godSummonButton", "devilSummonButton" })
+        {
+            var go = (GameObject)typeof(UI_Trial_Mat).GetField(button, f).GetValue(mat);
+            go.AddComponent<Button>().enabled = false;   // hidden until a side's turn
+            go.AddComponent<UI_Mat_Summon_Button>();
+        }
         foreach (string side in new[] { "GodHeroLocatorParent", "DevilHeroLocatorParent" })
         {
             var slots = (GameObject)typeof(UI_Trial_Mat).GetField(side, f).GetValue(mat);
             for (int i = 0; i < 8; i++) Node(slots, "Slot" + i);
+        }
+    }
+
+    /// <summary>The summon screen: its texts (children 7 and 8 of its first child), five card slots, the tooltip, the hero card it copies.</summary>
+    static void BuildSummon(UI_Trial_Summon summon)
+    {
+        summon.gameObject.AddComponent<GraphicRaycaster>();
+        summon.gameObject.AddComponent<Text_Resrouces>();
+        for (int i = 0; i < 9; i++) Node(summon.transform.GetChild(0).gameObject, "Text" + i, typeof(TMPro.TextMeshProUGUI));
+        for (int i = 0; i < 5; i++) Node((GameObject)Get(summon, "locatorParent"), "Slot" + i);
+        SceneWiring.Wire(((GameObject)Get(summon, "toolTip")).AddComponent<UI_Trial_Tooltip>());
+        var card = (GameObject)Get(summon, "cardRef");
+        card.AddComponent<Button>();
+        Fill(card, 2);
+        var placed = (GameObject)Get(SceneWiring.Wire(card.AddComponent<UI_Trial_Summon_Card>()), "SubmissionObjectRef");
+        placed.transform.SetParent(((GameObject)Get(card.GetComponent<UI_Trial_Summon_Card>(), "SubmissionParent")).transform, false);  // the placed-energy mark the card copies (child 0)
+        Fill(placed, 3);
+    }
+
+    /// <summary>The pick screen: its badges (a count at child 0) and two rows of seven player buttons, each an arrow (child 0) and a player icon (child 1).</summary>
+    static void BuildPick(UI_Trial_Pick pick)
+    {
+        pick.gameObject.AddComponent<Text_Resrouces>();
+        foreach (string group in new[] { "cardLeftGroup", "cardImageGroup", "energyImageGroup", "selectImageGroup" }) Fill((GameObject)Get(pick, group), 1);
+        PlayerButtons((GameObject)Get(pick, "PlayerGroup"));
+    }
+
+    /// <summary>The hand-out screen: the player buttons, the card slots (child 0 the card it copies), the spell text.</summary>
+    static void BuildDistribute(UI_Trial_Distribute_Cards screen)
+    {
+        screen.gameObject.AddComponent<Text_Resrouces>();
+        PlayerButtons((GameObject)Get(screen, "PlayerGroup"));
+        Fill((GameObject)Get(screen, "CardGroup"), 3);
+        Fill((GameObject)Get(screen, "SpellParent"), 1);
+    }
+
+    static void PlayerButtons(GameObject group)
+    {
+        for (int i = 0; i < 14; i++)
+        {
+            GameObject slot = Node(group, "Button" + i, typeof(Button));
+            GameObject arrow = Node(slot, "Arrow"), icon = Node(slot, "Icon", typeof(UI_Trial_PlayerIcon), typeof(Text_Resrouces));
+            Fill(icon, 2);
+            var button = slot.AddComponent<UI_Trial_Distribute_Cards_Button>();
+            Set(button, "PlayerIcon", icon);
+            Set(button, "SelectionArrow", arrow);
+            SceneWiring.Wire(button);
         }
     }
 
@@ -222,13 +277,15 @@ public class MatchScene
         for (int i = 0; i < 3; i++) Node(source, "Text" + i, typeof(TMPro.TextMeshProUGUI));
     }
 
-    /// <summary>The player icons: slots 0-7 and the icon (child 8) the screen copies for each player.</summary>
+    /// <summary>The player icons: slots 0-7, the icon (child 8) the screen copies for each player, the energy trail (child 11).</summary>
     static void BuildPlayers(UI_Trial_Player_Parent parent)
     {
         for (int i = 0; i < 8; i++) Node(parent.gameObject, "Slot" + i).transform.SetSiblingIndex(i);
         GameObject icon = Node(parent.gameObject, "Icon", typeof(UI_Trial_PlayerIcon), typeof(Text_Resrouces));
         icon.transform.SetSiblingIndex(8);
         Fill(icon, 3);
+        while (parent.transform.childCount < 11) Node(parent.gameObject, "Part");
+        Node(parent.gameObject, "Energy Trail", typeof(UiFx_TrailTravel));   // child 11
     }
 
     /// <summary>A screen part the code reaches by child index: each node holds the parts the screens fetch, with children five across, depth levels down.</summary>
@@ -487,5 +544,164 @@ public class MatchTests : ServerTest
         Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text.StartsWith("PLAYERFLIPED"));
         Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text == "EOGROUNDS&0&2");
         Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text == "FINISH&0&");
+    }
+
+    /// <summary>
+    /// The trial card drawn and the trial started, as the trial state does; the hand's pick goes
+    /// to the trial after startTiral cleared the pick listeners (Unity keeps the scene's call).
+    /// </summary>
+    static void StartTrial(MatchScene m)
+    {
+        Join(m);
+        Trial_Timer_System.me.timers = new Dictionary<string, Trial_Timer_System.countdownData>();
+        m.Core.CurrentGameState.value = 2;
+        m.Trial.onTrailDraw.AddListener(m.Trial.startTiral);
+        m.Trial.allIn();
+        m.Trial.DrawTrial();
+        Assert.True(RunUntil(() => m.Trial.trialActive));
+        Trial_To_UI.me.cardSubmited.AddListener(m.Trial.processTrialCard);
+        Hand_To_UI.me.endTurnButtonOn();
+    }
+
+    /// <summary>
+    /// The trial's calls that the scene sets in the inspector (the stand-in's events hold runtime
+    /// listeners only): the picked card and the lists under the scene's names, the played card's
+    /// point to the spell queue, a returned card to the hand, the end-turn button to the pass.
+    /// </summary>
+    static void Join(MatchScene m)
+    {
+        var lib = System_Scriptable_Data_Library.instance;
+        Trial_To_UI ui = Trial_To_UI.me;
+        m.Trial.submitedCard = ui.submitedCard = lib.Get_Int("SelectedCard");
+        ui.passedPlayers = (IntList_Reference)MatchScene.Get(m.Trial, "passList");
+        ui.deck = m.Deck.cardDeck;
+        m.Trial.trialCardDataLink.OnDataRecived.AddListener(() => ui.sendViaSOLTERIO(m.Trial.trialCardDataLink));
+        ui.cardGivePoint.OnDataRecived.AddListener(() => Hand_To_UI.me.reciveCard(ui.cardGivePoint));
+        Hand_To_UI.me.turnPassEvent.AddListener(m.Trial.passTurn);
+    }
+
+    [Fact]
+    public void ACardPlayedFromTheHandLeavesItAndComesBackPlayedForEveryone()
+    {
+        MatchScene m = Start(Player(1, false, 1), Player(-2, true, 1, bot: true));
+        StartTrial(m);
+        int suit = Trial_To_UI.me.trialCards.value[0].CardSuit;
+        int card = m.Deck.cardDeck.value.FindIndex(c => c.CardType == (int)TypeOfCards.Energy && c.CardSuit == suit);
+        m.Deck.clientsHand.value.Add(card);
+        Hand_To_UI.me.checkHandCards();
+        Engine.Step();
+        Trial_To_UI.me.updateTrialPlayerClicks();   // the trial's rules: a card of the trial's element is playable
+
+        UI_Trial_Hand hand = UI_Trial_Hand.me;
+        hand.cards[0].cardInHand.GetComponent<Button>().onClick.Invoke();
+        Assert.Empty(hand.cards);
+        Assert.DoesNotContain(card, m.Deck.clientsHand.value);
+        Assert.True(RunUntil(() => m.Trial.submitedList.value.Contains(card)));   // back from the server: played
+        Assert.Contains(Server.Received, p => p.Type == PacketKind.ReceiveGameData && p.Text == m.Trial.trialCardDataLink.dataID + "$1$" + card);
+        Assert.Contains(1, ((IntList_Reference)MatchScene.Get(m.Trial, "passList")).value);   // the element card passes the trial
+        Assert.Equal(2, m.Players[0].EnergyLevel);
+        Assert.Equal(1, m.Players[0].cardsPlayed);
+    }
+    [Fact]
+    public void ThePlayerPassesWithTheEndTurnButtonAndTheOthersSeeItWhenItComesBack()
+    {
+        MatchScene m = Start(Player(1, false, 1), Player(2, true, 1));
+        StartTrial(m);
+        var done = (IntList_Reference)MatchScene.Get(m.Trial, "playersDone");
+        var icon = UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Players).GetComponent<UI_Trial_Player_Parent>().getPlayer(1);
+
+        UI_Trial_Hand.me.transform.GetChild(4).GetChild(0).GetComponent<Button>().onClick.Invoke();
+        Assert.Empty(done.value);                                     // taken only when it comes back
+        Assert.True(RunUntil(() => done.value.Contains(1) && (bool)MatchScene.Get(icon, "isCancel")));
+        Assert.True(m.Trial.trialActive);                             // player 2 has not passed
+        Assert.Contains(Server.Received, p => p.Type == PacketKind.ReceiveGameData && p.Text == m.Trial.doneNet.dataID + "$1");
+    }
+    [Fact]
+    public void ThePlayerSummonsAHeroThroughTheSummonButtonAndScreen()
+    {
+        MatchScene m = Start(Player(1, false, 3), Player(-2, true, 0, bot: true));
+        System_Scriptable_Data_Library.instance.Get_Int("heroCost").value = 3;
+        UI_Trial_Mat mat = m.Mat;
+        Button button = ((GameObject)MatchScene.Get(mat, "godSummonButton")).GetComponent<Button>();
+        button.onClick.AddListener(() => mat.Open_Summon_Menu(true));   // the scene's call
+        m.Heroes.startHeroStage();
+        Assert.True(button.enabled);                                     // the light player's turn
+
+        button.onClick.Invoke();
+        var summon = UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Summon).GetComponent<UI_Trial_Summon>();
+        Assert.True(summon.menuVisible);
+        int hero = (int)MatchScene.Get(summon, "SelectedCardID");       // the middle card
+        Engine.RunFor(1);                                                // its click lock
+        for (int i = 0; i < 3; i++) summon.cards[hero].GetComponent<Button>().onClick.Invoke();
+        Assert.True(RunUntil(() => m.Heroes.getMatHero(hero) != null));
+        Assert.Contains(hero, m.Heroes.lightHeros.value);
+        Assert.Equal(0, m.Players[0].EnergyLevel);
+        Assert.Equal(3, Server.Received.Count(p => p.Type == PacketKind.ReceiveGameData && p.Text == m.Heroes.summonWebPoint.dataID + "$1$" + hero));
+    }
+    [Fact]
+    public void TheKingHandsOutTheCollectedCardsAsEnergyByPickingPlayers()
+    {
+        MatchScene m = Start(Player(1, false, 0), Player(2, false, 0), Player(-3, true, 0, bot: true));
+        Trial_Timer_System.me.timers = new Dictionary<string, Trial_Timer_System.countdownData>();
+        m.King.kingId.value = 1;
+        Trial_To_UI ui = Trial_To_UI.me;
+        ui.submitedCards.value = new List<int> { 0, 1, 2 };               // three cards collected by the ability
+        ui.playersToDistrabute.value = new List<int> { 1, 2 };
+        ui.hand_out_cards_as_Energy(ScriptableObject.CreateInstance<Int_Data>());   // the ability's step
+        Assert.True(HeroProcessing.me.wait);
+        Engine.Step();                                                      // the screen starts
+
+        var pick = UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Pick).GetComponent<UI_Trial_Pick>();
+        Button player2 = pick.transform.GetComponentsInChildren<UI_Trial_Distribute_Cards_Button>().Single(b => (int)MatchScene.Get(b, "PlayerID") == 2).GetComponent<Button>();
+        Button player1 = pick.transform.GetComponentsInChildren<UI_Trial_Distribute_Cards_Button>().Single(b => (int)MatchScene.Get(b, "PlayerID") == 1).GetComponent<Button>();
+        player2.onClick.Invoke();
+        player2.onClick.Invoke();
+        player1.onClick.Invoke();                                           // the last pick closes the screen
+        Assert.True(RunUntil(() => !HeroProcessing.me.wait));             // the screen closed and the ability goes on
+        Assert.Null(UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Pick));
+        Assert.Equal(new[] { 1, 2, 0 }, m.Players.Select(p => p.EnergyLevel));
+        Assert.Equal(2, Server.Received.Count(p => p.Type == PacketKind.ReceiveGameData && p.Text.EndsWith("$1$2$1$1")));   // sent to every client
+    }
+    [Fact]
+    public void TheKingHandsOutTheCollectedCardsToThePlayersHePicks()
+    {
+        MatchScene m = Start(Player(1, false, 0), Player(2, false, 0), Player(-3, true, 0, bot: true));
+        Join(m);
+        Trial_Timer_System.me.timers = new Dictionary<string, Trial_Timer_System.countdownData>();
+        m.King.kingId.value = 1;
+        Trial_To_UI ui = Trial_To_UI.me;
+        ui.submitedCards.value = new List<int> { 10, 11 };                  // two cards collected by the ability
+        ui.playersToDistrabute.value = new List<int> { 1, 2 };
+        ui.hand_out_cards(false);                                           // the ability's step
+        Engine.Step();                                                      // the screen starts
+
+        var buttons = UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Distribute_Card).GetComponentsInChildren<UI_Trial_Distribute_Cards_Button>();
+        buttons.Single(b => (int)MatchScene.Get(b, "PlayerID") == 2).GetComponent<Button>().onClick.Invoke();
+        buttons.Single(b => (int)MatchScene.Get(b, "PlayerID") == 1).GetComponent<Button>().onClick.Invoke();
+        Assert.True(RunUntil(() => !HeroProcessing.me.wait && m.Deck.clientsHand.value.Contains(11)));   // given when it comes back; then the ability goes on
+        Assert.Equal(new[] { 11 }, m.Deck.clientsHand.value);
+        Assert.Equal(new[] { 1, 1, 0 }, m.Players.Select(p => p.cardCount));
+        Assert.Contains(Server.Received, p => p.Type == PacketKind.ReceiveGameData && p.Text == ui.cardGivePoint.dataID + "$2$10$-1");
+    }
+    [Fact]
+    public void ThePlayerPicksTheHeroASpellTargetsOnThePickScreen()
+    {
+        MatchScene m = Start(Player(1, false, 1), Player(-2, true, 0, bot: true));
+        var mukaki = MainMenuHeroScoll.Heroes.base_mukaki;
+        m.Mat.Add_Hero(mukaki, false, 0, m.Players[1]);
+        m.Heroes.getMatHero((int)mukaki).Set_Energy(2);
+        ((IntList_Reference)MatchScene.Get(m.Trial, "darkHeros")).value.Add((int)mukaki);
+        m.Trial.trialActive = true;
+        m.Trial.myPlayerInfo = m.Trial.getMyPlayerData();
+        int spellC = m.Deck.cardDeck.value.FindIndex(c => c.CardType == 6 && c.SpellType == 3);
+        m.Trial.spellC(new[] { 1, spellC });                              // the player's spell C, back from the server: pick a target
+        Engine.Step();                                                      // the screen starts
+
+        var buttons = UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Pick).GetComponentsInChildren<UI_Trial_Distribute_Cards_Button>();
+        Assert.Single(buttons, b => b.GetActive());                         // the bot has no energy: only the hero
+        buttons.Single(b => b.GetActive()).GetComponent<Button>().onClick.Invoke();
+        Assert.True(RunUntil(() => m.Heroes.getMatHero((int)mukaki).energy == 1 && UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Pick) == null));
+        Assert.Contains(Server.Received, p => p.Type == PacketKind.ReceiveGameData && p.Text == m.Heroes.energyWebPoint.dataID + "$-1$0$-1");
+        Assert.Contains(Server.Received, p => p.Type == PacketKind.ReceiveGameData && p.Text == m.Trial.popupWebpoint.dataID + "$LOG_SPELL_C/spell/P1/base_mukaki");   // the log line every player sees
     }
 }

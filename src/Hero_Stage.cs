@@ -161,9 +161,7 @@ public class Hero_Stage : MonoBehaviour
             }
         }
         herosEnergyTracker.Clear();
-        IntList_Reference active = turnOrderInt.value == 1 ? lightActiveHeros : darkActiveHeros;
-        heroQueue = new List<int>(active.value);
-        active.value.Clear();
+        heroQueue = new List<int>((turnOrderInt.value == 1 ? lightActiveHeros : darkActiveHeros).value);
         nextQueuedHero();
     }
 
@@ -178,6 +176,8 @@ public class Hero_Stage : MonoBehaviour
             HeroProcessing.me.startHero(hero);
             return;
         }
+        // The side's toggles are kept while its heroes run (HeroProcessing reads them for the side).
+        (turnOrderInt.value == 1 ? lightActiveHeros : darkActiveHeros).value.Clear();
         if (turnOrderInt.value == 1)
         {
             turnOrderInt.value = 2;

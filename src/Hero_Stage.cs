@@ -229,6 +229,7 @@ public class Hero_Stage : MonoBehaviour
         if (Mat.Add_Hero((MainMenuHeroScoll.Heroes)heroID, light, 0, p))
         {
             (light ? lightHeros : darkHeros).value.Add(heroID);
+            Mat.summonedHeros.value.Add(heroID);   // the mat and the summon screen list the others
         }
     }
 
@@ -292,6 +293,7 @@ public class Hero_Stage : MonoBehaviour
         Mat.Unsummon_Hero((MainMenuHeroScoll.Heroes)heroID, displayLimitPopup);
         lightHeros.value.Remove(heroID);
         darkHeros.value.Remove(heroID);
+        Mat.summonedHeros.value.Remove(heroID);
         lightActiveHeros.value.Remove(heroID);
         darkActiveHeros.value.Remove(heroID);
     }

@@ -169,23 +169,6 @@ public class MatchScene
         return m;
     }
 
-    /// <summary>
-    /// The trial's calls that the scene sets in the inspector (the stand-in's events hold runtime
-    /// listeners only): the picked card and the lists under the scene's names, the played card's
-    /// point to the spell queue, a returned card to the hand, the end-turn button to the pass.
-    /// </summary>
-    public static void Join(MatchScene m)
-    {
-        var lib = System_Scriptable_Data_Library.instance;
-        Trial_To_UI ui = Trial_To_UI.me;
-        m.Trial.submitedCard = ui.submitedCard = lib.Get_Int("SelectedCard");
-        ui.passedPlayers = (IntList_Reference)MatchScene.Get(m.Trial, "passList");
-        ui.deck = m.Deck.cardDeck;
-        m.Trial.trialCardDataLink.OnDataRecived.AddListener(() => ui.sendViaSOLTERIO(m.Trial.trialCardDataLink));
-        ui.cardGivePoint.OnDataRecived.AddListener(() => Hand_To_UI.me.reciveCard(ui.cardGivePoint));
-        Hand_To_UI.me.turnPassEvent.AddListener(m.Trial.passTurn);
-    }
-
     public Post_Draw PostDraw;
     public List<int> Started = new List<int>();
     public Post_Hero PostHero;
@@ -346,7 +329,6 @@ public class MatchTests : ServerTest
         Players_To_UI.me.startPlayers();
         Hand_To_UI.me.getHand();
         Trial_Bot_Hand.instance.InitaliseBotHands();   // the scene's loading events call these
-        MatchScene.Join(match);
         return match;
     }
 
@@ -553,14 +535,14 @@ public class MatchTests : ServerTest
         m.PreDraw.PreDrawDone.AddListener(() => m.Core.changeState(3));
         m.State(12, () => { });
         m.Core.changeState(3);
-        Assert.True(RunUntil(() => m.Core.CurrentGameState.value == 12, 600));   // its length follows the deck and the bots' cards
-        // Rounds of every stage until a side wins; players who fail a trial with no energy left change sides (the idle local player is passed by the timers).
-        Assert.Equal(new[] { 3, 10, 2, 5, 11, 6, 9, 3 }, m.Started.Take(8));
+        Assert.True(RunUntil(() => m.Core.CurrentGameState.value == 12, 120));
+        // Two rounds of every stage; the light players fail both trials (the idle local player passed by the timer): energy, then the side.
+        Assert.Equal(new[] { 3, 10, 2, 5, 11, 6, 9, 3, 10, 2 }, m.Started.Take(10));
         Assert.All(m.Players, p => Assert.True(p._Dark_DO_NOT_USE));
         Assert.Equal(0, Seal_Stage.me.sideThatWon.value);   // dark won
         Assert.Contains(Server.Received, p => p.Type == PacketKind.ReceiveGameData && p.Text == m.Trial.doneNet.dataID + "$1");
         Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text.StartsWith("PLAYERFLIPED"));
-        Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text == "EOGROUNDS&0&" + (m.Started.Count(s => s == 3) - 1));
+        Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text == "EOGROUNDS&0&2");
         Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text == "FINISH&0&");
     }
 
@@ -570,6 +552,7 @@ public class MatchTests : ServerTest
     /// </summary>
     static void StartTrial(MatchScene m)
     {
+        Join(m);
         Trial_Timer_System.me.timers = new Dictionary<string, Trial_Timer_System.countdownData>();
         m.Core.CurrentGameState.value = 2;
         m.Trial.onTrailDraw.AddListener(m.Trial.startTiral);
@@ -578,6 +561,23 @@ public class MatchTests : ServerTest
         Assert.True(RunUntil(() => m.Trial.trialActive));
         Trial_To_UI.me.cardSubmited.AddListener(m.Trial.processTrialCard);
         Hand_To_UI.me.endTurnButtonOn();
+    }
+
+    /// <summary>
+    /// The trial's calls that the scene sets in the inspector (the stand-in's events hold runtime
+    /// listeners only): the picked card and the lists under the scene's names, the played card's
+    /// point to the spell queue, a returned card to the hand, the end-turn button to the pass.
+    /// </summary>
+    static void Join(MatchScene m)
+    {
+        var lib = System_Scriptable_Data_Library.instance;
+        Trial_To_UI ui = Trial_To_UI.me;
+        m.Trial.submitedCard = ui.submitedCard = lib.Get_Int("SelectedCard");
+        ui.passedPlayers = (IntList_Reference)MatchScene.Get(m.Trial, "passList");
+        ui.deck = m.Deck.cardDeck;
+        m.Trial.trialCardDataLink.OnDataRecived.AddListener(() => ui.sendViaSOLTERIO(m.Trial.trialCardDataLink));
+        ui.cardGivePoint.OnDataRecived.AddListener(() => Hand_To_UI.me.reciveCard(ui.cardGivePoint));
+        Hand_To_UI.me.turnPassEvent.AddListener(m.Trial.passTurn);
     }
 
     [Fact]
@@ -635,6 +635,7 @@ public class MatchTests : ServerTest
         for (int i = 0; i < 3; i++) summon.cards[hero].GetComponent<Button>().onClick.Invoke();
         Assert.True(RunUntil(() => m.Heroes.getMatHero(hero) != null));
         Assert.Contains(hero, m.Heroes.lightHeros.value);
+        Assert.DoesNotContain((MainMenuHeroScoll.Heroes)hero, mat.Get_Unsummoned_Heroes());   // no longer offered
         Assert.Equal(0, m.Players[0].EnergyLevel);
         Assert.Equal(3, Server.Received.Count(p => p.Type == PacketKind.ReceiveGameData && p.Text == m.Heroes.summonWebPoint.dataID + "$1$" + hero));
     }
@@ -666,6 +667,7 @@ public class MatchTests : ServerTest
     public void TheKingHandsOutTheCollectedCardsToThePlayersHePicks()
     {
         MatchScene m = Start(Player(1, false, 0), Player(2, false, 0), Player(-3, true, 0, bot: true));
+        Join(m);
         Trial_Timer_System.me.timers = new Dictionary<string, Trial_Timer_System.countdownData>();
         m.King.kingId.value = 1;
         Trial_To_UI ui = Trial_To_UI.me;

@@ -25,7 +25,6 @@ public class TrialRulesTests : ServerTest
         Players_To_UI.me.startPlayers();
         Hand_To_UI.me.getHand();
         Trial_Bot_Hand.instance.InitaliseBotHands();
-        MatchScene.Join(m);
         UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Takeover_Bar).GetComponent<UI_Trial_Takeover_Bar>().Init(2, 2, true);
         Trial_Timer_System.me.timers = new Dictionary<string, Trial_Timer_System.countdownData>();
         m.Core.CurrentGameState.value = 2;
@@ -36,6 +35,11 @@ public class TrialRulesTests : ServerTest
     MatchScene Trial(params PlayerInfo[] players)
     {
         MatchScene m = Start(players);
+        // The trial's cards: a played element card joins the card queue; a card handed back goes to its player's hand.
+        var toUI = Object.FindObjectOfType<Trial_To_UI>();
+        toUI.deck = m.Deck.cardDeck;
+        m.Trial.trialCardDataLink.OnDataRecived.AddListener(() => toUI.sendViaSOLTERIO(m.Trial.trialCardDataLink));
+        toUI.cardGivePoint.OnDataRecived.AddListener(() => Hand_To_UI.me.reciveCard(toUI.cardGivePoint));
         m.Deck.extraCards.value.Add(40);                 // the trial card drawn: a Taurus energy card
         m.Trial.onTrailDraw.AddListener(m.Trial.startTiral);
         m.Trial.allIn();

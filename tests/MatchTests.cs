@@ -310,12 +310,13 @@ public class MatchScene
     public UI_Trial_Mat Mat => UI_Trial_Manager.me.Open_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Mat).GetComponent<UI_Trial_Mat>();
 }
 
-public class MatchTests : ServerTest
+/// <summary>A test on the match scene: its players, and the scene loaded with its screens started.</summary>
+public abstract class MatchTest : ServerTest
 {
-    static PlayerInfo Player(int id, bool dark, int energy, bool bot = false) =>
+    protected static PlayerInfo Player(int id, bool dark, int energy, bool bot = false) =>
         new PlayerInfo(id.ToString(), "P" + id) { Icon = "Profile_1_1", _Dark_DO_NOT_USE = dark, EnergyLevel = energy, bot = bot };
 
-    MatchScene Start(params PlayerInfo[] players)
+    protected MatchScene Start(params PlayerInfo[] players)
     {
         StartServer();
         Scene = BootScene.Load(Address);
@@ -331,6 +332,10 @@ public class MatchTests : ServerTest
         Trial_Bot_Hand.instance.InitaliseBotHands();   // the scene's loading events call these
         return match;
     }
+}
+
+public class MatchTests : MatchTest
+{
 
     [Fact]
     public void ASummonTakesTheCostFromThePlayersAndIsRefusedWhenEnergyIsShort()

@@ -5,26 +5,17 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The trial stage's rules: what each spell does, and which side a trial's failures give the match to.</summary>
-public class TrialRulesTests : ServerTest
+public class TrialRulesTests : MatchTest
 {
-    static PlayerInfo Player(int id, bool dark, int energy, bool bot = false) =>
-        new PlayerInfo(id.ToString(), "P" + id) { Icon = "Profile_1_1", _Dark_DO_NOT_USE = dark, EnergyLevel = energy, bot = bot };
-
-    MatchScene Start(params PlayerInfo[] players)
+    /// <summary>The match scene with the trial's screens open too.</summary>
+    MatchScene StartTrialScreens(params PlayerInfo[] players)
     {
-        StartServer();
-        Scene = BootScene.Load(Address);
-        Assert.True(RunUntil(() => BootScene.OpenSplash() != null || BootScene.ShownNotice() != null));
-        MatchScene m = MatchScene.Build(Scene, int.Parse(players[0].id), players);
+        MatchScene m = Start(players);
         MatchEndTests.TakeoverMenus();
-        Engine.Step();
-        var menus = new[] { UI_Trial_Manager.Trial_Menus.UI_Trial_Hand, UI_Trial_Manager.Trial_Menus.UI_Trial_Players, UI_Trial_Manager.Trial_Menus.UI_Trial_Mat, UI_Trial_Manager.Trial_Menus.UI_Trial_Popup, UI_Trial_Manager.Trial_Menus.UI_Timer, UI_Trial_Manager.Trial_Menus.UI_Trial_Summon, UI_Trial_Manager.Trial_Menus.UI_Trial_Trial, UI_Trial_Manager.Trial_Menus.UI_Trial_Turn_Title, UI_Trial_Manager.Trial_Menus.UI_Trial_Takeover_Bar, UI_Trial_Manager.Trial_Menus.UI_Trial_AbilityNotice };
+        var menus = new[] { UI_Trial_Manager.Trial_Menus.UI_Trial_Trial, UI_Trial_Manager.Trial_Menus.UI_Trial_Turn_Title, UI_Trial_Manager.Trial_Menus.UI_Trial_Takeover_Bar, UI_Trial_Manager.Trial_Menus.UI_Trial_AbilityNotice };
         foreach (var menu in menus) UI_Trial_Manager.me.Open_Menu(menu);
-        Assert.True(RunUntil(() => UI_Trial_Manager.me.menuObjects.Count == menus.Length));
+        Assert.True(RunUntil(() => UI_Trial_Manager.me.menuObjects.Count == 6 + menus.Length));
         Engine.Step();
-        Players_To_UI.me.startPlayers();
-        Hand_To_UI.me.getHand();
-        Trial_Bot_Hand.instance.InitaliseBotHands();
         UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Takeover_Bar).GetComponent<UI_Trial_Takeover_Bar>().Init(2, 2, true);
         Trial_Timer_System.me.timers = new Dictionary<string, Trial_Timer_System.countdownData>();
         m.Core.CurrentGameState.value = 2;
@@ -34,7 +25,7 @@ public class TrialRulesTests : ServerTest
     /// <summary>The trial stage starts: every player takes part in a trial drawn as a Taurus energy card.</summary>
     MatchScene Trial(params PlayerInfo[] players)
     {
-        MatchScene m = Start(players);
+        MatchScene m = StartTrialScreens(players);
         // The trial's cards: a played element card joins the card queue; a card handed back goes to its player's hand.
         var toUI = Object.FindObjectOfType<Trial_To_UI>();
         toUI.deck = m.Deck.cardDeck;
@@ -99,7 +90,7 @@ public class TrialRulesTests : ServerTest
     [InlineData(true, 0)]    // the light players fail two trials: the seals go to dark, who wins
     public void InTheHeroModeTheSideThatFailsTrialsLosesTheSealsAndTheMatch(bool lightFails, int winner)
     {
-        MatchScene m = Start(Player(1, false, 1), Player(-2, true, 1, bot: true), Player(-3, true, 1, bot: true));
+        MatchScene m = StartTrialScreens(Player(1, false, 1), Player(-2, true, 1, bot: true), Player(-3, true, 1, bot: true));
         System_Scriptable_Data_Library.instance.Get_Int("roomType").value = 1;
         Seal_Stage.me.maxSeals.value = 2;
         for (int trial = 0; trial < 2; trial++)

@@ -38,6 +38,8 @@ public class BootScene
         Engine.SceneBuilders[Sydavik_Client_System.BOOT_SCENE] = () => scene.Build(serverAddress);
         UnityEngine.SceneManagement.SceneManager.LoadScene(Sydavik_Client_System.BOOT_SCENE);
         Engine.Step();
+        // The scenes the code loads next, and the prefabs they instantiate, over the boot's kept systems.
+        MainMenuScene.Register();
         return scene;
     }
 
@@ -45,6 +47,8 @@ public class BootScene
     {
         // Kept across scenes: a second copy from a reloaded boot scene removes itself.
         Library = SceneWiring.Build<System_Scriptable_Data_Library>("Data Library");
+        // The menu asset's first value: the first main menu opens with the welcome panel.
+        if (Library == System_Scriptable_Data_Library.instance) Library.Get_Int("MainMenuPanel").value = -1;
         Library = System_Scriptable_Data_Library.instance;
         SceneWiring.Shared[typeof(PlayerSaveObj)] = Library.UI_PlayerSave;
         SceneWiring.Shared[typeof(LocalSave)] = Library.UI_LocalSave;
@@ -156,6 +160,11 @@ public class BootScene
         var splash = Object.FindObjectOfType<SpashScreenCanvas>();
         return splash != null && splash.transform.Find("group").GetComponent<CanvasGroup>().alpha >= 1f ? splash : null;
     }
+
+    /// <summary>Presses the open splash's start button, as the player does.</summary>
+    public static void PressStart() =>
+        ((UnityEngine.UI.Button)typeof(SpashScreenCanvas).GetField("startButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .GetValue(OpenSplash())).onClick.Invoke();
 
     /// <summary>The notice on show: its heading and line, or null.</summary>
     public static string ShownNotice()

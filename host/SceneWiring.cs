@@ -53,7 +53,7 @@ public static class SceneWiring
 
     static ScriptableObject Asset(Type type, string name)
     {
-        if (Shared.TryGetValue(type, out Object shared)) return (ScriptableObject)shared;
+        if (Shared.TryGetValue(type, out Object shared) && shared) return (ScriptableObject)shared;
         if (!assets.TryGetValue((type, name), out ScriptableObject asset))
         {
             asset = ScriptableObject.CreateInstance(type);
@@ -78,7 +78,7 @@ public static class SceneWiring
     static object Fill(Component owner, Type type, string name, object value, int depth)
     {
         if (typeof(Object).IsAssignableFrom(type) && value is Object o && o) return null;
-        if (typeof(Object).IsAssignableFrom(type) && Shared.TryGetValue(type, out Object shared)) return shared;
+        if (typeof(Object).IsAssignableFrom(type) && Shared.TryGetValue(type, out Object shared) && shared) return shared;
         if (type == typeof(GameObject)) return Child(owner, name).gameObject;
         if (type == typeof(Transform) || type == typeof(RectTransform)) return Child(owner, name);
         if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)

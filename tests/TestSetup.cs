@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Threading;
 using GameServer;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 // The engine stand-in is global state: tests run one at a time and each starts from a reset engine.
@@ -71,5 +72,28 @@ public abstract class ServerTest : EngineTest
         if (Scene?.Client?.stream != null) Scene.Client.Shutdown();
         Server?.Dispose();
         base.Dispose();
+    }
+}
+
+/// <summary>A test that starts from the program: signed in with a stored token, the splash's start
+/// pressed, and the main menu that MainMenuScene built once the code has loaded it.</summary>
+public abstract class MenuTest : ServerTest
+{
+    protected Account Player;
+    protected MainMenuScene Menu => MainMenuScene.Current;
+    protected PlayerSaveObj Save => Scene.Library.UI_PlayerSave;
+
+    /// <summary>Starts the server with ann (and what set adds), boots signed in as ann and presses start.</summary>
+    protected MainMenuScene OpenMenu(Action<StandInServer> set = null)
+    {
+        StartServer(s => { Player = s.AddAccount("ann", "ann@example.com", "Password1", "token-1"); set?.Invoke(s); });
+        var stored = ScriptableObject.CreateInstance<PlayerSaveObj>();
+        stored.loginToken.value = "token-1";
+        stored.WriteFile();
+        Scene = BootScene.Load(Address);
+        Xunit.Assert.True(RunUntil(() => BootScene.OpenSplash() != null && Save.isLoggedIn));
+        BootScene.PressStart();
+        Xunit.Assert.True(RunUntil(() => MainMenu_Interface.instance != null && Object.FindObjectOfType<LoadingCanvasComponent>() == null));
+        return Menu;
     }
 }

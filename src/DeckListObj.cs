@@ -21,7 +21,14 @@ public class DeckListObj : ScriptableObject
         foreach (int code in save)
         {
             int tens = code / 10;
-            deck.Add(new CardData { CardType = tens > 4 ? 5 : 6, CardSuit = suitOfTens[(tens + 3) % 4], SpellType = code % 10, CardID = (tens > 4 ? 20 : 0) + (suitOfTens[(tens + 3) % 4] - 1) * 5 + code % 10 - 1 });
+            int suit = suitOfTens[(tens + 3) % 4];
+            deck.Add(new CardData
+            {
+                CardType = tens > 4 ? 5 : 6,
+                CardSuit = suit,
+                SpellType = code % 10,
+                CardID = (tens > 4 ? 20 : 0) + (suit - 1) * 5 + code % 10 - 1
+            });
         }
         return deck;
     }

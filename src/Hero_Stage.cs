@@ -40,9 +40,21 @@ public class Hero_Stage : MonoBehaviour
 
     void Start()
     {
-        summonWebPoint.OnDataRecived.AddListener(() => { List<int> d = (List<int>)summonWebPoint.data; ReceiveSummonEnergy(d[0], d[1]); });
-        energyWebPoint.OnDataRecived.AddListener(() => { List<int> d = (List<int>)energyWebPoint.data; ReceiveEnergyChange(d[0], d[1], d[2]); });
-        abilityWebPoint.OnDataRecived.AddListener(() => { List<int> d = (List<int>)abilityWebPoint.data; ReceiveToggleAbility(d[0], d[1]); });
+        summonWebPoint.OnDataRecived.AddListener(() =>
+        {
+            List<int> d = (List<int>)summonWebPoint.data;
+            ReceiveSummonEnergy(d[0], d[1]);
+        });
+        energyWebPoint.OnDataRecived.AddListener(() =>
+        {
+            List<int> d = (List<int>)energyWebPoint.data;
+            ReceiveEnergyChange(d[0], d[1], d[2]);
+        });
+        abilityWebPoint.OnDataRecived.AddListener(() =>
+        {
+            List<int> d = (List<int>)abilityWebPoint.data;
+            ReceiveToggleAbility(d[0], d[1]);
+        });
         readyWebPoint.OnDataRecived.AddListener(() => ReceiveReady((int)readyWebPoint.data));
         // The local player's moves, as the screens report them: a summon card clicked, a mat hero
         // clicked (energy to it) or long-tapped (its ability on or off).
@@ -88,7 +100,18 @@ public class Hero_Stage : MonoBehaviour
         darkPlayers.value = new List<int>();
         foreach (PlayerInfo p in players.value)
         {
-            if (!p.disconected) (p._Dark_DO_NOT_USE ? darkPlayers.value : lightPlayers.value).Add(Id(p));
+            if (p.disconected)
+            {
+                continue;
+            }
+            if (p._Dark_DO_NOT_USE)
+            {
+                darkPlayers.value.Add(Id(p));
+            }
+            else
+            {
+                lightPlayers.value.Add(Id(p));
+            }
         }
         turnOrderInt.value = 1;
         startSideTurn();
@@ -103,7 +126,15 @@ public class Hero_Stage : MonoBehaviour
             return;
         }
         Mat.EnableHeroes(true);
-        if (ActivePlayers.Contains(myID.value)) Mat.Enable_Summon(turnOrderInt.value == 1); else Mat.Disable_Summon(turnOrderInt.value != 1);  // the summon button on the local player's turn
+        // The summon button shows on the local player's side turn.
+        if (ActivePlayers.Contains(myID.value))
+        {
+            Mat.Enable_Summon(turnOrderInt.value == 1);
+        }
+        else
+        {
+            Mat.Disable_Summon(turnOrderInt.value != 1);
+        }
         Trial_Timer_System.me.Start_Timer("HeroStage", () => auto_skip(), true, true, players.value.FindAll(p => !p.disconected).ConvertAll(Id));
         if (myID.value == HostID.value)
         {
@@ -223,7 +254,11 @@ public class Hero_Stage : MonoBehaviour
         if (herosEnergyTracker[heroID] < cost) return;
 
         // Cost met: the energy is spent and the hero joins the summoner's side.
-        foreach (int id in Summon.Get_Player_List(heroID)) Summon.Remove_Hero_Energy(heroID, id, Summon.Get_Energy_List(heroID)[System.Array.IndexOf(Summon.Get_Player_List(heroID), id)]);
+        int[] givers = Summon.Get_Player_List(heroID);
+        for (int i = 0; i < givers.Length; i++)
+        {
+            Summon.Remove_Hero_Energy(heroID, givers[i], Summon.Get_Energy_List(heroID)[i]);
+        }
         herosEnergyTracker.Remove(heroID);
         bool light = !p._Dark_DO_NOT_USE;
         if (Mat.Add_Hero((MainMenuHeroScoll.Heroes)heroID, light, 0, p))

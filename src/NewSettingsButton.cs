@@ -662,5 +662,3 @@ public partial class NewSettingsButton : MonoBehaviour, IPointerExitHandler, IPo
 
 [System.Serializable]
 public class FloatUnityEvent : UnityEvent<float> { }
-[System.Serializable] public class BoolUnityEvent : UnityEvent<bool> { }
-[System.Serializable] public class IntUnityEvent : UnityEvent<int> { }

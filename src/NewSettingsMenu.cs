@@ -11,7 +11,9 @@ using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
 using UnityEngine.EventSystems;
 
+[System.Serializable] public class BoolUnityEvent : UnityEvent<bool> { }
 [System.Serializable] public class ListUnityEvent : UnityEvent<List<int>> {}
+[System.Serializable] public class IntUnityEvent : UnityEvent<int> { }
 
 public class NewSettingsMenu : MonoBehaviour
 {

@@ -343,7 +343,8 @@ public class Trial_Bot_Hero_Stage : MonoBehaviour
         float bestActivateThreat = 0f;
         List<int> activateThreatList = new List<int>();
 
-        // Every hero value is walked. Only heroes in the unsummoned list enter the branches below.
+        // Every hero value is walked: an unsummoned hero is weighed for summoning, an opponent's hero
+        // as a threat, and one of the bot's side's heroes for energy and its ability.
         foreach (MainMenuHeroScoll.Heroes h in Enum.GetValues(typeof(MainMenuHeroScoll.Heroes))) {
             // If Unsummoned, summon weight and activate is activation weight
             if (input.unsummonList.Contains(h)){

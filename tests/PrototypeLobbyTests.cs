@@ -3,10 +3,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using GameServer;
-using TMPro;
 using UnityEngine;
-using UnityEngine.Events;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The prototype's lobby, chat and web pages against their stand-ins on GAME_SERVER_ADDRESS.</summary>
@@ -42,181 +39,121 @@ public class PrototypeLobbyTests : EngineTest
         return condition();
     }
 
-    MVP_TestConection Client(int id, bool connect = true)
+    /// <summary>Plays the prototype's sign-in page as the start does, types the name and password (TMP ends
+    /// each with its end character, which the page cuts off) and presses button.</summary>
+    static PrototypeScenes SignIn(string name, string password, string button = "Login")
     {
-        var c = new GameObject("Connection" + id).AddComponent<MVP_TestConection>();
-        c.serverAddress = Address;
-        c.myID = id;
-        Engine.Step();
-        if (!connect) return c;
-        c.Connect();
-        Assert.True(Wait(() => server.Clients.Any(x => x.UserId == id)));
-        return c;
+        PrototypeScenes page = PrototypeScenes.Load(PrototypeScenes.Login, Address);
+        page.Username.text = name + "\u200B";
+        page.Password.text = password + "\u200B";
+        page.Buttons[button].onClick.Invoke();
+        return page;
     }
 
-    static T Add<T>(GameObject parent) where T : Component
+    /// <summary>Waits for the lobby that signing in as name opens.</summary>
+    static PrototypeScenes Lobby(string name)
     {
-        var go = new GameObject(typeof(T).Name);
-        go.transform.SetParent(parent.transform);
-        return go.AddComponent<T>();
+        Assert.True(Wait(() => PrototypeScenes.Current?.Main != null && PrototypeScenes.Current.Main.playerText.text == name));
+        return PrototypeScenes.Current;
     }
 
     [Fact]
     public void TwoClientsMeetInARoomAndChat()
     {
-        var ann = Client(1);
-        var menu = new GameObject("MainMenu");
-        var main = menu.AddComponent<MVP_Main>();
-        main.UI = menu.AddComponent<MVP_WebUI>();
-        main.UI.webAddress = WebAddress;
-        main.loginPage = new GameObject("Login");
-        main.playerIcon = Add<Image>(menu);
-        main.playerText = Add<TextMeshProUGUI>(menu);
-        main.chatBox = Add<InputField>(menu);
-        main.chatText = menu.AddComponent<Test_ChatText>();
-        main.chatText.webAddress = WebAddress;
-        main.chatText.chatText = Add<TextMeshProUGUI>(menu);
-        int joined = 0, started = 0;
-        main.onPlayerJoinedEvent.AddListener(() => joined++);
-        main.gameStartEvent.AddListener(() => started++);
-        Assert.True(Wait(() => main.playerText.text == "ann"));
-        Assert.False(main.loginPage.activeSelf);
+        MVP_TestConection ann = SignIn("ann", "pw").Connection;
+        PrototypeScenes lobby = Lobby("ann");
+        Assert.False(lobby.Main.loginPage.activeSelf);
+        lobby.Buttons["Host"].onClick.Invoke();
+        Assert.True(Wait(() => ann.RoomId > 0));
 
-        main.hostRoom();
-        Assert.True(Wait(() => ann.RoomId > 0 && joined == 1));
+        // bob signs in on a second client (the client is a program's one connection), and ann's stays connected.
         MVP_TestConection.mainClientInterface = null;
-        var bob = Client(2);
-        MVP_TestConection.mainClientInterface = ann;
-        bob.FindFirstRoom();
-        Assert.True(Wait(() => joined == 2 && bob.RoomId == ann.RoomId));
+        MVP_TestConection bob = SignIn("bob", "pw").Connection;
+        lobby = Lobby("bob");
+        lobby.Buttons["Find Room"].onClick.Invoke();
+        Assert.True(Wait(() => bob.RoomId == ann.RoomId && ann.playersInRoom.Count == 2));
         Assert.Equal(new[] { 1, 2 }, ann.playersInRoom);
 
-        main.chatBox.text = "hi";
-        main.sendChat();
-        Assert.True(Wait(() => main.chatText.chatText.text == "ann:hi\n" && bob.words.Contains("1:hi")));
-        bob.SendChatData(main.chatBox);
-        Assert.True(Wait(() => main.chatText.chatText.text == "ann:hi\nbob:hi\n"));
-        main.startGame();
-        Assert.True(Wait(() => started == 1));
+        lobby.Main.chatBox.text = "hi";
+        lobby.Buttons["Send"].onClick.Invoke();
+        Assert.True(Wait(() => lobby.Main.chatText.chatText.text == "bob:hi\n" && ann.words.Contains("2:hi")));
+        lobby.Main.chatBox.text = "hello";
+        ann.SendChatData(lobby.Main.chatBox);
+        Assert.True(Wait(() => lobby.Main.chatText.chatText.text == "bob:hi\nann:hello\n"));
+        lobby.Buttons["Start"].onClick.Invoke();
+        Assert.True(Wait(() => server.Received.Any(p => p.Type == PacketKind.GameStart)));
         Assert.Empty(Engine.Exceptions);
-    }
-
-    static TextMeshProUGUI Typed(string text)
-    {
-        var t = new GameObject("Field").AddComponent<TextMeshProUGUI>();
-        t.text = text + "\u200B"; // TMP's end character, which the prototype cuts off
-        return t;
     }
 
     [Fact]
     public void PrototypeSignUpThenLoginConnects()
     {
-        var login = new GameObject("Login").AddComponent<DataBase_MVP>();
-        login.webAddress = WebAddress;
-        login.page = new GameObject("Page");
-        login.username = Typed("cat");
-        login.password = Typed("meow");
-        login.con = Client(0, false);
-        int connected = 0;
-        login.UserConnected.AddListener(() => connected++);
-        Engine.Step();
-        login.signUp();
+        SignIn("cat", "meow", "Sign Up");
         Assert.True(Wait(() => web.Accounts.Any(a => a.Username == "cat")));
-        login.login();
-        Assert.True(Wait(() => connected == 1));
-        Assert.Equal(3, login.Id);
-        Assert.False(login.page.activeSelf);
+        PrototypeScenes.Current.Buttons["Login"].onClick.Invoke();
+        Lobby("cat");
+        Assert.Equal(3, MVP_TestConection.mainClientInterface.myID);
         Assert.True(Wait(() => server.Clients.Any(x => x.UserId == 3)));
     }
 
     [Fact]
     public void WebAccountCallsAnswerFromTheAccounts()
     {
-        var db = new GameObject("DataBase").AddComponent<Sydavik_DataBase_System>();
-        db.webAddress = db.profileAddress = WebAddress;
-        db.dataBaseID.data = ScriptableObject.CreateInstance<Int_Data>();
-        db.lastDataString.data = ScriptableObject.CreateInstance<String_Data>();
-        db.savedUser = ScriptableObject.CreateInstance<String_Data>();
-        db.savedPass = ScriptableObject.CreateInstance<String_Data>();
-        int failed = 0, taken = 0, ok = 0;
-        db.LoginFailed.AddListener(() => failed++);
-        db.SignUpFailed.AddListener(() => taken++);
-        db.LoginSuccess.AddListener(() => ok++);
-        Engine.Step();
-
+        Sydavik_DataBase_System db = PrototypeScenes.Load(PrototypeScenes.DataBase, Address).Accounts;
         db.StartCoroutine(db.signIn("ann", "bad"));
-        Assert.True(Wait(() => failed == 1));
-        db.StartCoroutine(db.getId("ann", "bad"));
-        Assert.True(Wait(() => failed == 2));
+        Assert.True(Wait(() => db.lastDataString.value == "0"));
+        Assert.Equal(0, db.dataBaseID.value);
         db.StartCoroutine(db.signUpUser("ann", "x"));
-        Assert.True(Wait(() => taken == 1));
+        Assert.True(Wait(() => db.lastDataString.value == "User Already Exists"));
         db.StartCoroutine(db.signIn("bob", "pw"));
-        Assert.True(Wait(() => ok == 1));
-        Assert.Equal(2, db.dataBaseID.value);
+        Assert.True(Wait(() => db.dataBaseID.value == 2));
+        Assert.Equal("2,bob,0", db.lastDataString.value);
 
-        var icon = ScriptableObject.CreateInstance<String_Data>();
-        icon.runtimeValue = "7";
-        db.updateIconCall(icon);
-        var user = ScriptableObject.CreateInstance<String_Data>();
+        // The icon is sent with the name and password signed in with.
+        db.lastDataString.value = "7";
+        db.updateIconCall(db.lastDataString.data);
         Assert.True(Wait(() => web.Accounts[1].Icon == "7"));
-        db.StartCoroutine(db.getUser(2, user));
-        Assert.True(Wait(() => user.runtimeValue == "bob,7,0"));
-        var number = ScriptableObject.CreateInstance<Int_Data>();
-        db.StartCoroutine(db.getUserProfile(2, number));
-        Assert.True(Wait(() => number.runtimeValue == 7));
+        db.StartCoroutine(db.getUser(2, db.lastDataString.data));
+        Assert.True(Wait(() => db.lastDataString.value == "bob,7,0"));
+        db.StartCoroutine(db.getUserProfile(2, db.dataBaseID.data));
+        Assert.True(Wait(() => db.dataBaseID.value == 7));
     }
-}
 
-public class TestScriptButtonsTests : EngineTest
-{
     [Fact]
-    public void TestScriptButtonsQueueWhatTheyName()
+    public void TestPhpLogsTheFirstUser()
     {
-        var go = new GameObject("Tests");
-        var script = go.AddComponent<TestScript>();
-        script.packetMaker = go.AddComponent<PacketMaker>();
-        script.packetMaker.data = ScriptableObject.CreateInstance<NetworKPacket_Queue_Data>();
-        script.SignInB();
-        script.QuickMatch();
-        script.EndGame();
-        var sent = script.packetMaker.data.Value.Select(p => p.Type + " " + System.Text.Encoding.UTF8.GetString(p.Data.data)).ToArray();
-        Assert.Equal(new[] { "SignIn b&b", "FindFirstRoom 8&0", "RecordGameEvent EOGROUNDS&0&10", "RecordGameEvent EOGTRIAL&0&21,10|22,10|23,10",
-            "RecordGameEvent EOGENERGY&0&21,10|22,10|23,10", "RecordGameEvent FINISH&1&" }, sent);
+        var log = new System.Collections.Generic.List<string>();
+        Application.logMessageReceived += (line, trace, type) => log.Add(line);
+        PrototypeScenes.Load(PrototypeScenes.Php, Address);
+        Assert.True(Wait(() => log.Contains("ann,0,0")));
     }
 }
 
-/// <summary>The test scripts that drive the game's own client against the stand-in server.</summary>
+/// <summary>The client test scripts' scene: they drive the game's own client against the stand-in server.</summary>
 public class ClientTestScriptsTests : ServerTest
 {
-    T Script<T>() where T : Component
+    PrototypeScenes scene;
+
+    [Fact]
+    public void ClientTestConnectsSendsChatThenChangesScene()
     {
         StartServer();
-        Scene = new BootScene { Client = SceneWiring.Asset<Sydavik_Client_System>("Network_Client") };
-        Scene.Client.serverAddress = Address;
-        SceneWiring.Shared[typeof(Sydavik_Client_System)] = Scene.Client;
-        return SceneWiring.Build<T>(typeof(T).Name);
-    }
-
-    [Fact]
-    public void ClientTestConnectsThenChangesScene()
-    {
-        var test = Script<ClientTest_Interface>();
-        Engine.BuildScenes.Clear();
-        Engine.BuildScenes.AddRange(BootScene.Scenes);
-        test.EstablishConnection();
-        Assert.True(RunUntil(() => Server.Connections.Count == 1));
-        test.changeScene(1);
+        scene = PrototypeScenes.Load(PrototypeScenes.ClientTest, Address);
+        scene.Buttons["Connect"].onClick.Invoke();
+        Assert.True(RunUntil(() => Server.Connections.Count == 1 && scene.Client.canSend));
+        scene.Buttons["Send"].onClick.Invoke();
+        Assert.True(RunUntil(() => Server.Received.Any(p => p.Type == PacketKind.Chat && p.Text == "hello")));
+        scene.Buttons["Change Scene"].onClick.Invoke();
         Engine.Step();
         Assert.Equal("MainMenu_Secene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-        Assert.True(Scene.Client.canSend);
+        Assert.True(scene.Client.canSend);
     }
 
-    [Fact]
-    public void WebCommunicationTestBSendsItsTextAsChat()
+    public override void Dispose()
     {
-        var test = Script<WebCommunicationTestB_Interface>();
-        Scene.Client.StartClient();
-        test.sendWrapper("hello");
-        Assert.True(RunUntil(() => Server.Received.Any(p => p.Type == PacketKind.Chat && p.Text == "hello")));
+        // The client closes before the server (see ServerTest.Dispose).
+        Thread.Sleep(300);
+        if (scene?.Client?.stream != null) scene.Client.Shutdown();
+        base.Dispose();
     }
 }

@@ -77,6 +77,7 @@ public class PrototypeLobbyTests : EngineTest
         lobby.Main.chatBox.text = "hi";
         lobby.Buttons["Send"].onClick.Invoke();
         Assert.True(Wait(() => lobby.Main.chatText.chatText.text == "bob:hi\n" && ann.words.Contains("2:hi")));
+        // ann's lobby's Send: her connection sends the chat box.
         lobby.Main.chatBox.text = "hello";
         ann.SendChatData(lobby.Main.chatBox);
         Assert.True(Wait(() => lobby.Main.chatText.chatText.text == "bob:hi\nann:hello\n"));

@@ -68,6 +68,8 @@ public class BootScene
         SceneWiring.Build<AudioControlSystem>("Audio");
         Notices = SceneWiring.Build<NotificationMaster>("Notifications", BuildNoticeParts);
         SceneWiring.Build<UI_Cursor>("Cursor");
+        SceneWiring.Build<Input_Master>("Input");
+        SceneWiring.Build<UI_Invite_Notification>("Invite Notification", BuildInviteParts);
         SceneWiring.Prefab<LoadingCanvasComponent>("LoadingCanvas", c => c.gameObject.AddComponent<Text_Resrouces>());
         // The splash starts hidden: Open_Menu fades it in.
         SceneWiring.Prefab<SpashScreenCanvas>("SplashCanvas", s => s.transform.Find("group").GetComponent<CanvasGroup>().alpha = 0);
@@ -143,6 +145,19 @@ public class BootScene
             for (int i = 1; i <= 3; i++) Node(body, "Text" + i, typeof(TextMeshProUGUI));
             panel.SetActive(false);
         }
+    }
+
+    /// <summary>The invitation's pieces reached by parent and child index: the picture in its frame, the timer bar's back and fill.</summary>
+    static void BuildInviteParts(UI_Invite_Notification invite)
+    {
+        var fields = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+        invite.gameObject.AddComponent<CanvasGroup>();
+        invite.gameObject.AddComponent<Text_Resrouces>();
+        var picture = (UnityEngine.UI.Image)typeof(UI_Invite_Notification).GetField("profilePic", fields).GetValue(invite);
+        picture.transform.SetParent(Node(Node(invite.gameObject, "Frame"), "Picture").transform, false);
+        var bar = (GameObject)typeof(UI_Invite_Notification).GetField("barParent", fields).GetValue(invite);
+        Node(bar, "Back");
+        Node(bar, "Fill");
     }
 
     static GameObject Node(GameObject parent, string name, params Type[] components)

@@ -3,87 +3,50 @@ using System.Linq;
 using System.Net.Security;
 using System.Net.Sockets;
 using GameServer;
+using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The friends menu (UI_Friends_Menu with its FriendsListManager, the UI_Friends prefab) opened in a
-// scene where ann is signed in; the other players sign in on connections of their own.
-public class FriendsTests : ServerTest
+// The friends menu (UI_Friends_Menu with its FriendsListManager) opened from the main menu that the
+// program builds, where ann is signed in; the other players sign in on connections of their own.
+public class FriendsTests : MenuTest
 {
     readonly Dictionary<string, Account> players = new Dictionary<string, Account>();
     readonly List<SslStream> others = new List<SslStream>();
     UI_Friends_Menu menu;
 
     // ann and the named players on the server (Elo 100 a letter of the name), ann's friends with
-    // the named relations, then ann signed in through the boot and the friends menu opened.
+    // the named relations, then the menu and its friends panel opened from the main screen.
     void Open(string[] names, params (string name, bool sent, bool got)[] relations)
     {
-        StartServer(s =>
+        OpenMenu(s =>
         {
-            foreach (string name in names.Prepend("ann"))
-            {
+            players["ann"] = Player;
+            foreach (string name in names)
                 players[name] = s.AddAccount(name, name + "@example.com", "Password1", "token-" + name);
-                players[name].Icon = "120003_105_004";
-                players[name].Rank = 100 * name.Length;
+            foreach (Account a in players.Values)
+            {
+                a.Icon = "120003_105_004";
+                a.Rank = 100 * a.Username.Length;
             }
             foreach (var r in relations)
             {
-                if (r.sent) s.FriendRequests.Add((players["ann"].Id, players[r.name].Id));
-                if (r.got) s.FriendRequests.Add((players[r.name].Id, players["ann"].Id));
+                if (r.sent) s.FriendRequests.Add((Player.Id, players[r.name].Id));
+                if (r.got) s.FriendRequests.Add((players[r.name].Id, Player.Id));
             }
         });
-        var stored = ScriptableObject.CreateInstance<PlayerSaveObj>();
-        stored.loginToken.value = "token-ann";
-        stored.WriteFile();
-        Scene = BootScene.Load(Address);
-        Assert.True(RunUntil(() => BootScene.OpenSplash() != null));
-        SceneWiring.Build<System_Rewards>("Rewards");
-        menu = Object.Instantiate(Prefab()).GetComponent<UI_Friends_Menu>();
     }
 
-    // The UI_Friends prefab: the menu and its manager on one object, the row template inactive.
-    static GameObject Prefab()
+    // The friends panel opened from the main screen's button.
+    void OpenFriends()
     {
-        GameObject menu = SceneWiring.Prefab<FriendsListManager>("UI_Friends", m =>
-        {
-            SceneWiring.Shared[typeof(FriendsListManager)] = m;
-            m.gameObject.AddComponent<Canvas>();
-            m.gameObject.AddComponent<Text_Resrouces>();
-            SceneWiring.Wire(m.gameObject.AddComponent<UI_Friends_Menu>());
-        }).gameObject;
-        foreach (string part in new[] { "buttonRequests", "buttonAddFriend", "buttonRemoveFriend", "searchButton", "buttonClose" }) Label(menu, part, 0);
-        Label(menu, "AddFriendParent", 2);
-        Label(menu, "loadingComponent", 1);
-        menu.transform.Find("buttonClose").gameObject.AddComponent<Button>().gameObject.AddComponent<InterfaceSFXControl>();
-        GameObject row = menu.transform.Find("smallPlayerProfile").gameObject;
-        row.SetActive(false);
-        row.AddComponent<Text_Resrouces>();
-        row.AddComponent<System_Rewards>();
-        SceneWiring.Wire(row.AddComponent<UI_SmallPlayerProfile>());
-        foreach (string part in new[] { "joinGameButton", "sendRequestButton", "removeFriendButton", "addDenyFriendButtonGroup/0", "addDenyFriendButtonGroup/1" })
-            Label(row, part, 0).gameObject.AddComponent<Button>();
-        row.transform.Find("pendingNoticeText").gameObject.AddComponent<TextMeshProUGUI>();
-        return menu;
+        Menu.Buttons["UI_Friends"].onClick.Invoke();
+        Assert.True(RunUntil(() => (menu = Object.FindObjectOfType<UI_Friends_Menu>()) != null));
     }
 
-    // The part at path (made when missing) with text children up to index.
-    static Transform Label(GameObject owner, string path, int index)
-    {
-        Transform part = owner.transform;
-        foreach (string name in path.Split('/'))
-            part = part.Find(name) ?? Child(part, name, typeof(CanvasGroup));
-        while (part.childCount <= index) Child(part, "Text", typeof(TextMeshProUGUI), typeof(CanvasGroup));
-        return part;
-    }
-
-    static Transform Child(Transform parent, string name, params System.Type[] components)
-    {
-        var go = new GameObject(name, components.Prepend(typeof(RectTransform)).ToArray());
-        go.transform.SetParent(parent, false);
-        return go.transform;
-    }
+    GameObject Part(string field) => (GameObject)typeof(UI_Friends_Menu).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu);
 
     // Another player signed in on a connection of their own.
     SslStream SignInOther(string name)
@@ -108,7 +71,14 @@ public class FriendsTests : ServerTest
 
     string Loading => menu.transform.Find("loadingComponent").GetChild(1).GetComponent<TMP_Text>().text;
 
-    static void Press(Transform row, string button) => row.Find(button).GetComponent<Button>().onClick.Invoke();
+    static void Press(Transform button) => button.GetComponent<Button>().onClick.Invoke();
+
+    // Types into the add-friend view's search field and presses its search button.
+    void Search(string text)
+    {
+        menu.transform.Find("searchField").GetComponent<TMP_InputField>().text = text;
+        Press(menu.transform.Find("searchButton"));
+    }
 
     int Relation(string name) { lock (Server.Sync) return Server.Relation(players["ann"], players[name]); }
 
@@ -122,8 +92,11 @@ public class FriendsTests : ServerTest
     public void TheListShowsFriendsOnlineFirstThenByNameWithTheirRank()
     {
         Open(new[] { "cy", "bob", "al", "dan", "eve" }, ("cy", true, true), ("bob", true, true), ("al", true, true), ("dan", true, true), ("eve", true, false));
+        // The menu asks for the friends list when it loads.
+        Assert.True(RunUntil(() => Scene.Library.friendsList.value.Count(f => f.relation == FRIEND_LIST_STATUS.MUTUAL_FRIENDS) == 4));
         SignInOther("dan");
         SignInOther("bob");
+        OpenFriends();
         Assert.True(RunUntil(() => Rows("PlayerOnlineGroup").Length == 4));
         Assert.Equal(new[] { "bob", "dan", "al", "cy" }, Names("PlayerOnlineGroup"));
         Transform bob = Rows("PlayerOnlineGroup")[0];
@@ -137,16 +110,15 @@ public class FriendsTests : ServerTest
     {
         string[] names = Enumerable.Range(0, 23).Select(i => "p" + i.ToString("00")).ToArray();
         Open(names, names.Select(n => (n, true, true)).ToArray());
+        OpenFriends();
         Assert.True(RunUntil(() => Rows("PlayerOnlineGroup").Length == 10));
         Assert.Equal(names.Take(10), Names("PlayerOnlineGroup"));
-        var bar = new GameObject("Bar").AddComponent<Scrollbar>();
+        Scrollbar bar = Part("PlayerOnlineParent").GetComponentInChildren<Scrollbar>();
         bar.value = 0.5f;
-        menu.Continue_Displaying_Players(bar);
         Assert.Equal(10, Rows("PlayerOnlineGroup").Length);
         bar.value = 0.1f;
-        menu.Continue_Displaying_Players(bar);
         Assert.Equal(20, Rows("PlayerOnlineGroup").Length);
-        menu.Continue_Displaying_Players(bar);
+        bar.value = 0;
         Assert.Equal(names, Names("PlayerOnlineGroup"));
     }
 
@@ -156,7 +128,7 @@ public class FriendsTests : ServerTest
         Open(new[] { "bob" }, ("bob", true, true));
         Server.Handlers[PacketKind.GetFriendsList] = (c, text) => c.Send(PacketKind.GetFriendsList,
             "9|zed|120003_105_004|0|0\n" + players["bob"].Id + "|bob|120003_105_004|300|0|1||0|3");
-        menu.Open_List();
+        OpenFriends();
         Assert.True(RunUntil(() => Rows("PlayerOnlineGroup").Length == 1));
         Engine.RunFor(0.5f);
         Assert.Equal(new[] { "bob" }, Names("PlayerOnlineGroup"));
@@ -168,13 +140,14 @@ public class FriendsTests : ServerTest
     public void ARequestFromAnotherPlayerIsListedThenAcceptedOrDeclined(bool accept)
     {
         Open(new[] { "bob", "cy" }, ("cy", true, true));
-        Assert.Equal("1", Ask(SignInOther("bob"), PacketKind.AddFriend, players["ann"].Id.ToString()).Split('|')[8]);
+        Assert.Equal("1", Ask(SignInOther("bob"), PacketKind.AddFriend, Player.Id.ToString()).Split('|')[8]);
+        OpenFriends();
         Assert.True(RunUntil(() => Rows("PlayerOnlineGroup").Length == 1));
-        menu.Open_Friend_Request();
+        Press(Part("buttonRequests").transform);
         Assert.True(RunUntil(() => Rows("PlayerRequestGroup").Length == 1));
         Assert.Equal(new[] { "bob" }, Names("PlayerRequestGroup"));
 
-        Press(Rows("PlayerRequestGroup")[0], "addDenyFriendButtonGroup/" + (accept ? 0 : 1));
+        Press(Rows("PlayerRequestGroup")[0].Find("addDenyFriendButtonGroup").GetChild(accept ? 0 : 1));
         Assert.True(RunUntil(() => Rows("PlayerOnlineGroup").Length == (accept ? 2 : 1) && BootScene.ShownNotice() != null));
         Assert.Equal(accept ? 3 : 0, Relation("bob"));
         Assert.Equal(accept ? new[] { "bob", "cy" } : new[] { "cy" }, Names("PlayerOnlineGroup"));
@@ -185,13 +158,13 @@ public class FriendsTests : ServerTest
     public void ASearchByNameFindsAPlayerToSendARequestTo()
     {
         Open(new[] { "bob", "bobby", "cy" });
-        menu.Open_Add_Friend();
-        menu.transform.Find("searchField").GetComponent<TMP_InputField>().text = "BOB";
-        menu.Search_Player();
+        OpenFriends();
+        Press(Part("buttonAddFriend").transform);
+        Search("BOB");
         Assert.True(RunUntil(() => Rows("AddFriendGroup").Length == 2));
         Assert.Equal(new[] { "bob", "bobby" }, Names("AddFriendGroup"));
 
-        Press(Rows("AddFriendGroup")[1], "sendRequestButton");
+        Press(Rows("AddFriendGroup")[1].Find("sendRequestButton"));
         Assert.True(RunUntil(() => Relation("bobby") == 1 && BootScene.ShownNotice() != null));
         Assert.StartsWith("REQUEST SENT:", BootScene.ShownNotice());
         Assert.Equal(0, Relation("bob"));
@@ -201,9 +174,9 @@ public class FriendsTests : ServerTest
     public void ASearchThatFindsNobodySaysSo()
     {
         Open(new[] { "bob" });
-        menu.Open_Add_Friend();
-        menu.transform.Find("searchField").GetComponent<TMP_InputField>().text = "nobody";
-        menu.Search_Player();
+        OpenFriends();
+        Press(Part("buttonAddFriend").transform);
+        Search("nobody");
         Assert.True(RunUntil(() => Loading.Contains("SEARCH_FAIL_LABEL")));
         Assert.Empty(Rows("AddFriendGroup"));
     }
@@ -212,10 +185,11 @@ public class FriendsTests : ServerTest
     public void RemovingAFriendTakesThemOffTheList()
     {
         Open(new[] { "bob", "cy" }, ("bob", true, true), ("cy", true, true));
+        OpenFriends();
         Assert.True(RunUntil(() => Rows("PlayerOnlineGroup").Length == 2));
-        menu.Open_Remove_Friend();
+        Press(Part("buttonRemoveFriend").transform);
         Assert.True(RunUntil(() => Rows("PlayerRequestGroup").Length == 2));
-        Press(Rows("PlayerRequestGroup")[0], "removeFriendButton");
+        Press(Rows("PlayerRequestGroup")[0].Find("removeFriendButton"));
         Assert.True(RunUntil(() => Names("PlayerOnlineGroup").SequenceEqual(new[] { "cy" })));
         Assert.Equal(0, Relation("bob"));
         Assert.Equal(3, Relation("cy"));

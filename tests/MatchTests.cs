@@ -56,7 +56,6 @@ public class MatchScene
         Menu<UI_Trial_Distribute_Cards>(UI_Trial_Manager.Trial_Menus.UI_Trial_Distribute_Card, BuildDistribute);
         Menu<UI_Trial_Mat>(UI_Trial_Manager.Trial_Menus.UI_Trial_Mat, BuildMat);
         Menu<UI_Trial_Timer>(UI_Trial_Manager.Trial_Menus.UI_Timer);
-        SceneWiring.Build<Input_Master>("Input");
         SceneWiring.Build<UI_Trial_Manager>("Trial UI");
         SceneWiring.Build<Trial_Cooldown_Manager>("Cooldowns");
         m.Deck = SceneWiring.Build<Deck_System>("Deck", d =>

@@ -15,7 +15,6 @@ public class NoticeTests : ServerTest
         Scene = BootScene.Load(Address);
         Assert.True(RunUntil(() => BootScene.OpenSplash() != null));
         Assert.True(RunUntil(() => !Push.activeSelf, 6));  // a boot push (a packet error) closes first
-        new GameObject("Input", typeof(Input_Master));
     }
 
     void PressYes() => Notices.transform.Find("Notice(Clone)").GetChild(3).GetChild(0).GetComponent<UIButtonUWP>().baseAction.Invoke();

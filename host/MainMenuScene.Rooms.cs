@@ -31,10 +31,10 @@ public partial class MainMenuScene
     void BuildRooms()
     {
         // The bots' names (by how many bots of a trial power are in the room) and titles (by trial power).
-        Bots.names = Lines("BotNames");
-        Bots.title = Lines("BotTitles");
+        Bots.names = RoomParts.Lines("BotNames");
+        Bots.title = RoomParts.Lines("BotTitles");
         // The expansion lists start from their shipped values once a run; later loads keep the player's choices.
-        foreach (string row in Lines("ExpansionLists").Skip(1))
+        foreach (string row in RoomParts.Lines("ExpansionLists").Skip(1))
         {
             string[] fields = row.Split(',');
             IntList_data list = Library.Get_Int_List(fields[0]).data;
@@ -47,9 +47,6 @@ public partial class MainMenuScene
         FriendsListManager friends = SceneWiring.Build<FriendsListManager>("Friends");
         SceneWiring.Build<BackgroundEventsSystem>("Background Events", b => SceneWiring.Set(b, "friendManager", friends));
     }
-
-    static List<string> Lines(string resource) =>
-        Resources.Load<TextAsset>(resource).text.Split('\n').Select(l => l.Trim()).Where(l => l != "").ToList();
 
     /// <summary>UI_Trial_Home: its two canvases (a panel; the home, standard and takeover panels), the
     /// pieces its code reaches by child index, the expansion buttons and the buttons' calls.</summary>
@@ -73,11 +70,11 @@ public partial class MainMenuScene
             GameObject crumb = RoomParts.Get<GameObject>(h, "breadcrumbRef");
             RoomParts.Node(RoomParts.Node(crumb, "Frame"), "Text", typeof(TextMeshProUGUI));
             crumb.SetActive(false);
-            GameObject back_button = RoomParts.Get<GameObject>(h, "returnButton");
-            back_button.AddComponent<Button>();
-            back_button.AddComponent<UI_Menu_Trial_Breadcrumb_Back>();
-            RoomParts.Node(back_button, "Icon");
-            RoomParts.Node(RoomParts.Node(back_button, "Frame"), "Text", typeof(TextMeshProUGUI));
+            GameObject returnButton = RoomParts.Get<GameObject>(h, "returnButton");
+            returnButton.AddComponent<Button>();
+            returnButton.AddComponent<UI_Menu_Trial_Breadcrumb_Back>();
+            RoomParts.Node(returnButton, "Icon");
+            RoomParts.Node(RoomParts.Node(returnButton, "Frame"), "Text", typeof(TextMeshProUGUI));
             Transform code = RoomParts.Get<RectTransform>(h, "rooomCode_inputViewParent");
             for (int i = 0; i < 5; i++) RoomParts.Node(RoomParts.Node(code.gameObject, "Box"), "Text", typeof(TextMeshProUGUI));
             RoomParts.Label(RoomParts.Get<RectTransform>(h, "titleParent").gameObject, 1);
@@ -250,10 +247,14 @@ public partial class MainMenuScene
         }
     }
 
-    /// <summary>Fields by name and the nodes the rooms' prefabs add.</summary>
+    /// <summary>Fields by name, the nodes the rooms' prefabs add, and the lines of a text resource.</summary>
     public static class RoomParts
     {
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+        /// <summary>The non-empty lines of a text file in src/Resources.</summary>
+        public static List<string> Lines(string resource) =>
+            Resources.Load<TextAsset>(resource).text.Split('\n').Select(l => l.Trim()).Where(l => l != "").ToList();
 
         public static T Get<T>(object owner, string field) => (T)owner.GetType().GetField(field, Fields).GetValue(owner);
 

@@ -32,6 +32,9 @@ public partial class MainMenuScene
     public readonly Dictionary<string, Button> Buttons = new Dictionary<string, Button>();
     public Bot_System Bots;
     public GameStats Stats;
+    /// <summary>The profile box on the main screen and the player's stats (MainMenuScene.Profile.cs).</summary>
+    public Menu_Profile_Box ProfileBox;
+    public PlayerStats PlayerStatistics;
 
     static MainMenuScene() { Engine.Resetting += () => Current = null; }
 
@@ -48,6 +51,7 @@ public partial class MainMenuScene
     static void RegisterPrefabs()
     {
         MenuPrefabs();
+        ProfilePrefabs();
     }
 
     void Build()
@@ -83,6 +87,7 @@ public partial class MainMenuScene
     /// <summary>The parts of the menu's jobs, each from its own file.</summary>
     void BuildParts()
     {
+        BuildProfile();
     }
 
     /// <summary>The main screen's buttons: each opens its panel as the menu's panels do (MenuPanelAnimator.OpenPanel).</summary>
@@ -167,11 +172,12 @@ public partial class MainMenuScene
     /// how many decks, news articles and store items it lists.</summary>
     public string State()
     {
-        PlayerSaveObj save = Library.UI_PlayerSave;
         int decks = Library.Get_Int_List("deckSave").value.FindAll(v => v == -1).Count;
         int news = News_System.initialized ? News_System.GetArticles().Count : 0;
         int items = Engine.TryGetAsset("UI_Store", out Object store) ? ((GameObject)store).GetComponentInChildren<ShopMaster>(true)?.items?.Length ?? 0 : 0;
-        return "player " + save.playerName.value + ", level " + System_Rewards.Get_Level(save.playerEXP.value) + ", " + save.coins.value + " coins, "
+        // The name, level and coins as the profile box shows them, its text marks left out.
+        string Shown(TMPro.TMP_Text text) => System.Text.RegularExpressions.Regex.Replace(text.text, "<[^>]*>", "").Trim();
+        return "player " + Shown(ProfileBox.Name) + ", " + Shown(ProfileBox.Level) + ", " + Shown(ProfileBox.Coin) + " coins, "
             + decks + " decks, " + news + " news articles, " + items + " store items";
     }
 

@@ -56,18 +56,19 @@ public class MainMenuTests : MenuTest
     public void ADeckScreenHandsOnToTheNextPanelThroughTheMenu()
     {
         OpenMenu();
-        var options = SceneWiring.Build<UI_Deck_Options>("UI_Deck_Options", o =>
-        {
-            o.gameObject.AddComponent<Canvas>();
-            o.background.AddComponent<MenuPanelAnimator>();
-        });
-        Engine.Step();
-        options.OpenDeckCustomise();
-        Assert.True(RunUntil(() => options == null && Shown("UI_Deck_Custom") != null));
+        void Press(string panel, string button) => Shown(panel).transform.Find(button).GetComponent<Button>().onClick.Invoke();
+        Menu.Buttons["UI_DeckMenu"].onClick.Invoke();
+        Assert.True(RunUntil(() => Shown("UI_DeckMenu") != null));
+        Press("UI_DeckMenu", "Close");  // the hero panel goes back to the deck options
+        Assert.True(RunUntil(() => Shown("UI_DeckMenu") == null && Shown("UI_Deck_Options") != null));
+        Assert.Equal(9, Scene.Library.Get_Int("MainMenuPanel").value);
+        Press("UI_Deck_Options", "Customise");
+        Assert.True(RunUntil(() => Shown("UI_Deck_Options") == null && Shown("UI_Deck_Custom") != null));
         Assert.Equal(10, Scene.Library.Get_Int("MainMenuPanel").value);
-        var custom = SceneWiring.Build<MenuPanelAnimator>("Background", null, Shown("UI_Deck_Custom").transform);
-        custom.ReturnToMain();
-        Assert.True(RunUntil(() => Shown("UI_Deck_Custom") == null));
+        Press("UI_Deck_Custom", "Close");  // no change made: straight back to the options
+        Assert.True(RunUntil(() => Shown("UI_Deck_Custom") == null && Shown("UI_Deck_Options") != null));
+        Press("UI_Deck_Options", "Close");
+        Assert.True(RunUntil(() => Shown("UI_Deck_Options") == null));
         Assert.Equal(0, Scene.Library.Get_Int("MainMenuPanel").value);
     }
 

@@ -36,7 +36,8 @@ public partial class MainMenuScene
         SceneWiring.Prefab<UI_Deck_Artwork_View>("UI_Artwork_Viewer", ArtworkViewer);
     }
 
-    /// <summary>The profile box on the main screen, the player's stats and the UI camera the artwork viewer copies.</summary>
+    /// <summary>The profile box on the main screen, the player's stats, the UI camera the artwork viewer copies and
+    /// the control bar.</summary>
     void BuildProfile()
     {
         ProfileBox = SceneWiring.Build<Menu_Profile_Box>("Menu_Profile_Box", box =>
@@ -47,6 +48,12 @@ public partial class MainMenuScene
         });
         PlayerStatistics = SceneWiring.Build<PlayerStats>("PlayerStats", s => s.achievements = achievements);
         SceneWiring.Build<CameraManager>("UI Camera", m => m.gameObject.AddComponent<Camera>());
+        // The top bar that the deck panels and the artwork viewer show again on closing.
+        SceneWiring.Build<ControlBarRemaster>("Control Bar", bar =>
+        {
+            bar.gameObject.AddComponent<Camera>();
+            bar.gameObject.AddComponent<Text_Resrouces>();
+        });
     }
 
     /// <summary>The title sections (Title_Sections: title, subtitle, graphic, the unlock that shows it) and their
@@ -90,7 +97,8 @@ public partial class MainMenuScene
     }
 
     /// <summary>Blank art under the keys the profile and deck screens load: heroes' portraits, profile icons
-    /// (each with its dark variant), the deck's card faces and border, the level and rank icons.</summary>
+    /// (each with its dark variant), the deck's card faces and borders, the artwork viewer's background and
+    /// figures, the level and rank icons.</summary>
     static void ProfileArt()
     {
         foreach (MainMenuHeroScoll.Heroes hero in Enum.GetValues(typeof(MainMenuHeroScoll.Heroes)))
@@ -111,6 +119,9 @@ public partial class MainMenuScene
                 Art(Resource_Master.Get_Spell_File(element, variation));
             }
         Art(Resource_Master.Get_Card_File(Resource_Master.CardType.energy));
+        Art(Resource_Master.Get_Card_File(Resource_Master.CardType.heroDevil));
+        foreach (string key in new[] { "Backgrounds/Background2", "Sprites/VO-M-B", "Sprites/V-M-B" })
+            Art(key);
         Art("RewardCoin");
         Art("RankIcon");
     }
@@ -312,15 +323,38 @@ public partial class MainMenuScene
         }
     }
 
-    /// <summary>The artwork viewer (the hero panel's and the store's): two canvases first, each with its layer.</summary>
+    /// <summary>The artwork viewer (the hero panel's and the store's): two canvases first, each with its layer;
+    /// the hero's name and title, the card (child 0 turns on a side change), the buttons to change side,
+    /// show the next hero (its label child 0) and leave.</summary>
     static void ArtworkViewer(UI_Deck_Artwork_View viewer)
     {
         viewer.gameObject.AddComponent<Text_Resrouces>();
-        viewer.gameObject.AddComponent<CanvasScaleHelper>();
+        viewer.gameObject.AddComponent<CanvasScaler>();
+        viewer.gameObject.AddComponent<CanvasScaleHelper>().canvas_scale = System_Scriptable_Data_Library.instance.Get_Float_Data("CanvasScale");
         for (int i = 0; i < 2; i++)
         {
             viewer.transform.GetChild(i).gameObject.AddComponent<Canvas>();
             Node("layer", viewer.transform.GetChild(i));
+        }
+        T Get<T>(string field) => (T)typeof(UI_Deck_Artwork_View).GetField(field, AnyField).GetValue(viewer);
+        foreach (string text in new[] { "heroName", "heroTitle", "changeSideButton" })
+            Get<GameObject>(text).AddComponent<TextMeshProUGUI>();
+        foreach (string button in new[] { "exitButton", "changeSideButton", "changeSideCardButton" })
+            Get<GameObject>(button).AddComponent<Button>();
+        Node("card", Get<GameObject>("cardParent").transform);
+        Get<BgGlowFX>("flash").mat = new Material((Shader)null);
+        Node("Label", Get<Button>("nextButton").transform);
+        viewer.gameObject.AddComponent<ViewerButtons>();
+    }
+
+    public class ViewerButtons : MonoBehaviour
+    {
+        void Awake()
+        {
+            var viewer = GetComponent<UI_Deck_Artwork_View>();
+            T Get<T>(string field) => (T)typeof(UI_Deck_Artwork_View).GetField(field, AnyField).GetValue(viewer);
+            Get<GameObject>("exitButton").GetComponent<Button>().onClick.AddListener(viewer.Close_Menu);
+            Get<Button>("nextButton").onClick.AddListener(viewer.PrepareNextCard);
         }
     }
 

@@ -46,6 +46,8 @@ public class HeroPanelTests : MenuTest
         Engine.RunFor(2);
         Assert.Equal(Resource_Master.Get_Hero_File(MainMenuHeroScoll.Heroes.base_krokos, 4), Get<Image>(viewer, "heroCard").sprite.name);  // skin 1, dark side
         Assert.Contains("'BASE_KROKOS_ARTIST_1'", Get<TMP_Text>(viewer, "artist").text);
+        Get<GameObject>(viewer, "exitButton").GetComponent<Button>().onClick.Invoke();
+        Assert.True(RunUntil(() => viewer == null));
 
         Press(panel, "Close");
         Assert.True(RunUntil(() => Player.SkinSettings.Count > 0));

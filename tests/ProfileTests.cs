@@ -49,7 +49,7 @@ public class ProfileTests : MenuTest
     {
         OpenMenu(s => { Player.Icon = "Profile_1_10"; Player.Unlocks.AddRange(new[] { "PIC_Profile_1_10", "PIC_Profile_1_30" }); });  // Profile_1_20 stays locked
         PlayerIconMenuMaster menu = null;
-        OpenProfile("Icons");
+        PlayerProfile_Interface profile = OpenProfile("Icons");
         UIIconMenuIconElement[] tiles = null;
         Assert.True(RunUntil(() => (menu = Object.FindObjectOfType<PlayerIconMenuMaster>()) != null
             && (tiles = menu.content.GetComponentsInChildren<UIIconMenuIconElement>()).Length == 2 && tiles[1].icon.GetComponent<Image>().sprite != null));
@@ -69,6 +69,11 @@ public class ProfileTests : MenuTest
         Assert.False(Player.LightSkin);
         Assert.Equal("Profile_2_30", Shown(tiles[1]));
         Assert.True(RunUntil(() => Menu.ProfileBox.ProfileImage.sprite.name == "Profile_2_30"));
+
+        Press(profile, "Close");  // closing destroys the tiles, which stop hearing skin changes
+        Assert.True(RunUntil(() => profile == null));
+        var events = Get<System.Collections.Generic.Dictionary<string, UnityEngine.Events.UnityAction>>(EventManager.instance, "events");
+        Assert.DoesNotContain(events["updateSkin"]?.GetInvocationList() ?? new Delegate[0], d => d.Target is UIIconMenuIconElement);
     }
 
     [Fact]
@@ -117,6 +122,11 @@ public class ProfileTests : MenuTest
         list.GetChild(4).GetComponent<Button>().onClick.Invoke();  // the equipped title is not sent again
         Engine.RunFor(1);
         Assert.Single(Server.Received, p => p.Type == PacketKind.UpdateProfile && p.Text.StartsWith("3&"));
+
+        Get<Button>(menu, "returnButton").onClick.Invoke();  // back to the sections
+        Engine.RunFor(1);
+        CanvasGroup sections = Get<CanvasGroup>(menu, "sectionGroup"), titles = Get<CanvasGroup>(menu, "listGroup");
+        Assert.Equal((1f, 0f), (sections.alpha, titles.alpha));
     }
 
     [Fact]

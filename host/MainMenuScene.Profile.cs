@@ -36,8 +36,8 @@ public partial class MainMenuScene
         SceneWiring.Prefab<UI_Deck_Artwork_View>("UI_Artwork_Viewer", ArtworkViewer);
     }
 
-    /// <summary>The profile box on the main screen, the player's stats, the UI camera the artwork viewer copies and
-    /// the control bar.</summary>
+    /// <summary>The profile box (an object of its own beside the main screen, which is built after the parts), the
+    /// player's stats, the UI camera the artwork viewer copies and the control bar.</summary>
     void BuildProfile()
     {
         ProfileBox = SceneWiring.Build<Menu_Profile_Box>("Menu_Profile_Box", box =>

@@ -35,11 +35,15 @@ public class BootScene
         Engine.BuildScenes.Clear();
         Engine.BuildScenes.AddRange(Scenes);
         var scene = new BootScene();
-        Engine.SceneBuilders[Sydavik_Client_System.BOOT_SCENE] = () => scene.Build(serverAddress);
+        Engine.SceneBuilders[Sydavik_Client_System.BOOT_SCENE] = () =>
+        {
+            scene.Build(serverAddress);
+            // The scenes the code loads next, and the prefabs they instantiate, over the boot's kept
+            // systems; registered before the cursor loads the core prefabs (the shop's panels among them).
+            MainMenuScene.Register();
+        };
         UnityEngine.SceneManagement.SceneManager.LoadScene(Sydavik_Client_System.BOOT_SCENE);
         Engine.Step();
-        // The scenes the code loads next, and the prefabs they instantiate, over the boot's kept systems.
-        MainMenuScene.Register();
         return scene;
     }
 

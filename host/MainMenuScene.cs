@@ -48,6 +48,7 @@ public partial class MainMenuScene
     static void RegisterPrefabs()
     {
         MenuPrefabs();
+        StorePrefabs();
     }
 
     void Build()
@@ -144,6 +145,7 @@ public partial class MainMenuScene
         On(43, "GetPlayerStats", o => Processing.setPlayerStats(o));
         On(44, "getMyPlayerInfo", o => Processing.setPlayerInfoLogin(o));
         On(45, "GetPendingRewards", o => save.SetPendingRewards(o));
+        On(49, "GooglePlayConfirmMTX", o => Find<GooglePlayTransactionHandler>()?.FinishPurchase(o));
         On(50, "UnlockedReward", o => Menu.OnUnlockedReward(o));
         On(52, "ClaimReward", o => Menu.OnClaimedReward(o));
         On(54, "GetNumberOfOnlinePlayers", o => Stats.ParseStats(o));
@@ -157,9 +159,14 @@ public partial class MainMenuScene
         {
             p.gameObject.AddComponent<Text_Resrouces>();
             p.gameObject.AddComponent<Canvas>();
-            var button = (GameObject)typeof(UI_Info_Panel).GetField("button_A", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(p);
-            button.AddComponent<Button>();
-            new GameObject("Text", typeof(RectTransform), typeof(TMPro.TextMeshProUGUI)).transform.SetParent(button.transform, false);
+            foreach (string name in new[] { "button_A", "button_B" })
+            {
+                var button = (GameObject)typeof(UI_Info_Panel).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(p);
+                button.AddComponent<Button>();
+                new GameObject("Text", typeof(RectTransform), typeof(TMPro.TextMeshProUGUI)).transform.SetParent(button.transform, false);
+                // Hidden until Init shows the buttons its kind of panel uses.
+                button.SetActive(false);
+            }
         });
     }
 

@@ -64,11 +64,18 @@ public class System_Scriptable_Data_Library : MonoBehaviour
     public EventInstance Get_Event_Data(string name) => new EventInstance { data = Asset<Event_Data>(name) };
 
     /// <summary>
-    /// Callers index the entries by day of month (1 to 31) and by month (1 to 12), so a new
-    /// calendar holds 32 entries of 0 monera.
+    /// The calendar shipped as Resources/Reward_Calendar/<name> when there is one. Callers index
+    /// the entries by day of month (1 to 31) and by month (1 to 12), so a calendar not shipped
+    /// holds 32 entries of 0 monera.
     /// </summary>
     public Reward_Calendar Get_Calendar_Data(string name)
     {
+        if (!assets.ContainsKey((typeof(Reward_Calendar), name)))
+        {
+            Reward_Calendar shipped = Resources.Load<Reward_Calendar>("Reward_Calendar/" + name);
+            if (shipped != null)
+                assets[(typeof(Reward_Calendar), name)] = shipped;
+        }
         Reward_Calendar calendar = Asset<Reward_Calendar>(name);
         if (calendar.entries == null || calendar.entries.Count == 0)
             calendar.entries = Enumerable.Repeat(new Reward_Calendar.cal_reward { value = "0" }, 32).ToList();

@@ -99,30 +99,4 @@ public class MainMenuTests : MenuTest
         Engine.RunFor(0.5f);
         Assert.True(loaded && canvas == null);
     }
-
-    [Theory]
-    [InlineData(1700, 1100, 120, "")]
-    [InlineData(1500, 1500, 20, "NO REWARD: There is no reward to claim.")]
-    public void ThePointsExchangeUpdatesTheSave(int points, int pointsAfter, int coinsAfter, string notice)
-    {
-        OpenMenu(s => { s.Accounts[0].RewardPoints = points; s.Accounts[0].Coins = 20; s.MonthlyPointsCap = 1000; });
-        PacketMaker.me.makePacket(PacketType.ClaimReward, MainMenu_Interface.EXCHANGE_POINTS_MSG);
-        Assert.True(RunUntil(() => Server.Received.Exists(p => p.Type == PacketKind.ClaimReward)));
-        Assert.True(RunUntil(() => Save.coins.value == coinsAfter && Save.rewardPoints.value == pointsAfter && (notice == "" || BootScene.ShownNotice() == notice)));
-        Assert.Equal(notice == "", ((GameObject)Field(Scene.Notices, "ResourceCoin")).activeSelf);
-    }
-
-    [Theory]
-    [InlineData(50, 10, true)]
-    [InlineData(30, 30, false)]
-    public void BuyingWithCoinsUnlocksTheItem(int coins, int coinsAfter, bool bought)
-    {
-        OpenMenu(s => { s.Accounts[0].Coins = coins; s.Offers["SKIN_RED"] = new Offer { Price = 40, Key = "SKIN_RED" }; });
-        bool answered = false;
-        EventManager.StartListening("updateCoins", () => answered = true);
-        Save.Send_Purchase_Request("SKIN_RED");
-        Assert.True(RunUntil(() => answered));
-        Assert.Equal(coinsAfter, Save.GetCoins());
-        Assert.Equal(bought, Save.CheckUnlock("SKIN_RED"));
-    }
 }

@@ -79,7 +79,8 @@ namespace GameServer
         public int DailyMoneraCap = 500;
         public int DailyRewardCap = 3;
         public int MonthlyPointsCap = 1000;
-        public string MonthlySkin = "";
+        /// <summary>The month's skin, SKIN_<hero>_<index> as the rewards menu reads it.</summary>
+        public string MonthlySkin = "SKIN_MUKAKI_1";
         public bool TrialEnabled = true;
         public bool StoryEnabled = true;
         public int ExchangeMinimum = 100;

@@ -25,6 +25,12 @@ namespace GameServer
 
         void RegisterStore()
         {
+            // The store's catalogue, as the game ships its items (src/Resources/Store): every item on
+            // sale, and the coin-priced ones by description id.
+            this.ShopWhitelist.AddRange(new[] { "EX1", "PIC_EX1", "SKIN_MUKAKI_2", "TRIAL_SKIN_1", "PAWPRINT" });
+            this.Offers["4"] = new Offer { Price = 100, Key = "PIC_EX1" };
+            this.Offers["5"] = new Offer { Price = 300, Key = "SKIN_MUKAKI_2" };
+            this.Offers["6"] = new Offer { Price = 200, Key = "TRIAL_SKIN_1" };
             this.Handlers[PacketKind.UnlockedReward] = (c, text) => { if (c.Account != null) c.Send(PacketKind.UnlockedReward, this.Buy(c.Account, text)); };
             this.Handlers[PacketKind.GetPendingRewards] = (c, text) =>
             {

@@ -89,6 +89,9 @@ public class StoreTests : MenuTest
         info = OpenItem(shop, "Hero skin");
         Assert.True(info.Purchased.activeSelf);
         Assert.False(info.button2.activeSelf);
+
+        shop.transform.Find("Back").GetComponent<Button>().onClick.Invoke();
+        Assert.True(RunUntil(() => shop == null, 2));
     }
 
     [Fact]

@@ -49,6 +49,8 @@ public class BootScene
         Library = SceneWiring.Build<System_Scriptable_Data_Library>("Data Library");
         // The menu asset's first value: the first main menu opens with the welcome panel.
         if (Library == System_Scriptable_Data_Library.instance) Library.Get_Int("MainMenuPanel").value = -1;
+        // The error log the feedback form sends, kept with the data library.
+        if (Library == System_Scriptable_Data_Library.instance) Library.gameObject.AddComponent<ErrorLogger>();
         Library = System_Scriptable_Data_Library.instance;
         SceneWiring.Shared[typeof(PlayerSaveObj)] = Library.UI_PlayerSave;
         SceneWiring.Shared[typeof(LocalSave)] = Library.UI_LocalSave;
@@ -69,6 +71,8 @@ public class BootScene
         Notices = SceneWiring.Build<NotificationMaster>("Notifications", BuildNoticeParts);
         SceneWiring.Build<UI_Cursor>("Cursor");
         SceneWiring.Prefab<LoadingCanvasComponent>("LoadingCanvas", c => c.gameObject.AddComponent<Text_Resrouces>());
+        // A core prefab the cursor loads with the loading canvas (Resource_Master.Load_Core_Assets): a news article's button.
+        SceneWiring.Prefab<UI_Notice_Article>("UI_Notice_Article", a => a.gameObject.AddComponent<UnityEngine.UI.Button>());
         // The splash starts hidden: Open_Menu fades it in.
         SceneWiring.Prefab<SpashScreenCanvas>("SplashCanvas", s => s.transform.Find("group").GetComponent<CanvasGroup>().alpha = 0);
         AccountCanvas = AccountCanvasPrefab.Register();
@@ -94,6 +98,7 @@ public class BootScene
     {
         Login.emailConfirmUrl = url + "email_confirm.php";
         AccountCanvas.passwordResetUrl = url + "request_pw_reset.php";
+        MainMenuScene.UseWebPages(url);
     }
 
     /// <summary>The boot scene's part of the reply table: the ids Sydavik_ClientSetup_Interface queues each reply under.</summary>

@@ -32,6 +32,9 @@ public partial class MainMenuScene
     public readonly Dictionary<string, Button> Buttons = new Dictionary<string, Button>();
     public Bot_System Bots;
     public GameStats Stats;
+    public News_Callback News;
+    public UI_Notice Notices;
+    public UI_Feedback_Button FeedbackButton;
 
     static MainMenuScene() { Engine.Resetting += () => Current = null; }
 
@@ -48,6 +51,7 @@ public partial class MainMenuScene
     static void RegisterPrefabs()
     {
         MenuPrefabs();
+        NewsPrefabs();
     }
 
     void Build()
@@ -83,6 +87,7 @@ public partial class MainMenuScene
     /// <summary>The parts of the menu's jobs, each from its own file.</summary>
     void BuildParts()
     {
+        BuildNews();
     }
 
     /// <summary>The main screen's buttons: each opens its panel as the menu's panels do (MenuPanelAnimator.OpenPanel).</summary>
@@ -127,6 +132,7 @@ public partial class MainMenuScene
         On(5, "GameStart", o => Menu.loadScene(2));
         On(7, "GetInfo", o => ClientSetup.respondGetInfo());
         On(9, "GetUser", o => Processing.updatePlayerInfo(o));
+        On(11, "GetNews", o => News.LoadArticles(o));
         On(12, "GetUsers", o => Processing.updatePlayersInfo(o));
         On(21, "FindRoomByID", o => Processing.TriggerFindRoomFailed(o));
         On(22, "PlayerLeftRoom", o => Processing.TriggerOnPlayerLeaveEvent(o));

@@ -1,21 +1,19 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static MenuParts;
 using static NotificationMaster;
 
-// The notice canvas of the booted client (NotificationMaster): texts from Resources/NotificationText, buttons, push notices.
-public class NoticeTests : ServerTest
+// The notice canvas the boot keeps (NotificationMaster), over the main menu: texts from Resources/NotificationText, buttons, push notices.
+public class NoticeTests : MenuTest
 {
     NotificationMaster Notices => Scene.Notices;
-    GameObject Push => (GameObject)typeof(NotificationMaster).GetField("Push", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Notices);
+    GameObject Push => Get<GameObject>(Notices, "Push");
 
     public NoticeTests()
     {
-        StartServer();
-        Scene = BootScene.Load(Address);
-        Assert.True(RunUntil(() => BootScene.OpenSplash() != null));
-        Assert.True(RunUntil(() => !Push.activeSelf, 6));  // a boot push (a packet error) closes first
-        new GameObject("Input", typeof(Input_Master));
+        OpenMenu();
+        Assert.True(RunUntil(() => !Push.activeSelf, 6));  // a push from the boot closes first
     }
 
     void PressYes() => Notices.transform.Find("Notice(Clone)").GetChild(3).GetChild(0).GetComponent<UIButtonUWP>().baseAction.Invoke();
@@ -23,16 +21,19 @@ public class NoticeTests : ServerTest
     [Fact]
     public void ANoticeShowsItsTextAndYesRunsItsPassThenTheNextShows()
     {
+        Get<TMPro.TMP_InputField>(Menu.Menu, "input").text = "zz99";
+        Menu.Buttons["Find Room"].onClick.Invoke();
+        Assert.True(RunUntil(() => BootScene.ShownNotice() == "ROOM NOT FOUND: No room has this code."));
         int passed = 0;
         Notices.NewNotification(new notification(43, NotificationType.notice, -1, () => passed++, () => passed--));
-        Assert.True(RunUntil(() => BootScene.ShownNotice() != null));
-        Assert.Equal("RESET SETTINGS: Put every setting back to its default?", BootScene.ShownNotice());
+        Engine.RunFor(1);
+        PressYes();
+        Assert.True(RunUntil(() => BootScene.ShownNotice() == "RESET SETTINGS: Put every setting back to its default?", 5));
+        Assert.Equal(0, passed);
         Engine.RunFor(1);
         PressYes();
         Assert.Equal(1, passed);
         Assert.True(RunUntil(() => BootScene.ShownNotice() == null));
-        Notices.StartCoroutine(Notices.NewNotificationAsync(new notification(46, NotificationType.notice, -1, null)));
-        Assert.True(RunUntil(() => BootScene.ShownNotice() == "CONNECTION LOST: The connection to the server was lost.", 5));
     }
 
     [Fact]

@@ -98,7 +98,7 @@ public class BootScene
     {
         Login.emailConfirmUrl = url + "email_confirm.php";
         AccountCanvas.passwordResetUrl = url + "request_pw_reset.php";
-        MainMenuScene.UseWebPages(url);
+        MainMenuScene.UseFeedbackPage(url);
     }
 
     /// <summary>The boot scene's part of the reply table: the ids Sydavik_ClientSetup_Interface queues each reply under.</summary>

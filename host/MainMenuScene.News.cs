@@ -53,7 +53,7 @@ public partial class MainMenuScene
     }
 
     /// <summary>Points the feedback form at the web pages' feedback_form.php.</summary>
-    public static void UseWebPages(string url)
+    public static void UseFeedbackPage(string url)
     {
         Engine.TryGetAsset("UI_Feedback", out Object form);
         SceneWiring.Set(((GameObject)form).GetComponent<UI_Feedback>(), "FEEDBACK_URL", url + "feedback_form.php");
@@ -66,7 +66,7 @@ public partial class MainMenuScene
         JoinTutorialButton();
         News = SceneWiring.Build<News_Callback>("News");
         // The board's text box is 400 wide: an article's pictures shrink to fit it.
-        Notices = SceneWiring.Build<UI_Notice>("Notices", n =>
+        NoticeBoard = SceneWiring.Build<UI_Notice>("Notices", n =>
         {
             n.gameObject.AddComponent<Text_Resrouces>();
             n.descriptionHolder.sizeDelta = new Vector2(400, 800);

@@ -33,7 +33,7 @@ public partial class MainMenuScene
     public Bot_System Bots;
     public GameStats Stats;
     public News_Callback News;
-    public UI_Notice Notices;
+    public UI_Notice NoticeBoard;
     public UI_Feedback_Button FeedbackButton;
 
     static MainMenuScene() { Engine.Resetting += () => Current = null; }

@@ -21,7 +21,7 @@ public class NewsTests : MenuTest
 
     public override void Dispose() { web?.Dispose(); base.Dispose(); }
 
-    UI_Notice_Article[] Listed() => Menu.Notices.noticeListParent.GetComponentsInChildren<UI_Notice_Article>();
+    UI_Notice_Article[] Listed() => Menu.NoticeBoard.noticeListParent.GetComponentsInChildren<UI_Notice_Article>();
 
     [Fact]
     public void NewsAreFetchedListedAndReadWithTheirImages()
@@ -33,7 +33,7 @@ public class NewsTests : MenuTest
             s.AddNews("Opening", "Welcome!IMAGE=" + web.Root + "/news/a.png/!See you", DateTime.Now.AddDays(2));
             s.AddNews("Sale", "Two days only", DateTime.Now.AddDays(1));
         });
-        UI_Notice notices = Menu.Notices;
+        UI_Notice notices = Menu.NoticeBoard;
         Assert.True(RunUntil(() => Listed().Length == 2));
         Assert.Equal(new[] { "Sale", "Opening" }, Listed().Select(a => a.article.title));
         Assert.Contains(", 2 news articles,", Menu.State());  // what the start prints

@@ -51,8 +51,13 @@ public class BootScene
     {
         // Kept across scenes: a second copy from a reloaded boot scene removes itself.
         Library = SceneWiring.Build<System_Scriptable_Data_Library>("Data Library");
-        // The menu asset's first value: the first main menu opens with the welcome panel.
-        if (Library == System_Scriptable_Data_Library.instance) Library.Get_Int("MainMenuPanel").value = -1;
+        if (Library == System_Scriptable_Data_Library.instance)
+        {
+            // The menu asset's first value: the first main menu opens with the welcome panel.
+            Library.Get_Int("MainMenuPanel").value = -1;
+            // The error log the feedback form sends, kept with the data library.
+            Library.gameObject.AddComponent<ErrorLogger>();
+        }
         Library = System_Scriptable_Data_Library.instance;
         SceneWiring.Shared[typeof(PlayerSaveObj)] = Library.UI_PlayerSave;
         SceneWiring.Shared[typeof(LocalSave)] = Library.UI_LocalSave;
@@ -75,6 +80,8 @@ public class BootScene
         SceneWiring.Build<Input_Master>("Input");
         SceneWiring.Build<UI_Invite_Notification>("Invite Notification", BuildInviteParts);
         SceneWiring.Prefab<LoadingCanvasComponent>("LoadingCanvas", c => c.gameObject.AddComponent<Text_Resrouces>());
+        // A core prefab the cursor loads with the loading canvas (Resource_Master.Load_Core_Assets): a news article's button.
+        SceneWiring.Prefab<UI_Notice_Article>("UI_Notice_Article", a => a.gameObject.AddComponent<UnityEngine.UI.Button>());
         // The splash starts hidden: Open_Menu fades it in.
         SceneWiring.Prefab<SpashScreenCanvas>("SplashCanvas", s => s.transform.Find("group").GetComponent<CanvasGroup>().alpha = 0);
         AccountCanvas = AccountCanvasPrefab.Register();
@@ -100,6 +107,7 @@ public class BootScene
     {
         Login.emailConfirmUrl = url + "email_confirm.php";
         AccountCanvas.passwordResetUrl = url + "request_pw_reset.php";
+        MainMenuScene.UseFeedbackPage(url);
     }
 
     /// <summary>The boot scene's part of the reply table: the ids Sydavik_ClientSetup_Interface queues each reply under.</summary>

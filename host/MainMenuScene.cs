@@ -35,6 +35,9 @@ public partial class MainMenuScene
     /// <summary>The profile box on the main screen and the player's stats (MainMenuScene.Profile.cs).</summary>
     public Menu_Profile_Box ProfileBox;
     public PlayerStats PlayerStatistics;
+    public News_Callback News;
+    public UI_Notice NoticeBoard;
+    public UI_Feedback_Button FeedbackButton;
 
     static MainMenuScene() { Engine.Resetting += () => Current = null; }
 
@@ -54,6 +57,7 @@ public partial class MainMenuScene
         RoomsPrefabs();
         ProfilePrefabs();
         StorePrefabs();
+        NewsPrefabs();
     }
 
     void Build()
@@ -91,6 +95,7 @@ public partial class MainMenuScene
     {
         BuildRooms();
         BuildProfile();
+        BuildNews();
     }
 
     /// <summary>The main screen's buttons: each opens its panel as the menu's panels do (MenuPanelAnimator.OpenPanel).</summary>
@@ -135,6 +140,7 @@ public partial class MainMenuScene
         On(5, "GameStart", o => Menu.loadScene(2));
         On(7, "GetInfo", o => ClientSetup.respondGetInfo());
         On(9, "GetUser", o => Processing.updatePlayerInfo(o));
+        On(11, "GetNews", o => News.LoadArticles(o));
         On(12, "GetUsers", o => Processing.updatePlayersInfo(o));
         On(21, "FindRoomByID", o => Processing.TriggerFindRoomFailed(o));
         On(22, "PlayerLeftRoom", o => Processing.TriggerOnPlayerLeaveEvent(o));

@@ -40,6 +40,7 @@ public class BootScene
         Engine.Step();
         // The scenes the code loads next, and the prefabs they instantiate, over the boot's kept systems.
         MainMenuScene.Register();
+        StoryScene.Register();
         return scene;
     }
 
@@ -68,6 +69,7 @@ public class BootScene
         SceneWiring.Build<AudioControlSystem>("Audio");
         Notices = SceneWiring.Build<NotificationMaster>("Notifications", BuildNoticeParts);
         SceneWiring.Build<UI_Cursor>("Cursor");
+        SceneWiring.Build<Input_Master>("Input");
         SceneWiring.Prefab<LoadingCanvasComponent>("LoadingCanvas", c => c.gameObject.AddComponent<Text_Resrouces>());
         // The splash starts hidden: Open_Menu fades it in.
         SceneWiring.Prefab<SpashScreenCanvas>("SplashCanvas", s => s.transform.Find("group").GetComponent<CanvasGroup>().alpha = 0);

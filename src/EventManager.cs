@@ -67,15 +67,18 @@ public class EventManager : MonoBehaviour
         current.argEvents.Remove(eventName);
     }
 
+    // As Unity's UnityEvent does, a listener whose object has been destroyed is skipped.
     public static void TriggerEvent(string eventName)
     {
-        if (current != null && current.events.TryGetValue(eventName, out UnityAction listeners))
-            listeners?.Invoke();
+        if (current != null && current.events.TryGetValue(eventName, out UnityAction listeners) && listeners != null)
+            foreach (UnityAction listener in listeners.GetInvocationList())
+                if (!(listener.Target is Object target) || target != null) listener();
     }
 
     public static void TriggerEvent(string eventName, object arg)
     {
-        if (current != null && current.argEvents.TryGetValue(eventName, out UnityAction<object> listeners))
-            listeners?.Invoke(arg);
+        if (current != null && current.argEvents.TryGetValue(eventName, out UnityAction<object> listeners) && listeners != null)
+            foreach (UnityAction<object> listener in listeners.GetInvocationList())
+                if (!(listener.Target is Object target) || target != null) listener(arg);
     }
 }

@@ -184,17 +184,48 @@ public class StoryScene
         }
     }
 
-    /// <summary>The interlude (its panels reached by child paths), the topic button it copies, and its popup.</summary>
+    /// <summary>The interlude with the children its panels reach by index, the topic and section rows it copies, and its popup.</summary>
     void BuildInterlude(storyMaster s)
     {
-        UI_Story_Interlude interlude = SceneWiring.Wire(Field<GameObject>(s, "interludeParent").AddComponent<UI_Story_Interlude>());
+        GameObject root = Field<GameObject>(s, "interludeParent");
+        UI_Story_Interlude interlude = SceneWiring.Wire(root.AddComponent<UI_Story_Interlude>());
         interlude.master = s;
         interlude.interludeLibrary = Library.interludeChapterLibrary;
-        foreach (FieldInfo f in typeof(UI_Story_Interlude).GetFields(Fields))
-            if ((typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType == typeof(GameObject)) && f.GetValue(interlude) is Object o && o && o.name == f.Name)
-                Deep(Part(interlude, f.Name, typeof(Button), typeof(TextMeshProUGUI)), 3);
-        SceneWiring.Wire(Part(interlude, "topicButtonRef", typeof(Button)).AddComponent<UI_Story_Interlude_TopicButton>());
+        // The topic list keeps its first two rows; the section row (its title) and the topic button (frame,
+        // title, then its locked, unlocked, done and new marks) it copies start hidden.
+        Node(interlude.topicListParent.gameObject, "Heading");
+        Node(interlude.topicListParent.gameObject, "Spacer");
+        Node(interlude.topicSectionRef, "Title", typeof(TextMeshProUGUI));
+        interlude.topicSectionRef.SetActive(false);
+        GameObject topic = interlude.topicButtonRef;
+        Node(topic, "Frame");
+        Node(topic, "Title", typeof(TextMeshProUGUI));
+        foreach (string mark in new[] { "Locked", "Unlocked", "Done", "New" })
+            Node(topic, mark);
+        topic.AddComponent<Button>();
+        SceneWiring.Wire(topic.AddComponent<UI_Story_Interlude_TopicButton>());
+        topic.SetActive(false);
+        // The toggle of finished topics and the action button (in its own group) with their labels.
+        interlude.toggleCompletedButton.AddComponent<Button>();
+        Node(interlude.toggleCompletedButton, "Text", typeof(TextMeshProUGUI));
+        interlude.actionButton.transform.SetParent(Node(root, "Action").transform, false);
+        interlude.actionButton.AddComponent<Button>();
+        Node(interlude.actionButton, "Text", typeof(TextMeshProUGUI));
         interlude.mementosCount.text = "0";
+        // The info panel: the refund button (its button and label), the bar (its fill, then the count and
+        // its label), the completion group (unlocked, cleared, its text) and the original cost (label,
+        // cost, mementos).
+        Node(Node(interlude.infoRefundButton, "Button", typeof(Image), typeof(Button)), "Text", typeof(TextMeshProUGUI));
+        GameObject fill = Node(interlude.infoBarParent.gameObject, "Fill");
+        Node(fill, "Glow");
+        GameObject count = Node(fill, "Count");
+        Node(count, "Value", typeof(TextMeshProUGUI));
+        Node(count, "Text", typeof(TextMeshProUGUI));
+        Node(interlude.infoCompleteGroup.gameObject, "Unlocked");
+        Node(interlude.infoCompleteGroup.gameObject, "Cleared");
+        Node(interlude.infoCompleteGroup.gameObject, "Text", typeof(TextMeshProUGUI));
+        foreach (string cost in new[] { "Label", "Cost", "Mementos" })
+            Node(interlude.infoOrirginalCost, cost, typeof(TextMeshProUGUI));
         SceneWiring.Wire(Field<GameObject>(s, "interludePopupParent").AddComponent<UI_Story_Interlude_Popup>());
     }
 
@@ -223,14 +254,6 @@ public class StoryScene
         foreach (Type t in parts) go.AddComponent(t);
         if (parts.Length == 0) go.AddComponent<Image>();
         return go;
-    }
-
-    /// <summary>Rows of plain UI parts (image, text, button) depth levels deep: six, then three under each.</summary>
-    public static void Deep(GameObject parent, int depth)
-    {
-        if (depth == 0) return;
-        for (int i = 0; i < (depth == 3 ? 6 : 3); i++)
-            Deep(Node(parent, parent.name + i, typeof(Image), typeof(TextMeshProUGUI), typeof(Button)), depth - 1);
     }
 
     /// <summary>The object held in owner's field, given the parts the scene's object has.</summary>

@@ -32,7 +32,6 @@ public partial class MainMenuScene
         menu.chapterInfo = System_Scriptable_Data_Library.instance.storyChapterLibrary;
         menu.gameObject.AddComponent<Text_Resrouces>();
         StoryScene.Node(menu.gameObject, "Canvas", typeof(Canvas)).transform.SetAsFirstSibling();
-        StoryButton(menu.button_exit.gameObject);
         StoryButton(menu.save_button.gameObject);
         // The continue group: chapter title, icon, sub-chapter title, then the continue button.
         GameObject continueGroup = menu.continueGroupParent;

@@ -120,8 +120,8 @@ public class StoryScene
         s.interludeIntroLibrary = IntroLibrary;
         s.gameObject.AddComponent<Text_Resrouces>();
         // The two UI canvases come first under the scene root.
-        Node(s.gameObject, "Background UI", typeof(CanvasScaler)).transform.SetAsFirstSibling();
-        Node(s.gameObject, "UI", typeof(CanvasScaler)).transform.SetAsFirstSibling();
+        Node(s.gameObject, "Menu Canvas", typeof(CanvasScaler)).transform.SetAsFirstSibling();
+        Node(s.gameObject, "Dialogue Canvas", typeof(CanvasScaler)).transform.SetAsFirstSibling();
         // The background canvas holds its wide and narrow backgrounds; the background (its image first)
         // sits in the wide one, where a change stacks its copy beside it.
         GameObject backgroundCanvas = Field<GameObject>(s, "backgroundCanvas");

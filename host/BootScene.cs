@@ -41,6 +41,7 @@ public class BootScene
             // The scenes the code loads next, and the prefabs they instantiate, over the boot's kept
             // systems; registered before the cursor loads the core prefabs (the shop's panels among them).
             MainMenuScene.Register();
+            StoryScene.Register();
         };
         UnityEngine.SceneManagement.SceneManager.LoadScene(Sydavik_Client_System.BOOT_SCENE);
         Engine.Step();

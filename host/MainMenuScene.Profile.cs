@@ -48,7 +48,7 @@ public partial class MainMenuScene
         });
         PlayerStatistics = SceneWiring.Build<PlayerStats>("PlayerStats", s => s.achievements = achievements);
         SceneWiring.Build<CameraManager>("UI Camera", m => m.gameObject.AddComponent<Camera>());
-        // The top bar that the deck panels and the artwork viewer show again on closing.
+        // The top bar that the deck panels and the artwork viewer show again on closing, and the story menu hides.
         SceneWiring.Build<ControlBarRemaster>("Control Bar", bar =>
         {
             bar.gameObject.AddComponent<Camera>();

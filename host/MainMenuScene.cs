@@ -58,6 +58,7 @@ public partial class MainMenuScene
         ProfilePrefabs();
         StorePrefabs();
         NewsPrefabs();
+        StoryPrefabs();
     }
 
     void Build()
@@ -96,6 +97,7 @@ public partial class MainMenuScene
         BuildRooms();
         BuildProfile();
         BuildNews();
+        BuildStory();
     }
 
     /// <summary>The main screen's buttons: each opens its panel as the menu's panels do (MenuPanelAnimator.OpenPanel).</summary>

@@ -22,17 +22,6 @@ public partial class MainMenuScene
         SceneWiring.Prefab<UI_Feedback>("UI_Feedback", BuildFeedback);
     }
 
-    /// <summary>The trial home's tutorial button opens the manual (UI_Trial_Home.Open_Tutorial): the call is put
-    /// on the trial home prefab the menu registered, once.</summary>
-    static void JoinTutorialButton()
-    {
-        if (!Engine.TryGetAsset("UI_Trial_Home", out Object prefab))
-            return;
-        var home = (GameObject)prefab;
-        if (home.GetComponent<UI_Trial_Home>() != null && home.GetComponent<TutorialCall>() == null)
-            home.AddComponent<TutorialCall>();
-    }
-
     /// <summary>The feedback form's pieces: each type a label (child 0) and a button (child 1) holding its check
     /// mark; a button on each feeling; the calls its text field, submit and close buttons make.</summary>
     static void BuildFeedback(UI_Feedback form)
@@ -59,11 +48,9 @@ public partial class MainMenuScene
         SceneWiring.Set(((GameObject)form).GetComponent<UI_Feedback>(), "FEEDBACK_URL", url + "feedback_form.php");
     }
 
-    /// <summary>The news callback (before the board asks for the articles), the notice board and the feedback
-    /// button; the trial home's tutorial button joined to the manual.</summary>
+    /// <summary>The news callback (before the board asks for the articles), the notice board and the feedback button.</summary>
     void BuildNews()
     {
-        JoinTutorialButton();
         News = SceneWiring.Build<News_Callback>("News");
         // The board's text box is 400 wide: an article's pictures shrink to fit it.
         NoticeBoard = SceneWiring.Build<UI_Notice>("Notices", n =>
@@ -90,17 +77,6 @@ public partial class MainMenuScene
         go.transform.SetParent(parent, false);
         foreach (System.Type t in components) go.AddComponent(t);
         return go.transform;
-    }
-
-    /// <summary>The trial home prefab's event: its tutorial button opens the manual.</summary>
-    public class TutorialCall : MonoBehaviour
-    {
-        void Awake()
-        {
-            var home = GetComponent<UI_Trial_Home>();
-            var button = (Button)typeof(UI_Trial_Home).GetField("home_tutorial_button", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(home);
-            button.onClick.AddListener(home.Open_Tutorial);
-        }
     }
 
     /// <summary>The feedback prefab's events: the text field checks the form, submit sends it, close closes it.</summary>

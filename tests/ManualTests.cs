@@ -9,7 +9,6 @@ using static MenuParts;
 // The manual, opened from the trial home's tutorial button: its entries from Resources/Manual_Text, the entries read kept on the server.
 public class ManualTests : MenuTest
 {
-    public const string TrialHome = "opens from the trial home panel: its prefab (UI_Trial_Home) comes with its own part of issue 21";
     UI_Manual manual;
 
     /// <summary>Opens the menu, the trial home and its tutorial button, the server holding the entries already read.</summary>
@@ -30,7 +29,7 @@ public class ManualTests : MenuTest
     string Shown => Get<TMP_Text>(manual, "entryTitle").text;
     string Flags => Player.Id.ToString();
 
-    [Fact(Skip = TrialHome)]
+    [Fact]
     public void TheTrialHomeOpensTheManualAtItsFirstEntryAndMarksItRead()
     {
         OpenManual();
@@ -43,7 +42,7 @@ public class ManualTests : MenuTest
         Assert.Equal(1f, Get<GameObject>(manual, "animationParent").GetComponent<CanvasGroup>().alpha);
     }
 
-    [Fact(Skip = TrialHome)]
+    [Fact]
     public void AnEntryIsNewUntilReadAndIsMarkedOnlyOnce()
     {
         OpenManual("1_3");

@@ -35,7 +35,29 @@ public static class AccountCanvasPrefab
             Node(Node(picture, "Frame"), "Image", typeof(Image));
             Node(picture, "Highlight");
         }
+        // The buttons that open the forgotten-password, update-e-mail and update-password panels, and the one that sends the e-mail confirmation.
+        foreach ((string panel, string name) in Extras)
+        {
+            GameObject button = Node(Get<GameObject>(canvas, panel), name);
+            Button(button);
+            Node(button, "Label", typeof(TextMeshProUGUI));
+        }
         canvas.gameObject.AddComponent<AccountCanvasCalls>();
+    }
+
+    /// <summary>The buttons the canvas's code has no field for, by panel and name.</summary>
+    static readonly (string panel, string name)[] Extras =
+    {
+        ("LoginPanel", "Forgot Password Button"), ("managePanel", "Update Email Button"),
+        ("managePanel", "Update Password Button"), ("SignUpPanel1", "Confirm Email Button")
+    };
+
+    /// <summary>One of those buttons.</summary>
+    public static GameObject Extra(UI_Account_Canvas canvas, string name)
+    {
+        foreach ((string panel, string button) in Extras)
+            if (button == name) return Get<GameObject>(canvas, panel).transform.Find(name).gameObject;
+        return null;
     }
 
     static void Button(GameObject go)
@@ -73,6 +95,12 @@ public static class AccountCanvasPrefab
             On("forgot_Email_Button", c.ProcessForgotPassword);
             On("updateEmail_Continue_Button", c.ProcessUpdateEmail);
             On("updatePassword_Continue_Button", c.ProcessUpdatePassword);
+            void Open(string button, UI_Account_Canvas.state panel) => Extra(c, button).GetComponent<Button>().onClick.AddListener(() => c.Open_Panel((int)panel));
+            Open("Forgot Password Button", UI_Account_Canvas.state.forgotPassword);
+            Open("Update Email Button", UI_Account_Canvas.state.updateEmail);
+            Open("Update Password Button", UI_Account_Canvas.state.updatePassword);
+            // The confirmation goes out from the boot's login interface, which holds the sign-up e-mail field.
+            Extra(c, "Confirm Email Button").GetComponent<Button>().onClick.AddListener(() => FindObjectOfType<Login_Menu_Interface>().SendEmailConfirmation());
             Transform pictures = Get<GameObject>(c, "signUP2_ProfileParent").transform;
             for (int i = 0; i < 6; i++)
             {

@@ -65,7 +65,17 @@ public class BootScene
         SceneWiring.Build<Camera>("Main Camera", c => c.gameObject.tag = "MainCamera");
         SceneWiring.Build<EventSystem>("EventSystem");
         SceneWiring.Build<UnityMainThreadDispatcher>("Dispatcher");
-        SceneWiring.Build<AudioControlSystem>("Audio");
+        // The audio starts the menu's music as it loads; the library keeps the error log and the
+        // language set on start; the camera fits the screen.
+        SceneWiring.Build<AudioControlSystem>("Audio", a => SceneWiring.Set(a, "musicOnLoad", "event:/Music/Main Menu"));
+        if (Library.GetComponent<ErrorLogger>() == null)
+        {
+            Library.gameObject.AddComponent<ErrorLogger>();
+            Library.gameObject.AddComponent<LocalizationInitializer>();
+        }
+        MainMenuScene.FitToScreen(Camera.main);
+        // The first start on this device writes the default settings.
+        SceneWiring.Build<System_Save_Loader>("Save Loader", l => l.gameObject.AddComponent<Text_Resrouces>());
         Notices = SceneWiring.Build<NotificationMaster>("Notifications", BuildNoticeParts);
         SceneWiring.Build<UI_Cursor>("Cursor");
         SceneWiring.Prefab<LoadingCanvasComponent>("LoadingCanvas", c => c.gameObject.AddComponent<Text_Resrouces>());

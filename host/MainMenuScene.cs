@@ -48,6 +48,7 @@ public partial class MainMenuScene
     static void RegisterPrefabs()
     {
         MenuPrefabs();
+        SettingsPrefabs();
     }
 
     void Build()
@@ -83,6 +84,7 @@ public partial class MainMenuScene
     /// <summary>The parts of the menu's jobs, each from its own file.</summary>
     void BuildParts()
     {
+        BuildSettings();
     }
 
     /// <summary>The main screen's buttons: each opens its panel as the menu's panels do (MenuPanelAnimator.OpenPanel).</summary>

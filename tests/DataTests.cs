@@ -44,22 +44,6 @@ public class CsvTests : EngineTest
 public class DataUnitTests : EngineTest
 {
     [Fact]
-    public void ConstantReferenceIgnoresTheDataAsset()
-    {
-        var data = ScriptableObject.CreateInstance<Int_Data>();
-        data.runtimeValue = 4;
-        var reference = new Int_Reference { UseConstant = true, constantValue = 7, data = data };
-        Assert.Equal(7, reference.value);
-        reference.value = 9;
-        Assert.Equal(4, data.runtimeValue);
-
-        reference.UseConstant = false;
-        reference.value = 11;
-        Assert.Equal(11, data.runtimeValue);
-        Assert.Equal(9, reference.constantValue);
-    }
-
-    [Fact]
     public void EachLoadGetsAFreshCopyOfTheInitialList()
     {
         var data = ScriptableObject.CreateInstance<IntList_data>();

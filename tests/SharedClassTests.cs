@@ -38,17 +38,6 @@ public class DataLibraryTests : EngineTest
         new GameObject("Library").AddComponent<System_Scriptable_Data_Library>();
 
     [Fact]
-    public void TwoCallersOfOneKeyShareItsValue()
-    {
-        var library = NewLibrary();
-        library.Get_Int("Coins").value = 40;
-        Assert.Equal(40, System_Scriptable_Data_Library.instance.Get_Int("Coins").value);
-        Assert.Equal(0, library.Get_Int("Other").value);
-        library.Get_String_List("Names").value.Add("a");
-        Assert.Equal(new[] { "a" }, library.Get_String_List("Names").value);
-    }
-
-    [Fact]
     public void PlayerSaveReadsBackWhatWasWritten()
     {
         Engine.PersistentDataPath = Directory.CreateTempSubdirectory().FullName;

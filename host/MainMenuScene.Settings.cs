@@ -162,6 +162,7 @@ public partial class MainMenuScene
     {
         Settings_Master settings;
         UI_Manage_Tab manage;
+        int shownFrame = -1;
 
         void Awake()
         {
@@ -179,10 +180,15 @@ public partial class MainMenuScene
             EventManager.StartListening("tabClicked", HideManage);
         }
 
-        void HideManage() => ShowManage(false);
+        /// <summary>Any tab's press (tabClicked) hides the manage tab, unless the account tab showed it in the same press.</summary>
+        void HideManage()
+        {
+            if (Time.frameCount != shownFrame) ShowManage(false);
+        }
 
         void ShowManage(bool shown)
         {
+            if (shown) shownFrame = Time.frameCount;
             manage.gameObject.SetActive(shown);
             settings.listParent.SetActive(!shown);
             settings.descriptionParent.SetActive(!shown);

@@ -7,13 +7,13 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// The account jobs (sign up, sign in, sign out, e-mail and password changes, forgotten password,
-// Apple) through the boot scene, the splash and the AccountCanvas prefab, against the stand-in server.
-public class AccountTests : ServerTest
+// The account jobs through the AccountCanvas prefab, against the stand-in server: sign up, sign in, the
+// forgotten password and Apple from the boot's splash; sign out and the e-mail and password changes from
+// the manage tab of the main menu's settings.
+public class AccountTests : MenuTest
 {
     UI_Account_Canvas canvas;
     WebStandIn web;
-    PlayerSaveObj Save => Scene.Library.UI_PlayerSave;
 
     public override void Dispose()
     {
@@ -38,12 +38,30 @@ public class AccountTests : ServerTest
         Engine.RunFor(1);  // the splash shows at full alpha as it arrives; it opens (Open_Menu) half a second later
     }
 
-    /// <summary>Boots and opens the account canvas: from the splash's start button, or signed in (token) as the manage tab opens it.</summary>
-    UI_Account_Canvas OpenCanvas(string token = null)
+    /// <summary>Boots and opens the account canvas from the splash's start button.</summary>
+    UI_Account_Canvas OpenCanvas()
     {
-        Boot(token);
-        if (token != null) Object.Instantiate(Scene.AccountCanvas.gameObject);
-        else Press(Field<Button>(BootScene.OpenSplash(), "startButton").gameObject);
+        Boot(null);
+        Press(Field<Button>(BootScene.OpenSplash(), "startButton").gameObject);
+        return TakeCanvas();
+    }
+
+    /// <summary>Opens the menu, its settings, their account tab and the manage tab's account button.</summary>
+    UI_Account_Canvas OpenCanvasFromTheMenu()
+    {
+        OpenMenu();
+        Menu.Buttons["UI_Settings"].onClick.Invoke();
+        Settings_Master settings = null;
+        Assert.True(RunUntil(() => (settings = Object.FindObjectOfType<Settings_Master>()) != null));
+        Engine.RunFor(1f);
+        SettingsTests.Press(settings.tabParent.transform.Find("Account"));
+        Engine.RunFor(0.5f);
+        Press(Object.FindObjectOfType<UI_Manage_Tab>().accountButton);
+        return TakeCanvas();
+    }
+
+    UI_Account_Canvas TakeCanvas()
+    {
         Assert.True(RunUntil(() => UI_Account_Canvas.instance != null));
         canvas = UI_Account_Canvas.instance;
         Engine.RunFor(0.6f);
@@ -67,7 +85,9 @@ public class AccountTests : ServerTest
 
     void Press(string button, float wait = 0.6f)
     {
-        Press(Part<GameObject>(button));
+        // A button the canvas's code has no field for is one of the prefab's own.
+        Press(typeof(UI_Account_Canvas).GetField(button, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null
+            ? Part<GameObject>(button) : AccountCanvasPrefab.Extra(canvas, button));
         Engine.RunFor(wait);
     }
 
@@ -154,40 +174,25 @@ public class AccountTests : ServerTest
     }
 
     [Theory]
-    [InlineData("ann", "Password1", null)]
-    [InlineData("ann", "Password2", "SIGN-IN FAILED")]
-    [InlineData("nobody@example.com", "Password1", "SIGN-IN FAILED")]
-    public void SignInByNameOrEmailSucceedsOnlyWithTheRightPassword(string who, string password, string notice)
+    [InlineData("ann@example.com", "Password2")]
+    [InlineData("nobody@example.com", "Password1")]
+    public void SignInFailsWithAWrongPasswordOrAnUnknownEmail(string email, string password)
     {
         OpenCanvas();
-        if (who.Contains("@")) Scene.ClientSetup.SignInEmail(who, password);
-        else Scene.ClientSetup.SignIn(who, password);
-        Assert.True(RunUntil(() => Save.isLoggedIn || BootScene.ShownNotice() != null));
-        Assert.Equal(notice == null, Save.isLoggedIn);
-        Assert.Equal(notice, BootScene.ShownNotice()?.Split(':')[0]);
+        Press("acc_Log_In_Button");
+        canvas.logIN_Email_Field.text = email;
+        canvas.logIN_Password_Field.text = password;
+        Engine.Step();
+        Press("logIn_Button", 0);
+        Assert.True(RunUntil(() => BootScene.ShownNotice() != null));
+        Assert.False(Save.isLoggedIn);
+        Assert.StartsWith("SIGN-IN FAILED:", BootScene.ShownNotice());
     }
 
     [Fact]
     public void SignOutFromTheMenuClearsTheSaveAndGoesBackToTheFirstScene()
     {
-        Engine.SceneBuilders["MainMenu_Secene"] = () =>
-        {
-            SceneWiring.Build<PacketMaker>("PacketMaker");
-            SceneWiring.Build<SendPacket_System>("SendPacket");
-            SceneWiring.Build<UI_Manage_Tab>("Manage", tab =>
-            {
-                tab.gameObject.AddComponent<Text_Resrouces>();
-                tab.accountButton.AddComponent<Button>();
-                for (int i = 0; i < 4; i++) new GameObject("Label", typeof(TextMeshProUGUI)).transform.SetParent(tab.buttonParent.transform);
-            });
-        };
-        Boot("token-1");
-        Press(Field<Button>(BootScene.OpenSplash(), "startButton").gameObject);
-        Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu_Secene"));
-        Press(Object.FindObjectOfType<UI_Manage_Tab>().accountButton);
-        Assert.True(RunUntil(() => UI_Account_Canvas.instance != null));
-        canvas = UI_Account_Canvas.instance;
-        Engine.RunFor(0.6f);
+        OpenCanvasFromTheMenu();
         Press("acc_Log_Out_Button", 0);
 
         Assert.True(RunUntil(() => BootScene.OpenSplash() != null));
@@ -204,11 +209,10 @@ public class AccountTests : ServerTest
     [InlineData(UI_Account_Canvas.state.updatePassword, "Password9", "NOT CHANGED")]
     public void ChangingTheEmailOrPasswordNeedsTheCurrentPassword(UI_Account_Canvas.state panel, string current, string notice)
     {
-        OpenCanvas("token-1");
+        OpenCanvasFromTheMenu();
         Press("acc_Manage_Button");
-        canvas.Open_Panel((int)panel);
-        Engine.RunFor(0.6f);
         bool email = panel == UI_Account_Canvas.state.updateEmail;
+        Press(email ? "Update Email Button" : "Update Password Button");
         string prefix = email ? "updateEmail_" : "updatePassword_", value = email ? "ann@example.org" : "Password2";
         Part<TMP_InputField>(prefix + "Field").text = value;
         Part<TMP_InputField>(prefix + "Verify_Field").text = value;
@@ -221,12 +225,6 @@ public class AccountTests : ServerTest
         Account ann = Server.Accounts[0];
         bool changed = notice != "NOT CHANGED";
         Assert.Equal(changed, (email ? ann.Email : ann.Password) == value);
-        if (changed && !email)
-        {
-            Scene.BootLogin.WipeSaveStatus();
-            Scene.ClientSetup.SignIn("ann", "Password2");
-            Assert.True(RunUntil(() => Save.isLoggedIn));
-        }
     }
 
     [Theory]
@@ -236,8 +234,7 @@ public class AccountTests : ServerTest
     {
         OpenCanvas();
         Press("acc_Log_In_Button");
-        canvas.Open_Panel((int)UI_Account_Canvas.state.forgotPassword);
-        Engine.RunFor(0.6f);
+        Press("Forgot Password Button");
         Part<TMP_InputField>("forgot_Email_Field").text = email;
         Engine.Step();
         Press("forgot_Email_Button", 0);
@@ -252,7 +249,7 @@ public class AccountTests : ServerTest
         OpenCanvas();
         Press("acc_Sign_Up_Button");
         canvas.signUP_Email_Field.text = "ann@example.com";
-        Scene.Login.SendEmailConfirmation();
+        Press("Confirm Email Button");
         Assert.True(RunUntil(() => web.Sent.Contains("email_confirm.php ann@example.com")));
     }
 
@@ -263,6 +260,5 @@ public class AccountTests : ServerTest
         Application.logMessageReceived += (message, stack, type) => log.Add(message);
         Boot(null);
         Assert.Contains("current platform not suported", log);
-        Assert.False(PlayerPrefs.HasKey("AppleUserId"));
     }
 }

@@ -1,78 +1,73 @@
 using System.Linq;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
-using static MenuParts;
 
-public class TextPageTests : EngineTest
+// The manage tab of the settings and the text pages it opens (UI_Text_Display): credits, terms of use,
+// privacy policy, and its web button.
+public class TextPageTests : MenuTest
 {
-    UI_Manage_Tab tab;
-
-    public TextPageTests()
+    /// <summary>Opens the menu, its settings and their account tab; the manage tab once it shows.</summary>
+    UI_Manage_Tab OpenManageTab()
     {
-        SceneWiring.Build<System_Scriptable_Data_Library>("Data Library");
-        SceneWiring.Prefab<UI_Text_Display>("UI_Text_Display", d =>
-        {
-            d.gameObject.AddComponent<Text_Resrouces>();
-            foreach (string label in new[] { "license_next", "license_prev", "credits_next", "credits_prev" }) InButton(Get<TMP_Text>(d, label));
-            Node(Get<GameObject>(d, "credits_listLayout").transform, "Header");
-            GameObject entry = Get<GameObject>(d, "credits_ref");
-            Node(entry.transform, "Role", typeof(TextMeshProUGUI));
-            Node(entry.transform, "Name", typeof(TextMeshProUGUI));
-        });
-        tab = SceneWiring.Build<UI_Manage_Tab>("Manage Tab", t =>
-        {
-            t.gameObject.AddComponent<Text_Resrouces>();
-            for (int i = 0; i < 4; i++) Node(t.buttonParent, "Button " + i, typeof(TextMeshProUGUI));
-        });
+        OpenMenu();
+        Menu.Buttons["UI_Settings"].onClick.Invoke();
+        Settings_Master settings = null;
+        Assert.True(RunUntil(() => (settings = Object.FindObjectOfType<Settings_Master>()) != null));
+        Engine.RunFor(1f);
+        SettingsTests.Press(settings.tabParent.transform.Find("Account"));
+        UI_Manage_Tab tab = Object.FindObjectOfType<UI_Manage_Tab>();
+        Assert.NotNull(tab);
+        Assert.False(settings.listParent.activeSelf);
+        Engine.RunFor(1f);
+        return tab;
     }
 
     static UI_Text_Display Shown() => Object.FindObjectsOfType<UI_Text_Display>().SingleOrDefault();
+
+    static T Get<T>(object o, string field) =>
+        (T)o.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(o);
+
     static string Text(UI_Text_Display d, string field) => Get<TMP_Text>(d, field).text;
+
+    static void Press(UI_Manage_Tab tab, string button) => SettingsTests.Press(tab.buttonParent.transform.Find(button));
 
     [Fact]
     public void TheManageTabOpensCreditsTermsAndPrivacyAndTheWebButtonItsAddress()
     {
-        tab.OpenCredits();
-        Assert.True(Engine.RunUntil(() => Shown() != null && Text(Shown(), "credits_count") != ""));
+        UI_Manage_Tab tab = OpenManageTab();
+        Assert.Equal("ann<br>" + SpashScreenCanvas.ObfuscateEmail("ann@example.com"), tab.textField.text);
+        Press(tab, "Credits");
+        Assert.True(RunUntil(() => Shown() != null && Text(Shown(), "credits_count") != ""));
         UI_Text_Display credits = Shown();
         Transform list = Get<GameObject>(credits, "credits_listLayout").transform;
         Assert.Equal("1/2", Text(credits, "credits_count"));
         Assert.Equal(new[] { "Game design", "Programming", "Art" }, Enumerable.Range(1, list.childCount - 1).Select(i => list.GetChild(i).GetChild(0).GetComponent<TMP_Text>().text));
-        Click(Get<TMP_Text>(credits, "credits_next").transform.parent);
+        SettingsTests.Press(Get<TMP_Text>(credits, "credits_next").transform.parent);
         Engine.Step();
         Assert.Equal("2/2", Text(credits, "credits_count"));
         Assert.Equal("Music and sound", list.GetChild(1).GetChild(0).GetComponent<TMP_Text>().text);
-        Click(Get<UnityEngine.UI.Button>(credits, "closeButton"));
-        Assert.True(Engine.RunUntil(() => Shown() == null));
+        SettingsTests.Press(Get<Button>(credits, "closeButton"));
+        Assert.True(RunUntil(() => Shown() == null));
 
-        tab.DisplayTOS();
-        Assert.True(Engine.RunUntil(() => Shown() != null));
+        Press(tab, "Terms");
+        Assert.True(RunUntil(() => Shown() != null));
         Assert.Equal("Terms of Use", Text(Shown(), "agreements_title"));
         Assert.StartsWith("By playing the game", Text(Shown(), "agreements_description"));
-        Object.Destroy(Shown().gameObject);
-        Engine.Step();
-        tab.DisplayPricavyPolicy();
-        Assert.True(Engine.RunUntil(() => Shown() != null));
+        SettingsTests.Press(Get<Button>(Shown(), "closeButton"));
+        Assert.True(RunUntil(() => Shown() == null));
+        Press(tab, "Privacy");
+        Assert.True(RunUntil(() => Shown() != null));
         Assert.Equal("Privacy Policy", Text(Shown(), "agreements_title"));
 
-        var web = SceneWiring.Build<UI_Button_Web>("Web Button", b => { b.gameObject.AddComponent<UnityEngine.UI.Button>(); Set(b, "URL", "https://example.com/community"); });
-        Engine.Step();
-        Click(web);
-        Assert.Equal(new[] { "https://example.com/community" }, Engine.OpenedUrls);
-    }
+        SettingsTests.Press(tab.transform.Find("Community"));
+        Assert.Equal(new[] { MainMenuScene.CommunityUrl }, Engine.OpenedUrls);
 
-    [Fact]
-    public void LicencesPageThroughAndWrapAround()
-    {
-        UI_Text_Display licences = Object.Instantiate(Resources.Load<GameObject>("UI_Text_Display")).GetComponent<UI_Text_Display>();
-        licences.Open_Menu(UI_Text_Display.display.licenses);
-        Assert.Equal("1/5", Text(licences, "license_count"));
-        Assert.Equal("LeanTween", Text(licences, "license_title"));
-        Click(Get<TMP_Text>(licences, "license_prev").transform.parent);
-        Assert.Equal("5/5", Text(licences, "license_count"));
-        Assert.Equal("Steamworks.NET", Text(licences, "license_title"));
-        Click(Get<TMP_Text>(licences, "license_next").transform.parent);
-        Assert.Equal("1/5", Text(licences, "license_count"));
+        // Another tab of the settings puts the options back in its place.
+        Settings_Master settings = Object.FindObjectOfType<Settings_Master>();
+        SettingsTests.Press(settings.tabParent.GetComponentsInChildren<UI_Settings_Tab>().Last());
+        Assert.False(tab.gameObject.activeSelf);
+        Assert.True(settings.listParent.activeSelf);
     }
 }

@@ -9,7 +9,7 @@ using Object = UnityEngine.Object;
 /// The menu's settings: the UI_Settings panel (Settings_Master with its tab and option row templates,
 /// apply, defaults and close buttons, and the account tab that shows the manage tab), the manage
 /// tab's text pages (the UI_Text_Display prefab) and web button, the control bar the settings title
-/// goes to, the menu camera's CameraAspect and the canvases' CanvasScaleHelper.
+/// goes to, the menu's music trigger, the menu camera's CameraAspect and the canvases' CanvasScaleHelper.
 /// </summary>
 public partial class MainMenuScene
 {
@@ -28,6 +28,8 @@ public partial class MainMenuScene
     void BuildSettings()
     {
         SceneWiring.Build<ControlBarRemaster>("Control Bar", c => c.gameObject.AddComponent<Text_Resrouces>());
+        // The menu's music: the splash's track gives way to the menu's as the menu shows.
+        SceneWiring.Build<Audio_MainMenuTrigger>("Menu Music");
         FitToScreen(Camera.main);
     }
 

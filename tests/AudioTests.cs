@@ -1,26 +1,19 @@
+using System.IO;
 using System.Linq;
 using FMOD.Studio;
 using FMODUnity;
 using Ev = FMOD.Studio.EventInstance;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
-// AudioControlSystem as the boot scene holds it: music with crossfade, sound effects, volumes from LocalSave,
-// the story audio queue, on the FMOD stand-in.
-public class AudioTests : EngineTest
+// The boot's AudioControlSystem, kept into the main menu, on the FMOD stand-in: the menu's music after the
+// splash's with the volumes of the stored settings, the settings' sounds; then its rules: crossfades (as
+// the lobby's and the deck options' tracks start) and the story audio queue.
+public class AudioTests : MenuTest
 {
-    const string Menu = "event:/Music/Main Menu", Lobby = "event:/Music/m6-Lobby-Trial", Story = "event:/Music/m22 HeroUnlock Quiet";
-
-    public AudioTests()
-    {
-        var library = SceneWiring.Build<System_Scriptable_Data_Library>("Data Library");
-        SceneWiring.Shared[typeof(LocalSave)] = library.UI_LocalSave;
-        library.UI_LocalSave.GetSetting("SETTING_MUSIC").value = 7;
-        library.UI_LocalSave.GetSetting("SETTING_SOUND").value = 3;
-        SceneWiring.Build<Camera>("Main Camera", c => c.gameObject.tag = "MainCamera");
-        SceneWiring.Build<AudioControlSystem>("Audio", a => a.GetType().GetField("musicOnLoad", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(a, Menu));
-        Engine.Step();
-    }
+    const string MenuMusic = "event:/Music/Main Menu", Lobby = "event:/Music/m6-Lobby-Trial", Story = "event:/Music/m22 HeroUnlock Quiet";
+    const string Splash = "event:/Music/m21 Splash Login";
 
     static Ev[] Playing(string path)
     {
@@ -29,20 +22,49 @@ public class AudioTests : EngineTest
         return all.Where(i => i.getPlaybackState(out PLAYBACK_STATE s) == FMOD.RESULT.OK && s == PLAYBACK_STATE.PLAYING).ToArray();
     }
 
-    static float Volume(Ev i) { i.getVolume(out float v); return v; }
+    static float Volume(Ev i)
+    {
+        i.getVolume(out float v);
+        return v;
+    }
 
     [Fact]
-    public void MusicCrossfadesToTheNextTrackWithVolumesFromTheSave()
+    public void TheMenuMusicPlaysWithTheStoredVolumesAndTheSettingsSoundTheirApply()
     {
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "LocalSave.json"), "{ \"SETTING_MUSIC\": 7, \"SETTING_SOUND\": 3 }");
+        OpenMenuWithItsMusic();
         RuntimeManager.GetVCA("vca:/Music Menu").getVolume(out float music);
         RuntimeManager.GetVCA("vca:/Sound Menu").getVolume(out float sound);
         Assert.Equal((0.7f, 0.3f), (music, sound));
-        Assert.Single(Playing(Menu));
+
+        Menu.Buttons["UI_Settings"].onClick.Invoke();
+        Settings_Master settings = null;
+        Assert.True(RunUntil(() => (settings = Object.FindObjectOfType<Settings_Master>()) != null));
+        Engine.RunFor(1f);
+        RuntimeManager.StudioSystem.getParameterByName("MenuTransition", out float transition);
+        Assert.Equal(0.99f, transition, 3);
+        SettingsTests.Press(settings.listParent.GetComponentsInChildren<UI_Settings_Option>()[0].slider_left);
+        SettingsTests.Press(settings.applyButton.GetComponent<Button>());
+        Assert.Single(Playing("event:/SFX_Notification/Astatos_Sfx_Menu_NotificationAgree"));
+    }
+
+    /// <summary>Opens the menu once its music plays alone.</summary>
+    void OpenMenuWithItsMusic()
+    {
+        OpenMenu();
+        Assert.True(RunUntil(() => Playing(Splash).Length == 0 && Playing(MenuMusic).Length == 1));
+    }
+
+    [Fact]
+    public void MusicCrossfadesToTheNextTrack()
+    {
+        OpenMenuWithItsMusic();
         AudioControlSystem.PlayMusic(Lobby, 2f);
         Engine.RunFor(1f);
-        Assert.Equal(1f, Volume(Playing(Menu)[0]) + Volume(Playing(Lobby)[0]), 3);
+        Assert.Equal(1f, Volume(Playing(MenuMusic)[0]) + Volume(Playing(Lobby)[0]), 3);
+        Assert.True(Volume(Playing(Lobby)[0]) < 1f);
         Engine.RunFor(1.2f);
-        Assert.Empty(Playing(Menu));
+        Assert.Empty(Playing(MenuMusic));
         Assert.Equal(1f, Volume(Playing(Lobby)[0]));
         Assert.Equal(Lobby, AudioControlSystem.GetCurrentlyPlayedMusicName());
     }
@@ -50,33 +72,19 @@ public class AudioTests : EngineTest
     [Fact]
     public void ANewTrackDuringACrossfadeLeavesOneMusicEventPlaying()
     {
+        OpenMenuWithItsMusic();
         AudioControlSystem.PlayMusic(Lobby, 2f);
         Engine.RunFor(0.5f);
         AudioControlSystem.PlayMusic(Story, 2f);
-        Assert.Empty(Playing(Menu));
+        Assert.Empty(Playing(MenuMusic));
         Engine.RunFor(2.5f);
-        Assert.Equal((0, 0, 1), (Playing(Menu).Length, Playing(Lobby).Length, Playing(Story).Length));
-    }
-
-    [Fact]
-    public void AButtonPlaysItsSoundByEventPathAndItsTrigger()
-    {
-        var button = SceneWiring.Build<UnityEngine.UI.Button>("Button", b =>
-        {
-            var sfx = b.gameObject.AddComponent<InterfaceSFXControl>();
-            (sfx.type, sfx.nameClick, sfx.nameTrigger) = ("Menu", "Agree", "ToLobby");
-        });
-        Engine.Step();
-        button.onClick.Invoke();
-        Assert.Single(Playing("event:/SFX_Menu/Astatos_Sfx_Menu_Agree_Play"));
-        Assert.Equal(Lobby, AudioControlSystem.GetCurrentlyPlayedMusicName());
-        RuntimeManager.StudioSystem.getParameterByName("LobbyTrialSection", out float section);
-        Assert.Equal(0f, section);
+        Assert.Equal((0, 0, 1), (Playing(MenuMusic).Length, Playing(Lobby).Length, Playing(Story).Length));
     }
 
     [Fact]
     public void TheStoryAudioQueueIsSavedAndRestored()
     {
+        OpenMenu();
         AudioControlSystem.StorySheduleMusic(Story);
         AudioControlSystem.GetInstanceFromStoryQueue(Story).setTimelinePosition(1200);
         AudioControlSystem.StoryParameterQueue("Tension", 0.5f);

@@ -65,17 +65,7 @@ public class BootScene
         SceneWiring.Build<Camera>("Main Camera", c => c.gameObject.tag = "MainCamera");
         SceneWiring.Build<EventSystem>("EventSystem");
         SceneWiring.Build<UnityMainThreadDispatcher>("Dispatcher");
-        // The audio starts the menu's music as it loads; the library keeps the error log and the
-        // language set on start; the camera fits the screen.
         SceneWiring.Build<AudioControlSystem>("Audio", a => SceneWiring.Set(a, "musicOnLoad", "event:/Music/Main Menu"));
-        if (Library.GetComponent<ErrorLogger>() == null)
-        {
-            Library.gameObject.AddComponent<ErrorLogger>();
-            Library.gameObject.AddComponent<LocalizationInitializer>();
-        }
-        MainMenuScene.FitToScreen(Camera.main);
-        // The first start on this device writes the default settings.
-        SceneWiring.Build<System_Save_Loader>("Save Loader", l => l.gameObject.AddComponent<Text_Resrouces>());
         Notices = SceneWiring.Build<NotificationMaster>("Notifications", BuildNoticeParts);
         SceneWiring.Build<UI_Cursor>("Cursor");
         SceneWiring.Prefab<LoadingCanvasComponent>("LoadingCanvas", c => c.gameObject.AddComponent<Text_Resrouces>());
@@ -97,6 +87,13 @@ public class BootScene
         BootLogin = SceneWiring.Build<Boot_Login_Interface>("BootLogin");
         Replies = SceneWiring.Build<Method_Processor_Syetem>("MethodProcessor", p => p.methodEvents = ReplyTable());
         BootCanvas = SceneWiring.Build<Boot_Animation_Canvas>("Boot Canvas");
+        // The library keeps the error log; the camera fits the screen; the first start on this
+        // device writes the default settings; the language is set on start, after the boot canvas
+        // has read the stored save.
+        if (Library.GetComponent<ErrorLogger>() == null) Library.gameObject.AddComponent<ErrorLogger>();
+        MainMenuScene.FitToScreen(Camera.main);
+        SceneWiring.Build<System_Save_Loader>("Save Loader", l => l.gameObject.AddComponent<Text_Resrouces>());
+        SceneWiring.Build<LocalizationInitializer>("Localization");
     }
 
     /// <summary>Points the web pages the code posts to (.php) at the stand-in serving them at url.</summary>

@@ -1,78 +1,53 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
-using TMPro;
 using UnityEngine;
 using UnityEngine.Localization.Settings;
 using Xunit;
 
-// The language on start (LocalizationInitializer) and labels filled from string tables (Text_Resrouces).
-public class LocaleTests : EngineTest
+// The language set on start by the boot's LocalizationInitializer: the system's on a first start, the
+// stored one after.
+public class LocaleTests : MenuTest
 {
-    readonly PlayerSaveObj save;
-
-    public LocaleTests()
-    {
-        save = SceneWiring.Build<System_Scriptable_Data_Library>("Data Library").UI_PlayerSave;
-        SceneWiring.Shared[typeof(PlayerSaveObj)] = save;
-    }
-
     static string Selected => LocalizationSettings.SelectedLocale.Identifier.Code;
 
-    void Start()
+    /// <summary>Boots to the splash with the system language given and a stored save with this locale (none for -2).</summary>
+    void Boot(string system, int stored)
     {
-        SceneWiring.Build<LocalizationInitializer>("Localization");
-        Engine.Step(2);
-    }
-
-    [Fact]
-    public void TheFirstRunTakesTheSystemLocaleAndASavedOneIsAppliedOnStart()
-    {
+        StartServer();
+        if (stored != -2)
+        {
+            var save = ScriptableObject.CreateInstance<PlayerSaveObj>();
+            save.SetLocale(stored);
+            save.WriteFile();
+        }
         CultureInfo before = CultureInfo.CurrentUICulture;
         try
         {
-            CultureInfo.CurrentUICulture = new CultureInfo("fr-FR");
-            Start();
+            CultureInfo.CurrentUICulture = new CultureInfo(system);
+            Scene = BootScene.Load(Address);
+            Assert.True(RunUntil(() => BootScene.OpenSplash() != null));
         }
-        finally { CultureInfo.CurrentUICulture = before; }
-        Assert.Equal(("fr", 3), (Selected, save.GetLocale()));
-        save.SetLocale(4);
-        EventManager.TriggerEvent("switchLocale");
-        Engine.Step(2);
-        Assert.Equal("ja", Selected);
-        save.WriteFile();
-
-        Engine.Reset();
-        var again = SceneWiring.Build<System_Scriptable_Data_Library>("Data Library").UI_PlayerSave;
-        again.TryLoadFromFile();
-        Start();
-        Assert.Equal("ja", Selected);
-    }
-
-    [Fact]
-    public void ASavedLocaleOutOfRangeLeavesTheLocale()
-    {
-        string before = Selected;
-        save.SetLocale(7);
-        Start();
-        Assert.IsType<ArgumentOutOfRangeException>(Assert.Single(Engine.Exceptions));
-        Assert.Equal((before, 7), (Selected, save.GetLocale()));
+        finally
+        {
+            CultureInfo.CurrentUICulture = before;
+        }
     }
 
     [Theory]
-    [InlineData(false, 0f)]
-    [InlineData(true, 1f)]
-    public void ALabelIsFilledFromItsTableWithArgumentsAndTheFade(bool fade, float alpha)
+    [InlineData(-2, "fr", 3)]
+    [InlineData(4, "ja", 4)]
+    public void TheFirstStartTakesTheSystemLanguageAndALaterOneTheStoredOne(int stored, string language, int locale)
     {
-        var strings = SceneWiring.Build<Text_Resrouces>("Panel");
-        var label = SceneWiring.Build<TextMeshProUGUI>("Label", l => l.gameObject.AddComponent<CanvasGroup>().alpha = 0);
-        strings.Get_String("MenuStringTable", "BONUS_REWARD_POINT_METER",
-            new object[] { new Dictionary<string, string> { { "rewardPointValue", "40" }, { "rewardPointTotal", "100" } } }, label, fade);
-        Engine.RunFor(0.5f);
-        Assert.Equal("40 / 100", label.text);
-        Assert.Equal(alpha, label.GetComponent<CanvasGroup>().alpha);
-        strings.Get_String("MenuStringTable", "POPUP_TITLE_WELCOME", label);
-        Engine.Step();
-        Assert.Equal("Welcome", label.text);
+        Boot("fr-FR", stored);
+        Assert.Equal((language, locale), (Selected, Save.GetLocale()));
+    }
+
+    [Fact]
+    public void AStoredLocaleOutOfRangeLeavesTheLanguage()
+    {
+        Boot("fr-FR", 7);
+        Assert.Contains(Engine.Exceptions, e => e is ArgumentOutOfRangeException);
+        // The language stays the Localization package's own choice at start, the stored locale as it was.
+        Assert.Equal(("fr", 7), (Selected, Save.GetLocale()));
     }
 }

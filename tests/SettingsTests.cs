@@ -143,7 +143,7 @@ public class SettingsTests : MenuTest
     public void TheAccessibleFontReplacesTheGameFontOnceApplied()
     {
         Settings_Master m = OpenSettings();
-        // The stored save that the boot reads back has no language yet: English, the one that has an accessible font.
+        // The player's language is English, the one with an accessible font (the save signed in with has none yet).
         Save.SetLocale(0);
         PressTab(m, "SETTING_TAB_ACCESSIBILITY");
         TMPro.TextMeshProUGUI title = RowOf(m, "SETTING_FONT").titleText;

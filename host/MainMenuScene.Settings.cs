@@ -3,7 +3,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Rendering.Universal;
 using UnityEngine.UI;
-using Object = UnityEngine.Object;
 
 /// <summary>
 /// The menu's settings: the UI_Settings panel (Settings_Master with its tab and option row templates,
@@ -59,7 +58,7 @@ public partial class MainMenuScene
         Tab(m.tabRef);
         m.tabRef.SetActive(false);
         m.seperatorRef.SetActive(false);
-        Tab(Node(m.tabParent.transform, "Account"));
+        Tab(Node(m.tabParent.transform, "Account", typeof(Image)));
         // The row template stays child 0 of the list.
         m.listRef.transform.SetParent(m.listParent.transform, false);
         OptionRow(m.listRef);
@@ -89,7 +88,7 @@ public partial class MainMenuScene
     {
         go.AddComponent<Button>();
         var tab = go.AddComponent<UI_Settings_Tab>();
-        tab.image = go.GetComponent<Image>() ?? go.AddComponent<Image>();
+        tab.image = go.GetComponent<Image>();
         tab.text = Node(go.transform, "Label", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
     }
 

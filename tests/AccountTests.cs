@@ -50,11 +50,8 @@ public class AccountTests : MenuTest
     UI_Account_Canvas OpenCanvasFromTheMenu()
     {
         OpenMenu();
-        Menu.Buttons["UI_Settings"].onClick.Invoke();
-        Settings_Master settings = null;
-        Assert.True(RunUntil(() => (settings = Object.FindObjectOfType<Settings_Master>()) != null));
-        Engine.RunFor(1f);
-        SettingsTests.Press(settings.tabParent.transform.Find("Account"));
+        Settings_Master settings = SettingsScreen.Open(Menu);
+        SettingsScreen.Press(settings.tabParent.transform.Find("Account"));
         Engine.RunFor(0.5f);
         Press(Object.FindObjectOfType<UI_Manage_Tab>().accountButton);
         return TakeCanvas();

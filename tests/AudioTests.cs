@@ -37,14 +37,11 @@ public class AudioTests : MenuTest
         RuntimeManager.GetVCA("vca:/Sound Menu").getVolume(out float sound);
         Assert.Equal((0.7f, 0.3f), (music, sound));
 
-        Menu.Buttons["UI_Settings"].onClick.Invoke();
-        Settings_Master settings = null;
-        Assert.True(RunUntil(() => (settings = Object.FindObjectOfType<Settings_Master>()) != null));
-        Engine.RunFor(1f);
+        Settings_Master settings = SettingsScreen.Open(Menu);
         RuntimeManager.StudioSystem.getParameterByName("MenuTransition", out float transition);
         Assert.Equal(0.99f, transition, 3);
-        SettingsTests.Press(settings.listParent.GetComponentsInChildren<UI_Settings_Option>()[0].slider_left);
-        SettingsTests.Press(settings.applyButton.GetComponent<Button>());
+        SettingsScreen.Press(settings.listParent.GetComponentsInChildren<UI_Settings_Option>()[0].slider_left);
+        SettingsScreen.Press(settings.applyButton.GetComponent<Button>());
         Assert.Single(Playing("event:/SFX_Notification/Astatos_Sfx_Menu_NotificationAgree"));
     }
 

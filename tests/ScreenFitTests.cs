@@ -13,9 +13,7 @@ public class ScreenFitTests : MenuTest
     public void TheCanvasScaleFollowsTheScreen(int width, int height, float match, float viewWidth, float viewHeight)
     {
         OpenMenu();
-        Menu.Buttons["UI_Settings"].onClick.Invoke();
-        Settings_Master settings = null;
-        Assert.True(RunUntil(() => (settings = Object.FindObjectOfType<Settings_Master>()) != null));
+        Settings_Master settings = SettingsScreen.Open(Menu);
         Screen.SetResolution(width, height, true);
         Engine.Step(2);
         Assert.Equal(match, settings.ui_canvas.GetComponent<CanvasScaler>().matchWidthOrHeight);

@@ -6,20 +6,16 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-// The settings screen (Settings_Master, its tabs and rows) opened from the main menu's settings button:
-// a change applied, tested, left or reset to the defaults, and the fonts the accessibility option picks.
-public class SettingsTests : MenuTest
+/// <summary>The settings opened from the main menu, and the pointer on their buttons (a tab counts a click only while pointed at).</summary>
+static class SettingsScreen
 {
-    LocalSave Local => Scene.Library.UI_LocalSave;
-
-    /// <summary>Opens the menu and presses its settings button; the screen once it has built its first tab.</summary>
-    Settings_Master OpenSettings()
+    /// <summary>Presses the main menu's settings button; the screen once it is in.</summary>
+    public static Settings_Master Open(MainMenuScene menu)
     {
-        OpenMenu();
-        Menu.Buttons["UI_Settings"].onClick.Invoke();
+        menu.Buttons["UI_Settings"].onClick.Invoke();
         Settings_Master m = null;
-        Assert.True(RunUntil(() => (m = Object.FindObjectOfType<Settings_Master>()) != null && Rows(m).Length > 0));
-        Engine.RunFor(0.5f);
+        Assert.True(Engine.RunUntil(() => (m = Object.FindObjectOfType<Settings_Master>()) != null));
+        Engine.RunFor(1f);
         return m;
     }
 
@@ -30,10 +26,24 @@ public class SettingsTests : MenuTest
         ExecuteEvents.Execute(button.gameObject, pointer, ExecuteEvents.pointerEnterHandler);
         ExecuteEvents.Execute(button.gameObject, pointer, ExecuteEvents.pointerClickHandler);
     }
+}
+
+// The settings screen (Settings_Master, its tabs and rows) opened from the main menu's settings button:
+// a change applied, tested, left or reset to the defaults, and the fonts the accessibility option picks.
+public class SettingsTests : MenuTest
+{
+    LocalSave Local => Scene.Library.UI_LocalSave;
+
+    /// <summary>Opens the menu and presses its settings button; the screen once it has built its first tab.</summary>
+    Settings_Master OpenSettings()
+    {
+        OpenMenu();
+        return SettingsScreen.Open(Menu);
+    }
 
     static void PressTab(Settings_Master m, string titleKey)
     {
-        Press(m.tabParent.GetComponentsInChildren<UI_Settings_Tab>().Single(t => t.text.text.Contains("'" + titleKey + "'")));
+        SettingsScreen.Press(m.tabParent.GetComponentsInChildren<UI_Settings_Tab>().Single(t => t.text.text.Contains("'" + titleKey + "'")));
         Engine.RunFor(1f);
     }
 
@@ -43,7 +53,7 @@ public class SettingsTests : MenuTest
     static UI_Settings_Option RowOf(Settings_Master m, string key) =>
         Rows(m).First(r => r.titleText.text.Contains("'" + key + "'"));
 
-    static void Apply(Settings_Master m) => Press(m.applyButton.GetComponent<Button>());
+    static void Apply(Settings_Master m) => SettingsScreen.Press(m.applyButton.GetComponent<Button>());
 
     /// <summary>Presses the notice's yes button once it is bound.</summary>
     static void PressYes()
@@ -69,7 +79,7 @@ public class SettingsTests : MenuTest
         Settings_Master m = OpenSettings();
         Assert.Equal(4, m.tabParent.GetComponentsInChildren<UI_Settings_Tab>().Length - 1);
         PressTab(m, "SETTING_TAB_STORY");
-        Press(RowOf(m, "SETTING_SKIP").list_right);
+        SettingsScreen.Press(RowOf(m, "SETTING_SKIP").list_right);
         Assert.True(m.applyButton.activeSelf);
         Assert.Equal(0, Local.SkipMode);
         Apply(m);
@@ -82,8 +92,8 @@ public class SettingsTests : MenuTest
     public void VolumesReachTheVcasOnApplyOnly()
     {
         Settings_Master m = OpenSettings();
-        Press(RowOf(m, "SETTING_SOUND").slider_left);
-        Press(RowOf(m, "SETTING_SOUND").slider_left);
+        SettingsScreen.Press(RowOf(m, "SETTING_SOUND").slider_left);
+        SettingsScreen.Press(RowOf(m, "SETTING_SOUND").slider_left);
         Assert.Equal(1f, Vca("Sound Menu"));
         Apply(m);
         Assert.Equal(0.8f, Vca("Sound Menu"), 3);
@@ -96,8 +106,8 @@ public class SettingsTests : MenuTest
     public void LeavingWithoutApplyKeepsTheLiveValue()
     {
         Settings_Master m = OpenSettings();
-        Press(RowOf(m, "SETTING_MUSIC").slider_left);
-        Press(m.ui_canvas.GetChild(0).Find("Close").GetComponent<Button>());
+        SettingsScreen.Press(RowOf(m, "SETTING_MUSIC").slider_left);
+        SettingsScreen.Press(m.ui_canvas.GetChild(0).Find("Close").GetComponent<Button>());
         PressYes();
         Assert.True(RunUntil(() => m == null));
         Assert.Equal(10, Local.GetAudioSetting(0));
@@ -114,7 +124,7 @@ public class SettingsTests : MenuTest
         Settings_Master m = OpenSettings();
         Local.GetSetting("SETTING_AA").testRequired = true;
         PressTab(m, "SETTING_TAB_GRAPHICS");
-        Press(RowOf(m, "SETTING_AA"));
+        SettingsScreen.Press(RowOf(m, "SETTING_AA"));
         Apply(m);
         Assert.Equal(0, Local.GetSetting("SETTING_AA").value);
         if (kept)
@@ -128,10 +138,10 @@ public class SettingsTests : MenuTest
     public void ResetAfterTheConfirmRestoresTheDefaults()
     {
         Settings_Master m = OpenSettings();
-        Press(RowOf(m, "SETTING_MUSIC").slider_left);
+        SettingsScreen.Press(RowOf(m, "SETTING_MUSIC").slider_left);
         Apply(m);
         Assert.Equal(9, Saved("SETTING_MUSIC"));
-        Press(m.defaultButton.GetComponent<Button>());
+        SettingsScreen.Press(m.defaultButton.GetComponent<Button>());
         PressYes();
         Assert.Equal(10, Local.GetAudioSetting(0));
         Assert.Equal(10, Saved("SETTING_MUSIC"));
@@ -148,7 +158,7 @@ public class SettingsTests : MenuTest
         PressTab(m, "SETTING_TAB_ACCESSIBILITY");
         TMPro.TextMeshProUGUI title = RowOf(m, "SETTING_FONT").titleText;
         Assert.Equal("Yorkten Slab Bold Game", title.font.name);
-        Press(RowOf(m, "SETTING_FONT"));
+        SettingsScreen.Press(RowOf(m, "SETTING_FONT"));
         Apply(m);
         Engine.RunFor(1f);
         Assert.Equal("OpenDyslexic-Bold", RowOf(m, "SETTING_FONT").titleText.font.name);

@@ -12,11 +12,8 @@ public class TextPageTests : MenuTest
     UI_Manage_Tab OpenManageTab()
     {
         OpenMenu();
-        Menu.Buttons["UI_Settings"].onClick.Invoke();
-        Settings_Master settings = null;
-        Assert.True(RunUntil(() => (settings = Object.FindObjectOfType<Settings_Master>()) != null));
-        Engine.RunFor(1f);
-        SettingsTests.Press(settings.tabParent.transform.Find("Account"));
+        Settings_Master settings = SettingsScreen.Open(Menu);
+        SettingsScreen.Press(settings.tabParent.transform.Find("Account"));
         UI_Manage_Tab tab = Object.FindObjectOfType<UI_Manage_Tab>();
         Assert.NotNull(tab);
         Assert.False(settings.listParent.activeSelf);
@@ -31,7 +28,7 @@ public class TextPageTests : MenuTest
 
     static string Text(UI_Text_Display d, string field) => Get<TMP_Text>(d, field).text;
 
-    static void Press(UI_Manage_Tab tab, string button) => SettingsTests.Press(tab.buttonParent.transform.Find(button));
+    static void Press(UI_Manage_Tab tab, string button) => SettingsScreen.Press(tab.buttonParent.transform.Find(button));
 
     [Fact]
     public void TheManageTabOpensCreditsTermsAndPrivacyAndTheWebButtonItsAddress()
@@ -44,29 +41,29 @@ public class TextPageTests : MenuTest
         Transform list = Get<GameObject>(credits, "credits_listLayout").transform;
         Assert.Equal("1/2", Text(credits, "credits_count"));
         Assert.Equal(new[] { "Game design", "Programming", "Art" }, Enumerable.Range(1, list.childCount - 1).Select(i => list.GetChild(i).GetChild(0).GetComponent<TMP_Text>().text));
-        SettingsTests.Press(Get<TMP_Text>(credits, "credits_next").transform.parent);
+        SettingsScreen.Press(Get<TMP_Text>(credits, "credits_next").transform.parent);
         Engine.Step();
         Assert.Equal("2/2", Text(credits, "credits_count"));
         Assert.Equal("Music and sound", list.GetChild(1).GetChild(0).GetComponent<TMP_Text>().text);
-        SettingsTests.Press(Get<Button>(credits, "closeButton"));
+        SettingsScreen.Press(Get<Button>(credits, "closeButton"));
         Assert.True(RunUntil(() => Shown() == null));
 
         Press(tab, "Terms");
         Assert.True(RunUntil(() => Shown() != null));
         Assert.Equal("Terms of Use", Text(Shown(), "agreements_title"));
         Assert.StartsWith("By playing the game", Text(Shown(), "agreements_description"));
-        SettingsTests.Press(Get<Button>(Shown(), "closeButton"));
+        SettingsScreen.Press(Get<Button>(Shown(), "closeButton"));
         Assert.True(RunUntil(() => Shown() == null));
         Press(tab, "Privacy");
         Assert.True(RunUntil(() => Shown() != null));
         Assert.Equal("Privacy Policy", Text(Shown(), "agreements_title"));
 
-        SettingsTests.Press(tab.transform.Find("Community"));
+        SettingsScreen.Press(tab.transform.Find("Community"));
         Assert.Equal(new[] { MainMenuScene.CommunityUrl }, Engine.OpenedUrls);
 
         // Another tab of the settings puts the options back in its place.
         Settings_Master settings = Object.FindObjectOfType<Settings_Master>();
-        SettingsTests.Press(settings.tabParent.GetComponentsInChildren<UI_Settings_Tab>().Last());
+        SettingsScreen.Press(settings.tabParent.GetComponentsInChildren<UI_Settings_Tab>().Last());
         Assert.False(tab.gameObject.activeSelf);
         Assert.True(settings.listParent.activeSelf);
     }

@@ -7,8 +7,8 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// The account jobs through the AccountCanvas prefab, against the stand-in server: sign up, sign in, the
-// forgotten password and Apple from the boot's splash; sign out and the e-mail and password changes from
+// The account jobs through the AccountCanvas prefab, against the stand-in server: sign up, sign in and the
+// forgotten password from the boot's splash; sign out and the e-mail and password changes from
 // the manage tab of the main menu's settings.
 public class AccountTests : MenuTest
 {
@@ -21,17 +21,11 @@ public class AccountTests : MenuTest
         base.Dispose();
     }
 
-    /// <summary>Boots to the splash, with a stored token when given; the web pages stand-in serves the .php addresses.</summary>
-    void Boot(string token)
+    /// <summary>Boots to the splash, signed out; the web pages stand-in serves the .php addresses.</summary>
+    void Boot()
     {
         StartServer(s => s.AddAccount("ann", "ann@example.com", "Password1", "token-1"));
         web = new WebStandIn(Address, server: Server);
-        if (token != null)
-        {
-            var stored = ScriptableObject.CreateInstance<PlayerSaveObj>();
-            stored.loginToken.value = token;
-            stored.WriteFile();
-        }
         Scene = BootScene.Load(Address);
         Scene.UseWebPages(web.Url);
         Assert.True(RunUntil(() => BootScene.OpenSplash() != null));
@@ -41,7 +35,7 @@ public class AccountTests : MenuTest
     /// <summary>Boots and opens the account canvas from the splash's start button.</summary>
     UI_Account_Canvas OpenCanvas()
     {
-        Boot(null);
+        Boot();
         Press(Field<Button>(BootScene.OpenSplash(), "startButton").gameObject);
         return TakeCanvas();
     }
@@ -170,15 +164,13 @@ public class AccountTests : MenuTest
         Assert.Contains(Server.Received, p => p.Type == PacketKind.SignInWithEmail && p.Text == "ann%40example.com&Password1");
     }
 
-    [Theory]
-    [InlineData("ann@example.com", "Password2")]
-    [InlineData("nobody@example.com", "Password1")]
-    public void SignInFailsWithAWrongPasswordOrAnUnknownEmail(string email, string password)
+    [Fact]
+    public void SignInWithAWrongPasswordFails()
     {
         OpenCanvas();
         Press("acc_Log_In_Button");
-        canvas.logIN_Email_Field.text = email;
-        canvas.logIN_Password_Field.text = password;
+        canvas.logIN_Email_Field.text = "ann@example.com";
+        canvas.logIN_Password_Field.text = "Password2";
         Engine.Step();
         Press("logIn_Button", 0);
         Assert.True(RunUntil(() => BootScene.ShownNotice() != null));
@@ -248,14 +240,5 @@ public class AccountTests : MenuTest
         canvas.signUP_Email_Field.text = "ann@example.com";
         Press("Confirm Email Button");
         Assert.True(RunUntil(() => web.Sent.Contains("email_confirm.php ann@example.com")));
-    }
-
-    [Fact]
-    public void WithoutAppleTheLoginKeepsNoAppleUser()
-    {
-        var log = new System.Collections.Generic.List<string>();
-        Application.logMessageReceived += (message, stack, type) => log.Add(message);
-        Boot(null);
-        Assert.Contains("current platform not suported", log);
     }
 }

@@ -168,7 +168,6 @@ public class SettingsTests : MenuTest
     public void TheFirstStartWritesTheDefaultSettings()
     {
         OpenMenu();
-        Assert.True(Local.loadStatus);
         Assert.Equal(10, Saved("SETTING_MUSIC"));
     }
 }

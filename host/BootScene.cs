@@ -75,7 +75,7 @@ public class BootScene
         SceneWiring.Build<Camera>("Main Camera", c => c.gameObject.tag = "MainCamera");
         SceneWiring.Build<EventSystem>("EventSystem");
         SceneWiring.Build<UnityMainThreadDispatcher>("Dispatcher");
-        SceneWiring.Build<AudioControlSystem>("Audio");
+        SceneWiring.Build<AudioControlSystem>("Audio", a => SceneWiring.Set(a, "musicOnLoad", "event:/Music/Main Menu"));
         Notices = SceneWiring.Build<NotificationMaster>("Notifications", BuildNoticeParts);
         SceneWiring.Build<UI_Cursor>("Cursor");
         SceneWiring.Build<Input_Master>("Input");
@@ -101,6 +101,11 @@ public class BootScene
         BootLogin = SceneWiring.Build<Boot_Login_Interface>("BootLogin");
         Replies = SceneWiring.Build<Method_Processor_Syetem>("MethodProcessor", p => p.methodEvents = ReplyTable());
         BootCanvas = SceneWiring.Build<Boot_Animation_Canvas>("Boot Canvas");
+        // The camera fits the screen; the first start on this device writes the default settings;
+        // the language is set on start, after the boot canvas has read the stored save.
+        MainMenuScene.FitToScreen(Camera.main);
+        SceneWiring.Build<System_Save_Loader>("Save Loader", l => l.gameObject.AddComponent<Text_Resrouces>());
+        SceneWiring.Build<LocalizationInitializer>("Localization");
     }
 
     /// <summary>Points the web pages the code posts to (.php) at the stand-in serving them at url.</summary>

@@ -59,6 +59,7 @@ public partial class MainMenuScene
         StorePrefabs();
         NewsPrefabs();
         StoryPrefabs();
+        SettingsPrefabs();
     }
 
     void Build()
@@ -98,6 +99,7 @@ public partial class MainMenuScene
         BuildProfile();
         BuildNews();
         BuildStory();
+        BuildSettings();
     }
 
     /// <summary>The main screen's buttons: each opens its panel as the menu's panels do (MenuPanelAnimator.OpenPanel).</summary>

@@ -81,7 +81,6 @@ public partial class MainMenuScene
             p.roomData.roomId = SceneWiring.Asset<Int_Data>("roomId");
             p.roomData.hostId = p.hostId.data;
         });
-        BuildParts();
         Menu = SceneWiring.Build<MainMenu_Interface>("MainMenu_Interface", m =>
         {
             SceneWiring.Set(m, "menuToOpen", Library.Get_Int("MainMenuPanel"));
@@ -89,6 +88,7 @@ public partial class MainMenuScene
             MainScreen = (GameObject)typeof(MainMenu_Interface).GetField("mainMenu", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(m);
             MainScreenButtons(m);
         });
+        BuildParts();
         Replies = SceneWiring.Build<Method_Processor_Syetem>("MethodProcessor", p => p.methodEvents = ReplyTable());
     }
 
@@ -106,9 +106,9 @@ public partial class MainMenuScene
     void MainScreenButtons(MainMenu_Interface menu)
     {
         var opener = MainScreen.AddComponent<MenuPanelAnimator>();
-        for (int panel = 1; panel <= 8; panel++)
+        foreach (int panel in new[] { 1, 3, 5, 6, 7, 8, 9 })
         {
-            if (panel == 4) continue;  // the lobby opens from a room, not from the main screen
+            // The lobby (4) opens from a room; the hero panel (2) and deck building (10) from the deck options (9).
             int index = panel;
             Button button = Button(MainScreen, Panels[panel - 1]);
             if (panel == 3) button.onClick.AddListener(menu.OpenTrials);

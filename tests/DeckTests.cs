@@ -14,14 +14,11 @@ public class DeckTests : MenuTest
 
     static void Press(Component panel, string button) => panel.transform.Find(button).GetComponent<Button>().onClick.Invoke();
 
-    /// <summary>Deck building as the player reaches it: the main screen's deck button, back from the hero
-    /// panel to the deck options, then customise; open once slot A's cards are listed.</summary>
+    /// <summary>Deck building as the player reaches it: the main screen's deck button opens the deck options,
+    /// then customise; open once slot A's cards are listed.</summary>
     UI_Deck_Custom OpenDeckBuilding()
     {
-        Menu.Buttons["UI_DeckMenu"].onClick.Invoke();
-        UI_Deck_Hero_Panel heroes = null;
-        Assert.True(RunUntil(() => (heroes = Object.FindObjectOfType<UI_Deck_Hero_Panel>()) != null));
-        Press(heroes, "Close");
+        Menu.Buttons["UI_Deck_Options"].onClick.Invoke();
         UI_Deck_Options options = null;
         Assert.True(RunUntil(() => (options = Object.FindObjectOfType<UI_Deck_Options>()) != null));
         Press(options, "Customise");

@@ -22,7 +22,10 @@ public class HeroPanelTests : MenuTest
             Player.Unlocks.AddRange(new[] { "BASE_KROKOS_0", "BASE_KROKOS_1" });
             s.SkinWhitelist.Add("BASE_KROKOS_2");
         });
-        Menu.Buttons["UI_DeckMenu"].onClick.Invoke();
+        Menu.Buttons["UI_Deck_Options"].onClick.Invoke();
+        UI_Deck_Options options = null;
+        Assert.True(RunUntil(() => (options = Object.FindObjectOfType<UI_Deck_Options>()) != null));
+        options.transform.Find("Hero Deck").GetComponent<Button>().onClick.Invoke();
         UI_Deck_Hero_Panel panel = null;
         Transform skins = null;
         Assert.True(RunUntil(() => (panel = Object.FindObjectOfType<UI_Deck_Hero_Panel>()) != null && (skins = Get<GameObject>(panel, "skinListParent").transform).childCount == 4));

@@ -28,7 +28,7 @@ public class MainMenuTests : MenuTest
         Assert.Contains(Server.Received, p => p.Type == PacketKind.getMyPlayerInfo);
         Assert.Equal("Welcome", ((TMP_Text)Field(UnityEngine.Object.FindObjectOfType<UI_Info_Panel>(), "title")).text);
         Assert.Equal(-2, Scene.Library.Get_Int("MainMenuPanel").value);
-        foreach (string panel in new[] { "UI_Story_Chapter", "UI_DeckMenu", "UI_Trial_Home", "UI_Store", "UI_PlayerProfile", "UI_Settings", "UI_Friends" })
+        foreach (string panel in new[] { "UI_Story_Chapter", "UI_Trial_Home", "UI_Store", "UI_PlayerProfile", "UI_Settings", "UI_Friends", "UI_Deck_Options" })
         {
             Menu.Buttons[panel].onClick.Invoke();
             Assert.True(RunUntil(() => Shown(panel) != null), panel);
@@ -57,8 +57,11 @@ public class MainMenuTests : MenuTest
     {
         OpenMenu();
         void Press(string panel, string button) => Shown(panel).transform.Find(button).GetComponent<Button>().onClick.Invoke();
-        Menu.Buttons["UI_DeckMenu"].onClick.Invoke();
-        Assert.True(RunUntil(() => Shown("UI_DeckMenu") != null));
+        Menu.Buttons["UI_Deck_Options"].onClick.Invoke();
+        Assert.True(RunUntil(() => Shown("UI_Deck_Options") != null));
+        Press("UI_Deck_Options", "Hero Deck");
+        Assert.True(RunUntil(() => Shown("UI_Deck_Options") == null && Shown("UI_DeckMenu") != null));
+        Assert.Equal(2, Scene.Library.Get_Int("MainMenuPanel").value);
         Press("UI_DeckMenu", "Close");  // the hero panel goes back to the deck options
         Assert.True(RunUntil(() => Shown("UI_DeckMenu") == null && Shown("UI_Deck_Options") != null));
         Assert.Equal(9, Scene.Library.Get_Int("MainMenuPanel").value);

@@ -185,6 +185,8 @@ public partial class MainMenuScene
                 button.SetActive(false);
             }
         });
+        // The welcome panel's picture: art, a blank placeholder.
+        Engine.RegisterAsset("EarlyAccess", Sprite.Create(new Texture2D(32, 32), new Rect(0, 0, 32, 32), new Vector2(0.5f, 0.5f)));
     }
 
     /// <summary>What the menu shows once its first replies are in: the player's name, level and coins, and

@@ -45,7 +45,7 @@ public partial class MainMenuScene
             box.gameObject.AddComponent<System_Rewards>();
             box.gameObject.AddComponent<Text_Resrouces>();
             Node("Fill", box.levelBar.transform);
-        }, MainScreen.transform);
+        });
         PlayerStatistics = SceneWiring.Build<PlayerStats>("PlayerStats", s => s.achievements = achievements);
         SceneWiring.Build<CameraManager>("UI Camera", m => m.gameObject.AddComponent<Camera>());
         // The top bar: the settings put their title in it, the deck panels and the artwork viewer show it again

@@ -88,6 +88,8 @@ public partial class MainMenuScene
             MainScreen = (GameObject)typeof(MainMenu_Interface).GetField("mainMenu", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(m);
             MainScreenButtons(m);
         });
+        // A closed lobby (which hid the main screen) goes back to the trials.
+        Processing.OnCloseLobby.AddListener(Menu.OpenTrials);
         BuildParts();
         Replies = SceneWiring.Build<Method_Processor_Syetem>("MethodProcessor", p => p.methodEvents = ReplyTable());
     }

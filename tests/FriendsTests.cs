@@ -139,8 +139,7 @@ public class FriendsTests : MenuTest
     [InlineData(false)]
     public void ARequestFromAnotherPlayerIsListedThenAcceptedOrDeclined(bool accept)
     {
-        Open(new[] { "bob", "cy" }, ("cy", true, true));
-        Assert.Equal("1", Ask(SignInOther("bob"), PacketKind.AddFriend, Player.Id.ToString()).Split('|')[8]);
+        Open(new[] { "bob", "cy" }, ("cy", true, true), ("bob", false, true));  // bob's request waits on the server
         OpenFriends();
         Assert.True(RunUntil(() => Rows("PlayerOnlineGroup").Length == 1));
         Press(Part("buttonRequests").transform);

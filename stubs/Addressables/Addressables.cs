@@ -57,6 +57,5 @@ namespace UnityEngine.AddressableAssets
         }
 
         public static void Release(AsyncOperationHandle handle) { if (handle.op != null) handle.op.Released = true; }
-        public static void Release<TObject>(AsyncOperationHandle<TObject> handle) => Release((AsyncOperationHandle)handle);
     }
 }

@@ -104,25 +104,10 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
     {
         internal readonly Operation op;
         internal AsyncOperationHandle(Operation op) { this.op = op; }
-
-        public bool IsValid() => op != null && !op.Released;
         public bool IsDone => op == null || op.IsDone;
-        public object Result => op?.Result;
         public AsyncOperationStatus Status => op?.Status ?? AsyncOperationStatus.None;
         public Exception OperationException => op?.OperationException;
-        public float PercentComplete => IsDone ? 1f : 0f;
         public Task<object> Task => op?.Task ?? System.Threading.Tasks.Task.FromResult<object>(null);
-        public event Action<AsyncOperationHandle> Completed
-        {
-            add { var h = this; op?.AddCallback(value, () => value(h)); }
-            remove { op?.RemoveCallback(value); }
-        }
-        public object WaitForCompletion()
-        {
-            if (op != null && !op.IsDone && op.Ready) op.Finish();
-            return Result;
-        }
-        public AsyncOperationHandle<T> Convert<T>() => new AsyncOperationHandle<T>(op);
 
         object IEnumerator.Current => null;
         bool IEnumerator.MoveNext() => !IsDone;
@@ -137,30 +122,12 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
     {
         internal readonly Operation op;
         internal AsyncOperationHandle(Operation op) { this.op = op; }
-
-        public bool IsValid() => op != null && !op.Released;
         public bool IsDone => op == null || op.IsDone;
         public TObject Result => op?.Result is TObject t ? t : default;
-        public AsyncOperationStatus Status => op?.Status ?? AsyncOperationStatus.None;
-        public Exception OperationException => op?.OperationException;
-        public float PercentComplete => IsDone ? 1f : 0f;
-        public Task<TObject> Task
-        {
-            get
-            {
-                if (op == null) return System.Threading.Tasks.Task.FromResult(default(TObject));
-                return op.Task.ContinueWith(t => t.Result is TObject r ? r : default, TaskContinuationOptions.ExecuteSynchronously);
-            }
-        }
         public event Action<AsyncOperationHandle<TObject>> Completed
         {
             add { var h = this; op?.AddCallback(value, () => value(h)); }
             remove { op?.RemoveCallback(value); }
-        }
-        public TObject WaitForCompletion()
-        {
-            if (op != null && !op.IsDone && op.Ready) op.Finish();
-            return Result;
         }
 
         public static implicit operator AsyncOperationHandle(AsyncOperationHandle<TObject> h) => new AsyncOperationHandle(h.op);
@@ -180,8 +147,6 @@ namespace UnityEngine.ResourceManagement.ResourceLocations
     public interface IResourceLocation
     {
         string PrimaryKey { get; }
-        string InternalId { get; }
-        Type ResourceType { get; }
     }
 
     /// <summary>A location: a key registered with Engine.RegisterAsset.</summary>

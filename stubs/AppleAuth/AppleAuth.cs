@@ -22,17 +22,12 @@ namespace AppleAuth.Interfaces
     public interface IAppleError
     {
         int Code { get; }
-        string Domain { get; }
-        string LocalizedDescription { get; }
     }
 
     public interface ICredential { string User { get; } }
 
     public interface IAppleIDCredential : ICredential
     {
-        byte[] IdentityToken { get; }
-        byte[] AuthorizationCode { get; }
-        string Email { get; }
     }
 
     public interface IPayloadDeserializer { }
@@ -73,9 +68,6 @@ namespace AppleAuth
 
     public struct AppleAuthQuickLoginArgs
     {
-        public readonly string Nonce;
-        public readonly string State;
-        public AppleAuthQuickLoginArgs(string nonce = null, string state = null) { Nonce = nonce; State = state; }
     }
 
     class NotSupportedError : IAppleError

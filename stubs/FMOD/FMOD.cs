@@ -84,8 +84,6 @@ namespace FMOD.Studio
             action(i);
             return RESULT.OK;
         }
-
-        public bool isValid() => State != null;
         public RESULT start() => With(i => { i.state = PLAYBACK_STATE.PLAYING; i.paused = false; });
         public RESULT stop(STOP_MODE mode) { var h = handle; return With(i => Device.Stop(h)); }
         public RESULT release()
@@ -106,7 +104,6 @@ namespace FMOD.Studio
             return i == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
         }
         public RESULT setParameterByName(string name, float value, bool ignoreseekspeed = false) => With(i => i.parameters[name] = value);
-        public RESULT getParameterByName(string name, out float value) => getParameterByName(name, out value, out _);
         public RESULT getParameterByName(string name, out float value, out float finalvalue)
         {
             float v = 0f;
@@ -123,14 +120,6 @@ namespace FMOD.Studio
             volume = finalvolume = v;
             return r;
         }
-        public RESULT setPaused(bool paused) => With(i => i.paused = paused);
-        public RESULT getPaused(out bool paused)
-        {
-            bool p = false;
-            var r = With(i => p = i.paused);
-            paused = p;
-            return r;
-        }
         public RESULT setTimelinePosition(int position) => With(i => i.position = position);
         public RESULT getTimelinePosition(out int position)
         {
@@ -140,13 +129,6 @@ namespace FMOD.Studio
             return r;
         }
         public RESULT set3DAttributes(ATTRIBUTES_3D attributes) => With(i => i.attributes = attributes);
-        public RESULT get3DAttributes(out ATTRIBUTES_3D attributes)
-        {
-            ATTRIBUTES_3D a = default;
-            var r = With(i => a = i.attributes);
-            attributes = a;
-            return r;
-        }
     }
 
     /// <summary>An event as the (absent) banks describe it: known by its path only.</summary>
@@ -169,7 +151,6 @@ namespace FMOD.Studio
             array = Device.Instances.Where(kv => kv.Value.path == p).Select(kv => new EventInstance(kv.Key)).ToArray();
             return isValid() ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
         }
-        public RESULT getInstanceCount(out int count) { getInstanceList(out var a); count = a.Length; return isValid() ? RESULT.OK : RESULT.ERR_INVALID_HANDLE; }
     }
 
     /// <summary>A bus. Every event is routed to the master bus "bus:/" only.</summary>
@@ -223,7 +204,6 @@ namespace FMOD.Studio
     /// <summary>The Studio system: every path resolves; global parameters are kept.</summary>
     public struct System
     {
-        public bool isValid() => true;
         public RESULT getEvent(string path, out EventDescription description) { description = new EventDescription(path); return path != null ? RESULT.OK : RESULT.ERR_EVENT_NOTFOUND; }
         public RESULT getBus(string path, out Bus bus) { bus = new Bus(path); return path != null ? RESULT.OK : RESULT.ERR_EVENT_NOTFOUND; }
         public RESULT getVCA(string path, out VCA vca) { vca = new VCA(path); return path != null ? RESULT.OK : RESULT.ERR_EVENT_NOTFOUND; }

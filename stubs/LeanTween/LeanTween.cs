@@ -57,18 +57,8 @@ public static class LeanTween
     // Size (RectTransform.sizeDelta)
     public static LTDescr size(RectTransform rect, Vector2 to, float time)
         => Tween(rect.gameObject, rect, time, V2(to), () => V2(rect.sizeDelta), v => rect.sizeDelta = new Vector2(v[0], v[1]));
-
-    // Moves: a GameObject moves its world position, a RectTransform its anchoredPosition3D
-    public static LTDescr move(GameObject gameObject, Vector3 to, float time)
-    {
-        var t = gameObject.transform;
-        return Tween(gameObject, t, time, V3(to), () => V3(t.position), v => t.position = ToV3(v));
-    }
     public static LTDescr move(RectTransform rect, Vector3 to, float time)
         => Tween(rect.gameObject, rect, time, V3(to), () => V3(rect.anchoredPosition3D), v => rect.anchoredPosition3D = ToV3(v));
-    public static LTDescr moveX(GameObject gameObject, float to, float time) => MoveAxis(gameObject.transform, 0, to, time, false);
-    public static LTDescr moveY(GameObject gameObject, float to, float time) => MoveAxis(gameObject.transform, 1, to, time, false);
-    public static LTDescr moveZ(GameObject gameObject, float to, float time) => MoveAxis(gameObject.transform, 2, to, time, false);
     public static LTDescr moveX(RectTransform rect, float to, float time) => MoveAnchored(rect, 0, to, time);
     public static LTDescr moveY(RectTransform rect, float to, float time) => MoveAnchored(rect, 1, to, time);
     public static LTDescr moveZ(RectTransform rect, float to, float time) => MoveAnchored(rect, 2, to, time);
@@ -113,7 +103,6 @@ public static class LeanTween
 public static class LeanTweenExt
 {
     public static void LeanCancel(this GameObject gameObject) => LeanTween.cancel(gameObject);
-    public static void LeanCancel(this Transform transform) => LeanTween.cancel(transform.gameObject);
     public static LTDescr LeanAlpha(this CanvasGroup canvas, float to, float time) => LeanTween.alphaCanvas(canvas, to, time);
     public static LTDescr LeanScale(this GameObject gameObject, Vector3 to, float time) => LeanTween.scale(gameObject, to, time);
     public static LTDescr LeanScale(this RectTransform rect, Vector3 to, float time) => LeanTween.scale(rect, to, time);

@@ -30,7 +30,6 @@ namespace UnityEngine.Localization
         [SerializeField] string m_Code;
         public LocaleIdentifier(string code) { m_Code = code; }
         public string Code => m_Code;
-        public CultureInfo CultureInfo { get { try { return CultureInfo.GetCultureInfo(m_Code); } catch (CultureNotFoundException) { return null; } } }
         public bool Equals(LocaleIdentifier other) => m_Code == other.m_Code;
         public override bool Equals(object obj) => obj is LocaleIdentifier o && Equals(o);
         public override int GetHashCode() => m_Code?.GetHashCode() ?? 0;
@@ -82,8 +81,6 @@ namespace UnityEngine.Localization
     [Serializable]
     public class LocalizedAsset<TObject> where TObject : Object
     {
-        public TableReference TableReference { get; set; }
-        public TableEntryReference TableEntryReference { get; set; }
 
         public AsyncOperationHandle<TObject> LoadAssetAsync() => new AsyncOperationHandle<TObject>(Operation.Done(null));
     }
@@ -280,9 +277,6 @@ namespace UnityEngine.Localization.Components
     {
         [SerializeField] TReference m_LocalizedAssetReference = new TReference();
         [SerializeField] TEvent m_UpdateAsset = new TEvent();
-
-        public TReference AssetReference { get => m_LocalizedAssetReference; set { m_LocalizedAssetReference = value; Refresh(null); } }
-        public TEvent OnUpdateAsset { get => m_UpdateAsset; set => m_UpdateAsset = value; }
 
         protected virtual void OnEnable() { LocalizationSettings.SelectedLocaleChanged += Refresh; Refresh(null); }
         protected virtual void OnDisable() => LocalizationSettings.SelectedLocaleChanged -= Refresh;

@@ -30,17 +30,6 @@ public class UnityMainThreadDispatcher : MonoBehaviour
 
     public void Enqueue(Action action) => Enqueue(ActionWrapper(action));
 
-    public Task EnqueueAsync(Action action)
-    {
-        var done = new TaskCompletionSource<bool>();
-        Enqueue(ActionWrapper(() =>
-        {
-            try { action(); done.TrySetResult(true); }
-            catch (Exception e) { done.TrySetException(e); }
-        }));
-        return done.Task;
-    }
-
     IEnumerator ActionWrapper(Action a)
     {
         a();

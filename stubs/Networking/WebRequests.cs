@@ -81,7 +81,6 @@ namespace UnityEngine.Networking
     public class DownloadHandler : IDisposable
     {
         public byte[] data { get; internal set; }
-        public string text => data == null ? null : Encoding.UTF8.GetString(data);
         public bool isDone { get; internal set; }
         internal virtual void Receive(byte[] body) { data = body; isDone = true; }
         public virtual void Dispose() { }
@@ -128,10 +127,6 @@ namespace UnityEngine.Networking
         public long responseCode { get; private set; }
         public bool isDone { get; private set; }
         public bool isNetworkError => result == Result.ConnectionError;
-        public bool isHttpError => result == Result.ProtocolError;
-        public int timeout { get; set; }
-
-        public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET) { downloadHandler = new DownloadHandlerBuffer() };
 
         public static UnityWebRequest Post(string uri, WWWForm formData)
         {
@@ -140,11 +135,7 @@ namespace UnityEngine.Networking
             if (formData != null) foreach (var h in formData.headers) request.headers[h.Key] = h.Value;
             return request;
         }
-
-        public void SetRequestHeader(string name, string value) => headers[name] = value;
-        public string GetResponseHeader(string name) => responseHeaders?.FirstOrDefault(h => string.Equals(h.Key, name, StringComparison.OrdinalIgnoreCase)).Value;
         Dictionary<string, string> responseHeaders;
-        public Dictionary<string, string> GetResponseHeaders() => responseHeaders;
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
@@ -166,8 +157,6 @@ namespace UnityEngine.Networking
             });
             return operation;
         }
-
-        public void Abort() { }
         public void Dispose() => downloadHandler?.Dispose();
     }
 
@@ -197,8 +186,6 @@ namespace UnityEngine
     public class WWW : CustomYieldInstruction, IDisposable
     {
         HttpJob job;
-
-        public WWW(string url) : this(url, null, null) { }
         public WWW(string url, WWWForm form) : this(url, form?.data, form?.headers) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
@@ -210,9 +197,7 @@ namespace UnityEngine
         public bool isDone => job.Done;
         public override bool keepWaiting => !isDone;
         public string error => !job.Done ? null : job.Error ?? (job.HttpFailed ? job.Code + " " + job.Reason : null);
-        public byte[] bytes => job.Done ? job.Body : new byte[0];
         public string text => job.Done ? Encoding.UTF8.GetString(job.Body) : "";
-        public Dictionary<string, string> responseHeaders => job.Done ? job.Headers : new Dictionary<string, string>();
         public void Dispose() { }
     }
 }

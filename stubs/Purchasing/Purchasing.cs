@@ -14,14 +14,12 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, string storeSpecificId) { this.id = id; this.storeSpecificId = storeSpecificId; }
         public string id { get; }
         public string storeSpecificId { get; }
     }
 
     public class Product
     {
-        public Product(ProductDefinition definition) { this.definition = definition; }
         public ProductDefinition definition { get; }
         public string receipt { get; set; }
         public string transactionID { get; set; }
@@ -31,13 +29,11 @@ namespace UnityEngine.Purchasing
     public class ProductCollection
     {
         readonly List<Product> products;
-        public ProductCollection(IEnumerable<Product> products) { this.products = products.ToList(); }
         public Product WithID(string id) => products.FirstOrDefault(p => p.definition.id == id);
     }
 
     public class PurchaseEventArgs
     {
-        public PurchaseEventArgs(Product purchasedProduct) { this.purchasedProduct = purchasedProduct; }
         public Product purchasedProduct { get; }
     }
 
@@ -53,7 +49,6 @@ namespace UnityEngine.Purchasing
     public interface IStoreListener
     {
         void OnInitializeFailed(InitializationFailureReason error);
-        PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs purchaseEvent);
         void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason);
         void OnInitialized(IStoreController controller, IExtensionProvider extensions);
     }

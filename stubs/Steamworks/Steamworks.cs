@@ -13,9 +13,7 @@ namespace Steamworks
     public struct CSteamID : IEquatable<CSteamID>
     {
         public ulong m_SteamID;
-        public CSteamID(ulong id) { m_SteamID = id; }
         public static readonly CSteamID Nil = new CSteamID();
-        public bool IsValid() => m_SteamID != 0;
         public bool Equals(CSteamID other) => m_SteamID == other.m_SteamID;
         public override bool Equals(object obj) => obj is CSteamID o && Equals(o);
         public override int GetHashCode() => m_SteamID.GetHashCode();
@@ -30,19 +28,13 @@ namespace Steamworks
         public override string ToString() => m_HAuthTicket.ToString();
     }
 
-    public enum EResult { k_EResultOK = 1, k_EResultFail = 2 }
-
     public struct MicroTxnAuthorizationResponse_t
     {
-        public uint m_unAppID;
-        public ulong m_ulOrderID;
         public byte m_bAuthorized;
     }
 
     public struct GetAuthSessionTicketResponse_t
     {
-        public HAuthTicket m_hAuthTicket;
-        public EResult m_eResult;
     }
 
     /// <summary>A registered callback. Without Steam it never fires.</summary>
@@ -52,8 +44,6 @@ namespace Steamworks
         readonly DispatchDelegate func;
         Callback(DispatchDelegate func) { this.func = func; }
         public static Callback<T> Create(DispatchDelegate func) => new Callback<T>(func);
-        public void Unregister() { }
-        public void Dispose() { }
     }
 
     public static class SteamUser
@@ -72,7 +62,6 @@ namespace Steamworks
         public static bool GetAchievement(string pchName, out bool pbAchieved) { pbAchieved = false; return false; }
         public static bool SetAchievement(string pchName) => false;
         public static bool SetStat(string pchName, int nData) => false;
-        public static bool SetStat(string pchName, float fData) => false;
     }
 
     public static class SteamApps

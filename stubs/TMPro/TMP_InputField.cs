@@ -26,16 +26,9 @@ namespace TMPro
         [SerializeField] SelectionEvent m_OnDeselect = new SelectionEvent();
 
         public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-        public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
-        public SubmitEvent onSubmit { get => m_OnSubmit; set => m_OnSubmit = value; }
-        public SelectionEvent onSelect { get => m_OnSelect; set => m_OnSelect = value; }
-        public SelectionEvent onDeselect { get => m_OnDeselect; set => m_OnDeselect = value; }
-        public ContentType contentType { get => m_ContentType; set => m_ContentType = value; }
-        public int characterLimit { get => m_CharacterLimit; set { m_CharacterLimit = Math.Max(0, value); SetText(m_Text, true); } }
         [field: NonSerialized] public bool isFocused { get; private set; }
 
         public string text { get => m_Text; set => SetText(value, true); }
-        public void SetTextWithoutNotify(string input) => SetText(input, false);
 
         void SetText(string value, bool sendCallback)
         {

@@ -17,7 +17,6 @@ namespace TMPro
     }
 
     public enum HorizontalAlignmentOptions { Left = 0x1, Center = 0x2, Right = 0x4, Justified = 0x8, Flush = 0x10, Geometry = 0x20 }
-    public enum VerticalAlignmentOptions { Top = 0x100, Middle = 0x200, Bottom = 0x400, Baseline = 0x800, Geometry = 0x1000, Capline = 0x2000 }
 
     public enum TextAlignmentOptions
     {
@@ -89,7 +88,6 @@ namespace TMPro
             set { m_text = value ?? ""; m_meshDirty = true; }
         }
         public TMP_FontAsset font { get => m_fontAsset; set => m_fontAsset = value; }
-        public float fontSize { get => m_fontSize; set => m_fontSize = value; }
         public FontStyles fontStyle { get => m_fontStyle; set => m_fontStyle = value; }
         public TextAlignmentOptions alignment { get => m_textAlignment; set => m_textAlignment = value; }
         public HorizontalAlignmentOptions horizontalAlignment
@@ -97,16 +95,7 @@ namespace TMPro
             get => (HorizontalAlignmentOptions)((int)m_textAlignment & 0xFF);
             set => m_textAlignment = (TextAlignmentOptions)(((int)m_textAlignment & 0xFF00) | (int)value);
         }
-        public VerticalAlignmentOptions verticalAlignment
-        {
-            get => (VerticalAlignmentOptions)((int)m_textAlignment & 0xFF00);
-            set => m_textAlignment = (TextAlignmentOptions)(((int)m_textAlignment & 0xFF) | (int)value);
-        }
         public float characterSpacing { get => m_characterSpacing; set => m_characterSpacing = value; }
-        public bool richText { get => m_isRichText; set { m_isRichText = value; m_meshDirty = true; } }
-        public bool enableAutoSizing { get => m_enableAutoSizing; set => m_enableAutoSizing = value; }
-        public int maxVisibleCharacters { get => m_maxVisibleCharacters; set => m_maxVisibleCharacters = value; }
-        public float alpha { get => color.a; set { var c = color; c.a = value; color = c; } }
 
         public override Color color
         {
@@ -120,22 +109,8 @@ namespace TMPro
             get { if (m_textInfo == null || m_meshDirty) ForceMeshUpdate(); return m_textInfo; }
         }
 
-        public void SetText(string sourceText) => text = sourceText;
-        public void SetText(StringBuilder sourceText) => text = sourceText?.ToString();
-
         /// <summary>The text without its rich-text tags.</summary>
         public string GetParsedText() => m_isRichText ? Tags.Replace(m_text ?? "", "") : (m_text ?? "");
-
-        public float preferredWidth
-        {
-            get
-            {
-                int longest = 0;
-                foreach (var line in GetParsedText().Split('\n')) longest = Math.Max(longest, line.Length);
-                return longest * (m_fontSize * 0.5f + m_characterSpacing * 0.01f * m_fontSize);
-            }
-        }
-        public float preferredHeight => GetParsedText().Split('\n').Length * m_fontSize * 1.2f;
 
         /// <summary>Lays the text out again: one visible character per non-white-space glyph, four vertices each.</summary>
         public void ForceMeshUpdate() => ForceMeshUpdate(false, false);

@@ -18,7 +18,6 @@ namespace UnityEngine.UI
         [SerializeField] bool m_RaycastTarget = true;
 
         public virtual Color color { get => m_Color; set => m_Color = value; }
-        public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
         public virtual Material defaultMaterial => defaultGraphicMaterial;
         public virtual Material material { get => m_Material != null ? m_Material : defaultMaterial; set => m_Material = value; }
         public virtual Material materialForRendering => material;
@@ -29,18 +28,11 @@ namespace UnityEngine.UI
         {
             var c = color; c.a = alpha; color = c;
         }
-        public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
-        {
-            var c = targetColor;
-            if (!useAlpha) c.a = color.a;
-            color = c;
-        }
     }
 
     public abstract class MaskableGraphic : Graphic
     {
         [SerializeField] bool m_Maskable = true;
-        public bool maskable { get => m_Maskable; set => m_Maskable = value; }
     }
 
     public class Image : MaskableGraphic
@@ -53,14 +45,9 @@ namespace UnityEngine.UI
         [SerializeField] FillMethod m_FillMethod = FillMethod.Radial360;
         [SerializeField] float m_FillAmount = 1f;
         [SerializeField] bool m_PreserveAspect;
-        Sprite m_OverrideSprite;
 
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-        public Sprite overrideSprite { get => m_OverrideSprite != null ? m_OverrideSprite : sprite; set => m_OverrideSprite = value; }
-        public Type type { get => m_Type; set => m_Type = value; }
-        public FillMethod fillMethod { get => m_FillMethod; set => m_FillMethod = value; }
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
-        public bool preserveAspect { get => m_PreserveAspect; set => m_PreserveAspect = value; }
     }
 
     public class RawImage : MaskableGraphic
@@ -68,7 +55,6 @@ namespace UnityEngine.UI
         [SerializeField] Texture m_Texture;
         [SerializeField] Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
         public Texture texture { get => m_Texture; set => m_Texture = value; }
-        public Rect uvRect { get => m_UVRect; set => m_UVRect = value; }
     }
 
     public class Text : MaskableGraphic
@@ -76,6 +62,5 @@ namespace UnityEngine.UI
         [SerializeField] protected string m_Text = "";
         [SerializeField] int m_FontSize = 14;
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
-        public int fontSize { get => m_FontSize; set => m_FontSize = value; }
     }
 }

@@ -11,8 +11,6 @@ namespace UnityEngine.UI
 
         [SerializeField] protected string m_Text = "";
         [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-
-        public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public string text
         {
             get => m_Text;

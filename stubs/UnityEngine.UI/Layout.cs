@@ -28,20 +28,14 @@ namespace UnityEngine.UI
     {
         [SerializeField] bool m_IgnoreLayout;
         [SerializeField] float m_MinWidth = -1, m_MinHeight = -1, m_PreferredWidth = -1, m_PreferredHeight = -1, m_FlexibleWidth = -1, m_FlexibleHeight = -1;
-        public bool ignoreLayout { get => m_IgnoreLayout; set => m_IgnoreLayout = value; }
-        public float minWidth { get => m_MinWidth; set => m_MinWidth = value; }
-        public float minHeight { get => m_MinHeight; set => m_MinHeight = value; }
         public float preferredWidth { get => m_PreferredWidth; set => m_PreferredWidth = value; }
         public float preferredHeight { get => m_PreferredHeight; set => m_PreferredHeight = value; }
-        public float flexibleWidth { get => m_FlexibleWidth; set => m_FlexibleWidth = value; }
-        public float flexibleHeight { get => m_FlexibleHeight; set => m_FlexibleHeight = value; }
     }
 
     public static class LayoutRebuilder
     {
         /// <summary>No layout pass runs in the stand-in: this does nothing.</summary>
         public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
-        public static void MarkLayoutForRebuild(RectTransform rect) { }
     }
 
     [RequireComponent(typeof(Canvas))]
@@ -51,8 +45,6 @@ namespace UnityEngine.UI
         [SerializeField] ScaleMode m_UiScaleMode;
         [SerializeField] Vector2 m_ReferenceResolution = new Vector2(800, 600);
         [SerializeField] float m_MatchWidthOrHeight;
-        public ScaleMode uiScaleMode { get => m_UiScaleMode; set => m_UiScaleMode = value; }
-        public Vector2 referenceResolution { get => m_ReferenceResolution; set => m_ReferenceResolution = value; }
         public float matchWidthOrHeight { get => m_MatchWidthOrHeight; set => m_MatchWidthOrHeight = value; }
     }
 
@@ -76,9 +68,6 @@ namespace UnityEngine.UI
         public RectTransform viewport { get => m_Viewport; set => m_Viewport = value; }
         public bool horizontal { get => m_Horizontal; set => m_Horizontal = value; }
         public bool vertical { get => m_Vertical; set => m_Vertical = value; }
-        public Scrollbar horizontalScrollbar { get => m_HorizontalScrollbar; set => m_HorizontalScrollbar = value; }
-        public Scrollbar verticalScrollbar { get => m_VerticalScrollbar; set => m_VerticalScrollbar = value; }
-        public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         [field: NonSerialized] public Vector2 velocity { get; set; }
 
         public Vector2 normalizedPosition
@@ -93,8 +82,6 @@ namespace UnityEngine.UI
                 m_OnValueChanged.Invoke(value);
             }
         }
-        public float horizontalNormalizedPosition { get => m_NormalizedPosition.x; set => normalizedPosition = new Vector2(value, m_NormalizedPosition.y); }
-        public float verticalNormalizedPosition { get => m_NormalizedPosition.y; set => normalizedPosition = new Vector2(m_NormalizedPosition.x, value); }
 
         public void StopMovement() => velocity = Vector2.zero;
     }

@@ -19,7 +19,6 @@ namespace UnityEngine.UI
         [SerializeField] Selectable m_SelectOnUp, m_SelectOnDown, m_SelectOnLeft, m_SelectOnRight;
 
         public Mode mode { get => m_Mode; set => m_Mode = value; }
-        public bool wrapAround { get => m_WrapAround; set => m_WrapAround = value; }
         public Selectable selectOnUp { get => m_SelectOnUp; set => m_SelectOnUp = value; }
         public Selectable selectOnDown { get => m_SelectOnDown; set => m_SelectOnDown = value; }
         public Selectable selectOnLeft { get => m_SelectOnLeft; set => m_SelectOnLeft = value; }
@@ -181,18 +180,6 @@ namespace UnityEngine.UI
         public ToggleEvent onValueChanged = new ToggleEvent();
         public Graphic graphic;
 
-        public ToggleGroup group
-        {
-            get => m_Group;
-            set
-            {
-                if (m_Group != null) m_Group.UnregisterToggle(this);
-                m_Group = value;
-                if (m_Group != null && IsActive()) m_Group.RegisterToggle(this);
-                if (m_Group != null && m_IsOn && IsActive()) m_Group.NotifyToggleOn(this);
-            }
-        }
-
         public bool isOn { get => m_IsOn; set => Set(value, true); }
         public void SetIsOnWithoutNotify(bool value) => Set(value, false);
 
@@ -258,15 +245,6 @@ namespace UnityEngine.UI
         }
 
         public bool AnyTogglesOn() => m_Toggles.Exists(t => t != null && t.isOn);
-        public IEnumerable<Toggle> ActiveToggles() => m_Toggles.FindAll(t => t != null && t.isOn);
-
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool old = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-            foreach (var t in m_Toggles.ToArray()) { if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false); }
-            m_AllowSwitchOff = old;
-        }
     }
 
     public class Slider : Selectable
@@ -280,23 +258,12 @@ namespace UnityEngine.UI
         [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
         public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-        public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, true); } }
-        public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, true); } }
-        public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value, true); } }
 
         public virtual float value
         {
             get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value;
             set => Set(value, true);
         }
-
-        public float normalizedValue
-        {
-            get => Mathf.Approximately(minValue, maxValue) ? 0f : Mathf.InverseLerp(minValue, maxValue, value);
-            set => this.value = Mathf.Lerp(minValue, maxValue, value);
-        }
-
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
 
         protected virtual void Set(float input, bool sendCallback)
         {
@@ -317,9 +284,7 @@ namespace UnityEngine.UI
         [SerializeField] ScrollEvent m_OnValueChanged = new ScrollEvent();
 
         public ScrollEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-        public float size { get => m_Size; set => m_Size = Mathf.Clamp01(value); }
         public float value { get => m_Value; set => Set(value, true); }
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
 
         void Set(float input, bool sendCallback)
         {

@@ -22,25 +22,16 @@ namespace UnityEngine
                 return Encoding.UTF8.GetString(data, skip, data.Length - skip);
             }
         }
-        public byte[] bytes => data;
-        public long dataSize => data.Length;
         public override string ToString() => text;
     }
 
     public enum TextureFormat { Alpha8 = 1, ARGB4444, RGB24, RGBA32, ARGB32, RGB565 = 7, R16 = 9, DXT1 = 10, DXT5 = 12, RGBA4444, BGRA32, RHalf, RGHalf, RGBAHalf, RFloat, RGFloat, RGBAFloat, ETC2_RGBA8 = 47, ASTC_6x6 = 50 }
     public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Shadowmap = 3, RGB565 = 4, ARGB4444 = 5, ARGB1555 = 6, Default = 7, ARGB2101010 = 8, DefaultHDR = 9, ARGBFloat = 11, RGFloat = 12, RGHalf = 13, RFloat = 14, RHalf = 15, R8 = 16 }
-    public enum RenderTextureReadWrite { Default, Linear, sRGB }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
 
     public class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; } = 1;
-        public int mipmapCount => 1;
     }
 
     public class Texture2D : Texture
@@ -49,34 +40,18 @@ namespace UnityEngine
         public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) { Init(width, height); format = textureFormat; }
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear) : this(width, height, textureFormat, mipChain) { }
         void Init(int w, int h) { base.width = Math.Max(0, w); base.height = Math.Max(0, h); pixels = new Color[base.width * base.height]; for (int i = 0; i < pixels.Length; i++) pixels[i] = Color.white; }
-        public static Texture2D whiteTexture => new Texture2D(4, 4) { objectName = "white" };
-        public static Texture2D blackTexture { get { var t = new Texture2D(4, 4); t.SetPixels(Enumerable.Repeat(Color.black, 16).ToArray()); return t; } }
-        public bool isReadable => true;
-        public Color GetPixel(int x, int y) => pixels.Length == 0 ? Color.clear : pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
-        public Color GetPixelBilinear(float u, float v) => GetPixel((int)(u * width), (int)(v * height));
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
-        public Color[] GetPixels() => (Color[])pixels.Clone();
-        public Color[] GetPixels(int x, int y, int w, int h) { var r = new Color[w * h]; for (int j = 0; j < h; j++) for (int i = 0; i < w; i++) r[j * w + i] = GetPixel(x + i, y + j); return r; }
         public void SetPixels(Color[] colors) { if (colors != null) Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); }
-        public void SetPixels(int x, int y, int w, int h, Color[] colors) { for (int j = 0; j < h; j++) for (int i = 0; i < w; i++) SetPixel(x + i, y + j, colors[j * w + i]); }
         public Color32[] GetPixels32() => pixels.Select(c => (Color32)c).ToArray();
         public void SetPixels32(Color32[] colors) => SetPixels(colors.Select(c => (Color)c).ToArray());
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
         public bool Reinitialize(int width, int height) { Init(width, height); return true; }
-        public bool Reinitialize(int width, int height, TextureFormat format, bool hasMipMap) { Init(width, height); this.format = format; return true; }
-        public bool Resize(int width, int height) => Reinitialize(width, height);
         /// <summary>Copies from the active RenderTexture: nothing is drawn, so the pixels read are clear.</summary>
         public void ReadPixels(Rect source, int destX, int destY) { for (int j = 0; j < (int)source.height; j++) for (int i = 0; i < (int)source.width; i++) SetPixel(destX + i, destY + j, Color.clear); }
-        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) => ReadPixels(source, destX, destY);
         public byte[] EncodeToPNG() => ImageConversion.EncodeToPNG(this);
-        public byte[] EncodeToJPG() => ImageConversion.EncodeToPNG(this);
-        public byte[] EncodeToJPG(int quality) => ImageConversion.EncodeToPNG(this);
         public bool LoadImage(byte[] data) => ImageConversion.LoadImage(this, data);
-        public bool LoadImage(byte[] data, bool markNonReadable) => ImageConversion.LoadImage(this, data);
     }
 
     /// <summary>Stand-in for Unity's ImageConversion: reads PNG/JPEG sizes from the header; pixels become blank.</summary>
@@ -93,7 +68,6 @@ namespace UnityEngine
             var b = new byte[24]; new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0, 0, 0, 13, 0x49, 0x48, 0x44, 0x52 }.CopyTo(b, 0);
             BE(b, 16, tex.width); BE(b, 20, tex.height); return b;
         }
-        public static byte[] EncodeToJPG(this Texture2D tex) => EncodeToPNG(tex);
         static void BE(byte[] b, int o, int v) { b[o] = (byte)(v >> 24); b[o + 1] = (byte)(v >> 16); b[o + 2] = (byte)(v >> 8); b[o + 3] = (byte)v; }
         internal static bool TryGetSize(byte[] d, out int w, out int h)
         {
@@ -119,60 +93,27 @@ namespace UnityEngine
         public static RenderTexture active { get; set; }
         public int depth { get; set; }
         public RenderTextureFormat format { get; set; }
-        public bool enableRandomWrite { get; set; }
-        public int antiAliasing { get; set; } = 1;
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { this.width = width; this.height = height; this.depth = depth; this.format = format; }
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite) : this(width, height, depth, format) { }
-        public static RenderTexture GetTemporary(int width, int height) => new RenderTexture(width, height, 0);
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer) => new RenderTexture(width, height, depthBuffer);
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) => new RenderTexture(width, height, depthBuffer, format);
         public static void ReleaseTemporary(RenderTexture temp) { }
-        public bool Create() => true;
-        public void Release() { }
-        public bool IsCreated() => true;
     }
-
-    public enum SpriteMeshType { FullRect, Tight }
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Rect textureRect => rect;
         public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
-        public Vector4 border { get; private set; }
-        public Bounds bounds => new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0));
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) =>
             new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, objectName = texture != null ? texture.name : "" };
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude) => Create(texture, rect, pivot, pixelsPerUnit);
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType) => Create(texture, rect, pivot, pixelsPerUnit);
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border) { var s = Create(texture, rect, pivot, pixelsPerUnit); s.border = border; return s; }
         /// <summary>Stand-in helper: a blank sprite of the given size (placeholder art).</summary>
         internal static Sprite Blank(string name, int w = 4, int h = 4) { var t = new Texture2D(w, h) { name = name }; var s = Create(t, new Rect(0, 0, w, h), new Vector2(0.5f, 0.5f)); s.objectName = name; return s; }
     }
 
-    [Serializable]
-    public struct Bounds
-    {
-        public Vector3 center, extents;
-        public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
-        public Vector3 size { get => extents * 2; set => extents = value * 0.5f; }
-        public Vector3 min => center - extents;
-        public Vector3 max => center + extents;
-        public bool Contains(Vector3 p) => p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
-        public void Encapsulate(Vector3 p) { var mn = Vector3.Min(min, p); var mx = Vector3.Max(max, p); center = (mn + mx) * 0.5f; extents = (mx - mn) * 0.5f; }
-    }
-
     public class Shader : Object
     {
-        static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
         public static Shader Find(string name) => new Shader { objectName = name };
-        public static int PropertyToID(string name) { lock (ids) { if (!ids.TryGetValue(name, out int id)) ids[name] = id = ids.Count + 1; return id; } }
-        internal static string NameOf(int id) { lock (ids) return ids.FirstOrDefault(kv => kv.Value == id).Key ?? id.ToString(); }
-        public static void SetGlobalFloat(string name, float value) { }
-        public static void SetGlobalColor(string name, Color value) { }
     }
 
     public class Material : Object
@@ -183,37 +124,13 @@ namespace UnityEngine
         public Material(Shader shader) { this.shader = shader; objectName = shader?.name ?? ""; }
         public Material(Material source) { shader = source.shader; objectName = source.objectName; renderQueue = source.renderQueue; props = new Dictionary<string, object>(source.props); }
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
         public Vector2 mainTextureOffset { get; set; }
-        public Vector2 mainTextureScale { get; set; } = Vector2.one;
-        public string[] shaderKeywords { get; set; } = new string[0];
         T Get<T>(string n, T d) => props.TryGetValue(n, out var v) && v is T t ? t : d;
-        public bool HasProperty(string name) => props.ContainsKey(name);
-        public bool HasProperty(int id) => HasProperty(Shader.NameOf(id));
         public void SetFloat(string name, float value) => props[name] = value;
-        public void SetFloat(int id, float value) => SetFloat(Shader.NameOf(id), value);
-        public float GetFloat(string name) => Get(name, 0f);
-        public float GetFloat(int id) => GetFloat(Shader.NameOf(id));
         public void SetInt(string name, int value) => props[name] = (float)value;
-        public void SetInt(int id, int value) => SetInt(Shader.NameOf(id), value);
-        public int GetInt(string name) => (int)Get(name, 0f);
-        public void SetInteger(string name, int value) => SetInt(name, value);
-        public int GetInteger(string name) => GetInt(name);
         public void SetColor(string name, Color value) => props[name] = value;
-        public void SetColor(int id, Color value) => SetColor(Shader.NameOf(id), value);
         public Color GetColor(string name) => Get(name, Color.white);
-        public Color GetColor(int id) => GetColor(Shader.NameOf(id));
-        public void SetVector(string name, Vector4 value) => props[name] = value;
-        public void SetVector(int id, Vector4 value) => SetVector(Shader.NameOf(id), value);
-        public Vector4 GetVector(string name) => Get(name, Vector4.zero);
         public void SetTexture(string name, Texture value) => props[name] = value;
-        public void SetTexture(int id, Texture value) => SetTexture(Shader.NameOf(id), value);
-        public Texture GetTexture(string name) => Get<Texture>(name, null);
-        public Texture GetTexture(int id) => GetTexture(Shader.NameOf(id));
-        public void EnableKeyword(string keyword) { if (!shaderKeywords.Contains(keyword)) shaderKeywords = shaderKeywords.Append(keyword).ToArray(); }
-        public void DisableKeyword(string keyword) => shaderKeywords = shaderKeywords.Where(k => k != keyword).ToArray();
-        public bool IsKeywordEnabled(string keyword) => shaderKeywords.Contains(keyword);
-        public void CopyPropertiesFromMaterial(Material m) { props = new Dictionary<string, object>(m.props); }
     }
 
     public static class Resources
@@ -264,7 +181,6 @@ namespace UnityEngine
             return r;
         }
         public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
         public static Object[] LoadAll(string path, Type type)
         {
             path = (path ?? "").Trim('/');
@@ -282,16 +198,11 @@ namespace UnityEngine
                 }
             return res.ToArray();
         }
-        public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
-        public static ResourceRequest LoadAsync(string path, Type type) { var r = new ResourceRequest { asset = Load(path, type) }; r.Done(); return r; }
-        public static void UnloadAsset(Object assetToUnload) { }
         public static AsyncOperation UnloadUnusedAssets() { var op = new ResourceRequest(); op.Done(); return op; }
     }
 
     public class ResourceRequest : AsyncOperation
     {
-        public Object asset { get; internal set; }
         internal void Done() => Complete();
     }
 }

@@ -54,13 +54,11 @@ namespace UnityEngine
     public sealed class WaitUntil : CustomYieldInstruction
     {
         readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
         public override bool keepWaiting => !predicate();
     }
     public sealed class WaitWhile : CustomYieldInstruction
     {
         readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
         public override bool keepWaiting => predicate();
     }
 
@@ -70,13 +68,7 @@ namespace UnityEngine
         Action<AsyncOperation> completedField;
         public virtual bool isDone => doneField;
         public virtual float progress { get; internal set; }
-        public int priority { get; set; }
         public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed
-        {
-            add { if (isDone) value?.Invoke(this); else completedField += value; }
-            remove => completedField -= value;
-        }
         /// <summary>Marks the operation done and raises completed (stand-in side: the code that runs the operation calls this).</summary>
         internal protected void Complete()
         {
@@ -178,22 +170,11 @@ namespace UnityEngine
         {
             if (routine != null && routine.owner == owner && !routine.done) Finish(routine, false);
         }
-        internal static void Stop(MonoBehaviour owner, string name)
-        {
-            foreach (var co in running.Where(c => c.owner == owner && c.methodName == name).ToArray()) Finish(co, false);
-        }
         internal static void StopAll(MonoBehaviour owner)
         {
             foreach (var co in running.Where(c => ReferenceEquals(c.owner, owner)).ToArray()) Finish(co, false);
         }
-
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float rate)
-        {
-            if (Engine.FindMethod(owner.GetType(), method, 0) == null) { Debug.LogError($"Trying to Invoke method: {owner.GetType().Name}.{method} couldn't be called."); return; }
-            invokes.Add(new InvokeEntry { owner = owner, method = method, time = Time.timeField + Math.Max(0, time), rate = rate });
-        }
         internal static void CancelInvoke(MonoBehaviour owner, string method) => invokes.RemoveAll(i => ReferenceEquals(i.owner, owner) && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour owner, string method) => invokes.Any(i => ReferenceEquals(i.owner, owner) && (method == null || i.method == method));
         internal static void RunInvokes()
         {
             foreach (var i in invokes.Where(i => i.time <= Time.timeField).OrderBy(i => i.time).ToArray())

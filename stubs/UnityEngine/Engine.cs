@@ -115,11 +115,6 @@ namespace UnityEngine
         /// <summary>Holds a key down: GetKeyDown is true during the next frame (or this one, if called inside a frame).</summary>
         public static void PressKey(KeyCode key) { if (Input.held.Add(key)) Input.downFrame[key] = Input.FrameOfInput; }
         public static void ReleaseKey(KeyCode key) { if (Input.held.Remove(key)) Input.upFrame[key] = Input.FrameOfInput; }
-        public static void PressMouseButton(int button) => PressKey(KeyCode.Mouse0 + button);
-        public static void ReleaseMouseButton(int button) => ReleaseKey(KeyCode.Mouse0 + button);
-        public static Vector3 MousePosition { get => Input.mousePosition; set => Input.mousePosition = value; }
-        public static void SetAxis(string axisName, float value) => Input.axes[axisName] = value;
-        public static void TypeText(string text) => Input.inputString = text ?? "";
 
         // ---------- reset ----------
         public static void Reset()
@@ -173,7 +168,6 @@ namespace UnityEngine
         internal static void Register(GameObject g) { g.sceneName = SceneManager.activeName; objects.Add(g); }
         internal static IEnumerable<GameObject> SceneObjects() => objects.Where(g => !g.destroyed && !g.isAsset).ToArray();
         internal static List<Transform> RootList(Transform t) => objects.Where(g => g.transformField.parentField == null && !g.isAsset).Select(g => g.transformField).ToList();
-        internal static Scene SceneOf(GameObject g) => g.isAsset ? default : g.transform.root.go.keepOnLoad ? new Scene("DontDestroyOnLoad", -1, true) : SceneManager.GetActiveScene();
         internal static IEnumerable<Transform> All(Transform t) { yield return t; foreach (var c in t.children.ToArray()) foreach (var d in All(c)) yield return d; }
 
         internal static IEnumerable<Object> FindObjects(Type type, bool includeInactive)

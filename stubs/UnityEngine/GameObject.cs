@@ -43,9 +43,7 @@ namespace UnityEngine
         public bool CompareTag(string tag) => tagField == tag;
         public int layer { get; set; }
         public bool isStatic { get; set; }
-        public Scene scene => Engine.SceneOf(this);
         public bool activeSelf => activeSelfField;
-        public bool active { get => activeInHierarchy; set => SetActive(value); }
         public bool activeInHierarchy
         {
             get { for (var t = transformField; t != null; t = t.parentField) if (!t.go.activeSelfField) return false; return true; }
@@ -62,27 +60,12 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type) => Engine.AddComponent(this, type);
-
-        internal IEnumerable<Component> Live => components.Where(c => !c.destroyed);
         static bool Is(Component c, Type t) => !c.destroyed && t.IsInstanceOfType(c);
-        static Type TypeNamed(string name)
-        {
-            foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type[] types; try { types = a.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(x => x != null).ToArray(); }
-                var t = types.FirstOrDefault(x => (x.Name == name || x.FullName == name) && typeof(Component).IsAssignableFrom(x));
-                if (t != null) return t;
-            }
-            return null;
-        }
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) { foreach (var c in components) if (Is(c, type)) return c; return null; }
-        public Component GetComponent(string type) { var t = TypeNamed(type); return t == null ? null : GetComponent(t); }
         public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
-        public bool TryGetComponent(Type type, out Component component) { component = GetComponent(type); return component != null; }
         public T[] GetComponents<T>() => GetComponents(typeof(T)).Cast<T>().ToArray();
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
         public Component[] GetComponents(Type type) => components.Where(c => Is(c, type)).ToArray();
 
         internal IEnumerable<GameObject> SelfAndDescendants(bool includeInactive)
@@ -94,49 +77,19 @@ namespace UnityEngine
         }
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
         public Component GetComponentInChildren(Type type, bool includeInactive) => GetComponentsInChildren(type, includeInactive).FirstOrDefault();
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => SelfAndDescendants(includeInactive).SelectMany(g => g.components.Where(c => Is(c, type))).ToArray();
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
-        public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
 
         public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
         public T GetComponentInParent<T>(bool includeInactive) => (T)(object)GetComponentsInParent(typeof(T), includeInactive).FirstOrDefault();
-        public Component GetComponentInParent(Type type) => GetComponentsInParent(type, false).FirstOrDefault();
-        public Component GetComponentInParent(Type type, bool includeInactive) => GetComponentsInParent(type, includeInactive).FirstOrDefault();
         public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
         {
             var l = new List<Component>();
             for (var t = transformField; t != null; t = t.parentField)
                 if (includeInactive || t.go.activeInHierarchy) l.AddRange(t.go.components.Where(c => Is(c, type)));
             return l.ToArray();
-        }
-        public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
-        public T[] GetComponentsInParent<T>(bool includeInactive) => GetComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray();
-
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            bool any = false;
-            foreach (var c in components.ToArray())
-            {
-                if (!(c is MonoBehaviour mb) || c.destroyed) continue;
-                var m = Engine.FindMethod(c.GetType(), methodName, value == null ? -1 : 1);
-                if (m == null) continue;
-                any = true;
-                Engine.Call(mb, m, m.GetParameters().Length == 0 ? null : new[] { value });
-            }
-            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError($"SendMessage {methodName} has no receiver!");
-        }
-        public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            foreach (var g in SelfAndDescendants(false).ToArray()) g.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
         }
 
         public static GameObject Find(string name)
@@ -161,11 +114,6 @@ namespace UnityEngine
                 }
             return null;
         }
-        public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
         public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.SceneObjects().Where(g => g.tagField == tag && g.activeInHierarchy).ToArray();
-        public static GameObject CreatePrimitive(PrimitiveType type) => new GameObject(type.ToString());
     }
-
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 }

@@ -1,5 +1,5 @@
-// Stand-in for Unity's Input (nothing pressed unless a test presses it through Engine), KeyCode, Touch, Screen,
-// Display, Resolution, Cursor, the IMGUI Event/EventType and GUIUtility. Nothing reads real devices.
+// Stand-in for Unity's Input (nothing pressed unless a test presses it through Engine), KeyCode, Screen,
+// Resolution, Cursor, the IMGUI Event/EventType and GUIUtility. Nothing reads real devices.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,46 +16,13 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; internal set; }
         public static Vector2 mouseScrollDelta { get; internal set; }
         public static string inputString { get; internal set; } = "";
-        public static bool mousePresent => true;
-        public static bool touchSupported => false;
-        public static bool multiTouchEnabled { get; set; }
-        public static bool simulateMouseWithTouches { get; set; } = true;
-        public static IMECompositionMode imeCompositionMode { get; set; }
-        public static string compositionString => "";
-        public static int touchCount => 0;
-        public static Touch[] touches => new Touch[0];
-        public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
-        public static bool anyKey => held.Count > 0;
-        public static bool anyKeyDown => downFrame.Values.Any(f => f == Time.frameCount);
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => downFrame.TryGetValue(key, out int f) && f == Time.frameCount;
         public static bool GetKeyUp(KeyCode key) => upFrame.TryGetValue(key, out int f) && f == Time.frameCount;
-        public static bool GetKey(string name) => TryKey(name, out var k) && GetKey(k);
-        public static bool GetKeyDown(string name) => TryKey(name, out var k) && GetKeyDown(k);
-        public static bool GetKeyUp(string name) => TryKey(name, out var k) && GetKeyUp(k);
-        static bool TryKey(string name, out KeyCode k) => Enum.TryParse((name ?? "").Replace(" ", ""), true, out k);
-        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-        public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out float v) ? v : 0f;
-        public static float GetAxisRaw(string axisName) => Math.Sign(GetAxis(axisName));
-        public static bool GetButton(string buttonName) => GetAxis(buttonName) != 0;
-        public static bool GetButtonDown(string buttonName) => false;
-        public static bool GetButtonUp(string buttonName) => false;
-        public static void ResetInputAxes() { axes.Clear(); held.Clear(); }
         internal static void EndFrame() { inputString = ""; mouseScrollDelta = Vector2.zero; }
         internal static void Reset() { held.Clear(); downFrame.Clear(); upFrame.Clear(); axes.Clear(); mousePosition = Vector3.zero; mouseScrollDelta = Vector2.zero; inputString = ""; }
-    }
-
-    public enum IMECompositionMode { Auto, On, Off }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public struct Touch
-    {
-        public int fingerId { get; set; }
-        public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     public struct Resolution
@@ -66,7 +33,6 @@ namespace UnityEngine
         public override string ToString() => $"{width} x {height} @ {refreshRate}Hz";
     }
     public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
-    public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
 
     public static class Screen
     {
@@ -75,36 +41,10 @@ namespace UnityEngine
         public static float dpi { get; set; } = 96f;
         public static bool fullScreen { get => fullScreenMode != FullScreenMode.Windowed; set => fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed; }
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static int sleepTimeout { get; set; }
-        public static bool autorotateToPortrait { get; set; }
-        public static bool autorotateToPortraitUpsideDown { get; set; }
-        public static bool autorotateToLandscapeLeft { get; set; } = true;
-        public static bool autorotateToLandscapeRight { get; set; } = true;
-        public static Rect safeArea => new Rect(0, 0, width, height);
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
         public static Resolution[] resolutions { get; set; } = DefaultResolutions();
         static Resolution[] DefaultResolutions() => new[] { (1280, 720), (1366, 768), (1600, 900), (1920, 1080), (2560, 1440), (3840, 2160) }.Select(r => new Resolution { width = r.Item1, height = r.Item2, refreshRate = 60 }).ToArray();
         public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
-        public static void SetResolution(int w, int h, FullScreenMode mode) { width = w; height = h; fullScreenMode = mode; }
-        public static void SetResolution(int w, int h, bool full, int preferredRefreshRate) => SetResolution(w, h, full);
-        public static void SetResolution(int w, int h, FullScreenMode mode, int preferredRefreshRate) => SetResolution(w, h, mode);
         internal static void Reset() { width = 1920; height = 1080; dpi = 96; fullScreenMode = FullScreenMode.FullScreenWindow; resolutions = DefaultResolutions(); }
-    }
-
-    public class Display
-    {
-        public static Display[] displays { get; } = { new Display() };
-        public static Display main => displays[0];
-        public static int activeEditorGameViewTarget => 0;
-        public int renderingWidth => Screen.width;
-        public int renderingHeight => Screen.height;
-        public int systemWidth => Screen.width;
-        public int systemHeight => Screen.height;
-        public bool active => true;
-        public void Activate() { }
-        public void Activate(int width, int height, int refreshRate) { }
-        public void SetRenderingResolution(int w, int h) { }
     }
 
     public enum CursorMode { Auto, ForceSoftware }
@@ -119,37 +59,17 @@ namespace UnityEngine
     }
 
     public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, DragUpdated = 9, DragPerform = 10, DragExited = 15, Ignore = 11, Used = 12, ValidateCommand = 13, ExecuteCommand = 14, ContextClick = 16, MouseEnterWindow = 20, MouseLeaveWindow = 21, TouchDown = 30, TouchUp = 31, TouchMove = 32, TouchEnter = 33, TouchLeave = 34, TouchStationary = 35 }
-    public enum EventModifiers { None = 0, Shift = 1, Control = 2, Alt = 4, Command = 8, Numeric = 16, CapsLock = 32, FunctionKey = 64 }
     public class Event
     {
         public static Event current { get; set; }
         public EventType type { get; set; }
-        public EventType rawType => type;
-        public Vector2 mousePosition { get; set; }
-        public Vector2 delta { get; set; }
-        public int button { get; set; }
-        public int clickCount { get; set; }
-        public KeyCode keyCode { get; set; }
-        public char character { get; set; }
-        public EventModifiers modifiers { get; set; }
-        public bool shift => (modifiers & EventModifiers.Shift) != 0;
-        public bool control => (modifiers & EventModifiers.Control) != 0;
-        public bool alt => (modifiers & EventModifiers.Alt) != 0;
-        public bool isKey => type == EventType.KeyDown || type == EventType.KeyUp;
-        public bool isMouse => type <= EventType.MouseDrag;
-        public string commandName { get; set; }
-        public void Use() => type = EventType.Used;
         public Event() { }
-        public Event(Event other) { type = other.type; mousePosition = other.mousePosition; button = other.button; keyCode = other.keyCode; character = other.character; modifiers = other.modifiers; }
-        public static Event KeyboardEvent(string key) => new Event { type = EventType.KeyDown, keyCode = Enum.TryParse(key, true, out KeyCode k) ? k : KeyCode.None };
     }
     internal static class EventStandIn { internal static void Reset() { Event.current = null; GUIUtility.systemCopyBuffer = ""; } }
 
     public static class GUIUtility
     {
         public static string systemCopyBuffer { get; set; } = "";
-        public static int hotControl { get; set; }
-        public static int keyboardControl { get; set; }
     }
 
     public enum KeyCode

@@ -16,7 +16,6 @@ namespace UnityEngine
 
         public virtual string name { get => objectName; set => objectName = value ?? ""; }
         public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() => instanceId;
         public override string ToString() => Alive(this) ? name + " (" + GetType().FullName + ")" : "null";
         public override bool Equals(object other) => other is Object o ? this == o : other == null && !Alive(this);
         public override int GetHashCode() => instanceId;
@@ -32,32 +31,14 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
 
         public static void Destroy(Object obj) => Engine.ScheduleDestroy(obj, 0f);
-        public static void Destroy(Object obj, float t) => Engine.ScheduleDestroy(obj, t);
         public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Engine.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object target) => Engine.KeepOnLoad(target);
 
         public static T Instantiate<T>(T original) where T : Object => (T)Serializer.Instantiate(original, null, true, null, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Serializer.Instantiate(original, parent, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object => (T)Serializer.Instantiate(original, parent, instantiateInWorldSpace, null, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Serializer.Instantiate(original, null, true, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Serializer.Instantiate(original, parent, true, position, rotation);
-        public static Object Instantiate(Object original) => Serializer.Instantiate(original, null, true, null, null);
-        public static Object Instantiate(Object original, Transform parent) => Serializer.Instantiate(original, parent, false, null, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Serializer.Instantiate(original, parent, instantiateInWorldSpace, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Serializer.Instantiate(original, null, true, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Serializer.Instantiate(original, parent, true, position, rotation);
 
         public static T FindObjectOfType<T>() where T : Object => (T)Engine.FindObjects(typeof(T), false).FirstOrDefault();
-        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => (T)Engine.FindObjects(typeof(T), includeInactive).FirstOrDefault();
-        public static Object FindObjectOfType(Type type) => Engine.FindObjects(type, false).FirstOrDefault();
-        public static Object FindObjectOfType(Type type, bool includeInactive) => Engine.FindObjects(type, includeInactive).FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => Engine.FindObjects(typeof(T), false).Cast<T>().ToArray();
-        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => Engine.FindObjects(typeof(T), includeInactive).Cast<T>().ToArray();
-        public static Object[] FindObjectsOfType(Type type) => Engine.FindObjects(type, false).ToArray();
-        public static Object[] FindObjectsOfType(Type type, bool includeInactive) => Engine.FindObjects(type, includeInactive).ToArray();
-        public static T FindFirstObjectByType<T>() where T : Object => FindObjectOfType<T>();
-        public static T FindAnyObjectByType<T>() where T : Object => FindObjectOfType<T>();
     }
 
     [Flags] public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
@@ -67,11 +48,6 @@ namespace UnityEngine
     {
         [NonSerialized] internal bool soEnabled;
         public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-        public static ScriptableObject CreateInstance(string className)
-        {
-            var t = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(className)).FirstOrDefault(x => x != null);
-            return t == null ? null : CreateInstance(t);
-        }
         public static ScriptableObject CreateInstance(Type type) => Create(type, null);
         /// <summary>As Unity's loader makes an asset: defaults, then the stored data (fill), OnAfterDeserialize, Awake, OnEnable.</summary>
         internal static ScriptableObject Create(Type type, Action<ScriptableObject> fill)
@@ -85,6 +61,5 @@ namespace UnityEngine
             Engine.StartAsset(so);
             return so;
         }
-        public void SetDirty() { }
     }
 }

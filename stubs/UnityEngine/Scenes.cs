@@ -7,7 +7,6 @@ using System.Linq;
 namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single, Additive }
-    public enum UnloadSceneOptions { None, UnloadAllEmbeddedSceneObjects }
 
     public struct Scene : IEquatable<Scene>
     {
@@ -16,30 +15,12 @@ namespace UnityEngine.SceneManagement
         readonly bool valid;
         internal Scene(string name, int buildIndex, bool valid) { sceneName = name; index = buildIndex; this.valid = valid; }
         public string name => sceneName ?? "";
-        public int buildIndex => valid ? index : -1;
-        public string path => valid ? "Assets/Scenes/" + name + ".unity" : "";
-        public bool isLoaded => valid;
-        public bool isDirty => false;
         public int handle => valid ? name.GetHashCode() : 0;
-        public int rootCount => GetRootGameObjects().Length;
-        public bool IsValid() => valid;
-        public GameObject[] GetRootGameObjects()
-        {
-            var self = this;
-            return Engine.SceneObjects().Where(g => g.transformField.parentField == null && g.scene == self).ToArray();
-        }
-        public void GetRootGameObjects(List<GameObject> roots) { roots.Clear(); roots.AddRange(GetRootGameObjects()); }
         public static bool operator ==(Scene a, Scene b) => a.valid == b.valid && a.name == b.name;
         public static bool operator !=(Scene a, Scene b) => !(a == b);
         public bool Equals(Scene o) => this == o;
         public override bool Equals(object o) => o is Scene s && this == s;
         public override int GetHashCode() => handle;
-    }
-
-    public struct LoadSceneParameters
-    {
-        public LoadSceneMode loadSceneMode;
-        public LoadSceneParameters(LoadSceneMode mode) { loadSceneMode = mode; }
     }
 
     public static class SceneManager
@@ -52,15 +33,7 @@ namespace UnityEngine.SceneManagement
         static int activeIndex = -1;
         class Pending { public string name; public int index; public LoadSceneMode mode; public SceneLoadOperation op; }
         static readonly List<Pending> pending = new List<Pending>();
-
-        public static int sceneCount => 1;
-        public static int sceneCountInBuildSettings => Engine.BuildScenes.Count;
         public static Scene GetActiveScene() => new Scene(activeName, activeIndex, true);
-        public static Scene GetSceneAt(int index) => GetActiveScene();
-        public static Scene GetSceneByName(string name) => name == activeName ? GetActiveScene() : default;
-        public static Scene GetSceneByBuildIndex(int index) => index == activeIndex ? GetActiveScene() : default;
-        public static bool SetActiveScene(Scene scene) => scene == GetActiveScene();
-        public static void MoveGameObjectToScene(GameObject go, Scene scene) { }
 
         static (string, int) Resolve(string name) { int i = Engine.BuildScenes.IndexOf(name); return (name, i); }
         static (string, int) Resolve(int index) => (index >= 0 && index < Engine.BuildScenes.Count ? Engine.BuildScenes[index] : index.ToString(), index);
@@ -69,14 +42,7 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode) { var (n, i) = Resolve(sceneName); Queue(n, i, mode, null); }
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { var (n, i) = Resolve(sceneBuildIndex); Queue(n, i, mode, null); }
-        public static Scene LoadScene(string sceneName, LoadSceneParameters p) { LoadScene(sceneName, p.loadSceneMode); return new Scene(sceneName, Resolve(sceneName).Item2, true); }
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { var (n, i) = Resolve(sceneName); var op = new SceneLoadOperation(); Queue(n, i, mode, op); return op; }
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) { var (n, i) = Resolve(sceneBuildIndex); var op = new SceneLoadOperation(); Queue(n, i, mode, op); return op; }
-        public static AsyncOperation UnloadSceneAsync(string sceneName) { var op = new SceneLoadOperation(); op.Finish(); return op; }
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) => UnloadSceneAsync("");
-        public static AsyncOperation UnloadSceneAsync(Scene scene) => UnloadSceneAsync("");
 
         static void Queue(string name, int index, LoadSceneMode mode, SceneLoadOperation op)
         {

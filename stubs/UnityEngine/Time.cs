@@ -6,22 +6,11 @@ namespace UnityEngine
         internal static double timeField, unscaledTimeField, realtimeField, levelLoadTime;
         static float scale = 1f;
         public static float time => (float)timeField;
-        public static double timeAsDouble => timeField;
-        public static float unscaledTime => (float)unscaledTimeField;
-        public static double unscaledTimeAsDouble => unscaledTimeField;
-        public static float realtimeSinceStartup => (float)realtimeField;
-        public static double realtimeSinceStartupAsDouble => realtimeField;
-        public static float timeSinceLevelLoad => (float)(timeField - levelLoadTime);
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float smoothDeltaTime => deltaTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
-        public static float fixedTime => time;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static int frameCount { get; private set; }
-        public static float timeScale { get => scale; set => scale = value < 0 ? 0 : value; }
-        public static bool inFixedTimeStep => false;
 
         internal static void Advance(float frameTime)
         {

@@ -1,24 +1,14 @@
-// Stand-in for Unity's UnityEngine.Video (VideoPlayer, VideoClip). Nothing is decoded or drawn: the player holds
+// Stand-in for Unity's UnityEngine.Video (VideoPlayer). Nothing is decoded or drawn: the player holds
 // its values; Play sets isPlaying, Pause and Stop clear it (Stop also rewinds); Prepare raises prepareCompleted at
 // once. With no frames to play, loopPointReached is never raised by the player itself.
 namespace UnityEngine.Video
 {
-    public class VideoClip : Object
-    {
-        public double length { get; set; }
-    }
 
     public class VideoPlayer : Behaviour
     {
         public delegate void EventHandler(VideoPlayer source);
 
         public event EventHandler prepareCompleted;
-        public event EventHandler loopPointReached;
-
-        public VideoClip clip { get; set; }
-        public string url { get; set; }
-        public bool isLooping { get; set; }
-        public bool playOnAwake { get; set; } = true;
         public bool isPlaying { get; private set; }
         public bool isPaused { get; private set; }
         public bool isPrepared { get; private set; }
@@ -36,12 +26,6 @@ namespace UnityEngine.Video
             if (!isPrepared) Prepare();
             isPlaying = true;
             isPaused = false;
-        }
-
-        public void Pause()
-        {
-            isPlaying = false;
-            isPaused = true;
         }
 
         public void Stop()

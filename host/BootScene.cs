@@ -120,12 +120,7 @@ public class BootScene
     List<Method_Processor_Syetem.Method_Event> ReplyTable()
     {
         var table = new List<Method_Processor_Syetem.Method_Event>();
-        void On(int id, string name, params Action<object>[] handlers)
-        {
-            var e = new Method_Processor_Syetem.ObjectEvent();
-            foreach (Action<object> h in handlers) e.AddListener(o => h(o));
-            table.Add(new Method_Processor_Syetem.Method_Event { id = id, name = name, someEvent = e });
-        }
+        void On(int id, string name, params Action<object>[] handlers) => SceneWiring.Row(table, id, name, handlers);
         On(14, "SignUp", o => Login.SignUpCallback(o));
         On(16, "GetCloudSave", o => ClientSetup.ResyncTransactions(o));
         On(17, "SignInFailed", o => BootLogin.NotifyLoginError(o));

@@ -133,12 +133,7 @@ public partial class MainMenuScene
     List<Method_Processor_Syetem.Method_Event> ReplyTable()
     {
         var table = new List<Method_Processor_Syetem.Method_Event>();
-        void On(int id, string name, params Action<object>[] handlers)
-        {
-            var e = new Method_Processor_Syetem.ObjectEvent();
-            foreach (Action<object> h in handlers) e.AddListener(o => h(o));
-            table.Add(new Method_Processor_Syetem.Method_Event { id = id, name = name, someEvent = e });
-        }
+        void On(int id, string name, params Action<object>[] handlers) => SceneWiring.Row(table, id, name, handlers);
         PlayerSaveObj save = Library.UI_PlayerSave;
         On(0, "RoomReady", o => Processing.setRoomDetails(o), o => Processing.OpenLobby());
         On(1, "PlayerJoinedRoom", o => Processing.setIntList(o));

@@ -45,6 +45,14 @@ public static class SceneWiring
         return component;
     }
 
+    /// <summary>A row of a scene's reply table: the reply queued under id calls each handler in turn.</summary>
+    public static void Row(List<Method_Processor_Syetem.Method_Event> table, int id, string name, params Action<object>[] handlers)
+    {
+        var e = new Method_Processor_Syetem.ObjectEvent();
+        foreach (Action<object> h in handlers) e.AddListener(o => h(o));
+        table.Add(new Method_Processor_Syetem.Method_Event { id = id, name = name, someEvent = e });
+    }
+
     /// <summary>Sets a field as the scene's inspector would.</summary>
     public static void Set(Object owner, string field, object value) =>
         owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(owner, value);

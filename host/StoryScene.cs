@@ -99,12 +99,7 @@ public class StoryScene
     List<Method_Processor_Syetem.Method_Event> ReplyTable()
     {
         var table = new List<Method_Processor_Syetem.Method_Event>();
-        void On(int id, string name, params Action<object>[] handlers)
-        {
-            var e = new Method_Processor_Syetem.ObjectEvent();
-            foreach (Action<object> h in handlers) e.AddListener(o => h(o));
-            table.Add(new Method_Processor_Syetem.Method_Event { id = id, name = name, someEvent = e });
-        }
+        void On(int id, string name, params Action<object>[] handlers) => SceneWiring.Row(table, id, name, handlers);
         On(28, "InviteFriend", o => ClientSetup.OnPlayerInvite(o));
         On(39, "getSaveSlotList", o => ClientSetup.GetSaveSLotListReturn(o), o => ClientSetup.CheckSlotCount());
         On(40, "makeNewSaveSlot", o => ClientSetup.GetSaveSLotListReturn(o));

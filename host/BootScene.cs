@@ -42,6 +42,7 @@ public class BootScene
             // systems; registered before the cursor loads the core prefabs (the shop's panels among them).
             MainMenuScene.Register();
             StoryScene.Register();
+            MatchScene.Register();
         };
         UnityEngine.SceneManagement.SceneManager.LoadScene(Sydavik_Client_System.BOOT_SCENE);
         Engine.Step();

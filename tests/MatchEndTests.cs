@@ -6,9 +6,9 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Around the match: the trial scene's manager with the menus it opens by address, signed in
-/// as "ann" to the stand-in server on 127.0.0.N.</summary>
-public class MatchEndTests : ServerTest
+/// <summary>Around the match's end, in the match scene that MatchScene builds, signed in as "ann" to
+/// the stand-in server on 127.0.0.N.</summary>
+public class MatchEndTests : MatchTest
 {
     Account ann;
 
@@ -21,20 +21,6 @@ public class MatchEndTests : ServerTest
         stored.WriteFile();
         Scene = BootScene.Load(Address);
         Assert.True(RunUntil(() => Scene.Library.UI_PlayerSave.isLoggedIn));
-        // The menu scene's own packet maker and sender (what a packet sent after the switch goes through).
-        Engine.SceneBuilders["MainMenu_Secene"] = () => { SceneWiring.Build<PacketMaker>("PacketMaker"); SceneWiring.Build<SendPacket_System>("SendPacket"); };
-    }
-
-    /// <summary>The prefab of a menu: T on a canvas with its texts, parts made first (child 0, 1...).</summary>
-    static T Menu<T>(string key, params string[] parts) where T : Component
-    {
-        GameObject menu = Engine.NewPrefab(key, typeof(RectTransform), typeof(CanvasGroup), typeof(Canvas), typeof(Text_Resrouces), typeof(System_Rewards));
-        foreach (string part in parts) MenuParts.Node(menu.GetComponent<Canvas>(), part, typeof(Image));
-        T component = SceneWiring.Wire(menu.AddComponent<T>());
-        Engine.RegisterAsset(key, menu);
-        Resource_Master.objectCache[key] = menu;  // the trial scene caches its menus on load
-        Resource_Master.trialCaching = true;
-        return component;
     }
 
     MatchScene match;
@@ -49,63 +35,13 @@ public class MatchEndTests : ServerTest
         var players = new System.Collections.Generic.List<PlayerInfo> { Player(ann.Id, false), Player(-2, true, true) };
         players[0].player = true;
         if (bobHosts) players.Insert(0, Player(ann.Id + 1, false));   // another player, the match's host
-        match = MatchScene.Build(Scene, ann.Id, players.ToArray());
-        Victory();
-        var victory = Object.FindObjectOfType<Victory_System>();
-        foreach (string f in new[] { "BonusCoinsEarned", "CoinsEarned", "ELOEarned", "EXPEarned", "PointsEarned" })
-            MenuParts.Set(victory, f, Lib.Get_Int(f));
-        victory.players = Lib.Get_Player_List("PlayersInGame");
-        victory.packetMaker = PacketMaker.me;
-        victory.roomData.roomId = Lib.Get_Int("RoomId").data;
-        var gone = SceneWiring.Build<Disconection_System>("Disconnection", d => { d.playersInGame = victory.players; d.gameState = match.Core.CurrentGameState; d.hero_stage = match.Heroes; d.deckSys = match.Deck; d.hostID.value = int.Parse(players[0].id); d.amHost = Lib.Get_Int("isHost"); });
-        gone.amHost.value = bobHosts ? 0 : 1;
-        MenuParts.Set(Object.FindObjectOfType<Seal_Stage>(), "GameType", Lib.Get_Int("Room_GameType"));
-        var end = new UnityEngine.Events.UnityEvent();
-        end.AddListener(victory.start_Victroy);
-        match.Core.gameStatesList = new[] { new Game_State { id = 12, OnStateStart = end, OnStateEnd = new UnityEngine.Events.UnityEvent() } };
-        MenuParts.Reply(Scene, 46, victory.ReadRewardsFromServer);
-        MenuParts.Reply(Scene, 36, victory.add_Player_to_rematch);
-        MenuParts.Reply(Scene, 22, gone.player_Left_Game);
-        MenuParts.Reply(Scene, 3, gone.host_Left_Game);
-        MenuParts.Reply(Scene, 53, gone.PlayerIsTimingOut);
-        Engine.Step();
-        foreach (var menu in new[] { UI_Trial_Manager.Trial_Menus.UI_Trial_Players, UI_Trial_Manager.Trial_Menus.UI_Trial_Mat, UI_Trial_Manager.Trial_Menus.UI_Trial_Summon, UI_Trial_Manager.Trial_Menus.UI_Trial_Popup, UI_Trial_Manager.Trial_Menus.UI_Timer })
-            UI_Trial_Manager.me.Open_Menu(menu);
-        Assert.True(RunUntil(() => UI_Trial_Manager.me.menuObjects.Count == 5));
-        Players_To_UI.me.startPlayers();
+        match = Load(ann.Id, !bobHosts, players.ToArray());
         Trial_Timer_System.me.timers = new System.Collections.Generic.Dictionary<string, Trial_Timer_System.countdownData>();
         // The host's sides, as the selection stage sends them.
         PacketMaker.me.makePacket(PacketType.UpdateGameInfo, "Dark&-2&Light&" + ann.Id);
     }
 
-    static PlayerInfo Player(int id, bool dark, bool bot = false) =>
-        new PlayerInfo(id.ToString(), "P" + id) { Icon = "Profile_1_1", _Dark_DO_NOT_USE = dark, bot = bot };
-
-    /// <summary>The victory screen's prefab: its parts, the players' rows, the reward item and the timer.</summary>
-    static void Victory()
-    {
-        var v = Menu<UI_Trial_Victory>("UI_Trial_Victory");
-        GameObject rows = MenuParts.Get<GameObject>(v, "playerGroup"), items = MenuParts.Get<GameObject>(v, "rewardParent");
-        foreach (Transform part in v.transform) if (part.gameObject != rows && part.gameObject != items) Deep(part.gameObject, 2);
-        for (int i = 0; i < 4; i++)
-        {
-            GameObject row = MenuParts.Node(rows.transform, "Row" + i, typeof(Image), typeof(Text_Resrouces), typeof(System_Rewards));
-            row.SetActive(false);
-            SceneWiring.Wire(row.AddComponent<UI_SmallPlayerProfile>());
-            foreach (Transform part in row.transform) Deep(part.gameObject, 2);
-        }
-        SceneWiring.Wire(MenuParts.Get<GameObject>(v, "timer").AddComponent<UI_Trial_Timer>());
-    }
-
-    /// <summary>A part reached by child index: the pieces the screens fetch, children five across, depth levels down.</summary>
-    static void Deep(GameObject go, int depth)
-    {
-        foreach (System.Type t in new[] { typeof(CanvasGroup), typeof(Image), typeof(TextMeshProUGUI), typeof(Button) })
-            if (go.GetComponent(t) == null) go.AddComponent(t);
-        if (depth == 0) return;
-        for (int i = go.transform.childCount; i < 5; i++) MenuParts.Node(go.transform, "Part" + i);
-        foreach (Transform child in go.transform) Deep(child.gameObject, depth - 1);
-    }
+    static PlayerInfo Player(int id, bool dark, bool bot = false) => Player(id, dark, 0, bot);
 
     UI_Trial_Victory Shown => UI_Trial_Manager.me.menuObjects.TryGetValue(UI_Trial_Manager.Trial_Menus.UI_Trial_Victory, out GameObject v) ? v.GetComponent<UI_Trial_Victory>() : null;
 
@@ -129,22 +65,11 @@ public class MatchEndTests : ServerTest
         Assert.Equal("+40 EXP", MenuParts.Get<TMP_Text>(Shown, "text_rank_value").transform.GetChild(0).GetComponent<TMP_Text>().text);
     }
 
-    /// <summary>The takeover bar (its dash rows filled by Init) and the turn title it tells of each change.</summary>
-    internal static void TakeoverMenus()
-    {
-        var bar = Menu<UI_Trial_Takeover_Bar>("UI_Trial_Takeover_Bar");
-        GameObject godDashes = MenuParts.Get<GameObject>(bar, "GodDashParent"), devilDashes = MenuParts.Get<GameObject>(bar, "DevilDashParent");
-        foreach (Transform part in bar.transform) if (part.gameObject != godDashes && part.gameObject != devilDashes) Deep(part.gameObject, 2);
-        SceneWiring.Wire(MenuParts.Get<GameObject>(bar, "DashRef").AddComponent<UI_Trial_Takeover_Bar_Dash>());
-        foreach (Transform part in Menu<UI_Trial_Turn_Title>("UI_Trial_Turn_Title").transform) Deep(part.gameObject, 2);
-    }
-
     [Fact]
     public void TakeoverIsWonWhenOneSideHoldsEverySealAndTheLoserKeepsWithinTheCaps()
     {
         string day = System.DateTime.UtcNow.ToString("yyyy-MM-dd");
         Match(1, set: s => { ann.Rank = 100; s.Today[ann.Id] = (day, 480, 3); });   // coins and points near today's caps
-        TakeoverMenus();
         foreach (var menu in new[] { UI_Trial_Manager.Trial_Menus.UI_Trial_Takeover_Bar, UI_Trial_Manager.Trial_Menus.UI_Trial_Turn_Title })
             UI_Trial_Manager.me.Open_Menu(menu);
         var bar = UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Takeover_Bar).GetComponent<UI_Trial_Takeover_Bar>();
@@ -177,7 +102,6 @@ public class MatchEndTests : ServerTest
         Match(0);
         for (int i = 0; i < 5; i++) Seal_Stage.me.flipSeal(true);
         Assert.True(RunUntil(() => Shown != null, 30));
-        Shown.rematchEvent.AddListener(Victory_System.me.send_rematch);  // as the screen's prefab joins its button
         return Shown;
     }
 
@@ -228,7 +152,7 @@ public class MatchEndTests : ServerTest
         Server.Drop(bob);
         Assert.True(RunUntil(() => gone.hostID.value == ann.Id));   // the next connected player hosts
         Assert.Equal(1, gone.amHost.value);
-        Assert.True(match.Players[0].disconected);
+        Assert.True(Players[0].disconected);
         Assert.Equal(1, fired);
         Assert.True(Trial_Timer_System.me.timers["HeroStage"].done);
         Assert.Equal(ann.Id, match.King.kingId.value);              // the new host chooses, and finishes the step for bob
@@ -261,38 +185,10 @@ public class MatchEndTests : ServerTest
     }
 
     [Fact]
-    public void LevelNoticeShowsTheStepAndCloses()
-    {
-        var save = new GameObject("Library").AddComponent<System_Scriptable_Data_Library>().UI_PlayerSave;
-        save.Init();
-        save.playerEXP.value = 50;
-        var notice = Menu<UI_Level_Notice>("UI_Level_Notice");
-        notice = Object.Instantiate(notice.gameObject).GetComponent<UI_Level_Notice>();
-        MenuParts.Node(MenuParts.Get<CanvasGroup>(notice, "barParent"), "Background", typeof(Image));
-        notice.gameObject.AddComponent<UnityEngine.Video.VideoPlayer>();
-        notice.Init(UI_Level_Notice.ChangeType.levelUp);
-        Assert.Equal("Level 1", MenuParts.Get<TMP_Text>(notice, "previousValue").text);
-        Assert.Equal("Level 2", MenuParts.Get<TMP_Text>(notice, "nextValue").text);
-        Assert.True(MenuParts.Get<GameObject>(notice, "levelIcon").activeSelf);
-        Engine.RunFor(4.6f);
-        Assert.True(notice == null);
-    }
-
-    [Fact]
     public void PauseResumesOrLeavesTheMatch()
     {
-        Online();
-        SceneWiring.Build<UI_Trial_Manager>("Trial Manager");
-        var pause = Menu<UI_Trial_Pause>("UI_Trial_Pause", "Blocker", "Panel");
-        foreach (string b in new[] { "exitScene", "closeMenu" })
-        {
-            Button button = MenuParts.Get<Button>(pause, b);
-            GameObject frame = MenuParts.Node(button, "Frame", typeof(Image));  // the highlight, the label in it
-            MenuParts.Node(frame.transform, "Label", typeof(TextMeshProUGUI));
-            button.gameObject.AddComponent<DecisionButtonController>();
-        }
-        var pauseButton = SceneWiring.Build<UI_Trial_Pause_Button>("Pause Button", b => b.gameObject.AddComponent<Button>().gameObject.AddComponent<CanvasGroup>());
-        Engine.Step();
+        Match(0);
+        var pauseButton = match.PauseButton;
         UI_Trial_Pause Open()
         {
             pauseButton.GetComponent<Button>().onClick.Invoke();

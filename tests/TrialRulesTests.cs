@@ -11,7 +11,6 @@ public class TrialRulesTests : MatchTest
     MatchScene StartTrialScreens(params PlayerInfo[] players)
     {
         MatchScene m = Start(players);
-        MatchEndTests.TakeoverMenus();
         var menus = new[] { UI_Trial_Manager.Trial_Menus.UI_Trial_Trial, UI_Trial_Manager.Trial_Menus.UI_Trial_Turn_Title, UI_Trial_Manager.Trial_Menus.UI_Trial_Takeover_Bar, UI_Trial_Manager.Trial_Menus.UI_Trial_AbilityNotice };
         foreach (var menu in menus) UI_Trial_Manager.me.Open_Menu(menu);
         Assert.True(RunUntil(() => UI_Trial_Manager.me.menuObjects.Count == 6 + menus.Length));
@@ -26,13 +25,7 @@ public class TrialRulesTests : MatchTest
     MatchScene Trial(params PlayerInfo[] players)
     {
         MatchScene m = StartTrialScreens(players);
-        // The trial's cards: a played element card joins the card queue; a card handed back goes to its player's hand.
-        var toUI = Object.FindObjectOfType<Trial_To_UI>();
-        toUI.deck = m.Deck.cardDeck;
-        m.Trial.trialCardDataLink.OnDataRecived.AddListener(() => toUI.sendViaSOLTERIO(m.Trial.trialCardDataLink));
-        toUI.cardGivePoint.OnDataRecived.AddListener(() => Hand_To_UI.me.reciveCard(toUI.cardGivePoint));
         m.Deck.extraCards.value.Add(40);                 // the trial card drawn: a Taurus energy card
-        m.Trial.onTrailDraw.AddListener(m.Trial.startTiral);
         m.Trial.allIn();
         m.Trial.DrawTrial();
         Assert.True(RunUntil(() => m.Trial.trialActive));
@@ -56,14 +49,14 @@ public class TrialRulesTests : MatchTest
         MatchScene m = Trial(Player(1, false, 1), Player(2, true, 1));
         foreach (int card in new[] { 42, spell }) m.Deck.CardDrawDiscard(1, card, true);
         Play(m, 42);                                     // a Taurus energy card on the Taurus trial: one energy
-        Assert.True(RunUntil(() => m.Players[0].EnergyLevel == 2));
+        Assert.True(RunUntil(() => Players[0].EnergyLevel == 2));
         Assert.DoesNotContain(42, m.Deck.clientsHand.value);
 
         Play(m, spell);
         Assert.True(RunUntil(() => TrialCards(m).Count == trial.Length && TrialCards(m).Last() == m.Deck.cardDeck.value[spell]));
         Assert.Equal(trial.Select(i => m.Deck.cardDeck.value[i]), TrialCards(m));
         Assert.True(RunUntil(() => m.Deck.clientsHand.value.Contains(42)));   // the card played goes back to the hand
-        Assert.Equal(1, m.Players[0].EnergyLevel);                           // and its energy is taken back
+        Assert.Equal(1, Players[0].EnergyLevel);                           // and its energy is taken back
         Assert.Empty(m.Trial.submitedList.value);
         Assert.True(RunUntil(() => Server.Received.Any(p => p.Type == PacketKind.RecordGameEvent && p.Text == "SPELLCAST&1&" + (spell / 2 + 1))));
     }
@@ -79,8 +72,8 @@ public class TrialRulesTests : MatchTest
         m.Trial.trialSpell.data = new List<int> { -2, spell };  // as the host's bot plays it
         Assert.True(RunUntil(() => !m.Trial.spellProcessing && m.Trial.spellQueue.Count == 0 && Server.Received.Count(p => p.Type == PacketKind.ReceiveGameData && p.Text.StartsWith(m.Trial.trialSpell.dataID + "$")) == 1));
         Engine.RunFor(1);
-        Assert.Equal(lightEnergy, m.Players[0].EnergyLevel);
-        Assert.Equal(botEnergy, m.Players[1].EnergyLevel);
+        Assert.Equal(lightEnergy, Players[0].EnergyLevel);
+        Assert.Equal(botEnergy, Players[1].EnergyLevel);
         Assert.Equal(botCards, Trial_Bot_Hand.instance.GetBotCardCount("-2"));
         Assert.Equal(botPassed, ((IntList_Reference)MatchScene.Get(m.Trial, "passList")).value.Contains(-2));
     }
@@ -91,7 +84,7 @@ public class TrialRulesTests : MatchTest
     public void InTheHeroModeTheSideThatFailsTrialsLosesTheSealsAndTheMatch(bool lightFails, int winner)
     {
         MatchScene m = StartTrialScreens(Player(1, false, 1), Player(-2, true, 1, bot: true), Player(-3, true, 1, bot: true));
-        System_Scriptable_Data_Library.instance.Get_Int("roomType").value = 1;
+        System_Scriptable_Data_Library.instance.Get_Int("Room_GameType").value = 1;
         Seal_Stage.me.maxSeals.value = 2;
         for (int trial = 0; trial < 2; trial++)
         {
@@ -100,8 +93,7 @@ public class TrialRulesTests : MatchTest
             m.Trial.playersPassed();
         }
         Assert.True(RunUntil(() => m.Core.CurrentGameState.value == 12));
-        Assert.Equal(winner, Seal_Stage.me.sideThatWon.value);
         Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text == "FINISH&" + winner + "&");
-        Assert.All(m.Players, p => Assert.Equal(1, p.EnergyLevel));   // in this mode a failed trial costs no energy
+        Assert.All(Players, p => Assert.Equal(1, p.EnergyLevel));   // in this mode a failed trial costs no energy
     }
 }

@@ -1,5 +1,7 @@
 // Stand-in for Unity's UnityEngine.Events: UnityAction delegates and UnityEvent with runtime listeners
-// (added, removed by delegate equality, invoked in order). Persistent (inspector) calls do not exist here.
+// (added, removed by delegate equality, invoked in order) and persistent calls, the inspector's joins (added by
+// UnityEditor.Events.UnityEventTools.AddPersistentListener as the editor does, invoked before the runtime
+// listeners, not removed by RemoveAllListeners).
 using System;
 using System.Collections.Generic;
 
@@ -18,11 +20,12 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         [NonSerialized] internal List<Delegate> listeners = new List<Delegate>();
+        [NonSerialized] internal List<Delegate> persistent = new List<Delegate>();
         protected void Add(Delegate d) { if (d != null) listeners.Add(d); }
         protected void Remove(Delegate d) => listeners.RemoveAll(x => x.Equals(d));
-        protected Delegate[] Snapshot() => listeners.ToArray();
+        protected Delegate[] Snapshot() { var all = new List<Delegate>(persistent); all.AddRange(listeners); return all.ToArray(); }
         public void RemoveAllListeners() => listeners.Clear();
-        public int GetPersistentEventCount() => 0;
+        public int GetPersistentEventCount() => persistent.Count;
         public string GetPersistentMethodName(int index) => "";
         public Object GetPersistentTarget(int index) => null;
         public void SetPersistentListenerState(int index, UnityEventCallState state) { }
@@ -64,5 +67,14 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0, T1, T2, T3> call) => Add(call);
         public void RemoveListener(UnityAction<T0, T1, T2, T3> call) => Remove(call);
         public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) { foreach (UnityAction<T0, T1, T2, T3> a in Snapshot()) a(arg0, arg1, arg2, arg3); }
+    }
+}
+
+namespace UnityEditor.Events
+{
+    /// <summary>The editor's calls that join an event to a method as the inspector does (a persistent call).</summary>
+    public static class UnityEventTools
+    {
+        public static void AddPersistentListener(UnityEngine.Events.UnityEvent unityEvent, UnityEngine.Events.UnityAction call) => unityEvent.persistent.Add(call);
     }
 }

@@ -136,6 +136,13 @@ public partial class MatchScene
             go.AddComponent<Button>().enabled = false;   // hidden until a side's turn
             go.AddComponent<UI_Mat_Summon_Button>();
         }
+        // The seals: the token the row copies (its three faces), the seal card (its face: art, picture, flash) and its two points.
+        GameObject token = Node((GameObject)Get(mat, "SealTokenParent"), "Token");
+        for (int i = 0; i < 3; i++) Node(token, "Face" + i);
+        token.SetActive(false);
+        GameObject sealFace = Node((GameObject)Get(mat, "SealCard"), "Face");
+        for (int i = 0; i < 3; i++) Node(sealFace, "Part" + i);
+        for (int i = 0; i < 2; i++) Node((GameObject)Get(mat, "SealLocatorParent"), "Locator" + i);
         mat.gameObject.AddComponent<MatCalls>();
         foreach (string side in new[] { "GodHeroLocatorParent", "DevilHeroLocatorParent" })
         {

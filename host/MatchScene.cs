@@ -62,6 +62,7 @@ public partial class MatchScene
         ClientSetup = SceneWiring.Build<Sydavik_ClientSetup_Interface>("ClientSetup");
         Web = SceneWiring.Build<Web_System_Interface>("Web", w => w.SOLTERIO_Data_List = new New_SOLTERIO_WebData[0]);
         BuildSystems();
+        BuildSelection();
         SharedPoints();
         JoinTrial();
         BuildEnd();
@@ -240,9 +241,10 @@ public partial class MatchScene
         PauseButton = SceneWiring.Build<UI_Trial_Pause_Button>("Pause Button", b => { b.gameObject.AddComponent<Button>(); b.gameObject.AddComponent<CanvasGroup>(); });
     }
 
-    /// <summary>The core's state list: the loop 3, 10, 2, 5, 11, 6, 9 and 12 the victory screen, each stage's end changing to the next.</summary>
+    /// <summary>The core's state list from state 0: 0 and 1 the selection stage, the loop 3, 10, 2, 5, 11, 6, 9 and 12 the victory screen, each stage's end changing to the next.</summary>
     void BuildStates()
     {
+        SelectionStates();
         State(3, () => Deck.startDraw(5));
         Deck.cardsDrawDone.AddListener(() => Core.changeState(10));
         State(10, PostDraw.startPostDraw);

@@ -32,20 +32,25 @@ public abstract class MatchTest : ServerTest
         lib.Get_Int("DataBaseId").value = myId;
         lib.Get_Int("Player_Host").value = host ? 1 : 0;
         SceneWiring.Asset<Int_Data>("hostId").runtimeValue = int.Parse(players[0].id);
+        SceneWiring.Asset<IntList_data>("outputList").runtimeValue = players.Select(p => int.Parse(p.id)).ToList();
         UnityEngine.SceneManagement.SceneManager.LoadScene(MatchScene.Name);
         Engine.Step();
         MatchScene match = MatchScene.Current;
-        // The trial's screens cached, as the selection stage caches them.
-        bool cached = false;
-        match.Core.StartCoroutine(Resource_Master.Cache_Trial_Images(null, () => cached = true));
-        Assert.True(RunUntil(() => cached));
-        foreach (var menu in new[] { UI_Trial_Manager.Trial_Menus.UI_Trial_Hand, UI_Trial_Manager.Trial_Menus.UI_Trial_Players, UI_Trial_Manager.Trial_Menus.UI_Trial_Mat, UI_Trial_Manager.Trial_Menus.UI_Trial_Summon, UI_Trial_Manager.Trial_Menus.UI_Trial_Popup, UI_Trial_Manager.Trial_Menus.UI_Timer })
-            UI_Trial_Manager.me.Open_Menu(menu);
-        Assert.True(RunUntil(() => UI_Trial_Manager.me.menuObjects.Count == 6));
+        // The side pick waits on this player, who does not pick: the sides stay as given.
+        match.TimerLengths.definitions[System.Array.FindIndex(match.TimerLengths.definitions, d => d.key == "IdentityStage")].time = 100000;
+        // The other players' clients load in as well: what each sends in the selection stage, passed on by the server.
+        Selection_Stage st = match.Selection;
+        string skins = string.Concat(Enumerable.Repeat("$0", System.Enum.GetValues(typeof(MainMenuHeroScoll.Heroes)).Length));
+        foreach (int id in players.Where(p => !p.bot).Select(p => int.Parse(p.id)).Where(id => id != myId))
+            foreach (string text in new[] { st.playerLoadIn.dataID + "$" + id, st.skinPoint.dataID + "$" + id + skins, st.waitDonePoint.dataID + "$" + id, st.cachePoint.dataID.ToString(), st.vitialUI.dataID.ToString() })
+                Server.SendToAll(PacketKind.ReceiveGameData, text);
+        // The selection stage: the players load in, the trial's screens are cached, the side pick opens.
+        Assert.True(RunUntil(() => match.Core.CurrentGameState.value == 1 && UI_Trial_Manager.me.menuObjects.ContainsKey(UI_Trial_Manager.Trial_Menus.UI_Identity_Cards)));
+        UI_Trial_Manager.me.Open_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Hand);
+        Assert.True(RunUntil(() => UI_Trial_Manager.me.menuObjects.ContainsKey(UI_Trial_Manager.Trial_Menus.UI_Trial_Hand)));
         Engine.Step();   // the screens start
         Players_To_UI.me.startPlayers();
-        Hand_To_UI.me.getHand();
-        Trial_Bot_Hand.instance.InitaliseBotHands();   // the scene's loading events call these
+        Hand_To_UI.me.getHand();   // as the side pick's end does
         return match;
     }
 
@@ -129,14 +134,31 @@ public class MatchTests : MatchTest
         Assert.Equal(80, m.Deck.cardDeck.value.Count);
         Assert.Equal(Enumerable.Range(0, 80), shuffled.OrderBy(i => i));
         Assert.NotEqual(Enumerable.Range(0, 80), shuffled);
-        Assert.True(RunUntil(() => Server.Received.Any(p => p.Type == PacketKind.ReceiveGameData)));
-        string sent = Server.Received.First(p => p.Type == PacketKind.ReceiveGameData).Text;
+        Assert.True(RunUntil(() => Server.Received.Any(p => p.Type == PacketKind.ReceiveGameData && p.Text.StartsWith(m.Deck.deck.dataID + "$"))));
+        string sent = Server.Received.First(p => p.Type == PacketKind.ReceiveGameData && p.Text.StartsWith(m.Deck.deck.dataID + "$")).Text;
         Assert.Equal(m.Deck.deck.dataID + "$" + string.Join("$", shuffled), sent);
 
         // A client holding no order takes the host's from what the server passes on.
         m.Deck.deckOrder.value = new List<int>();
         m.Web.processData(sent);
         Assert.Equal(shuffled, m.Deck.deckOrder.value);
+    }
+
+    [Fact]
+    public void TheMatchDealsTheDeckThePlayerEquipped()
+    {
+        StartServer();
+        Scene = BootScene.Load(Address);
+        Assert.True(RunUntil(() => BootScene.OpenSplash() != null || BootScene.ShownNotice() != null));
+        // The player's save: slot 1 equipped, a deck of 40 Aries energy cards (61) and 40 Aries spells E (25).
+        var lib = System_Scriptable_Data_Library.instance;
+        lib.Get_Int_List("deckSave").value = new[] { 0, 11, -1, 1 }.Concat(Enumerable.Repeat(61, 40)).Concat(Enumerable.Repeat(25, 40)).Append(-1).ToList();
+        lib.Get_Int("CurrentDeckSlot").value = 1;
+        MatchScene m = Load(1, true, Player(1, false, 0), Player(-2, true, 0, bot: true));
+        Assert.Equal(80, m.Deck.cardDeck.value.Count);
+        Assert.Equal(40, m.Deck.cardDeck.value.Count(c => c.CardType == 5 && c.CardSuit == 1 && c.SpellType == 1));
+        Assert.Equal(40, m.Deck.cardDeck.value.Count(c => c.CardType == 6 && c.CardSuit == 1 && c.SpellType == 5));
+        Assert.Equal(Enumerable.Range(0, 80), m.Deck.deckOrder.value.OrderBy(i => i));
     }
 
     [Fact]

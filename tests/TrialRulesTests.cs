@@ -13,7 +13,7 @@ public class TrialRulesTests : MatchTest
         MatchScene m = Start(players);
         var menus = new[] { UI_Trial_Manager.Trial_Menus.UI_Trial_Trial, UI_Trial_Manager.Trial_Menus.UI_Trial_Turn_Title, UI_Trial_Manager.Trial_Menus.UI_Trial_Takeover_Bar, UI_Trial_Manager.Trial_Menus.UI_Trial_AbilityNotice };
         foreach (var menu in menus) UI_Trial_Manager.me.Open_Menu(menu);
-        Assert.True(RunUntil(() => UI_Trial_Manager.me.menuObjects.Count == 6 + menus.Length));
+        Assert.True(RunUntil(() => menus.All(menu => UI_Trial_Manager.me.menuObjects.ContainsKey(menu))));
         Engine.Step();
         UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Takeover_Bar).GetComponent<UI_Trial_Takeover_Bar>().Init(2, 2, true);
         Trial_Timer_System.me.timers = new Dictionary<string, Trial_Timer_System.countdownData>();

@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using static MenuParts;
+
+// A match as a player plays it: ann signs in, hosts a standard room from the trial home, adds two
+// bots and starts; the code loads the match scene, the selection stage runs, ann picks a side card,
+// and the match runs on the scene's own joins to its winner and the victory screen.
+public class MatchPlayTests : MenuTest
+{
+    UI_Lobby_Manager Lobby => Object.FindObjectOfType<UI_Lobby_Manager>();
+
+    /// <summary>The trial home opened from the main screen, a standard room hosted, two bots added and the room started.</summary>
+    void HostAndStart()
+    {
+        OpenMenu(s => Player.Icon = "120003_105_004");   // a picture the lobby's player card shows
+        Menu.Buttons["UI_Trial_Home"].onClick.Invoke();
+        UI_Trial_Home home = null;
+        Assert.True(RunUntil(() => (home = Object.FindObjectOfType<UI_Trial_Home>()) != null && Get<List<GameObject>>(home, "breadcrumbs") != null));
+        Get<Button>(home, "home_standard_trial").onClick.Invoke();
+        Click(Get<UI_Menu_Trial_Toggle>(home, "standard_privacy_toggle"));   // a private room: it starts when its host presses start
+        Get<Button>(home, "standard_host").onClick.Invoke();
+        Assert.True(RunUntil(() => Lobby != null && home == null));
+        for (int bots = 1; bots <= 2; bots++)
+        {
+            Click(Lobby.transform.Find("Add Bot"));
+            int members = bots + 1;
+            Assert.True(RunUntil(() => { lock (Server.Sync) return Server.Rooms.Values.Single().Members.Count == members; }));
+        }
+        GameObject start = Get<GameObject>(Lobby, "startButton");
+        Assert.True(RunUntil(() => start.GetComponent<CanvasGroup>().interactable));
+        Click(start.transform);
+        Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == MatchScene.Name && MatchScene.Current != null));
+    }
+
+    [Fact]
+    public void AHostedRoomWithTwoBotsPlaysFromTheSidePickToTheVictoryScreen()
+    {
+        HostAndStart();
+        MatchScene m = MatchScene.Current;
+        // Short timers: the idle player is passed quickly at each stage.
+        for (int i = 0; i < m.TimerLengths.definitions.Length; i++) m.TimerLengths.definitions[i].time = 2;
+
+        // The side pick: the players' cards are dealt face down; ann picks one that is still face down.
+        UI_Trial_Identity_Select pick = null;
+        Assert.True(RunUntil(() => (pick = Object.FindObjectOfType<UI_Trial_Identity_Select>()) != null && m.Selection.orderList.value.Count == 3 && pick.Cards.Count == 3, 40));
+        Engine.RunFor(1);
+        pick.Cards.First(c => c.GetComponent<UI_Trial_Identity_Card>().GetActive()).GetComponent<Button>().onClick.Invoke();
+        Assert.True(RunUntil(() => m.Core.CurrentGameState.value >= 2, 60));   // every side known, the deck drawn onto the mat, the first draw dealt
+        Assert.Contains(Server.Received, p => p.Type == PacketKind.UpdateGameInfo);
+        Assert.Equal(3, Players.Count);
+
+        Assert.True(RunUntil(() => m.Core.CurrentGameState.value == 12, 300));
+        Assert.True(RunUntil(() => UI_Trial_Manager.me.menuObjects.ContainsKey(UI_Trial_Manager.Trial_Menus.UI_Trial_Victory)));
+        Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text.StartsWith("FINISH&"));
+        // The bots' cards counted: a bot's card played on a trial went round to every client.
+        Assert.Contains(Server.Received, p => p.Type == PacketKind.ReceiveGameData && p.Text.StartsWith(m.Trial.trialCardDataLink.dataID + "$-"));
+    }
+
+    static List<PlayerInfo> Players => System_Scriptable_Data_Library.instance.Get_Player_List("PlayersInGame").value;
+}

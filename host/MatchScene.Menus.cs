@@ -29,6 +29,28 @@ public partial class MatchScene
         Menu<UI_Trial_Victory>(UI_Trial_Manager.Trial_Menus.UI_Trial_Victory, BuildVictory);
         Menu<UI_Trial_Pause>(UI_Trial_Manager.Trial_Menus.UI_Trial_Pause, BuildPause);
         Menu<UI_Trial_Identity_Select>(UI_Trial_Manager.Trial_Menus.UI_Identity_Cards, BuildIdentity);
+        // The heroes' screens: each part the code reaches by child index, its texts, pictures and buttons.
+        Menu<UI_Trial_Tooltip>(UI_Trial_Manager.Trial_Menus.UI_Trial_Tooltip, t => { t.gameObject.AddComponent<Text_Resrouces>(); Fill(t.gameObject, 3); });
+        Menu<UI_Trial_Question>(UI_Trial_Manager.Trial_Menus.UI_Trial_Question, q => { q.gameObject.AddComponent<Text_Resrouces>(); Fill(q.gameObject, 3); });
+        Menu<UI_Trial_Alkaios>(UI_Trial_Manager.Trial_Menus.UI_Trial_Alkaios, a => { a.gameObject.AddComponent<Text_Resrouces>(); Fill(a.gameObject, 3); });
+        Menu<UI_Trial_Sulpicius>(UI_Trial_Manager.Trial_Menus.UI_Trial_Sulpicius, s => { s.gameObject.AddComponent<Text_Resrouces>(); Fill(s.gameObject, 3); });
+        Menu<UI_Trial_Passive_Notice>(UI_Trial_Manager.Trial_Menus.UI_Trial_Passive_Notice, n => { foreach (string side in new[] { "popupGod", "popupDevil" }) Fill((GameObject)Get(n, side), 3); Fill(n.gameObject, 1); });
+        Menu<UI_Trial_Distribute_Energy>(UI_Trial_Manager.Trial_Menus.UI_Trial_Distribute_Energy, BuildDistributeEnergy);
+    }
+
+    /// <summary>The energy hand-out: its parts, and a row of player buttons, each an arrow (child 0) and a player icon (child 1).</summary>
+    static void BuildDistributeEnergy(UI_Trial_Distribute_Energy screen)
+    {
+        screen.gameObject.AddComponent<Text_Resrouces>();
+        GameObject icons = (GameObject)Get(screen, "PlayerIconParent");
+        foreach (Transform part in screen.transform) if (part.gameObject != icons) Fill(part.gameObject, 2);
+        for (int i = 0; i < 14; i++)
+        {
+            GameObject slot = Node(icons, "Button" + i, typeof(Button));
+            Node(slot, "Arrow");
+            Fill(Node(slot, "Icon", typeof(UI_Trial_PlayerIcon), typeof(Text_Resrouces)), 2);
+            SceneWiring.Wire(slot.AddComponent<UI_Trial_Distribute_Energy_Button>());
+        }
     }
 
     /// <summary>A menu prefab (a canvas holding T, with its texts and rewards) under its trial-menu address.</summary>

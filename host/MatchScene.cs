@@ -124,12 +124,7 @@ public partial class MatchScene
         });
         // The hero cards as shipped (Resources/HeroData), one asset each.
         var heroList = lib.Get_Hero_Data("heros");
-        heroList.value = Newtonsoft.Json.Linq.JObject.Parse(((TextAsset)Resources.Load("HeroData")).text)["heroes"].Select(entry =>
-        {
-            var hero = ScriptableObject.CreateInstance<HeroData>();
-            JsonUtility.FromJsonOverwrite(entry.ToString(), hero);
-            return hero;
-        }).ToList();
+        heroList.value = Newtonsoft.Json.Linq.JObject.Parse(((TextAsset)Resources.Load("HeroData")).text)["heroes"].Select(entry => Hero((Newtonsoft.Json.Linq.JObject)entry)).ToList();
         HeroSteps = SceneWiring.Build<HeroProcessing>("Hero Processing", h => { h.continueWebPoint = Point(DataTypes.Int); h.continueWebPoint.OnDataRecived.AddListener(h.continue_Hero); h.heros = heroList; });
         Core = SceneWiring.Build<Core_Hook_System>("Core", c => { c.CurrentGameState = lib.Get_Int("currentStage"); c.gameStatesList = new Game_State[0]; });
         Victory = SceneWiring.Build<Victory_System>("Victory");
@@ -188,6 +183,31 @@ public partial class MatchScene
         PostHero = SceneWiring.Build<Post_Hero>("Post Hero");
         SceneWiring.Build<ControlBarRemaster>("Control Bar", c => c.gameObject.AddComponent<Text_Resrouces>());
         PreDraw = SceneWiring.Build<PreDraw>("Pre Draw", p => { p.myID = lib.Get_Int("DataBaseId"); p.players = lib.Get_Player_List("PlayersInGame"); p.State = lib.Get_Int("currentStage"); p.kingId = King.kingId; p.eventDonePoint = Point(DataTypes.Int); });
+        // The systems a hero's steps run on, by the step's id (Resources/HeroData.json).
+        HeroSteps.systems = new List<MonoBehaviour> { HeroSteps, Deck, PreDraw, Seals };
+    }
+
+    /// <summary>A hero card from its entry in HeroData.json; a step's parameters are the values of the Int_Data assets it is given.</summary>
+    static HeroData Hero(Newtonsoft.Json.Linq.JObject entry)
+    {
+        string[] phases = { "onActivate", "onTargeting", "onCast", "onFinish", "onDeactivate", "onBuy" };
+        var given = phases.ToDictionary(phase => phase, phase => entry[phase].Select(step => step["parameters"].Select(v => (int)v).ToList()).ToList());
+        foreach (string phase in phases)
+            foreach (var step in entry[phase]) step["parameters"] = new Newtonsoft.Json.Linq.JArray();
+        var hero = ScriptableObject.CreateInstance<HeroData>();
+        JsonUtility.FromJsonOverwrite(entry.ToString(), hero);
+        foreach (string phase in phases)
+        {
+            var steps = (List<method_Call>)typeof(HeroData).GetField(phase).GetValue(hero);
+            for (int i = 0; i < steps.Count; i++)
+                foreach (int value in given[phase][i])
+                {
+                    var data = ScriptableObject.CreateInstance<Int_Data>();
+                    data.runtimeValue = value;
+                    steps[i].parameters.Add(data);
+                }
+        }
+        return hero;
     }
 
     /// <summary>

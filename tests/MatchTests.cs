@@ -189,6 +189,7 @@ public class MatchTests : MatchTest
         Assert.Empty(m.Heroes.lightActiveHeros.value);
         Assert.Equal(1, Players[1].EnergyLevel);                    // herclaus was not summoned: its energy is back
         Assert.Equal(0, Players[0].EnergyLevel);
+        Assert.Equal((1, true), (Seal_Stage.me.sealCount, Seal_Stage.me.godSide));   // makari's step: one seal for light
     }
 
     [Fact]

@@ -734,7 +734,7 @@ public class UI_Trial_Summon : MonoBehaviour
         {
             // The skin number is the text after the last '_' in the key and must parse as an
             // integer, or int.Parse throws.
-            skinUnlockKey = playerSave.GetHeroSkinUnlockKey(availableHeroes[cardIndex]).Split('_');
+            skinUnlockKey = playerSave.GetHeroSkinUnlockKey(availableHeroes[cardIndex])?.Split('_');
         }
         else
         {

@@ -48,13 +48,22 @@ public class MatchPlayTests : MenuTest
         // The side pick: the players' cards are dealt face down; ann picks one that is still face down.
         UI_Trial_Identity_Select pick = null;
         Assert.True(RunUntil(() => (pick = Object.FindObjectOfType<UI_Trial_Identity_Select>()) != null && m.Selection.orderList.value.Count == 3 && pick.Cards.Count == 3, 40));
+        Assert.Equal(24, Resource_Master.objectCache.Count);   // every trial menu cached by the selection stage
         Engine.RunFor(1);
         pick.Cards.First(c => c.GetComponent<UI_Trial_Identity_Card>().GetActive()).GetComponent<Button>().onClick.Invoke();
         Assert.True(RunUntil(() => m.Core.CurrentGameState.value >= 2, 60));   // every side known, the deck drawn onto the mat, the first draw dealt
         Assert.Contains(Server.Received, p => p.Type == PacketKind.UpdateGameInfo);
         Assert.Equal(3, Players.Count);
 
-        Assert.True(RunUntil(() => m.Core.CurrentGameState.value == 12, 300));
+        var started = new List<int>();   // the states in the order the core goes through them
+        Assert.True(RunUntil(() =>
+        {
+            if (started.Count == 0 || started.Last() != m.Core.CurrentGameState.value) started.Add(m.Core.CurrentGameState.value);
+            return m.Core.CurrentGameState.value == 12;
+        }, 300));
+        // The stages that wait on the players, in their order (a stage that ends within its frame is not seen).
+        Assert.Equal(new[] { 3, 2, 5 }, started.SkipWhile(s => s != 3).Where(s => s == 3 || s == 2 || s == 5).Take(3));
+        Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text.StartsWith("EOGROUNDS&"));
         Assert.True(RunUntil(() => UI_Trial_Manager.me.menuObjects.ContainsKey(UI_Trial_Manager.Trial_Menus.UI_Trial_Victory)));
         Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text.StartsWith("FINISH&"));
         // The bots' cards counted: a bot's card played on a trial went round to every client.

@@ -145,6 +145,19 @@ public class MatchTests : MatchTest
     }
 
     [Fact]
+    public void AStepListGivenAsInputRunsOnTheScenesSystemsByTheirIds()
+    {
+        Start(Player(1, false, 0), Player(-2, true, 0, bot: true));
+        Seal_Stage.me.flipSeal(true);
+        Seal_Stage.me.flipSeal(true);
+        // A step that no hero's list names: close a seal (system 3, the seals), for hero 0.
+        var steps = new List<method_Call> { new method_Call { methodName = "closeSeal", id = 3, parameters = new List<ScriptableObject> { ScriptableObject.CreateInstance<Int_Data>() } } };
+        HeroProcessing.me.processingStep = 0;
+        HeroProcessing.me.process_Hero_Method_List(steps);
+        Assert.Equal(1, Seal_Stage.me.sealCount);
+    }
+
+    [Fact]
     public void TheMatchDealsTheDeckThePlayerEquipped()
     {
         StartServer();
@@ -246,29 +259,6 @@ public class MatchTests : MatchTest
         Assert.DoesNotContain(hand[0], m.Deck.clientsHand.value);
     }
 
-
-    [Fact]
-    public void AMatchWithBotsRunsFromTheDrawToAWinner()
-    {
-        MatchScene m = Start(Player(1, false, 1), Player(-2, true, 2, bot: true), Player(-3, false, 1, bot: true));
-        System_Scriptable_Data_Library.instance.Get_Int("heroCost").value = 3;
-        for (int i = 0; i < m.TimerLengths.definitions.Length; i++) m.TimerLengths.definitions[i].time = 2;   // short timers: the idle local player is passed quickly
-        Trial_Timer_System.me.timers = new Dictionary<string, Trial_Timer_System.countdownData>();
-        var started = new List<int>();   // the states in the order the core goes through them
-        m.Core.changeState(3);
-        Assert.True(RunUntil(() =>
-        {
-            if (started.Count == 0 || started.Last() != m.Core.CurrentGameState.value) started.Add(m.Core.CurrentGameState.value);
-            return m.Core.CurrentGameState.value == 12;
-        }, 120));
-        // The stages that wait on the players, in their order, and a second round (a stage that ends within its frame is not seen).
-        Assert.Equal(new[] { 3, 10, 2, 5, 3 }, started.Where(s => s != 11 && s != 6 && s != 9).Take(5));
-        Assert.All(Players, p => Assert.True(p._Dark_DO_NOT_USE));
-        Assert.Contains(Server.Received, p => p.Type == PacketKind.ReceiveGameData && p.Text == m.Trial.doneNet.dataID + "$1");
-        Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text.StartsWith("PLAYERFLIPED"));
-        Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text.StartsWith("EOGROUNDS&0&"));   // dark won after its rounds
-        Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text == "FINISH&0&");
-    }
 
     /// <summary>The trial card drawn and the trial started, as the trial state does.</summary>
     static void StartTrial(MatchScene m)

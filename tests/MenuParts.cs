@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>What the menu prefabs hold beyond SceneWiring's fill: children reached by index, labels
-/// inside buttons of their own, private settings, the scene's reply-table entries.</summary>
+/// inside buttons of their own, private settings.</summary>
 static class MenuParts
 {
     const BindingFlags AnyField = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
@@ -30,11 +30,4 @@ static class MenuParts
     }
 
     public static void Click(Component c) => c.GetComponent<Button>().onClick.Invoke();
-
-    public static void Reply(BootScene scene, int id, Action<object> handler)
-    {
-        var e = new Method_Processor_Syetem.ObjectEvent();
-        e.AddListener(o => handler(o));
-        scene.Replies.methodEvents.Add(new Method_Processor_Syetem.Method_Event { id = id, someEvent = e });
-    }
 }

@@ -37,8 +37,8 @@ public class MatchEndTests : MatchTest
         if (bobHosts) players.Insert(0, Player(ann.Id + 1, false));   // another player, the match's host
         match = Load(ann.Id, !bobHosts, players.ToArray());
         Trial_Timer_System.me.timers = new System.Collections.Generic.Dictionary<string, Trial_Timer_System.countdownData>();
-        // The host's sides, as the selection stage sends them.
-        PacketMaker.me.makePacket(PacketType.UpdateGameInfo, "Dark&-2&Light&" + ann.Id);
+        // The sides on the server, as the host's selection stage sent them.
+        lock (Server.Sync) Server.MatchRoomOf(Server.Connections.First(c => c.Account == ann)).Sides = "Dark&-2&Light&" + ann.Id;
     }
 
     static PlayerInfo Player(int id, bool dark, bool bot = false) => Player(id, dark, 0, bot);

@@ -37,9 +37,10 @@ public partial class MatchScene
             st.playerPickedNetPoint = Point(DataTypes.IntLists);
             st.playerPickedNetPoint.OnDataRecived.AddListener(() => st.recivePlayersPick(st.playerPickedNetPoint));
         });
-        // The match's lists that start empty each match: the side pick's, the heroes' sides.
+        // The match's lists that start empty each match: the side pick's, the heroes summoned and active on each side.
         var fresh = new List<ScriptableObject>();
-        foreach (IntList_Reference list in new[] { Selection.darkSide, Selection.lightSide, Selection.flipedCards, Selection.pickedList, Selection.orderList })
+        foreach (IntList_Reference list in new[] { Selection.darkSide, Selection.lightSide, Selection.flipedCards, Selection.pickedList, Selection.orderList,
+            Heroes.lightHeros, Heroes.darkHeros, lib.Get_Int_List("SummonList"), lib.Get_Int_List("LightActive"), lib.Get_Int_List("ActiveDark") })
             fresh.Add(list.data);
         Starter = SceneWiring.Build<Start_System>("Start", s =>
         {

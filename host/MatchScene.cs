@@ -92,6 +92,8 @@ public partial class MatchScene
             d.isHost = lib.Get_Int("Player_Host");
             d.myID = lib.Get_Int("DataBaseId");
             d.loadedDecks = lib.Get_Int_List("deckSave");   // the deck the player equipped in the menu
+            d.darkHeros = lib.Get_Int_List("darkHeros");
+            d.lightActiveHeros = lib.Get_Int_List("LightActive");
             d.deck = Point(DataTypes.IntLists);
             d.deck.OnDataRecived.AddListener(() => d.setDeckFromWeb(d.deck));
             d.deckReady.AddListener(d.syncDecks);
@@ -104,6 +106,8 @@ public partial class MatchScene
             SceneWiring.Set(st, "packetMaker", Packets);
             SceneWiring.Set(st, "GameTurn", lib.Get_Int("GameTurn"));
             SceneWiring.Set(st, "GameType", lib.Get_Int("Room_GameType"));
+            st.lightHerosActivated = lib.Get_Int_List("LightActive");
+            st.darkHerosActivated = lib.Get_Int_List("ActiveDark");
         });
         SceneWiring.Build<Trial_Bot_Hand>("Bot Hand", b => { SceneWiring.Set(b, "players", lib.Get_Player_List("PlayersInGame")); SceneWiring.Set(b, "roomType", lib.Get_Int("Room_GameType")); });
         SceneWiring.Build<Trial_Bot_Hero_Stage>("Bot Heroes", b =>
@@ -125,7 +129,7 @@ public partial class MatchScene
         // The hero cards as shipped (Resources/HeroData), one asset each.
         var heroList = lib.Get_Hero_Data("heros");
         heroList.value = Newtonsoft.Json.Linq.JObject.Parse(((TextAsset)Resources.Load("HeroData")).text)["heroes"].Select(entry => Hero((Newtonsoft.Json.Linq.JObject)entry)).ToList();
-        HeroSteps = SceneWiring.Build<HeroProcessing>("Hero Processing", h => { h.continueWebPoint = Point(DataTypes.Int); h.continueWebPoint.OnDataRecived.AddListener(h.continue_Hero); h.heros = heroList; });
+        HeroSteps = SceneWiring.Build<HeroProcessing>("Hero Processing", h => { h.continueWebPoint = Point(DataTypes.Int); h.continueWebPoint.OnDataRecived.AddListener(h.continue_Hero); h.heros = heroList; h.lightActiveHeros = lib.Get_Int_List("LightActive"); });
         Core = SceneWiring.Build<Core_Hook_System>("Core", c => { c.CurrentGameState = lib.Get_Int("currentStage"); c.gameStatesList = new Game_State[0]; });
         Victory = SceneWiring.Build<Victory_System>("Victory");
         Hand = SceneWiring.Build<Hand_To_UI>("Hand", h => { h.myId = lib.Get_Int("DataBaseId"); h.Cards = Deck.cardDeck; h.hand = Deck.clientsHand; h.check_net_point = Point(DataTypes.IntLists); Object.DestroyImmediate(h.handUI.gameObject); });
@@ -135,6 +139,7 @@ public partial class MatchScene
             t.doneNet = Point(DataTypes.Int);
             t.doneNet.OnDataRecived.AddListener(() => t.playerDone(t.doneNet));
             SceneWiring.Set(t, "playerFullList", lib.Get_Player_List("PlayersInGame"));
+            SceneWiring.Set(t, "darkHeros", lib.Get_Int_List("darkHeros"));
             t.playerID = lib.Get_Int("DataBaseId");
             t.roomType = lib.Get_Int("Room_GameType");   // the room's game type: standard (0) or takeover (1)
         });

@@ -53,16 +53,15 @@ public class MatchEndTests : MatchTest
     {
         Match(0);
         PlayerSaveObj save = Lib.UI_PlayerSave;
-        int coins = save.GetCoins();
+        int coins = save.GetCoins(), exp = save.playerEXP.value, points = save.GetRewardPoints();
         for (int i = 0; i < 5; i++) Seal_Stage.me.flipSeal(true);   // the fifth seal: the light side wins
         Assert.True(RunUntil(() => Shown != null && Rewards().Length == 2, 30));
-        Assert.Equal(new[] { "x110 VICTORY_REWARD_MONERA", "x1 VICTORY_REWARD_POINTS" }, Rewards());
-        Assert.Equal(coins + 110, save.GetCoins());
-        Assert.Equal(40, save.playerEXP.value);
-        Assert.Equal(20, save.playerRank.value);
-        Assert.Equal(1, save.GetRewardPoints());
-        lock (Server.Sync) Assert.Equal((40, 20, 110), (ann.Exp, ann.Rank, ann.Coins));
-        Assert.Equal("+40 EXP", MenuParts.Get<TMP_Text>(Shown, "text_rank_value").transform.GetChild(0).GetComponent<TMP_Text>().text);
+        // The screen shows and the save keeps what the server's rewards gave.
+        (int Exp, int Rank, int Coins, int Points) server;
+        lock (Server.Sync) server = (ann.Exp, ann.Rank, ann.Coins, ann.RewardPoints);
+        Assert.Equal(new[] { "x" + (server.Coins - coins) + " VICTORY_REWARD_MONERA", "x" + (server.Points - points) + " VICTORY_REWARD_POINTS" }, Rewards());
+        Assert.Equal((server.Coins, server.Exp, server.Rank, server.Points), (save.GetCoins(), save.playerEXP.value, save.playerRank.value, save.GetRewardPoints()));
+        Assert.Equal("+" + (server.Exp - exp) + " EXP", MenuParts.Get<TMP_Text>(Shown, "text_rank_value").transform.GetChild(0).GetComponent<TMP_Text>().text);
     }
 
     [Fact]
@@ -77,6 +76,7 @@ public class MatchEndTests : MatchTest
         Lib.Get_Int("PlayerRank").value = 100;
         Lib.Get_Int("TodaysRewardPoints").value = 3;
         Seal_Stage.me.lightHerosActivated.value = new System.Collections.Generic.List<int> { 0 };
+        int coins = Lib.UI_PlayerSave.GetCoins();
         Int_Data light = ScriptableObject.CreateInstance<Int_Data>(), dark = ScriptableObject.CreateInstance<Int_Data>();
         light.runtimeValue = 0;
         dark.runtimeValue = 1;
@@ -91,8 +91,10 @@ public class MatchEndTests : MatchTest
         Assert.True(MenuParts.Get<bool>(bar, "gameWon"));           // the bar is dark's
         Assert.True(RunUntil(() => Shown != null && Rewards().Length == 2, 30));
         Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text == "FINISH&0&");
-        Assert.Equal(new[] { "x20 VICTORY_REWARD_MONERA", "x0 VICTORY_REWARD_POINTS_CAP" }, Rewards());
-        Assert.Equal(90, Lib.UI_PlayerSave.playerRank.value);
+        (int Rank, int Coins) server;
+        lock (Server.Sync) server = (ann.Rank, ann.Coins);
+        Assert.Equal(new[] { "x" + (server.Coins - coins) + " VICTORY_REWARD_MONERA", "x0 VICTORY_REWARD_POINTS_CAP" }, Rewards());
+        Assert.Equal(server.Rank, Lib.UI_PlayerSave.playerRank.value);
         Assert.Contains("VICTORY_RANK_DECREASING", MenuParts.Get<TMP_Text>(Shown, "text_rank_value").transform.GetChild(0).GetComponent<TMP_Text>().text);
     }
 

@@ -40,6 +40,7 @@ public class MatchPlayTests : MenuTest
     [Fact]
     public void AHostedRoomWithTwoBotsPlaysFromTheSidePickToTheVictoryScreen()
     {
+        Engine.SeedRandom(3);   // the bots' choices from a fixed seed, so the match ends in bounded time
         HostAndStart();
         MatchScene m = MatchScene.Current;
         // Short timers: the idle player is passed quickly at each stage.

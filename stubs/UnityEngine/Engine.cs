@@ -117,6 +117,9 @@ namespace UnityEngine
         public static void ReleaseKey(KeyCode key) { if (Input.held.Remove(key)) Input.upFrame[key] = Input.FrameOfInput; }
 
         // ---------- reset ----------
+        /// <summary>Starts Random's numbers again from a fixed seed, so a run can be repeated.</summary>
+        public static void SeedRandom(int seed) => Random.Reset(seed);
+
         public static void Reset()
         {
             mainThread = Environment.CurrentManagedThreadId;

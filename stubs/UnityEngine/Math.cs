@@ -231,7 +231,7 @@ namespace UnityEngine
     {
         static System.Random rng = new System.Random();
         static int seed, calls;
-        internal static void Reset() { seed = Environment.TickCount; rng = new System.Random(seed); calls = 0; }
+        internal static void Reset(int? fixedSeed = null) { seed = fixedSeed ?? Environment.TickCount; rng = new System.Random(seed); calls = 0; }
         static double Next() { calls++; return rng.NextDouble(); }
         public static int Range(int min, int max) => max <= min ? min : min + (int)Math.Floor(Next() * (max - min)) % (max - min);
         public static float Range(float min, float max) => min + (float)Next() * (max - min);

@@ -30,13 +30,13 @@ public partial class MainMenuScene
         form.gameObject.AddComponent<Text_Resrouces>();
         foreach (string radial in new[] { "radial_general", "radial_account", "radial_bugs" })
         {
-            Transform type = FeedbackField<GameObject>(form, radial).transform;
+            Transform type = SceneWiring.Get<GameObject>(form, radial).transform;
             NewsNode(type, "Label", typeof(TextMeshProUGUI));
             NewsNode(NewsNode(type, "Button", typeof(Image), typeof(Button)), "Check", typeof(Image));
         }
         foreach (string feeling in new[] { "negative_button", "neutral_button", "positive_button" })
-            FeedbackField<Image>(form, feeling).gameObject.AddComponent<Button>();
-        FeedbackField<CanvasGroup>(form, "submitButton").gameObject.AddComponent<Button>();
+            SceneWiring.Get<Image>(form, feeling).gameObject.AddComponent<Button>();
+        SceneWiring.Get<CanvasGroup>(form, "submitButton").gameObject.AddComponent<Button>();
         NewsNode(form.transform, "Close", typeof(Image), typeof(Button));
         form.gameObject.AddComponent<FeedbackCalls>();
     }
@@ -68,9 +68,6 @@ public partial class MainMenuScene
         });
     }
 
-    static T FeedbackField<T>(UI_Feedback form, string name) =>
-        (T)typeof(UI_Feedback).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(form);
-
     static Transform NewsNode(Transform parent, string name, params System.Type[] components)
     {
         var go = new GameObject(name, typeof(RectTransform), typeof(CanvasGroup));
@@ -85,8 +82,8 @@ public partial class MainMenuScene
         void Awake()
         {
             var form = GetComponent<UI_Feedback>();
-            FeedbackField<TMP_InputField>(form, "inputField").onValueChanged.AddListener(text => form.TextEnterCheck());
-            FeedbackField<CanvasGroup>(form, "submitButton").GetComponent<Button>().onClick.AddListener(form.Submit_Feedback);
+            SceneWiring.Get<TMP_InputField>(form, "inputField").onValueChanged.AddListener(text => form.TextEnterCheck());
+            SceneWiring.Get<CanvasGroup>(form, "submitButton").GetComponent<Button>().onClick.AddListener(form.Submit_Feedback);
             transform.Find("Close").GetComponent<Button>().onClick.AddListener(form.Close_Menu);
         }
     }

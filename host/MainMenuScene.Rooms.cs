@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -63,30 +62,30 @@ public partial class MainMenuScene
             front.transform.SetSiblingIndex(0);
             back.transform.SetSiblingIndex(1);
             // The art and, last, the stone under the soft mask.
-            RectTransform mask = RoomParts.Get<RectTransform>(h, "background_mask");
+            RectTransform mask = SceneWiring.Get<RectTransform>(h, "background_mask");
             mask.gameObject.AddComponent<Coffee.UISoftMask.SoftMask>();
-            RoomParts.Get<RectTransform>(h, "background_art").SetParent(mask, false);
-            RoomParts.Get<RectTransform>(h, "background_stone").SetParent(mask, false);
-            GameObject crumb = RoomParts.Get<GameObject>(h, "breadcrumbRef");
+            SceneWiring.Get<RectTransform>(h, "background_art").SetParent(mask, false);
+            SceneWiring.Get<RectTransform>(h, "background_stone").SetParent(mask, false);
+            GameObject crumb = SceneWiring.Get<GameObject>(h, "breadcrumbRef");
             RoomParts.Node(RoomParts.Node(crumb, "Frame"), "Text", typeof(TextMeshProUGUI));
             crumb.SetActive(false);
-            GameObject returnButton = RoomParts.Get<GameObject>(h, "returnButton");
+            GameObject returnButton = SceneWiring.Get<GameObject>(h, "returnButton");
             returnButton.AddComponent<Button>();
             returnButton.AddComponent<UI_Menu_Trial_Breadcrumb_Back>();
             RoomParts.Node(returnButton, "Icon");
             RoomParts.Node(RoomParts.Node(returnButton, "Frame"), "Text", typeof(TextMeshProUGUI));
-            Transform code = RoomParts.Get<RectTransform>(h, "rooomCode_inputViewParent");
+            Transform code = SceneWiring.Get<RectTransform>(h, "rooomCode_inputViewParent");
             for (int i = 0; i < 5; i++) RoomParts.Node(RoomParts.Node(code.gameObject, "Box"), "Text", typeof(TextMeshProUGUI));
-            RoomParts.Label(RoomParts.Get<RectTransform>(h, "titleParent").gameObject, 1);
+            RoomParts.Label(SceneWiring.Get<RectTransform>(h, "titleParent").gameObject, 1);
             foreach (string button in new[] { "roomCode_search_button", "home_tutorial_button", "home_rewards_button", "home_standard_trial", "home_takeover_trial",
                 "standard_quick_play", "standard_host", "takeover_quick_play", "takeover_host" })
-                RoomParts.Label(RoomParts.Get<Button>(h, button).gameObject, 2).AddComponent<InterfaceSFXControl>();
-            foreach (string button in new[] { "standard_Ranking", "takeover_Ranking" }) RoomParts.Label(RoomParts.Get<Button>(h, button).gameObject, 0);
-            foreach (string toggle in new[] { "standard_privacy_toggle", "takeover_privacy_toggle" }) PrivacyToggle(RoomParts.Get<UI_Menu_Trial_Toggle>(h, toggle));
+                RoomParts.Label(SceneWiring.Get<Button>(h, button).gameObject, 2).AddComponent<InterfaceSFXControl>();
+            foreach (string button in new[] { "standard_Ranking", "takeover_Ranking" }) RoomParts.Label(SceneWiring.Get<Button>(h, button).gameObject, 0);
+            foreach (string toggle in new[] { "standard_privacy_toggle", "takeover_privacy_toggle" }) PrivacyToggle(SceneWiring.Get<UI_Menu_Trial_Toggle>(h, toggle));
             foreach (int expansion in TrialExpansions)
             {
-                ExpansionButton(RoomParts.Get<GameObject>(h, "standard_expansionParent"), expansion, 0);
-                ExpansionButton(RoomParts.Get<GameObject>(h, "takeover_expansionParent"), expansion, 1);
+                ExpansionButton(SceneWiring.Get<GameObject>(h, "standard_expansionParent"), expansion, 0);
+                ExpansionButton(SceneWiring.Get<GameObject>(h, "takeover_expansionParent"), expansion, 1);
             }
             h.gameObject.AddComponent<TrialHomeCalls>();
         });
@@ -115,7 +114,7 @@ public partial class MainMenuScene
         void Awake()
         {
             var h = GetComponent<UI_Trial_Home>();
-            void On(string button, UnityAction call) => RoomParts.Get<Button>(h, button).onClick.AddListener(call);
+            void On(string button, UnityAction call) => SceneWiring.Get<Button>(h, button).onClick.AddListener(call);
             On("standard_quick_play", h.Click_Quick_Play_Standard);
             On("takeover_quick_play", h.Click_Quick_Play_Takeover);
             On("standard_host", h.Click_Host_Standard);
@@ -126,9 +125,9 @@ public partial class MainMenuScene
             On("home_rewards_button", h.Open_Rewards);
             On("home_friends_button", h.Open_Friends);
             On("roomCode_search_button", h.Search_With_Room_Code);
-            RoomParts.Get<TMP_InputField>(h, "roomCode_input_field").onValueChanged.AddListener(s => h.OnRoomCodeUpdate());
-            RoomParts.Get<UnityEvent>(RoomParts.Get<UI_Menu_Trial_Toggle>(h, "standard_privacy_toggle"), "EventOnChange").AddListener(() => h.Set_Privacy_Toggle(true));
-            RoomParts.Get<UnityEvent>(RoomParts.Get<UI_Menu_Trial_Toggle>(h, "takeover_privacy_toggle"), "EventOnChange").AddListener(() => h.Set_Privacy_Toggle(false));
+            SceneWiring.Get<TMP_InputField>(h, "roomCode_input_field").onValueChanged.AddListener(s => h.OnRoomCodeUpdate());
+            SceneWiring.Get<UnityEvent>(SceneWiring.Get<UI_Menu_Trial_Toggle>(h, "standard_privacy_toggle"), "EventOnChange").AddListener(() => h.Set_Privacy_Toggle(true));
+            SceneWiring.Get<UnityEvent>(SceneWiring.Get<UI_Menu_Trial_Toggle>(h, "takeover_privacy_toggle"), "EventOnChange").AddListener(() => h.Set_Privacy_Toggle(false));
             foreach (UI_Menu_Trial_Expansion_Button chip in GetComponentsInChildren<UI_Menu_Trial_Expansion_Button>(true))
                 chip.GetComponent<Button>().onClick.AddListener(chip.OnClick);
         }
@@ -143,36 +142,36 @@ public partial class MainMenuScene
             m.gameObject.AddComponent<Text_Resrouces>();
             foreach (string part in new[] { "backgroundParent", "uiParent" })
             {
-                RoomParts.Get<CanvasGroup>(m, part).gameObject.AddComponent<Canvas>();
-                RoomParts.Node(RoomParts.Get<CanvasGroup>(m, part).gameObject, "Panel");
+                SceneWiring.Get<CanvasGroup>(m, part).gameObject.AddComponent<Canvas>();
+                RoomParts.Node(SceneWiring.Get<CanvasGroup>(m, part).gameObject, "Panel");
             }
             foreach (string part in new[] { "playerBackgroundParents", "playerObjectParents" })
                 for (int i = 0; i < 8; i++)
                 {
-                    GameObject slot = RoomParts.Node(RoomParts.Get<GameObject>(m, part), "Slot");
+                    GameObject slot = RoomParts.Node(SceneWiring.Get<GameObject>(m, part), "Slot");
                     slot.SetActive(false);
                     if (part == "playerBackgroundParents") continue;
                     GameObject profile = RoomParts.Node(slot, "Profile", typeof(Image), typeof(Text_Resrouces), typeof(System_Rewards));
                     SceneWiring.Wire(profile.AddComponent<UI_SmallPlayerProfile>());
                     profile.GetComponent<CanvasGroup>().alpha = 0;
                 }
-            RoomParts.Label(RoomParts.Get<GameObject>(m, "leaveButton"), 0).AddComponent<Button>();
-            RoomParts.Label(RoomParts.Get<GameObject>(m, "startButton"), 0).AddComponent<Button>();
-            RoomParts.Get<GameObject>(m, "matchmakingToggle").AddComponent<Button>();
+            RoomParts.Label(SceneWiring.Get<GameObject>(m, "leaveButton"), 0).AddComponent<Button>();
+            RoomParts.Label(SceneWiring.Get<GameObject>(m, "startButton"), 0).AddComponent<Button>();
+            SceneWiring.Get<GameObject>(m, "matchmakingToggle").AddComponent<Button>();
             // The invite button (child 1) with its label at child 1.
-            for (int i = 0; i < 2; i++) RoomParts.Label(RoomParts.Node(RoomParts.Get<GameObject>(m, "inviteFriendsGroup"), "Button"), 1);
-            RoomParts.Get<GameObject>(m, "inviteFriendsGroup").transform.GetChild(1).gameObject.AddComponent<Button>();
+            for (int i = 0; i < 2; i++) RoomParts.Label(RoomParts.Node(SceneWiring.Get<GameObject>(m, "inviteFriendsGroup"), "Button"), 1);
+            SceneWiring.Get<GameObject>(m, "inviteFriendsGroup").transform.GetChild(1).gameObject.AddComponent<Button>();
             // The expansion chips EX0 to EX4 at children 1 to 5, each a picture holding its label.
-            for (int i = 0; i < 6; i++) RoomParts.Node(RoomParts.Node(RoomParts.Node(RoomParts.Get<GameObject>(m, "expansionParent"), "Chip"), "Picture", typeof(Image)), "Text", typeof(TextMeshProUGUI));
+            for (int i = 0; i < 6; i++) RoomParts.Node(RoomParts.Node(RoomParts.Node(SceneWiring.Get<GameObject>(m, "expansionParent"), "Chip"), "Picture", typeof(Image)), "Text", typeof(TextMeshProUGUI));
             // The room code and, beside it, the copied note; pressing the code copies it.
             GameObject code = RoomParts.Node(m.gameObject, "Code", typeof(Button));
-            RoomParts.Get<TextMeshProUGUI>(m, "roomCode").transform.SetParent(code.transform, false);
+            SceneWiring.Get<TextMeshProUGUI>(m, "roomCode").transform.SetParent(code.transform, false);
             RoomParts.Node(RoomParts.Node(code, "Copied"), "Text", typeof(TextMeshProUGUI));
-            GameObject privacy = RoomParts.Get<GameObject>(m, "privacyToggle");
+            GameObject privacy = SceneWiring.Get<GameObject>(m, "privacyToggle");
             privacy.AddComponent<Text_Resrouces>();
             privacy.AddComponent<Button>();
             SceneWiring.Wire(privacy.AddComponent<UI_Menu_Trial_Toggle>());
-            SceneWiring.Wire(RoomParts.Get<GameObject>(m, "timer").AddComponent<UI_Trial_Timer>());
+            SceneWiring.Wire(SceneWiring.Get<GameObject>(m, "timer").AddComponent<UI_Trial_Timer>());
             RoomParts.Label(RoomParts.Node(m.gameObject, "Add Bot", typeof(Button)), 0);
             m.gameObject.AddComponent<LobbyCalls>();
         });
@@ -189,10 +188,10 @@ public partial class MainMenuScene
         void Awake()
         {
             var m = GetComponent<UI_Lobby_Manager>();
-            RoomParts.Get<GameObject>(m, "startButton").GetComponent<Button>().onClick.AddListener(m.StartGame);
-            RoomParts.Get<GameObject>(m, "matchmakingToggle").GetComponent<Button>().onClick.AddListener(m.MatchmakingSwitch);
-            RoomParts.Get<UnityEvent>(RoomParts.Get<GameObject>(m, "privacyToggle").GetComponent<UI_Menu_Trial_Toggle>(), "EventOnChange").AddListener(m.PublicSwitch);
-            RoomParts.Get<GameObject>(m, "inviteFriendsGroup").transform.GetChild(1).GetComponent<Button>().onClick.AddListener(m.OpenInviteFriends);
+            SceneWiring.Get<GameObject>(m, "startButton").GetComponent<Button>().onClick.AddListener(m.StartGame);
+            SceneWiring.Get<GameObject>(m, "matchmakingToggle").GetComponent<Button>().onClick.AddListener(m.MatchmakingSwitch);
+            SceneWiring.Get<UnityEvent>(SceneWiring.Get<GameObject>(m, "privacyToggle").GetComponent<UI_Menu_Trial_Toggle>(), "EventOnChange").AddListener(m.PublicSwitch);
+            SceneWiring.Get<GameObject>(m, "inviteFriendsGroup").transform.GetChild(1).GetComponent<Button>().onClick.AddListener(m.OpenInviteFriends);
             transform.Find("Code").GetComponent<Button>().onClick.AddListener(m.CopyRoomCodeToClipboard);
             PlayerList_Reference players = System_Scriptable_Data_Library.instance.Get_Player_List("PlayersInGame");
             transform.Find("Add Bot").GetComponent<Button>().onClick.AddListener(() => Bot_System.me.add_bot(players.value.Count, players.value.Count));
@@ -211,22 +210,22 @@ public partial class MainMenuScene
             SceneWiring.Set(menu, "friendsListManager", m);
             SceneWiring.Wire(menu);
             foreach (string part in new[] { "buttonRequests", "buttonAddFriend", "buttonRemoveFriend", "buttonClose" })
-                RoomParts.Label(RoomParts.Get<GameObject>(menu, part), 0).AddComponent<Button>();
-            RoomParts.Label(RoomParts.Get<Button>(menu, "searchButton").gameObject, 0);
-            RoomParts.Get<GameObject>(menu, "buttonClose").AddComponent<InterfaceSFXControl>();
-            RoomParts.Label(RoomParts.Get<GameObject>(menu, "AddFriendParent"), 2);
-            RoomParts.Label(RoomParts.Get<GameObject>(menu, "loadingComponent"), 1);
-            RoomParts.Node(RoomParts.Get<GameObject>(menu, "PlayerOnlineParent"), "Scrollbar", typeof(Scrollbar));
-            GameObject row = RoomParts.Get<GameObject>(menu, "smallPlayerProfile");
+                RoomParts.Label(SceneWiring.Get<GameObject>(menu, part), 0).AddComponent<Button>();
+            RoomParts.Label(SceneWiring.Get<Button>(menu, "searchButton").gameObject, 0);
+            SceneWiring.Get<GameObject>(menu, "buttonClose").AddComponent<InterfaceSFXControl>();
+            RoomParts.Label(SceneWiring.Get<GameObject>(menu, "AddFriendParent"), 2);
+            RoomParts.Label(SceneWiring.Get<GameObject>(menu, "loadingComponent"), 1);
+            RoomParts.Node(SceneWiring.Get<GameObject>(menu, "PlayerOnlineParent"), "Scrollbar", typeof(Scrollbar));
+            GameObject row = SceneWiring.Get<GameObject>(menu, "smallPlayerProfile");
             row.SetActive(false);
             row.AddComponent<Text_Resrouces>();
             row.AddComponent<System_Rewards>();
             var profile = row.AddComponent<UI_SmallPlayerProfile>();
             SceneWiring.Wire(profile);
             foreach (string part in new[] { "joinGameButton", "sendRequestButton", "removeFriendButton" })
-                RoomParts.Label(RoomParts.Get<GameObject>(profile, part), 0).AddComponent<Button>();
-            for (int i = 0; i < 2; i++) RoomParts.Label(RoomParts.Node(RoomParts.Get<GameObject>(profile, "addDenyFriendButtonGroup"), "Button", typeof(Button)), 0);
-            RoomParts.Get<GameObject>(profile, "pendingNoticeText").AddComponent<TextMeshProUGUI>();
+                RoomParts.Label(SceneWiring.Get<GameObject>(profile, part), 0).AddComponent<Button>();
+            for (int i = 0; i < 2; i++) RoomParts.Label(RoomParts.Node(SceneWiring.Get<GameObject>(profile, "addDenyFriendButtonGroup"), "Button", typeof(Button)), 0);
+            SceneWiring.Get<GameObject>(profile, "pendingNoticeText").AddComponent<TextMeshProUGUI>();
             m.gameObject.AddComponent<FriendsCalls>();
         });
     }
@@ -237,26 +236,22 @@ public partial class MainMenuScene
         void Awake()
         {
             var menu = GetComponent<UI_Friends_Menu>();
-            void On(string button, UnityAction call) => RoomParts.Get<GameObject>(menu, button).GetComponent<Button>().onClick.AddListener(call);
+            void On(string button, UnityAction call) => SceneWiring.Get<GameObject>(menu, button).GetComponent<Button>().onClick.AddListener(call);
             On("buttonRequests", menu.Open_Friend_Request);
             On("buttonAddFriend", menu.Open_Add_Friend);
             On("buttonRemoveFriend", menu.Open_Remove_Friend);
-            RoomParts.Get<Button>(menu, "searchButton").onClick.AddListener(menu.Search_Player);
-            Scrollbar bar = RoomParts.Get<GameObject>(menu, "PlayerOnlineParent").GetComponentInChildren<Scrollbar>(true);
+            SceneWiring.Get<Button>(menu, "searchButton").onClick.AddListener(menu.Search_Player);
+            Scrollbar bar = SceneWiring.Get<GameObject>(menu, "PlayerOnlineParent").GetComponentInChildren<Scrollbar>(true);
             bar.onValueChanged.AddListener(v => menu.Continue_Displaying_Players(bar));
         }
     }
 
-    /// <summary>Fields by name, the nodes the rooms' prefabs add, and the lines of a text resource.</summary>
+    /// <summary>The nodes the rooms' prefabs add, and the lines of a text resource.</summary>
     public static class RoomParts
     {
-        const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
         /// <summary>The non-empty lines of a text file in src/Resources.</summary>
         public static List<string> Lines(string resource) =>
             Resources.Load<TextAsset>(resource).text.Split('\n').Select(l => l.Trim()).Where(l => l != "").ToList();
-
-        public static T Get<T>(object owner, string field) => (T)owner.GetType().GetField(field, Fields).GetValue(owner);
 
         public static GameObject Node(GameObject parent, string name, params Type[] components)
         {

@@ -301,12 +301,7 @@ public partial class MatchScene
     List<Method_Processor_Syetem.Method_Event> ReplyTable()
     {
         var table = new List<Method_Processor_Syetem.Method_Event>();
-        void On(int id, string name, params Action<object>[] handlers)
-        {
-            var e = new Method_Processor_Syetem.ObjectEvent();
-            foreach (Action<object> h in handlers) e.AddListener(o => h(o));
-            table.Add(new Method_Processor_Syetem.Method_Event { id = id, name = name, someEvent = e });
-        }
+        void On(int id, string name, params Action<object>[] handlers) => SceneWiring.Row(table, id, name, handlers);
         On(3, "HostLeft", o => Disconnection.host_Left_Game(o));
         On(4, "ReceiveGameData", o => Web.processData(o));
         On(7, "GetInfo", o => ClientSetup.respondGetInfo());

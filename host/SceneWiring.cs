@@ -57,6 +57,10 @@ public static class SceneWiring
     public static void Set(Object owner, string field, object value) =>
         owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(owner, value);
 
+    /// <summary>Reads a field as the scene's inspector holds it.</summary>
+    public static T Get<T>(object owner, string field) =>
+        (T)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
+
     public static T Asset<T>(string name) where T : ScriptableObject => (T)Asset(typeof(T), name);
 
     static ScriptableObject Asset(Type type, string name)

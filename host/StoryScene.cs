@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Newtonsoft.Json.Linq;
 using story;
 using TMPro;
@@ -25,7 +24,6 @@ public class StoryScene
     public static ChapterLibraryObj IntroLibrary;
     /// <summary>Blank art the story loads by key: the chapters' icon, the scripts' backgrounds and characters.</summary>
     static readonly string[] Art = { "CrownMageCircle", "Backgrounds/Gate", "Backgrounds/Hall", "Backgrounds/Camp", "Sprites/HeroNeutral", "Sprites/GuideSmile" };
-    const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
     public System_Scriptable_Data_Library Library;
     public Sydavik_ClientSetup_Interface ClientSetup;
@@ -119,38 +117,38 @@ public class StoryScene
         Node(s.gameObject, "Dialogue Canvas", typeof(CanvasScaler)).transform.SetAsFirstSibling();
         // The background canvas holds its wide and narrow backgrounds; the background (its image first)
         // sits in the wide one, where a change stacks its copy beside it.
-        GameObject backgroundCanvas = Field<GameObject>(s, "backgroundCanvas");
+        GameObject backgroundCanvas = SceneWiring.Get<GameObject>(s, "backgroundCanvas");
         backgroundCanvas.AddComponent<CanvasScaler>();
         GameObject wide = Node(backgroundCanvas, "Wide");
         Node(backgroundCanvas, "Narrow");
-        GameObject background = Field<GameObject>(s, "backgroundParentObj");
+        GameObject background = SceneWiring.Get<GameObject>(s, "backgroundParentObj");
         Node(background, "Image");
         background.transform.SetParent(wide.transform, false);
         // The character slots: left, centre, right, off screen.
-        GameObject characters = Field<GameObject>(s, "characterParentObj");
+        GameObject characters = SceneWiring.Get<GameObject>(s, "characterParentObj");
         foreach (string slot in new[] { "Left", "Centre", "Right", "Off" })
             Node(characters, slot);
         // The action notices: can't skip, skip, auto, each with its text.
-        GameObject notices = Field<GameObject>(s, "actionParent");
+        GameObject notices = SceneWiring.Get<GameObject>(s, "actionParent");
         foreach (string notice in new[] { "CantSkip", "Skip", "Auto" })
             Node(Node(notices, notice, typeof(HorizontalLayoutGroup)), "Text", typeof(TextMeshProUGUI));
         foreach (string text in new[] { "sceneNameObj", "speakerNameObj", "dialogueLineObj", "newLineObj" })
-            Field<GameObject>(s, text).AddComponent<TextMeshProUGUI>();
+            SceneWiring.Get<GameObject>(s, text).AddComponent<TextMeshProUGUI>();
         // The wait glyphs: the particle, then its trail and its second icon, each with its material.
         foreach (string wait in new[] { "waitIndicator", "autoNewineIndicator" })
         {
-            GameObject particle = Part(Field<UI_Story_WaitIndicator>(s, wait), "particle", typeof(ParticleSystemRenderer), typeof(ParticleSystem));
+            GameObject particle = Part(SceneWiring.Get<UI_Story_WaitIndicator>(s, wait), "particle", typeof(ParticleSystemRenderer), typeof(ParticleSystem));
             Node(particle, "Trail", typeof(ParticleSystemRenderer));
             Node(particle, "Icon", typeof(ParticleSystemRenderer));
             foreach (ParticleSystemRenderer r in particle.GetComponentsInChildren<ParticleSystemRenderer>(true))
                 r.sharedMaterial = r.trailMaterial = new Material((Shader)null);
         }
         SceneWiring.Shared[typeof(storyMaster)] = s;
-        BuildDecisions(Field<GameObject>(s, "decisionObj"));
-        BuildFullScreenText(Field<GameObject>(s, "fullScreenTextParent"));
+        BuildDecisions(SceneWiring.Get<GameObject>(s, "decisionObj"));
+        BuildFullScreenText(SceneWiring.Get<GameObject>(s, "fullScreenTextParent"));
         BuildInterlude(s);
-        BuildPause(Field<UI_Story_Pause>(s, "pauseParent"));
-        BuildLog(Field<UI_Story_Log>(s, "logParent"));
+        BuildPause(SceneWiring.Get<UI_Story_Pause>(s, "pauseParent"));
+        BuildLog(SceneWiring.Get<UI_Story_Log>(s, "logParent"));
         // Each panel reads its texts from the tables through its own Text_Resrouces.
         foreach (string panel in new[] { "decisionObj", "fullScreenTextParent", "interludeParent", "interludePopupParent", "logParent", "pauseParent" })
             Part(s, panel, typeof(Text_Resrouces));
@@ -182,7 +180,7 @@ public class StoryScene
     /// <summary>The interlude with the children its panels reach by index, the topic and section rows it copies, and its popup.</summary>
     void BuildInterlude(storyMaster s)
     {
-        GameObject root = Field<GameObject>(s, "interludeParent");
+        GameObject root = SceneWiring.Get<GameObject>(s, "interludeParent");
         UI_Story_Interlude interlude = SceneWiring.Wire(root.AddComponent<UI_Story_Interlude>());
         interlude.master = s;
         interlude.interludeLibrary = Library.interludeChapterLibrary;
@@ -221,7 +219,7 @@ public class StoryScene
         Node(interlude.infoCompleteGroup.gameObject, "Text", typeof(TextMeshProUGUI));
         foreach (string cost in new[] { "Label", "Cost", "Mementos" })
             Node(interlude.infoOrirginalCost, cost, typeof(TextMeshProUGUI));
-        SceneWiring.Wire(Field<GameObject>(s, "interludePopupParent").AddComponent<UI_Story_Interlude_Popup>());
+        SceneWiring.Wire(SceneWiring.Get<GameObject>(s, "interludePopupParent").AddComponent<UI_Story_Interlude_Popup>());
     }
 
     /// <summary>The pause menu: its backdrop first, the exit and close buttons with their labels under a frame.</summary>
@@ -254,13 +252,10 @@ public class StoryScene
     /// <summary>The object held in owner's field, given the parts the scene's object has.</summary>
     public static GameObject Part(Component owner, string field, params Type[] parts)
     {
-        object held = owner.GetType().GetField(field, Fields).GetValue(owner);
+        object held = SceneWiring.Get<object>(owner, field);
         GameObject go = held as GameObject ?? ((Component)held).gameObject;
         foreach (Type t in parts)
             if (go.GetComponent(t) == null) go.AddComponent(t);
         return go;
     }
-
-    /// <summary>The value of owner's field, as the scripts hold it.</summary>
-    public static T Field<T>(object owner, string field) => (T)owner.GetType().GetField(field, Fields).GetValue(owner);
 }

@@ -68,7 +68,7 @@ public abstract class StoryTest : MenuTest
     /// <summary>Slot 0's save string on the server: id|bookmark|persistent|game|count.</summary>
     protected string[] ServerSlot() { lock (Server.StorySlots) return Server.StorySlots[Player][0].Value.Split('|'); }
 
-    protected T Field<T>(string name) => StoryScene.Field<T>(Story, name);
+    protected T Field<T>(string name) => SceneWiring.Get<T>(Story, name);
     protected string Text(string name) => Field<GameObject>(name).GetComponent<TextMeshProUGUI>().text;
 }
 
@@ -109,8 +109,8 @@ public class StoryPlayTests : StoryTest
         // The chapter's list: C1-1 cleared, C1-2 opened by C1-1_Done.
         UI_Story_SubChapter_Button[] subs = null;
         Assert.True(RunUntil(() => (subs = Object.FindObjectsOfType<UI_Story_SubChapter_Button>().Where(b => b.name.EndsWith("(Clone)")).ToArray()).Length == 2));
-        Assert.Equal(new[] { "C1-1", "C1-2" }, subs.Select(b => StoryScene.Field<SubChapterInfo>(b, "data").name).OrderBy(n => n));
-        subs.Single(b => StoryScene.Field<SubChapterInfo>(b, "data").name == "C1-1").GetComponent<Button>().onClick.Invoke();
+        Assert.Equal(new[] { "C1-1", "C1-2" }, subs.Select(b => SceneWiring.Get<SubChapterInfo>(b, "data").name).OrderBy(n => n));
+        subs.Single(b => SceneWiring.Get<SubChapterInfo>(b, "data").name == "C1-1").GetComponent<Button>().onClick.Invoke();
         Begin(b => b.buttonC);  // replay
         Assert.True(InScene());
         Assert.True(RunUntil(() => StorySave.slotIDs != null && Line == "We have reached the gate."));

@@ -135,7 +135,7 @@ public class BootScene
     }
 
     /// <summary>The notice pieces NotificationMaster reaches by child index.</summary>
-    static void BuildNoticeParts(NotificationMaster notices)
+    internal static void BuildNoticeParts(NotificationMaster notices)
     {
         var fields = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
         GameObject notice = Engine.NewPrefab("Notice", typeof(RectTransform));

@@ -128,7 +128,7 @@ public partial class MainMenuScene
         SceneWiring.Set(web.AddComponent<UI_Button_Web>(), "URL", CommunityUrl);
     }
 
-    static void BuildTextDisplay(UI_Text_Display d)
+    internal static void BuildTextDisplay(UI_Text_Display d)
     {
         d.gameObject.AddComponent<Canvas>();
         d.gameObject.AddComponent<Text_Resrouces>();

@@ -12,8 +12,8 @@ using UnityEngine.UI;
 /// <summary>
 /// The early prototypes' scenes, each a scene of its own that a developer played in the editor:
 /// the rules stepper (RulesStepper), the prototype's sign-in page (MVP_Login) and its lobby and chat
-/// (MVP_Main), the web account calls (DataBase_System), and the test scripts (TestScript, ClientTest,
-/// Test_PHP). Each is built as its scene held it when the code loads it by name: its objects, their
+/// (MVP_Main), the web account calls (DataBase_System), the test scripts (TestScript, ClientTest,
+/// Test_PHP), and the older settings menu (NewSettingsMenu). Each is built as its scene held it when the code loads it by name: its objects, their
 /// fields, and the buttons' calls. Their addresses point at the stand-ins on this machine.
 /// </summary>
 public class PrototypeScenes
@@ -25,8 +25,9 @@ public class PrototypeScenes
     public const string Script = "TestScript";
     public const string ClientTest = "ClientTest";
     public const string Php = "Test_PHP";
+    public const string Settings = "NewSettingsMenu";
     /// <summary>The names the start plays (MVP_Main is reached by signing in on MVP_Login).</summary>
-    public static readonly string[] Names = { Stepper, Login, DataBase, Script, ClientTest, Php };
+    public static readonly string[] Names = { Stepper, Login, DataBase, Script, ClientTest, Php, Settings };
     /// <summary>The stepper's seats: the player IDs its round is dealt to.</summary>
     public static readonly int[] Seats = { 10, 11 };
 
@@ -54,6 +55,7 @@ public class PrototypeScenes
     public ClientTest_Interface Connect;
     public WebCommunicationTestB_Interface Chat;
     public Test_PHP Page;
+    public NewSettingsMenu SettingsMenu;
 
     static PrototypeScenes() { Engine.Resetting += () => Current = null; }
 
@@ -75,6 +77,7 @@ public class PrototypeScenes
         Engine.SceneBuilders[Script] = () => (Current = new PrototypeScenes()).BuildTestScript();
         Engine.SceneBuilders[ClientTest] = () => (Current = new PrototypeScenes()).BuildClientTest();
         Engine.SceneBuilders[Php] = () => (Current = new PrototypeScenes()).BuildPhp();
+        Engine.SceneBuilders[Settings] = () => (Current = new PrototypeScenes()).BuildSettingsMenu();
     }
 
     /// <summary>Registers the scenes and plays the one named, as the editor plays it; its objects have woken.</summary>
@@ -225,6 +228,57 @@ public class PrototypeScenes
         Page.webAddress = WebAddress;
     }
 
+    /// <summary>The older settings menu over the systems it reads (the data library with the save and local save,
+    /// the notices, the control bar, Input_Master for the cancel key, the localisation, the UI camera, the licences
+    /// page's prefab): its root canvas holds the panel's animator first, the rows' list three levels under the
+    /// scroll, the template row (selection image, title, slider, toggle, four options, the list's arrows and
+    /// value, description) and the apply button, which applies.</summary>
+    void BuildSettingsMenu()
+    {
+        System_Scriptable_Data_Library library = SceneWiring.Build<System_Scriptable_Data_Library>("Data Library");
+        SceneWiring.Shared[typeof(PlayerSaveObj)] = library.UI_PlayerSave;
+        SceneWiring.Shared[typeof(LocalSave)] = library.UI_LocalSave;
+        SceneWiring.Build<UnityEngine.EventSystems.EventSystem>("EventSystem");
+        SceneWiring.Build<Camera>("Main Camera", c => c.gameObject.tag = "MainCamera");
+        SceneWiring.Build<CameraManager>("UI Camera", c => c.gameObject.AddComponent<Camera>());
+        SceneWiring.Build<NotificationMaster>("Notifications", BootScene.BuildNoticeParts);
+        SceneWiring.Build<Input_Master>("Input");
+        SceneWiring.Build<LocalizationInitializer>("Localization");
+        SceneWiring.Build<ControlBarRemaster>("Control Bar", bar => { bar.gameObject.AddComponent<Camera>(); bar.gameObject.AddComponent<Text_Resrouces>(); });
+        SceneWiring.Prefab<UI_Text_Display>("UI_Text_Display", MainMenuScene.BuildTextDisplay);
+        SettingsMenu = SceneWiring.Build<NewSettingsMenu>("Settings Menu", m =>
+        {
+            m.gameObject.AddComponent<Canvas>();
+            StoryScene.Node(m.gameObject, "Panel", typeof(MenuPanelAnimator)).transform.SetAsFirstSibling();
+            GameObject scroll = StoryScene.Node(m.gameObject, "Scroll", typeof(ScrollRectEnsureVisible));
+            Transform list = StoryScene.Part(m, "itemList").transform;
+            list.SetParent(StoryScene.Node(StoryScene.Node(scroll, "Viewport"), "Content").transform, false);
+            GameObject option = StoryScene.Part(m, "firstOption");
+            option.transform.SetParent(list, false);
+            var row = SceneWiring.Wire(StoryScene.Node(option, "Row", typeof(Button)).AddComponent<NewSettingsButton>());
+            GameObject slider = StoryScene.Part(row, "slider", typeof(Slider));
+            StoryScene.Node(slider, "Back");
+            StoryScene.Node(StoryScene.Node(slider, "Fill Area"), "Fill");
+            StoryScene.Node(StoryScene.Node(slider, "Handle Area"), "Handle");
+            StoryScene.Node(StoryScene.Part(row, "toggle"), "Value", typeof(TextMeshProUGUI), typeof(Button));
+            for (int i = 0; i < 4; i++)
+                StoryScene.Node(StoryScene.Part(row, "selection"), "Option", typeof(TextMeshProUGUI), typeof(Button), typeof(NewSettingsSelectionButton));
+            GameObject arrows = StoryScene.Part(row, "list");
+            StoryScene.Node(arrows, "Previous", typeof(Image), typeof(Button));
+            StoryScene.Node(arrows, "Value", typeof(TextMeshProUGUI));
+            StoryScene.Node(arrows, "Next", typeof(Image), typeof(Button));
+            StoryScene.Part(row, "description", typeof(TextMeshProUGUI));
+            GameObject apply = StoryScene.Part(m, "applyButton", typeof(Button));
+            StoryScene.Node(StoryScene.Node(apply, "Frame"), "Label", typeof(TextMeshProUGUI));
+            Buttons["Apply"] = apply.GetComponent<Button>();
+            Buttons["Apply"].onClick.AddListener(m.AskApplyChanges);
+        });
+    }
+
+    /// <summary>The older settings menu's rows in order, once its Start has built them.</summary>
+    public NewSettingsButton[] SettingsRows() =>
+        StoryScene.Part(SettingsMenu, "itemList").transform.Cast<Transform>().Select(o => o.GetChild(0).GetComponent<NewSettingsButton>()).ToArray();
+
     /// <summary>The start's --scene NAME: starts the stand-ins the scene needs, plays it, prints what its
     /// screen shows once it has started, and ends.</summary>
     public static int Play(string name, string address, string data)
@@ -313,6 +367,11 @@ public class PrototypeScenes
             scene.Buttons["Connect"].onClick.Invoke();
             if (Wait(() => gameServer.Connections.Count == 1 && scene.Client.canSend))
                 shown = "Connected to the game server at " + address + ":26000; buttons " + string.Join(", ", scene.Buttons.Keys);
+        }
+        else if (name == Settings)
+        {
+            if (Wait(() => scene.SettingsRows().Length == 8))
+                shown = "Rows: " + string.Join(", ", scene.SettingsRows().Select(r => SceneWiring.Get<TextMeshProUGUI>(r, "title").text)) + "; buttons " + string.Join(", ", scene.Buttons.Keys);
         }
         else if (name == Php)
         {

@@ -541,10 +541,11 @@ public class NewSettingsMenu : MonoBehaviour
         localSave.GetSetting("SETTING_SOUND").value = settingList[1] / 10;
 
         // Both save objects are written each time; the locale is set before the player save is
-        // written.
+        // written, then the game switches to it ("switchLocale").
         localSave.WriteFile();
         playerSave.SetLocale(localeNumber);
         playerSave.WriteFile();
+        EventManager.TriggerEvent("switchLocale");
     }
 
     public void LoadPreferences()

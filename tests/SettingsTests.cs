@@ -56,20 +56,20 @@ public class SettingsTests : MenuTest
     static void Apply(Settings_Master m) => SettingsScreen.Press(m.applyButton.GetComponent<Button>());
 
     /// <summary>Presses the notice's yes button once it is bound.</summary>
-    static void PressYes()
+    internal static void PressYes()
     {
         Engine.RunFor(1f);
         Object.FindObjectsOfType<UIButtonUWP>().First(b => b.gameObject.activeInHierarchy).baseAction.Invoke();
         Engine.RunFor(0.5f);
     }
 
-    static float Vca(string name)
+    internal static float Vca(string name)
     {
         FMODUnity.RuntimeManager.GetVCA("vca:/" + name).getVolume(out float v);
         return v;
     }
 
-    static int Saved(string key) =>
+    internal static int Saved(string key) =>
         Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, int>>(
             File.ReadAllText(Path.Combine(Application.persistentDataPath, "LocalSave.json")))[key];
 
@@ -169,5 +169,95 @@ public class SettingsTests : MenuTest
     {
         OpenMenu();
         Assert.Equal(10, Saved("SETTING_MUSIC"));
+    }
+}
+
+/// <summary>The older settings menu (NewSettingsMenu) as its prototype scene builds it, through its own buttons and keys.</summary>
+public class OlderSettingsMenuTests : EngineTest
+{
+    readonly PrototypeScenes scene;
+    readonly NewSettingsButton[] rows;
+
+    public OlderSettingsMenuTests()
+    {
+        scene = PrototypeScenes.Load(PrototypeScenes.Settings, "127.0.0.1");
+        Engine.RunFor(1f);
+        rows = scene.SettingsRows();
+    }
+
+    static GameObject Part(NewSettingsButton row, string field) => SceneWiring.Get<GameObject>(row, field);
+
+    /// <summary>Opens the music row and drags its slider to half.</summary>
+    void MusicToHalf()
+    {
+        SettingsScreen.Press(rows[0]);
+        Part(rows[0], "slider").GetComponent<Slider>().value = 0.5f;
+    }
+
+    void Apply()
+    {
+        SettingsScreen.Press(scene.Buttons["Apply"]);
+        Engine.RunFor(0.5f);
+    }
+
+    [Fact]
+    public void TheMusicAndTheLanguageAreKeptOnApply()
+    {
+        Assert.Equal("Licences", SceneWiring.Get<TMPro.TextMeshProUGUI>(rows[7], "title").text);
+        MusicToHalf();
+        Assert.Equal(0.5f, SettingsTests.Vca("Music Trial"));
+        Apply();
+        Assert.Equal(5, SettingsTests.Saved("SETTING_MUSIC"));
+
+        SettingsScreen.Press(rows[2]);
+        SettingsScreen.Press(Part(rows[2], "selection").transform.GetChild(3));
+        Engine.RunFor(0.5f);
+        Assert.Equal("Language [fr]", SceneWiring.Get<TMPro.TextMeshProUGUI>(rows[2], "title").text);
+        Assert.Equal("Fullscreen [fr]", Part(rows[4], "selection").transform.GetChild(0).GetComponent<TMPro.TextMeshProUGUI>().text);
+        Apply();
+        Assert.Equal("fr", UnityEngine.Localization.Settings.LocalizationSettings.SelectedLocale.Identifier.Code);
+        Assert.Equal(3, (int)Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Application.persistentDataPath, "PlayerSave.json")))["locale"]);
+    }
+
+    [Fact]
+    public void TheLicencesRowOpensTheLicencesPage()
+    {
+        SettingsScreen.Press(rows[7]);
+        UI_Text_Display page = null;
+        Assert.True(Engine.RunUntil(() => (page = Object.FindObjectOfType<UI_Text_Display>()) != null));
+        Assert.Equal("LeanTween", SceneWiring.Get<TMPro.TMP_Text>(page, "license_title").text);
+        Assert.Equal("1/5", SceneWiring.Get<TMPro.TMP_Text>(page, "license_count").text);
+        SettingsScreen.Press(SceneWiring.Get<TMPro.TMP_Text>(page, "license_next").transform.parent);
+        Assert.Equal("DOTween", SceneWiring.Get<TMPro.TMP_Text>(page, "license_title").text);
+    }
+
+    [Fact]
+    public void DefaultsAreRestoredOnceConfirmed()
+    {
+        MusicToHalf();
+        Apply();
+        SettingsScreen.Press(rows[6]);
+        SettingsTests.PressYes();
+        Assert.Equal(10, SettingsTests.Saved("SETTING_MUSIC"));
+        Assert.Equal(1f, SettingsTests.Vca("Music Trial"));
+        Assert.Equal(1f, Part(rows[0], "slider").GetComponent<Slider>().value);
+    }
+
+    [Fact]
+    public void ClosingWithAnUnappliedChangeAsksFirst()
+    {
+        MusicToHalf();
+        // The cancel key closes the open row, then the menu.
+        for (int i = 0; i < 2 && BootScene.ShownNotice() == null; i++)
+        {
+            Engine.PressKey(KeyCode.Escape);
+            Engine.Step();
+            Engine.ReleaseKey(KeyCode.Escape);
+            Engine.RunFor(0.5f);
+        }
+        Assert.StartsWith("NOTICE:", BootScene.ShownNotice());
+        SettingsTests.PressYes();
+        Assert.True(Engine.RunUntil(() => scene.SettingsMenu == null));
+        Assert.Equal(1f, SettingsTests.Vca("Music Trial"));
     }
 }

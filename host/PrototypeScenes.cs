@@ -52,6 +52,7 @@ public class PrototypeScenes
     public Sydavik_DataBase_System Accounts;
     public TestScript Tests;
     public Sydavik_Client_System Client;
+    public Sydavik_ClientSetup_Interface ClientSetup;
     public ClientTest_Interface Connect;
     public WebCommunicationTestB_Interface Chat;
     public Test_PHP Page;
@@ -174,9 +175,17 @@ public class PrototypeScenes
         AddButton(menu.transform, "Host", Main.hostRoom);
         AddButton(menu.transform, "Find Room", Main.findRoom);
         AddButton(menu.transform, "Send", Main.sendChat);
-        AddButton(menu.transform, "Start", Main.startGame);
+        Main.UI.startButton = AddButton(menu.transform, "Start", Main.startGame).gameObject;
         AddButton(menu.transform, "Exit Room", Main.ExitRoom);
         AddButton(menu.transform, "Quit", Main.ExitGame);
+        // The room: a player's box (name and picture) for each player in it, redrawn when the room is ready or
+        // a player joins. The game's start (gameStartEvent) is left unjoined: the prototype's game classes are empty.
+        Main.UI.playerProfileDisplayBox = Part<RectTransform>(menu.transform, "Players").gameObject;
+        Main.UI.playerProfilePrefab = Engine.NewPrefab("PlayerProfile", typeof(RectTransform), typeof(Image));
+        Part<Image>(Main.UI.playerProfilePrefab.transform, "Picture");
+        Part<TextMeshProUGUI>(Main.UI.playerProfilePrefab.transform, "Name");
+        UnityEditor.Events.UnityEventTools.AddPersistentListener(Main.roomReadyEvent, Main.UI.reDrawRoomUIElements);
+        UnityEditor.Events.UnityEventTools.AddPersistentListener(Main.onPlayerJoinedEvent, Main.UI.reDrawRoomUIElements);
         menu.SetActive(true);
     }
 
@@ -186,14 +195,25 @@ public class PrototypeScenes
         Accounts = SceneWiring.Build<Sydavik_DataBase_System>("DataBase", d => d.webAddress = d.profileAddress = WebAddress);
     }
 
-    /// <summary>TestScript with its packet maker and image; the image comes from the game's web pages.</summary>
+    /// <summary>TestScript with its image (from the game's web pages) and the game's client as the menu has it: the
+    /// packet maker and SendPacket_System on one packet queue, and the client set-up that queues the server's answers;
+    /// the client connects on load, as the boot connects it before the menu.</summary>
     void BuildTestScript()
     {
+        Client = SceneWiring.Asset<Sydavik_Client_System>("Network_Client");
+        Client.serverAddress = GameServerAddress;
+        SceneWiring.Shared[typeof(Sydavik_Client_System)] = Client;
+        SceneWiring.Shared[typeof(NetworKPacket_Queue_Data)] = SceneWiring.Asset<NetworKPacket_Queue_Data>("PacketQueue");
+        SceneWiring.Shared[typeof(MethodInfoQue_Data)] = SceneWiring.Asset<MethodInfoQue_Data>("MethodQueue");
+        PacketMaker packets = SceneWiring.Build<PacketMaker>("PacketMaker");
+        // Its notices field, which it never reads, is left empty.
+        SceneWiring.Build<SendPacket_System>("SendPacket", p => UnityEngine.Object.DestroyImmediate(p.noteMaster.gameObject));
+        ClientSetup = SceneWiring.Build<Sydavik_ClientSetup_Interface>("ClientSetup");
+        ClientSetup.connectToServer();
         var go = new GameObject("Tests", typeof(RectTransform));
         go.SetActive(false);
         Tests = go.AddComponent<TestScript>();
-        Tests.packetMaker = go.AddComponent<PacketMaker>();
-        Tests.packetMaker.data = ScriptableObject.CreateInstance<NetworKPacket_Queue_Data>();
+        Tests.packetMaker = packets;
         Tests.image = Part<Image>(go.transform, "Image");
         Tests.imageUrl = GameWebAddress + "test.png";
         AddButton(go.transform, "Sign In A", Tests.SignInA);
@@ -308,7 +328,7 @@ public class PrototypeScenes
             web.Start();
             web.Add("player", "Password1");
         }
-        if (name == ClientTest)
+        if (name == ClientTest || name == Script)
         {
             gameServer = new StandInServer(new ServerOptions { Address = address });
             gameServer.Start();
@@ -348,6 +368,13 @@ public class PrototypeScenes
             if (Wait(() => Current?.Main != null && Current.Main.playerText.text != "" && server.Clients.Any(c => c.UserId == connection.myID)))
                 shown = "Lobby: signed in as " + Current.Main.playerText.text + " (id " + connection.myID + "), connected to " + address + ":26000, sign-in page "
                     + (Current.Main.loginPage.activeSelf ? "shown" : "hidden") + "; buttons " + string.Join(", ", Current.Buttons.Keys);
+            // Then Host: the room shows the player's box and the start button.
+            Transform players = Current?.Main?.UI.playerProfileDisplayBox?.transform;
+            if (shown != null) Current.Buttons["Host"].onClick.Invoke();
+            if (shown != null && Wait(() => players.childCount == 1 && players.GetChild(0).GetComponentInChildren<TextMeshProUGUI>().text != ""))
+                shown += "; Host: room " + connection.RoomId + " shows " + players.GetChild(0).GetComponentInChildren<TextMeshProUGUI>().text
+                    + "'s box, start button " + (Current.Main.UI.startButton.activeInHierarchy ? "shown" : "hidden");
+            else shown = null;
         }
         else if (name == DataBase)
         {
@@ -358,9 +385,12 @@ public class PrototypeScenes
         }
         else if (name == Script)
         {
-            if (Wait(() => scene.Tests.image.sprite != null))
+            // The player presses Sign In A: account a (password a) on the server answers with its id.
+            Account a = gameServer.AddAccount("a", "a@example.com", "a", "");
+            scene.Buttons["Sign In A"].onClick.Invoke();
+            if (Wait(() => scene.Tests.image.sprite != null && scene.ClientSetup.databaseID.value == a.Id))
                 shown = "Image " + scene.Tests.imageUrl + " shown at " + scene.Tests.image.rectTransform.sizeDelta.x + "x" + scene.Tests.image.rectTransform.sizeDelta.y
-                    + "; buttons " + string.Join(", ", scene.Buttons.Keys);
+                    + "; Sign In A answered: signed in as id " + a.Id + "; buttons " + string.Join(", ", scene.Buttons.Keys);
         }
         else if (name == ClientTest)
         {

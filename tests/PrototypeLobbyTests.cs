@@ -57,6 +57,9 @@ public class PrototypeLobbyTests : EngineTest
         return PrototypeScenes.Current;
     }
 
+    /// <summary>The names in the room's players' boxes, in order.</summary>
+    static string Boxes(PrototypeScenes lobby) => string.Join(",", lobby.Main.UI.playerProfileDisplayBox.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(t => t.text));
+
     [Fact]
     public void TwoClientsMeetInARoomAndChat()
     {
@@ -64,14 +67,15 @@ public class PrototypeLobbyTests : EngineTest
         PrototypeScenes lobby = Lobby("ann");
         Assert.False(lobby.Main.loginPage.activeSelf);
         lobby.Buttons["Host"].onClick.Invoke();
-        Assert.True(Wait(() => ann.RoomId > 0));
+        Assert.True(Wait(() => ann.RoomId > 0 && Boxes(lobby) == "ann"));
+        Assert.True(lobby.Main.UI.startButton.activeInHierarchy);
 
         // bob signs in on a second client (the client is a program's one connection), and ann's stays connected.
         MVP_TestConection.mainClientInterface = null;
         MVP_TestConection bob = SignIn("bob", "pw").Connection;
         lobby = Lobby("bob");
         lobby.Buttons["Find Room"].onClick.Invoke();
-        Assert.True(Wait(() => bob.RoomId == ann.RoomId && ann.playersInRoom.Count == 2));
+        Assert.True(Wait(() => bob.RoomId == ann.RoomId && ann.playersInRoom.Count == 2 && Boxes(lobby) == "ann,bob"));
         Assert.Equal(new[] { 1, 2 }, ann.playersInRoom);
 
         lobby.Main.chatBox.text = "hi";
@@ -130,7 +134,7 @@ public class PrototypeLobbyTests : EngineTest
     }
 }
 
-/// <summary>The client test scripts' scene: they drive the game's own client against the stand-in server.</summary>
+/// <summary>The client test scripts' scenes (ClientTest, TestScript): they drive the game's own client against the stand-in server.</summary>
 public class ClientTestScriptsTests : ServerTest
 {
     PrototypeScenes scene;
@@ -148,6 +152,16 @@ public class ClientTestScriptsTests : ServerTest
         Engine.Step();
         Assert.Equal("MainMenu_Secene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         Assert.True(scene.Client.canSend);
+    }
+
+    [Fact]
+    public void TestScriptsSignInReachesTheServerAndIsAnswered()
+    {
+        Account a = StartServer().AddAccount("a", "a@example.com", "a", "");
+        scene = PrototypeScenes.Load(PrototypeScenes.Script, Address);
+        scene.Buttons["Sign In A"].onClick.Invoke();
+        Assert.True(RunUntil(() => scene.ClientSetup.databaseID.value == a.Id));
+        Assert.Contains(Server.Received, p => p.Type == PacketKind.SignIn && p.Text == "a&a");
     }
 
     public override void Dispose()

@@ -13,8 +13,9 @@ using UnityEngine.UI;
 /// The early prototypes' scenes, each a scene of its own that a developer played in the editor:
 /// the rules stepper (RulesStepper), the prototype's sign-in page (MVP_Login) and its lobby and chat
 /// (MVP_Main), the web account calls (DataBase_System), the test scripts (TestScript, ClientTest,
-/// Test_PHP), and the older settings menu (NewSettingsMenu). Each is built as its scene held it when the code loads it by name: its objects, their
-/// fields, and the buttons' calls. Their addresses point at the stand-ins on this machine.
+/// Test_PHP), and the older settings menu (NewSettingsMenu). Each is built as its scene held it when the
+/// code loads it by name: its objects, their fields, and the buttons' calls. Their addresses point at the
+/// stand-ins on this machine.
 /// </summary>
 public class PrototypeScenes
 {

@@ -55,6 +55,9 @@ public partial class MainMenuScene
         UI_Story_SubChapter_Button subButton = SceneWiring.Wire(sub.AddComponent<UI_Story_SubChapter_Button>());
         StoryScene.Node(sub, "Frame").transform.SetAsFirstSibling();
         StoryScene.Node(subButton.cmLogo, "Image");
+        // Its cleared and new marks show only as Init picks one.
+        StoryScene.AtRest(subButton.clearedText.gameObject);
+        StoryScene.AtRest(subButton.newText.gameObject);
         sub.SetActive(false);
         // The background the menu copies for a sub-chapter: its image first.
         StoryScene.Node(menu.backgroundImageParent, "Image");

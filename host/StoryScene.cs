@@ -128,10 +128,18 @@ public class StoryScene
         GameObject characters = SceneWiring.Get<GameObject>(s, "characterParentObj");
         foreach (string slot in new[] { "Left", "Centre", "Right", "Off" })
             Node(characters, slot);
-        // The action notices: can't skip, skip, auto, each with its text.
+        // The action notices: can't skip, skip, auto, each with its text, hidden until shown.
         GameObject notices = SceneWiring.Get<GameObject>(s, "actionParent");
         foreach (string notice in new[] { "CantSkip", "Skip", "Auto" })
-            Node(Node(notices, notice, typeof(HorizontalLayoutGroup)), "Text", typeof(TextMeshProUGUI));
+        {
+            GameObject n = Node(notices, notice, typeof(HorizontalLayoutGroup));
+            Node(n, "Text", typeof(TextMeshProUGUI));
+            AtRest(n, false);
+        }
+        // The dialogue area: a click advances the line; it shows while a line waits.
+        GameObject advance = SceneWiring.Get<GameObject>(s, "advanceDialogueButton");
+        UnityEditor.Events.UnityEventTools.AddPersistentListener(advance.AddComponent<Button>().onClick, s.ButtonAdvanceText);
+        advance.SetActive(false);
         foreach (string text in new[] { "sceneNameObj", "speakerNameObj", "dialogueLineObj", "newLineObj" })
             SceneWiring.Get<GameObject>(s, text).AddComponent<TextMeshProUGUI>();
         // The wait glyphs: the particle, then its trail and its second icon, each with its material.
@@ -154,20 +162,24 @@ public class StoryScene
             Part(s, panel, typeof(Text_Resrouces));
     }
 
-    /// <summary>The decision panel: its question, its list (a first fixed row) and the option it copies (a label under a frame).</summary>
+    /// <summary>The decision panel: its question, its list (a first fixed row) and the option it copies (a label under a frame, a click choosing it).</summary>
     static void BuildDecisions(GameObject panel)
     {
+        AtRest(panel);
         DecisionMaster decisions = SceneWiring.Wire(panel.AddComponent<DecisionMaster>());
         panel.AddComponent<ScrollRectEnsureVisible>();
         Part(decisions, "decisionText", typeof(TextMeshProUGUI));
         Node(Part(decisions, "decisionGroup", typeof(VerticalLayoutGroup)), "Fixed");
         GameObject option = Part(decisions, "decisionObjectRef", typeof(Button), typeof(DecisionButtonController));
         Node(Node(option, "Frame"), "Text", typeof(TextMeshProUGUI));
+        UnityEditor.Events.UnityEventTools.AddPersistentListener(option.GetComponent<Button>().onClick, option.GetComponent<DecisionButtonController>().Clicked);
+        option.SetActive(false);
     }
 
     /// <summary>The full-screen text: each place holds a name and a line.</summary>
     static void BuildFullScreenText(GameObject panel)
     {
+        AtRest(panel);
         UI_Story_FullscreenText full = SceneWiring.Wire(panel.AddComponent<UI_Story_FullscreenText>());
         foreach (string place in new[] { "centreParent", "leftParent", "rightParent", "trialParent" })
         {
@@ -202,6 +214,8 @@ public class StoryScene
         interlude.toggleCompletedButton.AddComponent<Button>();
         Node(interlude.toggleCompletedButton, "Text", typeof(TextMeshProUGUI));
         interlude.actionButton.transform.SetParent(Node(root, "Action").transform, false);
+        AtRest(interlude.actionButton.transform.parent.gameObject);
+        AtRest(interlude.infoGroupParent);
         interlude.actionButton.AddComponent<Button>();
         Node(interlude.actionButton, "Text", typeof(TextMeshProUGUI));
         interlude.mementosCount.text = "0";
@@ -219,12 +233,16 @@ public class StoryScene
         Node(interlude.infoCompleteGroup.gameObject, "Text", typeof(TextMeshProUGUI));
         foreach (string cost in new[] { "Label", "Cost", "Mementos" })
             Node(interlude.infoOrirginalCost, cost, typeof(TextMeshProUGUI));
-        SceneWiring.Wire(SceneWiring.Get<GameObject>(s, "interludePopupParent").AddComponent<UI_Story_Interlude_Popup>());
+        AtRest(SceneWiring.Wire(SceneWiring.Get<GameObject>(s, "interludePopupParent").AddComponent<UI_Story_Interlude_Popup>()).animParent.gameObject);
+        AtRest(root, false);
     }
 
     /// <summary>The pause menu: its backdrop first, the exit and close buttons with their labels under a frame.</summary>
     static void BuildPause(UI_Story_Pause pause)
     {
+        foreach (string hidden in new[] { "tooltipA", "tooltipB" })
+            AtRest(Part(pause, hidden));
+        AtRest(pause.gameObject);
         Node(pause.gameObject, "Backdrop").transform.SetAsFirstSibling();
         foreach (string button in new[] { "exitScene", "closeMenu" })
             Node(Node(Part(pause, button, typeof(DecisionButtonController)), "Frame"), "Text", typeof(TextMeshProUGUI));
@@ -233,6 +251,7 @@ public class StoryScene
     /// <summary>The log: its list (a first fixed row) in a viewport, and the entry it copies.</summary>
     static void BuildLog(UI_Story_Log log)
     {
+        AtRest(log.gameObject);
         GameObject list = Part(log, "layoutParent");
         list.transform.SetParent(Node(log.gameObject, "Viewport").transform, false);
         Node(list, "Fixed");
@@ -247,6 +266,15 @@ public class StoryScene
         foreach (Type t in parts) go.AddComponent(t);
         if (parts.Length == 0) go.AddComponent<Image>();
         return go;
+    }
+
+    /// <summary>A panel as the scene holds it before its script first shows it: clear, taking no input, active or not.</summary>
+    public static void AtRest(GameObject panel, bool active = true)
+    {
+        CanvasGroup group = panel.GetComponent<CanvasGroup>();
+        group.alpha = 0;
+        group.interactable = group.blocksRaycasts = false;
+        panel.SetActive(active);
     }
 
     /// <summary>The object held in owner's field, given the parts the scene's object has.</summary>

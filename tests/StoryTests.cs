@@ -54,9 +54,9 @@ public abstract class StoryTest : MenuTest
 
     protected string Line => Text("dialogueLineObj");
 
-    /// <summary>Clicks the advance button whenever it is shown, until done.</summary>
+    /// <summary>Clicks the dialogue area whenever it is shown, until done.</summary>
     protected bool ClickUntil(Func<bool> done, float seconds = 20) =>
-        RunUntil(() => { if (Story && Field<GameObject>("advanceDialogueButton").activeSelf) Story.ButtonAdvanceText(); return done(); }, seconds);
+        RunUntil(() => { if (Story && Field<GameObject>("advanceDialogueButton").activeSelf) Field<GameObject>("advanceDialogueButton").GetComponent<Button>().onClick.Invoke(); return done(); }, seconds);
 
     /// <summary>The decision buttons on show.</summary>
     protected DecisionButtonController[] Options => Field<GameObject>("decisionObj").GetComponentsInChildren<DecisionButtonController>().Where(b => b.name.EndsWith("(Clone)")).ToArray();
@@ -74,20 +74,27 @@ public abstract class StoryTest : MenuTest
 
 public class StoryPlayTests : StoryTest
 {
-    [Fact]
-    public void ANewPlayersStoryMenuBeginsTheFirstSceneWhichGoesOnFromTheChosenBranchToTheNextScene()
+    [Theory]
+    [InlineData(0, "Left it is.", "Onward!", "C1-1-left")]
+    [InlineData(1, "Right it is.", "Carefully then.", "C1-1-right")]
+    public void ANewPlayersStoryMenuBeginsTheFirstSceneWhichGoesOnFromTheChosenBranchToTheNextScene(int option, string chosen, string branch, string flag)
     {
         OpenStory();
         Assert.True(InScene());
         Assert.Equal("C1-1", StorySave.currentSubChapter);
+        // The panels wait hidden until their scripts show them.
+        Assert.Equal(0, Field<GameObject>("decisionObj").GetComponent<CanvasGroup>().alpha);
+        Assert.False(Notice(0).activeSelf || Notice(1).activeSelf || Notice(2).activeSelf || Field<GameObject>("interludeParent").activeSelf);
         Assert.True(ClickUntil(() => Options.Length == 2));
         Assert.Equal("The Gate", Text("sceneNameObj"));
         Assert.Equal("(I must choose well.)", Line);
         Assert.Equal("Take the left path", Options[0].transform.GetChild(0).GetChild(0).GetComponent<TextMeshProUGUI>().text);
-        Options[0].Clicked();
-        Assert.True(ClickUntil(() => Line == "Onward!"));
-        // The branch's flag is kept in the save slot; courage rose on the left.
-        Assert.True(StorySave.GetFlagExists("C1-1-left") && StorySave.GetFlagExists("courage"));
+        Options[option].GetComponent<Button>().onClick.Invoke();
+        Assert.True(ClickUntil(() => Line == chosen));
+        Assert.True(ClickUntil(() => Line == branch));
+        // The branch's flag is kept in the save slot; courage rose on the left only.
+        Assert.True(StorySave.GetFlagExists(flag));
+        Assert.Equal(option == 0, StorySave.GetFlagExists("courage"));
         // The link opens the next scene (StoryScene builds its new storyMaster).
         Assert.True(ClickUntil(() => Line == "Welcome to the hall.", 40));
         Assert.Equal("The Hall", Text("sceneNameObj"));
@@ -98,7 +105,7 @@ public class StoryPlayTests : StoryTest
         Assert.True(RunUntil(() => ServerSlot()[1].StartsWith("C1-2,-1,")));  // the next scene's bookmark, from its top
         string[] slot = ServerSlot();
         Assert.Contains("C1-1_Done,True", slot[2]);
-        Assert.Contains("C1-1-left,True", slot[3]);
+        Assert.Contains(flag + ",True", slot[3]);
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -139,7 +146,8 @@ public class StoryControlTests : StoryTest
         Engine.ReleaseKey(KeyCode.S);
         Press(KeyCode.A);
         Engine.ReleaseKey(KeyCode.A);
-        Assert.True(storyMaster.auto && Notice(2).activeSelf);
+        Assert.True(storyMaster.auto);
+        Assert.True(RunUntil(() => Notice(2).activeSelf));  // once the refusal's notice has shown
         Assert.True(RunUntil(() => Line == "What was that?!" && Field<GameObject>("advanceDialogueButton").activeSelf));  // no clicks
         Field<Button>("logButton").onClick.Invoke();
         Assert.True(storyMaster.menuLock);
@@ -171,6 +179,7 @@ public class StoryControlTests : StoryTest
         Assert.True(RunUntil(() => (slots = Object.FindObjectsOfType<UI_Story_Save_Button>().Where(b => b.name.EndsWith("(Clone)")).ToArray()).Length == 3));
         slots.Single(b => b.SlotNumber.text == "2").loadButton.GetComponent<Button>().onClick.Invoke();
         Assert.Equal(1, StorySave.slot);
+        Assert.True(RunUntil(() => Player.StorySlot == "1"));  // the chosen slot, kept on the server's profile
         // The slot is made by stamping its time, kept on the server; the panel is built again from the save.
         Assert.True(RunUntil(() => { lock (Server.StorySlots) return Server.StorySlots[Player][1].Value.Split('|')[1] != ""; }));
         Assert.True(RunUntil(() => Object.FindObjectsOfType<UI_Story_Save_Button>().Count(b => b.name.EndsWith("(Clone)") && b.bookmark.activeSelf && b.SlotNumber.text == "2") == 1));

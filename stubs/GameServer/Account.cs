@@ -17,6 +17,8 @@ namespace GameServer
         /// <summary>Whether the player takes the game's e-mails (asked at sign-up).</summary>
         public bool OptIn;
         public string Title = "";
+        /// <summary>The story save slot the player chose, as UpdateProfile sent it; "" when none.</summary>
+        public string StorySlot = "";
         public int Coins;
         public int RewardPoints;
         public List<string> Unlocks = new List<string>();

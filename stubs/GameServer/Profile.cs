@@ -1,5 +1,5 @@
 // Stand-in for the game's server: the profile's packets. UpdateProfile keeps a field of the signed-in
-// account (0 icon, 1 side, 3 title; no reply), getMyPlayerInfo answers its user record and
+// account (0 icon, 1 side, 2 story save slot, 3 title; no reply), getMyPlayerInfo answers its user record and
 // GetPlayerStats its stats in the '$' sections PlayerStats.updateStats reads.
 using System;
 using System.Collections.Generic;
@@ -40,6 +40,7 @@ namespace GameServer
                 string value = Uri.UnescapeDataString(f[1]);
                 if (f[0] == "0") c.Account.Icon = value;
                 else if (f[0] == "1") c.Account.LightSkin = value == "1";
+                else if (f[0] == "2") c.Account.StorySlot = value;
                 else if (f[0] == "3") c.Account.Title = value;
             };
             this.Handlers[PacketKind.getMyPlayerInfo] = (c, text) =>

@@ -1,6 +1,6 @@
 // Stand-in for Unity's serializer as the loader and Instantiate use it: serialized fields get Unity's defaults
 // ("" strings, empty arrays/lists, new [Serializable] instances), ISerializationCallbackReceiver runs, and Instantiate
-// copies serialized fields of a hierarchy, re-pointing references inside the clone to their clones.
+// copies serialized fields of a hierarchy and its events' persistent calls, re-pointing references inside the clone to their clones.
 #pragma warning disable SYSLIB0050
 using System;
 using System.Collections;
@@ -209,6 +209,9 @@ namespace UnityEngine
             if (depth >= MaxDepth) return null;
             var n = New(t) ?? RuntimeHelpers.GetUninitializedObject(t);
             CopyFields(v, n, map, depth + 1);
+            // An event's persistent calls (the inspector's joins) are serialized too: a call on an object of the clone goes to its clone.
+            if (v is Events.UnityEventBase e && map != null)
+                ((Events.UnityEventBase)n).persistent = e.persistent.Select(d => d.Target is Object o && map.TryGetValue(o, out var c) ? Delegate.CreateDelegate(d.GetType(), c, d.Method) : d).ToList();
             return n;
         }
     }

@@ -284,7 +284,7 @@ public partial class MainMenuScene
     /// <summary>
     /// Deck building (UI_Deck_Custom, MainMenuPanel 10): the owned cards (DeckStorage, one row a card as
     /// UnshuffledDeck's) and their list, the deck's list with its card template first, the three slot
-    /// tabs, the tooltip, the bars, and the way back to the options.
+    /// tabs (each selecting its slot), the tooltip, the bars, and the way back to the options.
     /// </summary>
     static void DeckCustom()
     {
@@ -321,6 +321,8 @@ public partial class MainMenuScene
         void Awake()
         {
             Press(transform, "Close", GetComponent<UI_Deck_Custom>().ClosePanel);
+            foreach (string tab in new[] { "slotA", "slotB", "slotC" })
+                Press(transform, tab, transform.Find(tab).GetComponent<UI_Deck_Custom_Slot_Button>().Select);
         }
     }
 

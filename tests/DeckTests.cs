@@ -79,8 +79,8 @@ public class DeckTests : MenuTest
         Assert.Equal(saved, DeckListObj.DeckToSave(DeckListObj.GetSlotFromSave(Scene.Library.Get_Int_List("deckSave"), 0)));
         Assert.False(screen.saveButton.interactable);
 
-        screen.slotButtonB.Select();  // the server's deck of slot B, loaded with the menu
-        Engine.RunFor(2);
+        Click(screen.slotButtonB);  // tab B: the server's deck of slot B, loaded with the menu
+        Engine.RunFor(1);
         Assert.Equal("80", screen.totalCurrent.text);
         Click(screen.equipButton);
         Assert.True(RunUntil(() => Player.ActiveDeck == 1));

@@ -297,6 +297,7 @@ public class PlayerSaveObj : ScriptableObject
     {
         coins.value += amount;
         WriteFile();
+        EventManager.TriggerEvent("updateCoins");
     }
 
     /// <summary>

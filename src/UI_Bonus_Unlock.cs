@@ -566,6 +566,7 @@ public class UI_Bonus_Unlock : MonoBehaviour
 
     private void UnlockSkin(string key)
     {
+        PlayerSave.AddUnlock(key);
     }
 
     private async void PreviewSkin()

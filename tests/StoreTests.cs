@@ -134,15 +134,19 @@ public class StoreTests : MenuTest
         Assert.DoesNotContain(Server.Received, p => p.Type == PacketKind.UnlockedReward || p.Type == PacketKind.SteamInitMTX);
     }
 
-    /// <summary>Opens the rewards menu as the trial home's rewards button does (UI_Trial_Home.Open_Rewards), after a
-    /// match played today or not, and waits for the server's pending rewards.</summary>
+    /// <summary>Opens the rewards menu with the trial home's rewards button, after a match played today or not, and
+    /// waits for the server's pending rewards.</summary>
     UI_Bonus_Unlock OpenRewards(bool playedToday = true)
     {
         if (playedToday)
             Save.AddRewardPoints(5);
-        Assert.True(Engine.TryGetAsset("UI_Bonus_Unlock", out Object prefab));
-        UI_Bonus_Unlock menu = Object.Instantiate((GameObject)prefab).GetComponent<UI_Bonus_Unlock>();
-        Assert.True(RunUntil(() => Server.Received.Any(p => p.Type == PacketKind.GetPendingRewards)));
+        Menu.Buttons["UI_Trial_Home"].onClick.Invoke();
+        UI_Trial_Home home = null;
+        Assert.True(RunUntil(() => (home = Object.FindObjectOfType<UI_Trial_Home>()) != null));
+        Engine.Step();
+        SceneWiring.Get<Button>(home, "home_rewards_button").onClick.Invoke();
+        UI_Bonus_Unlock menu = null;
+        Assert.True(RunUntil(() => (menu = Object.FindObjectOfType<UI_Bonus_Unlock>()) != null && Server.Received.Any(p => p.Type == PacketKind.GetPendingRewards)));
         RunUntil(() => Save.pendingRewards.Count > 0, 2);  // none when the day is already claimed
         Engine.RunFor(0.5f);
         return menu;
@@ -159,6 +163,7 @@ public class StoreTests : MenuTest
         menu.button_dailyReward.onClick.Invoke();
         Assert.Equal(60, Save.GetCoins());
         Assert.True(RunUntil(() => Server.Received.Any(p => p.Type == PacketKind.ClaimReward && p.Text == uuid)));
+        Assert.True(RunUntil(() => Menu.ProfileBox.Coin.text == "60", 2));  // the profile box counts up to it
 
         menu.button_dailyReward.onClick.Invoke();
         Engine.RunFor(1);
@@ -182,6 +187,27 @@ public class StoreTests : MenuTest
         Assert.True(RunUntil(() => BootScene.ShownNotice() != null, 5));
         Assert.StartsWith("NO REWARD:", BootScene.ShownNotice());
         Assert.Equal(!beforeOpening, Server.Received.Any(p => p.Type == PacketKind.ClaimReward));
+    }
+
+    [Fact]
+    public void TheMonthsSkinIsClaimedIntoTheSaveAndShownOwnedOnItsHerosPanel()
+    {
+        OpenMenu(s => Player.RewardPoints = 1000);  // the monthly cap reached
+        UI_Bonus_Unlock menu = OpenRewards(false);
+        menu.button_monthlyReward.onClick.Invoke();
+        Assert.True(RunUntil(() => Player.Unlocks.Contains("BASE_MUKAKI_1")));
+        Assert.True(Save.CheckUnlock("BASE_MUKAKI_1"));
+        menu.button_close.onClick.Invoke();
+        Assert.True(RunUntil(() => menu == null, 2));
+
+        Menu.Buttons["UI_Deck_Options"].onClick.Invoke();
+        UI_Deck_Options options = null;
+        Assert.True(RunUntil(() => (options = Object.FindObjectOfType<UI_Deck_Options>()) != null));
+        options.transform.Find("Hero Deck").GetComponent<Button>().onClick.Invoke();
+        Transform skins = null;
+        Assert.True(RunUntil(() => Object.FindObjectOfType<UI_Deck_Hero_Panel>() != null && (skins = SceneWiring.Get<GameObject>(Object.FindObjectOfType<UI_Deck_Hero_Panel>(), "skinListParent").transform).childCount > 1));
+        Assert.Contains(Enumerable.Range(1, skins.childCount - 1).Select(i => skins.GetChild(i)),
+            row => row.GetChild(0).GetComponent<TMP_Text>().text.Contains("'BASE_MUKAKI_1'") && row.GetComponent<CanvasGroup>().alpha == 1);
     }
 
     [Theory]

@@ -79,8 +79,8 @@ namespace GameServer
         public int DailyMoneraCap = 500;
         public int DailyRewardCap = 3;
         public int MonthlyPointsCap = 1000;
-        /// <summary>The month's skin, SKIN_<hero>_<index> as the rewards menu reads it.</summary>
-        public string MonthlySkin = "SKIN_MUKAKI_1";
+        /// <summary>The month's skin, its unlock key <hero name>_<index> as the rewards menu and the hero panel read it.</summary>
+        public string MonthlySkin = "BASE_MUKAKI_1";
         public bool TrialEnabled = true;
         public bool StoryEnabled = true;
         public int ExchangeMinimum = 100;

@@ -1,7 +1,6 @@
 using System;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Rendering.Universal;
 using UnityEngine.UI;
 
 /// <summary>
@@ -36,7 +35,6 @@ public partial class MainMenuScene
     public static void FitToScreen(Camera camera)
     {
         camera.gameObject.SetActive(false);
-        camera.gameObject.AddComponent<UniversalAdditionalCameraData>();
         var aspect = camera.gameObject.AddComponent<CameraAspect>();
         aspect.canvas_scale = System_Scriptable_Data_Library.instance.Get_Float_Data("CanvasScale");
         aspect.nonStandardRes = true;

@@ -47,6 +47,7 @@ public class HeroPanelTests : MenuTest
         UI_Deck_Artwork_View viewer = null;
         Assert.True(RunUntil(() => (viewer = Object.FindObjectOfType<UI_Deck_Artwork_View>()) != null));
         Engine.RunFor(2);
+        Assert.Empty(Engine.Exceptions);  // its own camera started too
         Assert.Equal(Resource_Master.Get_Hero_File(MainMenuHeroScoll.Heroes.base_krokos, 4), Get<Image>(viewer, "heroCard").sprite.name);  // skin 1, dark side
         Assert.Contains("'BASE_KROKOS_ARTIST_1'", Get<TMP_Text>(viewer, "artist").text);
         Get<GameObject>(viewer, "exitButton").GetComponent<Button>().onClick.Invoke();

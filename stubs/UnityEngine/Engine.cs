@@ -210,6 +210,8 @@ namespace UnityEngine
             Serializer.AfterDeserialize(c);
             if (c is MonoBehaviour mb && !g.isAsset && g.activeInHierarchy) Awaken(mb);
             if (c is Canvas cv) cv.Drive();
+            // The project renders with URP, which gives every camera its additional camera data.
+            if (c is Camera) AddComponent(g, typeof(Rendering.Universal.UniversalAdditionalCameraData));
             return c;
         }
         static void SwapToRect(GameObject g)

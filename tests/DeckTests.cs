@@ -67,7 +67,7 @@ public class DeckTests : MenuTest
     [Fact]
     public void ADeckIsSavedOnTheServerAndAnotherSlotEquipped()
     {
-        OpenMenu(s => { Player.Decks[0] = DefaultDeck; Player.Decks[1] = DefaultDeck; });
+        OpenMenu(s => Player.Decks[0] = DefaultDeck);
         UI_Deck_Custom screen = OpenDeckBuilding();
         Click(Shown<UI_Deck_Custom_DeckCard>(screen.deckParent)[5]);             // a red spell A out: 79
         Click(Shown<UI_Deck_Custom_StorageCard>(screen.storageParent)[0]);       // a red energy in: 80
@@ -79,8 +79,11 @@ public class DeckTests : MenuTest
         Assert.Equal(saved, DeckListObj.DeckToSave(DeckListObj.GetSlotFromSave(Scene.Library.Get_Int_List("deckSave"), 0)));
         Assert.False(screen.saveButton.interactable);
 
-        Click(screen.slotButtonB);  // tab B: the server's deck of slot B, loaded with the menu
-        Engine.RunFor(1);
+        Click(screen.slotButtonB);  // tab B: slot B holds no deck yet
+        Assert.Equal("0", screen.totalCurrent.text);
+        Click(screen.resetDefaults);  // the default deck, once the notice is answered yes
+        NotificationMaster.instance.transform.Find("Notice(Clone)").GetChild(3).GetChild(0).GetComponent<UIButtonUWP>().baseAction.Invoke();
+        Assert.True(RunUntil(() => Player.Decks.ContainsKey(1) && Player.Decks[1] == DefaultDeck));
         Assert.Equal("80", screen.totalCurrent.text);
         Click(screen.equipButton);
         Assert.True(RunUntil(() => Player.ActiveDeck == 1));

@@ -113,6 +113,9 @@ public partial class MainMenuScene
                 Art(parts[0] + "_" + (int.Parse(parts[1]) + 1) + "_" + parts[2]);
             }
         }
+        // The bots' picture (Bot_System.getBotInfo) and its dark variant.
+        Art("Profile_1_1");
+        Art("Profile_2_1");
         foreach (Resource_Master.EnergyElement element in new[] { Resource_Master.EnergyElement.red, Resource_Master.EnergyElement.green, Resource_Master.EnergyElement.blue, Resource_Master.EnergyElement.yellow })
             for (int variation = 1; variation <= 5; variation++)
             {

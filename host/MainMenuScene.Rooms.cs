@@ -72,14 +72,25 @@ public partial class MainMenuScene
             GameObject returnButton = SceneWiring.Get<GameObject>(h, "returnButton");
             returnButton.AddComponent<Button>();
             returnButton.AddComponent<UI_Menu_Trial_Breadcrumb_Back>();
-            RoomParts.Node(returnButton, "Icon");
-            RoomParts.Node(RoomParts.Node(returnButton, "Frame"), "Text", typeof(TextMeshProUGUI));
+            // Its frame's image (child 0/0), and the panel (child 1) with its label and its icon's image.
+            RoomParts.Node(RoomParts.Node(returnButton, "Frame"), "Image", typeof(Image));
+            GameObject backPanel = RoomParts.Node(returnButton, "Panel", typeof(Image));
+            RoomParts.Node(backPanel, "Text", typeof(TextMeshProUGUI));
+            RoomParts.Node(RoomParts.Node(backPanel, "Icon"), "Image", typeof(Image));
             Transform code = SceneWiring.Get<RectTransform>(h, "rooomCode_inputViewParent");
             for (int i = 0; i < 5; i++) RoomParts.Node(RoomParts.Node(code.gameObject, "Box"), "Text", typeof(TextMeshProUGUI));
             RoomParts.Label(SceneWiring.Get<RectTransform>(h, "titleParent").gameObject, 1);
             foreach (string button in new[] { "roomCode_search_button", "home_tutorial_button", "home_rewards_button", "home_standard_trial", "home_takeover_trial",
                 "standard_quick_play", "standard_host", "takeover_quick_play", "takeover_host" })
-                RoomParts.Label(SceneWiring.Get<Button>(h, button).gameObject, 2).AddComponent<InterfaceSFXControl>();
+            {
+                GameObject b = RoomParts.Label(SceneWiring.Get<Button>(h, button).gameObject, 2);
+                b.AddComponent<InterfaceSFXControl>();
+                // The highlight: the button's own image, its title (child 1) and subtitle (child 2).
+                var look = b.AddComponent<UI_Trial_Home_Button>();
+                SceneWiring.Set(look, "coreImage", b.GetComponent<Image>());
+                SceneWiring.Set(look, "title", b.transform.GetChild(1).GetComponent<TextMeshProUGUI>());
+                SceneWiring.Set(look, "subtitle", b.transform.GetChild(2).GetComponent<TextMeshProUGUI>());
+            }
             foreach (string button in new[] { "standard_Ranking", "takeover_Ranking" }) RoomParts.Label(SceneWiring.Get<Button>(h, button).gameObject, 0);
             foreach (string toggle in new[] { "standard_privacy_toggle", "takeover_privacy_toggle" }) PrivacyToggle(SceneWiring.Get<UI_Menu_Trial_Toggle>(h, toggle));
             foreach (int expansion in TrialExpansions)
@@ -91,8 +102,11 @@ public partial class MainMenuScene
         });
     }
 
+    /// <summary>A privacy toggle: its start side is public (UI_Trial_Home.SetSide(false), not private), its end side private.</summary>
     static void PrivacyToggle(UI_Menu_Trial_Toggle toggle)
     {
+        toggle.startTextKey = "MENU_TRIAL_TOGGLE_PUBLIC";
+        toggle.endTextKey = "MENU_TRIAL_TOGGLE_PRIVATE";
         toggle.gameObject.AddComponent<Button>();
         toggle.gameObject.AddComponent<Text_Resrouces>();
     }
@@ -226,16 +240,32 @@ public partial class MainMenuScene
                 RoomParts.Label(SceneWiring.Get<GameObject>(profile, part), 0).AddComponent<Button>();
             for (int i = 0; i < 2; i++) RoomParts.Label(RoomParts.Node(SceneWiring.Get<GameObject>(profile, "addDenyFriendButtonGroup"), "Button", typeof(Button)), 0);
             SceneWiring.Get<GameObject>(profile, "pendingNoticeText").AddComponent<TextMeshProUGUI>();
+            foreach (string part in new[] { "joinGameButton", "addDenyFriendButtonGroup", "pendingNoticeText", "sendRequestButton", "removeFriendButton" })
+                SceneWiring.Get<GameObject>(profile, part).SetActive(false);
+            // The invitation notice's template (Display_Notice): a panel with the player's name and the line.
+            GameObject notice = SceneWiring.Get<GameObject>(menu, "noticeSample");
+            RoomParts.Label(RoomParts.Node(notice, "Panel"), 1);
+            notice.SetActive(false);
             m.gameObject.AddComponent<FriendsCalls>();
         });
     }
 
-    /// <summary>The friends menu's button events: requests, add, remove, search, and the list's scrollbar.</summary>
+    /// <summary>The friends menu's button events: requests, add, remove, search, and the list's scrollbar;
+    /// while it is open, a declined invitation (InviteDeclined, the decliner's id) is told by its notice.</summary>
     public class FriendsCalls : MonoBehaviour
     {
+        UI_Friends_Menu menu;
+
+        void OnEnable() => EventManager.StartListening("InviteDeclined", Declined);
+
+        void OnDisable() => EventManager.StopListening("InviteDeclined", Declined);
+
+        void Declined(object id) => menu.Display_Notice(System_Scriptable_Data_Library.instance.friendsList.value
+            .FirstOrDefault(f => f.id.ToString() == id.ToString())?.username, UI_Friends_Menu.noticeType.manualDecline);
+
         void Awake()
         {
-            var menu = GetComponent<UI_Friends_Menu>();
+            menu = GetComponent<UI_Friends_Menu>();
             void On(string button, UnityAction call) => SceneWiring.Get<GameObject>(menu, button).GetComponent<Button>().onClick.AddListener(call);
             On("buttonRequests", menu.Open_Friend_Request);
             On("buttonAddFriend", menu.Open_Add_Friend);

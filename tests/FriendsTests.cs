@@ -145,12 +145,13 @@ public class FriendsTests : MenuTest
         Press(Part("buttonRequests").transform);
         Assert.True(RunUntil(() => Rows("PlayerRequestGroup").Length == 1));
         Assert.Equal(new[] { "bob" }, Names("PlayerRequestGroup"));
+        Assert.Equal(new[] { "addDenyFriendButtonGroup" }, MenuParts.Actions(Rows("PlayerRequestGroup")[0]));
 
         Press(Rows("PlayerRequestGroup")[0].Find("addDenyFriendButtonGroup").GetChild(accept ? 0 : 1));
         Assert.True(RunUntil(() => Rows("PlayerOnlineGroup").Length == (accept ? 2 : 1) && BootScene.ShownNotice() != null));
         Assert.Equal(accept ? 3 : 0, Relation("bob"));
         Assert.Equal(accept ? new[] { "bob", "cy" } : new[] { "cy" }, Names("PlayerOnlineGroup"));
-        Assert.StartsWith(accept ? "REQUEST SENT:" : "NO PLAYER:", BootScene.ShownNotice());
+        Assert.StartsWith(accept ? "FRIEND REQUEST:" : "REMOVED:", BootScene.ShownNotice());
     }
 
     [Fact]
@@ -162,10 +163,11 @@ public class FriendsTests : MenuTest
         Search("BOB");
         Assert.True(RunUntil(() => Rows("AddFriendGroup").Length == 2));
         Assert.Equal(new[] { "bob", "bobby" }, Names("AddFriendGroup"));
+        Assert.Equal(new[] { "sendRequestButton" }, MenuParts.Actions(Rows("AddFriendGroup")[1]));
 
         Press(Rows("AddFriendGroup")[1].Find("sendRequestButton"));
         Assert.True(RunUntil(() => Relation("bobby") == 1 && BootScene.ShownNotice() != null));
-        Assert.StartsWith("REQUEST SENT:", BootScene.ShownNotice());
+        Assert.StartsWith("FRIEND REQUEST:", BootScene.ShownNotice());
         Assert.Equal(0, Relation("bob"));
     }
 
@@ -188,8 +190,10 @@ public class FriendsTests : MenuTest
         Assert.True(RunUntil(() => Rows("PlayerOnlineGroup").Length == 2));
         Press(Part("buttonRemoveFriend").transform);
         Assert.True(RunUntil(() => Rows("PlayerRequestGroup").Length == 2));
+        Assert.Equal(new[] { "removeFriendButton" }, MenuParts.Actions(Rows("PlayerRequestGroup")[0]));
         Press(Rows("PlayerRequestGroup")[0].Find("removeFriendButton"));
-        Assert.True(RunUntil(() => Names("PlayerOnlineGroup").SequenceEqual(new[] { "cy" })));
+        Assert.True(RunUntil(() => Names("PlayerOnlineGroup").SequenceEqual(new[] { "cy" }) && BootScene.ShownNotice() != null));
+        Assert.StartsWith("REMOVED:", BootScene.ShownNotice());
         Assert.Equal(0, Relation("bob"));
         Assert.Equal(3, Relation("cy"));
     }

@@ -30,4 +30,8 @@ static class MenuParts
     }
 
     public static void Click(Component c) => c.GetComponent<Button>().onClick.Invoke();
+
+    /// <summary>The action widgets a friend row shows.</summary>
+    public static string[] Actions(Transform row) => Array.FindAll(new[] { "joinGameButton", "addDenyFriendButtonGroup", "pendingNoticeText", "sendRequestButton", "removeFriendButton" },
+        part => row.Find(part).gameObject.activeSelf);
 }

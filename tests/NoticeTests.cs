@@ -28,7 +28,7 @@ public class NoticeTests : MenuTest
         Notices.NewNotification(new notification(43, NotificationType.notice, -1, () => passed++, () => passed--));
         Engine.RunFor(1);
         PressYes();
-        Assert.True(RunUntil(() => BootScene.ShownNotice() == "RESET SETTINGS: Put every setting back to its default?", 5));
+        Assert.True(RunUntil(() => BootScene.ShownNotice() == "KEEP SETTINGS: Keep the new settings? Without an answer they go back in 15 seconds.", 5));
         Assert.Equal(0, passed);
         Engine.RunFor(1);
         PressYes();
@@ -46,7 +46,7 @@ public class NoticeTests : MenuTest
         Assert.Equal("INVITE SENT", push.transform.GetChild(0).GetChild(1).GetComponent<TMPro.TMP_Text>().text);
         Assert.True(RunUntil(() => !push.activeSelf && passed, 6));
         Notices.NewNotification(new notification(54, NotificationType.notice, -1, null));
-        Assert.StartsWith("REQUEST SENT:", BootScene.ShownNotice());
+        Assert.StartsWith("FRIEND REQUEST:", BootScene.ShownNotice());
     }
 
     [Fact]

@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using GameServer;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -51,9 +52,11 @@ public class RoomTests : MenuTest
 
     void AddBot() => Click(OpenLobby.transform.Find("Add Bot"));
 
-    /// <summary>The names on the lobby's player cards that are shown.</summary>
-    string[] Shown() => Get<GameObject>(OpenLobby, "playerObjectParents").GetComponentsInChildren<UI_SmallPlayerProfile>()
-        .Where(p => p.GetComponent<CanvasGroup>().alpha > 0.5f).Select(p => Get<TextMeshProUGUI>(p, "playerName").text).ToArray();
+    /// <summary>The lobby's player cards that are shown, and their names.</summary>
+    UI_SmallPlayerProfile[] Cards() => Get<GameObject>(OpenLobby, "playerObjectParents").GetComponentsInChildren<UI_SmallPlayerProfile>()
+        .Where(p => p.GetComponent<CanvasGroup>().alpha > 0.5f).ToArray();
+
+    string[] Shown() => Cards().Select(p => Get<TextMeshProUGUI>(p, "playerName").text).ToArray();
 
     bool StartAllowed => Get<GameObject>(OpenLobby, "startButton").GetComponent<CanvasGroup>().interactable;
 
@@ -118,7 +121,11 @@ public class RoomTests : MenuTest
     {
         UI_Trial_Home home = OpenTrials();
         Panel(home, true);
+        // The toggle's word: public until pressed, then private (the room it hosts).
+        TextMeshProUGUI privacy = Get<TextMeshProUGUI>(Get<UI_Menu_Trial_Toggle>(home, "standard_privacy_toggle"), "text");
+        Assert.True(RunUntil(() => privacy.text.Contains("MENU_TRIAL_TOGGLE_PUBLIC")));
         Click(Get<UI_Menu_Trial_Toggle>(home, "standard_privacy_toggle"));
+        Assert.True(RunUntil(() => privacy.text.Contains("MENU_TRIAL_TOGGLE_PRIVATE")));
         Press(home, "standard_host");
         Assert.True(RunUntil(() => OpenLobby != null && Shown().Length == 1 && home == null));
         Assert.Equal("1&8&0&", Sent(PacketKind.NewRoom).Single());
@@ -134,6 +141,7 @@ public class RoomTests : MenuTest
         // Each bot's id carries its powers (the players in the room when it was added); its title comes from the shipped list.
         Assert.Equal(new[] { "ann", "Ada the Novice", "Ada the Hopeful" }, Shown());
         Assert.Equal(new[] { Player.Id, -101101, -102102 }, RoomOf(Player).Members);
+        Assert.True(RunUntil(() => Cards().Skip(1).All(p => Get<Image>(p, "profileImg").sprite?.name == "Profile_1_1")));
         Engine.RunFor(0.6f);
         Assert.True(StartAllowed);
 
@@ -278,10 +286,31 @@ public class RoomTests : MenuTest
         Click(Get<GameObject>(OpenLobby, "inviteFriendsGroup").transform.GetChild(1));
         UI_Friends_Menu friends = null;
         Assert.True(RunUntil(() => (friends = Object.FindObjectOfType<UI_Friends_Menu>()) != null && Get<GameObject>(friends, "PlayerOnlineGroup").transform.childCount == 1));
+        Assert.Equal(new[] { "joinGameButton" }, Actions(Get<GameObject>(friends, "PlayerOnlineGroup").transform.GetChild(0)));
         Click(Get<GameObject>(friends, "PlayerOnlineGroup").transform.GetChild(0).Find("joinGameButton"));
         Assert.True(RunUntil(() => Sent(PacketKind.InviteFriend).Count == 1));
         Assert.StartsWith(RoomOf(Player).Id + "&0&" + Player.Id + "|ann|", Next(other, PacketKind.InviteFriend));
         Assert.Equal(bob.Id.ToString(), Sent(PacketKind.InviteFriend).Single());
+        // bob declines: the friends menu tells who.
+        Send(other, PacketKind.RespondToFriendInvite, RoomOf(Player).Id.ToString());
+        Assert.True(RunUntil(() => friends.noticeParent.GetComponentsInChildren<TextMeshProUGUI>().Any(t => t.text == "bob")));
+        Assert.Contains(friends.noticeParent.GetComponentsInChildren<TextMeshProUGUI>(), t => t.text.Contains("FRIEND_INVITE_DECLINE"));
+    }
+
+    [Fact]
+    public void TheTrialHomesButtonsAndItsBackButtonLightUpWhenPointedAt()
+    {
+        UI_Trial_Home home = OpenTrials();
+        Panel(home, true);
+        var pointer = new PointerEventData(EventSystem.current);
+        Transform back = Get<GameObject>(home, "returnButton").transform, host = Get<Button>(home, "standard_host").transform;
+        Assert.True(RunUntil(() => back.gameObject.activeInHierarchy && host.gameObject.activeInHierarchy));
+        ExecuteEvents.Execute(back.gameObject, pointer, ExecuteEvents.pointerEnterHandler);
+        ExecuteEvents.Execute(host.gameObject, pointer, ExecuteEvents.selectHandler);
+        ColorUtility.TryParseHtmlString("#E9C668", out Color gold);
+        Assert.Equal(gold, back.GetChild(0).GetChild(0).GetComponent<Image>().color);
+        Assert.Equal((gold, Color.black), (host.GetComponent<Image>().color, host.GetChild(1).GetComponent<TextMeshProUGUI>().color));
+        Assert.Empty(Engine.Exceptions);
     }
 
     UI_Invite_Notification Invite => UI_Invite_Notification.instance;

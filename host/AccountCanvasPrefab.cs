@@ -40,7 +40,8 @@ public static class AccountCanvasPrefab
         {
             GameObject button = Node(Get<GameObject>(canvas, panel), name);
             Button(button);
-            Node(button, "Label", typeof(TextMeshProUGUI));
+            // Its label, the button's name as the prefab held it (e.g. "Confirm Email").
+            Node(button, "Label", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>().text = name.Replace(" Button", "");
         }
         canvas.gameObject.AddComponent<AccountCanvasCalls>();
     }

@@ -44,7 +44,9 @@ public class UI_Cursor : MonoBehaviour
 
     // Stores fx objects remaining frames before they die;
     // 24/09/2020
-    private Dictionary<GameObject, int> FX_Manager;
+    // Made here too: a duplicate cursor from a reloaded boot scene, destroyed in its Start, still runs
+    // one Update that reads it.
+    private Dictionary<GameObject, int> FX_Manager = new Dictionary<GameObject, int>();
 
     // Removes old fx objects if for some reason
     // they are not removed;

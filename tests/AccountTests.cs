@@ -189,6 +189,17 @@ public class AccountTests : MenuTest
         Assert.Null(Stored());
         Assert.Contains(Server.Received, p => p.Type == PacketKind.Logout);
         Assert.Equal(-1, Scene.Library.Get_Int("MainMenuPanel").value);
+        // Signed in again from the splash: the menu loads, and nothing threw on the way.
+        Engine.RunFor(1);
+        Press(Field<Button>(BootScene.OpenSplash(), "startButton").gameObject);
+        TakeCanvas();
+        Press("acc_Log_In_Button");
+        canvas.logIN_Email_Field.text = "ann@example.com";
+        canvas.logIN_Password_Field.text = "Password1";
+        Engine.Step();
+        Press("logIn_Button", 0);
+        Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu_Secene" && Save.isLoggedIn));
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Theory]
@@ -238,6 +249,7 @@ public class AccountTests : MenuTest
         OpenCanvas();
         Press("acc_Sign_Up_Button");
         canvas.signUP_Email_Field.text = "ann@example.com";
+        Assert.Equal("Confirm Email", AccountCanvasPrefab.Extra(canvas, "Confirm Email Button").GetComponentInChildren<TMP_Text>().text);
         Press("Confirm Email Button");
         Assert.True(RunUntil(() => web.Sent.Contains("email_confirm.php ann@example.com")));
     }

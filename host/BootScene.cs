@@ -145,9 +145,10 @@ public class BootScene
         GameObject buttons = Node(notice, "Buttons");
         foreach (string name in new[] { "Yes", "No" })
         {
-            GameObject button = Node(buttons, name, typeof(UIButtonUWP));
-            Node(button, "Icon");
+            // Each with its highlight (NotificationButtonControl: the button's image and its label, child 0).
+            GameObject button = Node(buttons, name, typeof(UIButtonUWP), typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button), typeof(NotificationButtonControl));
             Node(button, "Text", typeof(TextMeshProUGUI));
+            Node(button, "Icon");
             Node(button, "Picture", typeof(TextMeshProUGUI));
         }
         typeof(NotificationMaster).GetField("Notice", fields).SetValue(notices, notice);

@@ -40,7 +40,10 @@ public partial class MainMenuScene
             StoreNode(indicator.Indicator_Icon, "Ring");
             indicator.Indicator_Icon.SetActive(false);
             // The back button returns to the main screen, as the menu's panels do.
-            StoreNode(s.gameObject, "Back", typeof(Image), typeof(Button));
+            // Its music control: opening the store ("Shop") moves the menu's music to the store's; pressing back returns it to the main
+            // menu's value (AudioControlSystem.MainMenuTransitionInitializer's "main").
+            var music = StoreNode(s.gameObject, "Back", typeof(Image), typeof(Button)).AddComponent<InterfaceMusicControl>();
+            (music.nameEnable, music.nameClick, music.type, music.parameters) = ("Shop", "MenuTransition", "Velocity", new List<string> { "0.01" });
             s.gameObject.AddComponent<MenuPanelAnimator>();
             s.gameObject.AddComponent<StoreCalls>();
         });

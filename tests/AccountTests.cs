@@ -82,6 +82,16 @@ public class AccountTests : MenuTest
         Engine.RunFor(wait);
     }
 
+    /// <summary>Signs in as ann from the account canvas's login panel.</summary>
+    void SignInWithEmail()
+    {
+        Press("acc_Log_In_Button");
+        canvas.logIN_Email_Field.text = "ann@example.com";
+        canvas.logIN_Password_Field.text = "Password1";
+        Engine.Step();
+        Press("logIn_Button", 0);
+    }
+
     static bool Usable(GameObject button) => button.GetComponent<Button>().interactable;
 
     static string Shown(GameObject text) => text.GetComponent<CanvasGroup>().alpha > 0 ? text.GetComponent<TMP_Text>().text : null;
@@ -153,11 +163,7 @@ public class AccountTests : MenuTest
     public void SignInWithEmailKeepsTheTokenAndLoadsTheMenu()
     {
         OpenCanvas();
-        Press("acc_Log_In_Button");
-        canvas.logIN_Email_Field.text = "ann@example.com";
-        canvas.logIN_Password_Field.text = "Password1";
-        Engine.Step();
-        Press("logIn_Button", 0);
+        SignInWithEmail();
         Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu_Secene"));
         Assert.True(Save.isLoggedIn);
         Assert.Equal("token-1", Stored()?.loginToken.value);
@@ -193,11 +199,7 @@ public class AccountTests : MenuTest
         Engine.RunFor(1);
         Press(Field<Button>(BootScene.OpenSplash(), "startButton").gameObject);
         TakeCanvas();
-        Press("acc_Log_In_Button");
-        canvas.logIN_Email_Field.text = "ann@example.com";
-        canvas.logIN_Password_Field.text = "Password1";
-        Engine.Step();
-        Press("logIn_Button", 0);
+        SignInWithEmail();
         Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu_Secene" && Save.isLoggedIn));
         Assert.Empty(Engine.Exceptions);
     }

@@ -27,6 +27,11 @@ public class NoticeTests : MenuTest
         int passed = 0;
         Notices.NewNotification(new notification(43, NotificationType.notice, -1, () => passed++, () => passed--));
         Engine.RunFor(1);
+        // Pointed at, the yes button lights up gold with a black label.
+        GameObject yes = Notices.transform.Find("Notice(Clone)").GetChild(3).GetChild(0).gameObject;
+        UnityEngine.EventSystems.ExecuteEvents.Execute(yes, new UnityEngine.EventSystems.PointerEventData(null), UnityEngine.EventSystems.ExecuteEvents.pointerEnterHandler);
+        ColorUtility.TryParseHtmlString("#E2BF68", out Color gold);
+        Assert.Equal((gold, Color.black), (yes.GetComponent<UnityEngine.UI.Image>().color, yes.transform.GetChild(0).GetComponent<TMPro.TMP_Text>().color));
         PressYes();
         Assert.True(RunUntil(() => BootScene.ShownNotice() == "KEEP SETTINGS: Keep the new settings? Without an answer they go back in 15 seconds.", 5));
         Assert.Equal(0, passed);

@@ -90,8 +90,13 @@ public class StoreTests : MenuTest
         Assert.True(info.Purchased.activeSelf);
         Assert.False(info.button2.activeSelf);
 
-        shop.transform.Find("Back").GetComponent<Button>().onClick.Invoke();
+        // The store's music while it is open; its back button, pressed, returns the menu's.
+        FMODUnity.RuntimeManager.StudioSystem.getParameterByName("MenuTransition", out float transition);
+        Assert.Equal(1f, transition);
+        SettingsScreen.Press(shop.transform.Find("Back"));
         Assert.True(RunUntil(() => shop == null, 2));
+        FMODUnity.RuntimeManager.StudioSystem.getParameterByName("MenuTransition", out transition);
+        Assert.Equal(0.01f, transition, 3);
     }
 
     [Fact]

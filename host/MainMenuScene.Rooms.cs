@@ -102,7 +102,8 @@ public partial class MainMenuScene
         });
     }
 
-    /// <summary>A privacy toggle: its start side is public (UI_Trial_Home.SetSide(false), not private), its end side private.</summary>
+    /// <summary>A privacy toggle: its start side is public (UI_Trial_Home.SetSide(false), not private), its end side private
+    /// (UI_Lobby_Manager.SetSide(true) for a private room).</summary>
     static void PrivacyToggle(UI_Menu_Trial_Toggle toggle)
     {
         toggle.startTextKey = "MENU_TRIAL_TOGGLE_PUBLIC";
@@ -181,10 +182,8 @@ public partial class MainMenuScene
             GameObject code = RoomParts.Node(m.gameObject, "Code", typeof(Button));
             SceneWiring.Get<TextMeshProUGUI>(m, "roomCode").transform.SetParent(code.transform, false);
             RoomParts.Node(RoomParts.Node(code, "Copied"), "Text", typeof(TextMeshProUGUI));
-            GameObject privacy = SceneWiring.Get<GameObject>(m, "privacyToggle");
-            privacy.AddComponent<Text_Resrouces>();
-            privacy.AddComponent<Button>();
-            SceneWiring.Wire(privacy.AddComponent<UI_Menu_Trial_Toggle>());
+            // The room's privacy toggle, worded as the trial home's (a private room, SetSide(true), reads private).
+            PrivacyToggle(SceneWiring.Wire(SceneWiring.Get<GameObject>(m, "privacyToggle").AddComponent<UI_Menu_Trial_Toggle>()));
             SceneWiring.Wire(SceneWiring.Get<GameObject>(m, "timer").AddComponent<UI_Trial_Timer>());
             RoomParts.Label(RoomParts.Node(m.gameObject, "Add Bot", typeof(Button)), 0);
             m.gameObject.AddComponent<LobbyCalls>();

@@ -119,7 +119,7 @@ public class RoomTests : MenuTest
     [Fact]
     public void TheHostFillsTheRoomWithBotsAndStartsIt()
     {
-        UI_Trial_Home home = OpenTrials();
+        UI_Trial_Home home = OpenTrials(s => Player.Icon = "Profile_1_10");  // the picture sign-up gives first
         Panel(home, true);
         // The toggle's word: public until pressed, then private (the room it hosts).
         TextMeshProUGUI privacy = Get<TextMeshProUGUI>(Get<UI_Menu_Trial_Toggle>(home, "standard_privacy_toggle"), "text");
@@ -131,6 +131,8 @@ public class RoomTests : MenuTest
         Assert.Equal("1&8&0&", Sent(PacketKind.NewRoom).Single());
         Assert.Equal(new[] { "ann" }, Shown());
         Assert.Equal(RoomOf(Player).Code, Get<TextMeshProUGUI>(OpenLobby, "roomCode").text);
+        TextMeshProUGUI lobbyPrivacy = Get<TextMeshProUGUI>(Get<GameObject>(OpenLobby, "privacyToggle").GetComponent<UI_Menu_Trial_Toggle>(), "text");
+        Assert.True(RunUntil(() => lobbyPrivacy.text.Contains("MENU_TRIAL_TOGGLE_PRIVATE")));
 
         AddBot();
         Assert.True(RunUntil(() => Shown().Length == 2));
@@ -141,7 +143,7 @@ public class RoomTests : MenuTest
         // Each bot's id carries its powers (the players in the room when it was added); its title comes from the shipped list.
         Assert.Equal(new[] { "ann", "Ada the Novice", "Ada the Hopeful" }, Shown());
         Assert.Equal(new[] { Player.Id, -101101, -102102 }, RoomOf(Player).Members);
-        Assert.True(RunUntil(() => Cards().Skip(1).All(p => Get<Image>(p, "profileImg").sprite?.name == "Profile_1_1")));
+        Assert.True(RunUntil(() => Cards().Select(p => Get<Image>(p, "profileImg").sprite?.name).SequenceEqual(new[] { "Profile_1_10", "Profile_1_1", "Profile_1_1" })));
         Engine.RunFor(0.6f);
         Assert.True(StartAllowed);
 

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// <summary>
 /// The main menu's store and rewards: the store panel (UI_Store: ShopMaster with the shipped items,
 /// its detail panel, the game-pass button and its indicator), the shop's item panels, the purchase
-/// popup and the new-hero animation, the transaction handler, the rewards menu and the store's art.
+/// popup and the new-hero animation, the rewards menu and the store's art.
 /// </summary>
 public partial class MainMenuScene
 {
@@ -75,8 +75,6 @@ public partial class MainMenuScene
                     StoreNode(v.transform.GetChild(i).gameObject, "layer", typeof(RectTransform));
                 }
             });
-        // The handler of money purchases: TransactionHandler.instance keeps the one that says it is active.
-        Engine.RegisterAsset("TransactionHandler", Engine.NewPrefab("TransactionHandler", typeof(SteamTransactionHandler), typeof(GooglePlayTransactionHandler)));
         RewardsPrefab();
         StoreArt(items);
     }

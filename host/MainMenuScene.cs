@@ -72,6 +72,8 @@ public partial class MainMenuScene
         ClientSetup = SceneWiring.Build<Sydavik_ClientSetup_Interface>("ClientSetup");
         Bots = SceneWiring.Build<Bot_System>("Bots");
         Stats = SceneWiring.Build<GameStats>("Stats");
+        // Money purchases and the Steam account's pass state (replies 34 and 35).
+        SceneWiring.Build<SteamTransactionHandler>("TransactionHandler");
         Processing = SceneWiring.Build<Sydavik_methodProcessing_Interface>("NetCode", p =>
         {
             p.players = Library.Get_Player_List("PlayersInGame");
@@ -143,6 +145,7 @@ public partial class MainMenuScene
         On(9, "GetUser", o => Processing.updatePlayerInfo(o));
         On(11, "GetNews", o => News.LoadArticles(o));
         On(12, "GetUsers", o => Processing.updatePlayersInfo(o));
+        On(16, "GetCloudSave", o => ClientSetup.ResyncTransactions(o));  // asked for after a Steam purchase
         On(21, "FindRoomByID", o => Processing.TriggerFindRoomFailed(o));
         On(22, "PlayerLeftRoom", o => Processing.TriggerOnPlayerLeaveEvent(o));
         On(24, "SaveDeck", o => Menu.LoadAllDecks(o));
@@ -152,6 +155,8 @@ public partial class MainMenuScene
         On(28, "InviteFriend", o => ClientSetup.OnPlayerInvite(o));
         On(29, "RespondToFriendInvite", o => ClientSetup.OnPlayerInviteDeclined(o));
         On(32, "GetManualFlags", o => Processing.Recive_Manual(o));
+        On(34, "SteamAcountStatusResponse", o => save.SetGamePass(o));
+        On(35, "BindSteamToUser", o => save.SetGamePass(o));
         On(39, "getSaveSlotList", o => ClientSetup.GetSaveSLotListReturn(o), o => ClientSetup.CheckSlotCount());
         On(40, "makeNewSaveSlot", o => ClientSetup.GetSaveSLotListReturn(o));
         On(41, "getSaveSlotData", o => ClientSetup.SaveSlotLoadReturn(o));

@@ -262,6 +262,18 @@ public class PlayerSaveObj : ScriptableObject
         }
     }
 
+    /// <summary>
+    /// The Steam account's answer (SteamAcountStatusResponse, BindSteamToUser): the pass state by its
+    /// name. It closes the overlay that waits for it; a bound account tells the store.
+    /// </summary>
+    public void SetGamePass(object o)
+    {
+        gpState = (GamePass)Enum.Parse(typeof(GamePass), o.ToString());
+        EventManager.TriggerEvent("purchaseLoadClose");
+        if (gpState == GamePass.bound)
+            EventManager.TriggerEvent("accountBound");
+    }
+
     private static List<string> List(string line)
     {
         return new List<string>(line.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries));
@@ -370,12 +382,10 @@ public class PlayerSaveObj : ScriptableObject
         return locale.value;
     }
 
-    /// <summary>
-    /// Not written here; callers write the file when they keep it.
-    /// </summary>
     public void SetLocale(int index)
     {
         locale.value = index;
+        WriteFile();
     }
 
     public string GetSaveIcon()

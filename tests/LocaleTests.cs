@@ -18,7 +18,6 @@ public class LocaleTests : MenuTest
         {
             var save = ScriptableObject.CreateInstance<PlayerSaveObj>();
             save.SetLocale(stored);
-            save.WriteFile();
         }
         CultureInfo before = CultureInfo.CurrentUICulture;
         try
@@ -40,6 +39,10 @@ public class LocaleTests : MenuTest
     {
         Boot("fr-FR", stored);
         Assert.Equal((language, locale), (Selected, Save.GetLocale()));
+        // The save keeps it for the next start.
+        var next = ScriptableObject.CreateInstance<PlayerSaveObj>();
+        Assert.True(next.TryLoadFromFile());
+        Assert.Equal(locale, next.GetLocale());
     }
 
     [Fact]

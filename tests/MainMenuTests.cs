@@ -40,16 +40,27 @@ public class MainMenuTests : MenuTest
     }
 
     [Fact]
-    public void AfterTheWelcomeThePassIsCheckedUntilItIsKnown()
+    public void AfterTheWelcomeThePassIsCheckedUntilSteamsAccountIsKnown()
     {
-        OpenMenu();
+        // The server answers the Steam ticket only once the welcome has closed.
+        Action<GameServer.Connection, string> answer = null;
+        Action reply = null;
+        OpenMenu(s =>
+        {
+            answer = s.Handlers[PacketKind.SteamLinkUserAcount];
+            s.Handlers[PacketKind.SteamLinkUserAcount] = (c, ticket) => reply = () => answer(c, ticket);
+        });
         UI_Info_Panel welcome = null;
-        Assert.True(RunUntil(() => (welcome = UnityEngine.Object.FindObjectOfType<UI_Info_Panel>()) != null));
+        Assert.True(RunUntil(() => (welcome = UnityEngine.Object.FindObjectOfType<UI_Info_Panel>()) != null && reply != null));
         ((GameObject)Field(welcome, "button_A")).GetComponent<Button>().onClick.Invoke();
         Assert.True(RunUntil(() => welcome == null && UnityEngine.Object.FindObjectOfType<LoadingCanvasComponent>() != null));
-        Save.gpState = PlayerSaveObj.GamePass.disabled;
-        EventManager.TriggerEvent("purchaseLoadClose");
-        Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<LoadingCanvasComponent>() == null && UnityEngine.Object.FindObjectOfType<UI_Info_Panel>() != null));
+        Engine.RunFor(1);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<LoadingCanvasComponent>());
+        lock (Server.Sync) reply();
+        Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<LoadingCanvasComponent>() == null));
+        Assert.Equal(PlayerSaveObj.GamePass.unbound_valid, Save.gpState);
+        Engine.RunFor(1);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<LoadingCanvasComponent>());
     }
 
     [Fact]

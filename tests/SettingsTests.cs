@@ -153,8 +153,7 @@ public class SettingsTests : MenuTest
     public void TheAccessibleFontReplacesTheGameFontOnceApplied()
     {
         Settings_Master m = OpenSettings();
-        // The player's language is English, the one with an accessible font (the save signed in with has none yet).
-        Save.SetLocale(0);
+        // The player's language is English (the first start's choice), the one with an accessible font.
         PressTab(m, "SETTING_TAB_ACCESSIBILITY");
         TMPro.TextMeshProUGUI title = RowOf(m, "SETTING_FONT").titleText;
         Assert.Equal("Yorkten Slab Bold Game", title.font.name);

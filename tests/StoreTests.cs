@@ -2,22 +2,20 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GameServer;
+using Steamworks;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>The main menu's store, coin and money purchases, the game pass and the rewards, against the stand-in server.</summary>
+/// <summary>The main menu's store, coin and money purchases, the game pass and the rewards, against the stand-in server and Steam's.</summary>
 public class StoreTests : MenuTest
 {
     /// <summary>Presses the main screen's store button and waits for the store's items.</summary>
     ShopMaster OpenStore()
     {
         Assert.True(RunUntil(() => Object.FindObjectOfType<UI_Info_Panel>() != null));  // the menu's welcome comes first
-        // The store's text is read for the chosen language, which LocalizationInitializer sets at boot.
-        if (Save.GetLocale() == -1)
-            Save.SetLocale(0);
         Menu.Buttons["UI_Store"].onClick.Invoke();
         Assert.True(RunUntil(() => Object.FindObjectOfType<ShopMaster>() != null && Panels(Object.FindObjectOfType<ShopMaster>()).Any()));
         Engine.RunFor(1);  // the store takes no press while it fades in
@@ -118,20 +116,23 @@ public class StoreTests : MenuTest
         Assert.DoesNotContain(Server.Received, p => p.Type == PacketKind.UnlockedReward);
     }
 
-    [Fact]
-    public void AMoneyPurchaseWithoutSteamOrAStoreUnlocksNothing()
+    [Theory]
+    [InlineData(false)]  // Steam's user does not authorise it: the code's cancelled path
+    [InlineData(true)]   // the user authorises it: the server unlocks it once Steam finalises the order
+    public void AMoneyPurchaseIsUnlockedOnlyWhenSteamsUserAuthorisesIt(bool authorised)
     {
         OpenMenu();
-        StoreInfoPanel info = OpenItem(OpenStore(), "Hero pack");
+        if (authorised) SteamWebApi.UserAuthorises();
+        ShopMaster shop = OpenStore();
+        StoreInfoPanel info = OpenItem(shop, "Hero pack");
         Assert.Equal("$4.99", info.Money.GetComponent<TMP_Text>().text);
-        // A pass item while the pass is not known: the pass is offered first, then "continue" buys.
-        UI_Info_Panel pass = PressForInfoPanel(info.button2.GetComponent<Button>());
-        Assert.True(InfoButton(pass, "button_B").activeSelf);
-        InfoButton(pass, "button_A").GetComponent<Button>().onClick.Invoke();
+        info.button2.GetComponent<Button>().onClick.Invoke();
         ConfirmPurchase();
-        Engine.RunFor(2);
-        Assert.False(Save.CheckUnlock("EX1"));
-        Assert.DoesNotContain(Server.Received, p => p.Type == PacketKind.UnlockedReward || p.Type == PacketKind.SteamInitMTX);
+        Assert.True(RunUntil(() => Server.Received.Any(p => p.Type == PacketKind.SteamConfirmMTX) && Object.FindObjectOfType<LoadingCanvasComponent>() == null, 5));
+        Assert.Equal(authorised, RunUntil(() => Save.CheckUnlock("EX1"), 2));
+        Assert.Equal(authorised, Player.Unlocks.Contains("EX1"));
+        // Not bought: the store still offers it at its price.
+        if (!authorised) Assert.Contains("Hero pack $4.99", Listed(shop));
     }
 
     /// <summary>Opens the rewards menu as the trial home's rewards button does (UI_Trial_Home.Open_Rewards), after a
@@ -204,37 +205,34 @@ public class StoreTests : MenuTest
         Assert.Equal(held, Save.GetRewardPoints());
     }
 
-    [Theory]
-    [InlineData(PlayerSaveObj.GamePass.Locked, true, false)]  // the tooltip offers the pass
-    [InlineData(PlayerSaveObj.GamePass.bound, false, true)]   // bound, with EX1 and EX2 still to redeem
-    public void TheStoresPassButtonShowsThePassState(PlayerSaveObj.GamePass state, bool tooltip, bool indicator)
+    [Fact]
+    public void ABoundAccountsPassButtonShowsItemsToRedeem()
     {
-        OpenMenu();
-        Save.gpState = state;
+        OpenMenu(s => Player.SteamId = SteamUser.GetSteamID().ToString());
         ShopMaster shop = OpenStore();
-        UI_Store_GP_Button button = shop.GetComponentInChildren<UI_Store_GP_Button>();
-        Assert.Equal(tooltip, button.gamePassTooltip.gameObject.activeSelf);
-        Assert.Equal(indicator, shop.GetComponentInChildren<GP_Indicator>().Indicator_Icon.activeSelf);
+        Assert.True(RunUntil(() => shop.GetComponentInChildren<GP_Indicator>().Indicator_Icon.activeSelf, 2));  // EX1 and EX2 still to redeem
+        Assert.Equal(PlayerSaveObj.GamePass.bound, Save.gpState);
     }
 
     [Fact]
-    public void BindingThePassWithoutSteamSendsNoSteamId()
+    public void ThePassPanelOffersToBindTheSteamAccountAndCloses()
     {
         OpenMenu();
-        Save.gpState = PlayerSaveObj.GamePass.unbound_valid;
         UI_Info_Panel info = PressForInfoPanel(OpenStore().GetComponentInChildren<UI_Store_GP_Button>().GetComponent<Button>());
+        Assert.Equal("Game Pass: Bind your Steam account to this account to use your game pass.",
+            SceneWiring.Get<TMP_Text>(info, "title").text + ": " + SceneWiring.Get<TMP_Text>(info, "body").text);
         Assert.True(InfoButton(info, "button_A").activeSelf && InfoButton(info, "button_B").activeSelf);
         InfoButton(info, "button_B").GetComponent<Button>().onClick.Invoke();
-        Assert.True(RunUntil(() => Server.Received.Any(p => p.Type == PacketKind.BindSteamToUser && p.Text == "")));
-        Assert.True(RunUntil(() => info == null, 2));
+        Assert.True(RunUntil(() => info == null && Object.FindObjectOfType<LoadingCanvasComponent>() == null && Save.gpState == PlayerSaveObj.GamePass.bound));
+        Assert.Equal(SteamUser.GetSteamID().ToString(), Player.SteamId);
     }
 
     [Fact]
     public void ANewSignUpsHeroesAreRevealedThenShownInTheArtworkViewer()
     {
-        OpenMenu();
+        OpenMenu(s => Player.SteamId = SteamUser.GetSteamID().ToString());
         Scene.Library.Get_Int("SignUpState").value = 1;
-        Save.gpState = PlayerSaveObj.GamePass.bound;
+        Assert.True(RunUntil(() => Save.gpState == PlayerSaveObj.GamePass.bound));
         UI_Info_Panel info = PressForInfoPanel(OpenStore().GetComponentInChildren<UI_Store_GP_Button>().GetComponent<Button>());
         InfoButton(info, "button_A").GetComponent<Button>().onClick.Invoke();
 

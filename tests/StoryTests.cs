@@ -32,7 +32,6 @@ public abstract class StoryTest : MenuTest
             };
             set?.Invoke(s);
         });
-        Save.SetLocale(0);  // the player's language: English, as the first run's choice sets it
         Assert.True(RunUntil(() => StorySave.slotIDs != null && (int)typeof(StorySave).GetField("LoadCount", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null) <= 0
             && typeof(StorySave).GetField("PersistentFlags", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null) != null));
         Menu.Buttons["UI_Story_Chapter"].onClick.Invoke();
@@ -184,7 +183,6 @@ public class StoryRuleTests : StoryTest
     public void WithoutTheServersSlotsThreeEmptySlotsAreUsedAfterThreeSecondsAndTheStoryPlaysOffline()
     {
         OpenMenu(s => s.Handlers.Remove(PacketKind.getSaveSlotList));
-        Save.SetLocale(0);
         Assert.Null(StorySave.slotIDs);
         Assert.True(RunUntil(() => StorySave.slotIDs != null));
         Assert.Equal(new string[3], StorySave.slotIDs);

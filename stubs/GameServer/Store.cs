@@ -1,7 +1,7 @@
 // Stand-in for the game's server: the store and rewards. A coin purchase (UnlockedReward, the item's
 // description id) is paid from the account's coins; the day's and the month's rewards are pending
 // until claimed (GetPendingRewards, ClaimReward with the uuid); points above the monthly cap are
-// exchanged for coins (ClaimReward "EXCHANGE_POINTS"); a Steam binding needs a Steam id.
+// exchanged for coins (ClaimReward "EXCHANGE_POINTS").
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,14 +37,6 @@ namespace GameServer
                 if (c.Account != null) c.Send(PacketKind.GetPendingRewards, string.Join("\n", this.PendingRewards(c.Account).Select(r => r.Key + "|" + r.Value)));
             };
             this.Handlers[PacketKind.ClaimReward] = (c, text) => { if (c.Account != null) c.Send(PacketKind.ClaimReward, this.Claim(c.Account, text)); };
-            this.Handlers[PacketKind.BindSteamToUser] = (c, text) =>
-            {
-                bool steam = c.Account != null && text != "" && text != "0";
-                if (steam) c.Account.SteamId = text;
-                c.Send(PacketKind.BindSteamToUser, steam ? "bound" : "unbound_steamFail");
-            };
-            this.Handlers[PacketKind.CheckSteamBinding] = (c, text) =>
-                c.Send(PacketKind.SteamAcountStatusResponse, c.Account != null && c.Account.SteamId != "" ? "bound" : "unbound_invalid");
         }
 
         // The cloud save after the purchase; unchanged when the item is unknown, owned or too dear.

@@ -186,7 +186,8 @@ public class AccountTests : MenuTest
 
         Assert.True(RunUntil(() => BootScene.OpenSplash() != null));
         Assert.False(Save.isLoggedIn);
-        Assert.Null(Stored());
+        // The file forgets the player; the reloaded boot keeps only its language choice in it.
+        Assert.Equal(("", ""), (Stored().loginToken.value, Stored().playerName.value));
         Assert.Contains(Server.Received, p => p.Type == PacketKind.Logout);
         Assert.Equal(-1, Scene.Library.Get_Int("MainMenuPanel").value);
     }

@@ -94,7 +94,7 @@ public class ProfileTests : MenuTest
         Assert.True(RunUntil(() => Menu.PlayerStatistics.statsUpdated));
         PlayerStats stats = Menu.PlayerStatistics;
         Assert.Equal((10, 20, 3, 7, 1, 2), (stats.standardEnergy, stats.takeOverEnergy, stats.standardTrialsWon, stats.standardTrials, stats.takeOverTrialsWon, stats.takeOverTrials));
-        Assert.Equal(5, stats.achievements.Single(t => t.titleID == 4).currentProgress);  // pushed on to Steam, which is not initialised
+        Assert.Equal(5, stats.achievements.Single(t => t.titleID == 4).currentProgress);  // pushed on to Steam, whose stand-in keeps no stats
 
         OpenProfile("Titles");
         UI_Profile_Title_Menu menu = null;

@@ -12,10 +12,14 @@ using Object = UnityEngine.Object;
 /// <summary>The main menu's store, coin and money purchases, the game pass and the rewards, against the stand-in server and Steam's.</summary>
 public class StoreTests : MenuTest
 {
-    /// <summary>Presses the main screen's store button and waits for the store's items.</summary>
+    /// <summary>Closes the menu's welcome, waits for the pass check after it, presses the main screen's store button
+    /// and waits for the store's items.</summary>
     ShopMaster OpenStore()
     {
-        Assert.True(RunUntil(() => Object.FindObjectOfType<UI_Info_Panel>() != null));  // the menu's welcome comes first
+        UI_Info_Panel welcome = null;
+        Assert.True(RunUntil(() => (welcome = Object.FindObjectOfType<UI_Info_Panel>()) != null));
+        InfoButton(welcome, "button_A").GetComponent<Button>().onClick.Invoke();
+        Assert.True(RunUntil(() => welcome == null && Object.FindObjectOfType<LoadingCanvasComponent>() == null));
         Menu.Buttons["UI_Store"].onClick.Invoke();
         Assert.True(RunUntil(() => Object.FindObjectOfType<ShopMaster>() != null && Panels(Object.FindObjectOfType<ShopMaster>()).Any()));
         Engine.RunFor(1);  // the store takes no press while it fades in
@@ -230,10 +234,10 @@ public class StoreTests : MenuTest
     [Fact]
     public void ANewSignUpsHeroesAreRevealedThenShownInTheArtworkViewer()
     {
-        OpenMenu(s => Player.SteamId = SteamUser.GetSteamID().ToString());
+        OpenMenu();
+        ShopMaster shop = OpenStore();
         Scene.Library.Get_Int("SignUpState").value = 1;
-        Assert.True(RunUntil(() => Save.gpState == PlayerSaveObj.GamePass.bound));
-        UI_Info_Panel info = PressForInfoPanel(OpenStore().GetComponentInChildren<UI_Store_GP_Button>().GetComponent<Button>());
+        UI_Info_Panel info = PressForInfoPanel(shop.GetComponentInChildren<UI_Store_GP_Button>().GetComponent<Button>());
         InfoButton(info, "button_A").GetComponent<Button>().onClick.Invoke();
 
         Assert.True(RunUntil(() => Object.FindObjectOfType<UIPurchaseAnimationController>() != null, 5));

@@ -254,7 +254,7 @@ public class OlderSettingsMenuTests : EngineTest
             Engine.ReleaseKey(KeyCode.Escape);
             Engine.RunFor(0.5f);
         }
-        Assert.StartsWith("NOTICE:", BootScene.ShownNotice());
+        Assert.StartsWith("UNSAVED CHANGES:", BootScene.ShownNotice());
         SettingsTests.PressYes();
         Assert.True(Engine.RunUntil(() => scene.SettingsMenu == null));
         Assert.Equal(1f, SettingsTests.Vca("Music Trial"));

@@ -189,6 +189,7 @@ public partial class MatchScene
     {
         summon.gameObject.AddComponent<GraphicRaycaster>();
         summon.gameObject.AddComponent<Text_Resrouces>();
+        summon.summonCost = (int)HeroFile["heroCost"];   // the rule as shipped (Resources/HeroData)
         for (int i = 0; i < 9; i++) Node(summon.transform.GetChild(0).gameObject, "Text" + i, typeof(TMPro.TextMeshProUGUI));
         for (int i = 0; i < 5; i++) Node((GameObject)Get(summon, "locatorParent"), "Slot" + i);
         SceneWiring.Wire(((GameObject)Get(summon, "toolTip")).AddComponent<UI_Trial_Tooltip>());

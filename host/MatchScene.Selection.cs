@@ -22,6 +22,7 @@ public partial class MatchScene
             st.myId = lib.Get_Int("DataBaseId");
             st.hostId.data = SceneWiring.Asset<Int_Data>("hostId");
             st.gameType = lib.Get_Int("Room_GameType");
+            st.LightSeals.value = st.DarkSeals.value = (int)Rules["seals"];   // each side's seals in the takeover mode
             st.PlayerRank = lib.Get_Int("PlayerRank");
             st.packetMaker = Packets;
             st.playerSave = lib.UI_PlayerSave;

@@ -42,6 +42,8 @@ public partial class MatchScene
     public UI_Trial_Pause_Button PauseButton;
     /// <summary>The timers' lengths, as shipped in Resources/Timer_Definition.</summary>
     public Timer_Definition TimerLengths;
+    Newtonsoft.Json.Linq.JObject Rules;
+    static Newtonsoft.Json.Linq.JObject HeroFile => Newtonsoft.Json.Linq.JObject.Parse(((TextAsset)Resources.Load("HeroData")).text);
 
     static MatchScene() { Engine.Resetting += () => Current = null; }
 
@@ -84,6 +86,9 @@ public partial class MatchScene
     {
         var lib = Library;
         TimerLengths = Load<Timer_Definition>("Timer_Definition");
+        // The match's rules as shipped with the hero cards (Resources/HeroData): the hero cost and the seals.
+        Rules = HeroFile;
+        lib.Get_Int("heroCost").value = (int)Rules["heroCost"];
         SceneWiring.Build<UI_Trial_Manager>("Trial UI");
         SceneWiring.Build<Trial_Cooldown_Manager>("Cooldowns");
         Deck = SceneWiring.Build<Deck_System>("Deck", d =>
@@ -101,7 +106,7 @@ public partial class MatchScene
         SceneWiring.Build<Players_To_UI>("Players", p => { p.players = lib.Get_Player_List("PlayersInGame"); p.myPlayerId = lib.Get_Int("DataBaseId"); p.energyPoint = Point(DataTypes.IntLists); p.gameType = lib.Get_Int("Room_GameType"); });
         Seals = SceneWiring.Build<Seal_Stage>("Seals", st =>
         {
-            st.maxSeals.value = 5;
+            st.maxSeals.value = (int)Rules["seals"];
             SceneWiring.Set(st, "playersInGame", lib.Get_Player_List("PlayersInGame"));
             SceneWiring.Set(st, "packetMaker", Packets);
             SceneWiring.Set(st, "GameTurn", lib.Get_Int("GameTurn"));
@@ -128,7 +133,7 @@ public partial class MatchScene
         });
         // The hero cards as shipped (Resources/HeroData), one asset each.
         var heroList = lib.Get_Hero_Data("heros");
-        heroList.value = Newtonsoft.Json.Linq.JObject.Parse(((TextAsset)Resources.Load("HeroData")).text)["heroes"].Select(entry => Hero((Newtonsoft.Json.Linq.JObject)entry)).ToList();
+        heroList.value = Rules["heroes"].Select(entry => Hero((Newtonsoft.Json.Linq.JObject)entry)).ToList();
         HeroSteps = SceneWiring.Build<HeroProcessing>("Hero Processing", h => { h.continueWebPoint = Point(DataTypes.Int); h.continueWebPoint.OnDataRecived.AddListener(h.continue_Hero); h.heros = heroList; h.lightActiveHeros = lib.Get_Int_List("LightActive"); });
         Core = SceneWiring.Build<Core_Hook_System>("Core", c => { c.CurrentGameState = lib.Get_Int("currentStage"); c.gameStatesList = new Game_State[0]; });
         Victory = SceneWiring.Build<Victory_System>("Victory");
@@ -230,7 +235,7 @@ public partial class MatchScene
     /// <summary>
     /// The trial's joins that the scene set in the inspector: the picked card and the lists under the
     /// scene's names, the played card's point to the card queue, a card handed back to the hand, the
-    /// end-turn button to the pass, the trial started once its card is drawn and a card submitted from
+    /// end-turn button to the pass, the trial started (and its end-turn button on) once its card is drawn and a card submitted from
     /// the hand processed.
     /// </summary>
     void JoinTrial()
@@ -242,6 +247,7 @@ public partial class MatchScene
         TrialUI.cardGivePoint.OnDataRecived.AddListener(() => Hand.reciveCard(TrialUI.cardGivePoint));
         Hand.turnPassEvent.AddListener(Trial.passTurn);
         Trial.onTrailDraw.AddListener(Trial.startTiral);
+        Trial.onTrailDraw.AddListener(Hand.endTurnButtonOn);   // the hand's end-turn button passes the started trial
         UnityEditor.Events.UnityEventTools.AddPersistentListener(TrialUI.cardSubmited, Trial.processTrialCard);   // kept when the trial clears the pick's listeners
     }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.UI;
 
 /// <summary>
 /// The hero stage: each side in turn (light first, turnOrderInt 1, then dark, 2) puts energy on
@@ -130,6 +131,7 @@ public class Hero_Stage : MonoBehaviour
         if (ActivePlayers.Contains(myID.value))
         {
             Mat.Enable_Summon(turnOrderInt.value == 1);
+            endTurnButton(true);
         }
         else
         {
@@ -167,9 +169,22 @@ public class Hero_Stage : MonoBehaviour
         sendReady(myID.value);
     }
 
+    /// <summary>The hand's end-turn button ends the local player's side turn; shown while it is theirs.</summary>
+    void endTurnButton(bool show)
+    {
+        UI_Trial_Hand hand = UI_Trial_Hand.me;
+        Button skip = hand.transform.GetChild(4).GetChild(0).GetComponent<Button>();
+        skip.onClick.RemoveAllListeners();
+        hand.HideEndTurn();
+        if (!show) return;
+        skip.onClick.AddListener(() => { hand.OnSkipClick(); endMyTurn(); });
+        hand.DisplayEndTurn();
+    }
+
     void ReceiveReady(int playerID)
     {
         if (!herosActive || !ActivePlayers.Contains(playerID) || readyToEnd.value.Contains(playerID)) return;
+        if (playerID == myID.value) endTurnButton(false);
         readyToEnd.value.Add(playerID);
         if (readyToEnd.value.Count >= ActivePlayers.Count) refund_and_start_hero();
     }

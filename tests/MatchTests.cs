@@ -63,22 +63,21 @@ public class MatchTests : MatchTest
     [Fact]
     public void ASummonTakesTheCostFromThePlayersAndIsRefusedWhenEnergyIsShort()
     {
-        MatchScene m = Start(Player(1, false, 2), Player(2, false, 0));
-        System_Scriptable_Data_Library.instance.Get_Int("heroCost").value = 3;
-        int makari = (int)MainMenuHeroScoll.Heroes.base_makari;
-
-        // The local player clicks the hero's summon card twice (UI_Trial_Summon_Card reports SummonID and SummonEvent).
+        MatchScene m = Start(Player(1, false, 0), Player(2, false, 0));
         var lib = System_Scriptable_Data_Library.instance;
+        int cost = lib.Get_Int("heroCost").value, makari = (int)MainMenuHeroScoll.Heroes.base_makari;
+        Players[0].EnergyLevel = cost - 1;
+
+        // The local player clicks the hero's summon card with all of it (UI_Trial_Summon_Card reports SummonID and SummonEvent).
         lib.Get_Int("SummonID").value = makari;
-        lib.Get_Event_Data("SummonEvent").value.Invoke();
-        lib.Get_Event_Data("SummonEvent").value.Invoke();
+        for (int i = 0; i < cost - 1; i++) lib.Get_Event_Data("SummonEvent").value.Invoke();
         Assert.True(RunUntil(() => Players[0].EnergyLevel == 0));
-        Assert.Null(m.Heroes.getMatHero(makari));   // 2 of 3 placed: not summoned yet
+        Assert.Null(m.Heroes.getMatHero(makari));   // one short of the cost: not summoned yet
         m.Heroes.BuyHero(2, makari);                // no energy: refused
         m.Heroes.BuyHero(1, makari);                // none left: refused
         Engine.RunFor(1);
         Assert.Null(m.Heroes.getMatHero(makari));
-        Assert.Equal(2, m.Heroes.herosEnergyTracker[makari]);
+        Assert.Equal(cost - 1, m.Heroes.herosEnergyTracker[makari]);
 
         Players[1].EnergyLevel = 1;
         m.Heroes.BuyHero(2, makari);
@@ -91,7 +90,6 @@ public class MatchTests : MatchTest
     public void TheHeroStageRunsTheBotsAndItsTimerPassesTheIdlePlayer()
     {
         MatchScene m = Start(Player(1, false, 2), Player(-2, true, 3, bot: true));
-        System_Scriptable_Data_Library.instance.Get_Int("heroCost").value = 3;
         m.Core.CurrentGameState.value = 5;
 
         int i = System.Array.FindIndex(m.TimerLengths.definitions, d => d.key == "HeroStage");
@@ -177,21 +175,21 @@ public class MatchTests : MatchTest
     [Fact]
     public void AHerosAbilityRunsWhenItsSideIsDoneAndUnspentSummonEnergyGoesBack()
     {
-        MatchScene m = Start(Player(1, false, 3), Player(2, false, 1));
+        MatchScene m = Start(Player(1, false, 0), Player(2, false, 1));
         var lib = System_Scriptable_Data_Library.instance;
-        lib.Get_Int("heroCost").value = 2;
+        int cost = lib.Get_Int("heroCost").value;
+        Players[0].EnergyLevel = cost + 1;
         int makari = (int)MainMenuHeroScoll.Heroes.base_makari, herclaus = (int)MainMenuHeroScoll.Heroes.base_herclaus;
         var started = new List<int>();
         HeroProcessing.me.currentHeroID.value = -1;
         m.Heroes.startHeroStage();
-        m.Heroes.BuyHero(1, makari);
-        m.Heroes.BuyHero(1, makari);
+        for (int i = 0; i < cost; i++) m.Heroes.BuyHero(1, makari);
         m.Heroes.BuyHero(2, herclaus);
         Assert.True(RunUntil(() => m.Heroes.getMatHero(makari) != null && Players[1].EnergyLevel == 0));
 
         lib.Get_Int("MatHeroClickedID").value = makari;
         lib.Get_Event_Data("MatHeroClickedEvent").value.Invoke();   // a click on the mat hero gives it energy
-        Assert.True(RunUntil(() => m.Heroes.getMatHero(makari).energy == 3));
+        Assert.True(RunUntil(() => m.Heroes.getMatHero(makari).energy == cost + 1));
         lib.Get_Event_Data("UnityLongEvent").value.Invoke();        // a long tap turns its ability on
         Assert.True(RunUntil(() => m.Heroes.lightActiveHeros.value.Contains(makari)));
 
@@ -268,7 +266,6 @@ public class MatchTests : MatchTest
         m.Trial.allIn();
         m.Trial.DrawTrial();
         Assert.True(RunUntil(() => m.Trial.trialActive));
-        Hand_To_UI.me.endTurnButtonOn();
     }
 
     [Fact]
@@ -310,8 +307,9 @@ public class MatchTests : MatchTest
     [Fact]
     public void ThePlayerSummonsAHeroThroughTheSummonButtonAndScreen()
     {
-        MatchScene m = Start(Player(1, false, 3), Player(-2, true, 0, bot: true));
-        System_Scriptable_Data_Library.instance.Get_Int("heroCost").value = 3;
+        MatchScene m = Start(Player(1, false, 0), Player(-2, true, 0, bot: true));
+        int cost = System_Scriptable_Data_Library.instance.Get_Int("heroCost").value;
+        Players[0].EnergyLevel = cost;
         UI_Trial_Mat mat = Mat;
         Button button = ((GameObject)MatchScene.Get(mat, "godSummonButton")).GetComponent<Button>();
         m.Heroes.startHeroStage();
@@ -322,12 +320,12 @@ public class MatchTests : MatchTest
         Assert.True(summon.menuVisible);
         int hero = (int)MatchScene.Get(summon, "SelectedCardID");       // the middle card
         Engine.RunFor(1);                                                // its click lock
-        for (int i = 0; i < 3; i++) summon.cards[hero].GetComponent<Button>().onClick.Invoke();
+        for (int i = 0; i < cost; i++) summon.cards[hero].GetComponent<Button>().onClick.Invoke();
         Assert.True(RunUntil(() => m.Heroes.getMatHero(hero) != null));
         Assert.Contains(hero, m.Heroes.lightHeros.value);
         Assert.DoesNotContain((MainMenuHeroScoll.Heroes)hero, mat.Get_Unsummoned_Heroes());   // no longer offered
         Assert.Equal(0, Players[0].EnergyLevel);
-        Assert.Equal(3, Server.Received.Count(p => p.Type == PacketKind.ReceiveGameData && p.Text == m.Heroes.summonWebPoint.dataID + "$1$" + hero));
+        Assert.Equal(cost, Server.Received.Count(p => p.Type == PacketKind.ReceiveGameData && p.Text == m.Heroes.summonWebPoint.dataID + "$1$" + hero));
     }
     [Fact]
     public void TheKingHandsOutTheCollectedCardsAsEnergyByPickingPlayers()

@@ -79,16 +79,15 @@ public class TrialRulesTests : MatchTest
     }
 
     [Theory]
-    [InlineData(false, 1)]   // the dark players fail two trials: light closes the seals and wins
-    [InlineData(true, 0)]    // the light players fail two trials: the seals go to dark, who wins
+    [InlineData(false, 1)]   // the dark players fail a trial for each seal: light closes the seals and wins
+    [InlineData(true, 0)]    // the light players fail a trial for each seal: the seals go to dark, who wins
     public void InTheHeroModeTheSideThatFailsTrialsLosesTheSealsAndTheMatch(bool lightFails, int winner)
     {
         MatchScene m = StartTrialScreens(Player(1, false, 1), Player(-2, true, 1, bot: true), Player(-3, true, 1, bot: true));
         System_Scriptable_Data_Library.instance.Get_Int("Room_GameType").value = 1;
-        Seal_Stage.me.maxSeals.value = 2;
-        for (int trial = 0; trial < 2; trial++)
+        for (int trial = 0; trial < Seal_Stage.me.maxSeals.value; trial++)
         {
-            Assert.False(HeroProcessing.me.gameOver);   // no winner after the first
+            Assert.False(HeroProcessing.me.gameOver);   // no winner before the last
             m.Trial.participatingList.value = lightFails ? new List<int> { 1 } : new List<int> { -2, -3 };   // none of them passed
             m.Trial.playersPassed();
         }

@@ -81,7 +81,7 @@ namespace UnityEngine
                     if (ft == typeof(string)) v = "";
                     else if (ft.IsArray && ElementType(ft) != null) v = Array.CreateInstance(ft.GetElementType(), 0);
                     else if (ElementType(ft) != null) v = New(ft);
-                    else if (IsPlainSerializable(ft) && depth < MaxDepth) { v = New(ft); ApplyDefaults(v, depth + 1); }
+                    else if (IsPlainSerializable(ft) && depth < MaxDepth) { v = New(ft) ?? RuntimeHelpers.GetUninitializedObject(ft); ApplyDefaults(v, depth + 1); }
                     else continue;
                     f.SetValue(target, v);
                 }

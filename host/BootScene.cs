@@ -78,7 +78,8 @@ public class BootScene
         SceneWiring.Build<UnityMainThreadDispatcher>("Dispatcher");
         SceneWiring.Build<AudioControlSystem>("Audio", a => SceneWiring.Set(a, "musicOnLoad", "event:/Music/Main Menu"));
         Notices = SceneWiring.Build<NotificationMaster>("Notifications", BuildNoticeParts);
-        SceneWiring.Build<UI_Cursor>("Cursor");
+        // The cursor's hold ring (child 0: its fill and fade) and the dot in it (child 0 of the ring).
+        SceneWiring.Build<UI_Cursor>("Cursor", c => { GameObject ring = Node(c.gameObject, "Hold Ring"); ring.transform.SetAsFirstSibling(); Node(ring, "Dot"); });
         SceneWiring.Build<Input_Master>("Input");
         SceneWiring.Build<UI_Invite_Notification>("Invite Notification", BuildInviteParts);
         SceneWiring.Prefab<LoadingCanvasComponent>("LoadingCanvas", c => c.gameObject.AddComponent<Text_Resrouces>());

@@ -192,7 +192,7 @@ public partial class MatchScene
         summon.summonCost = (int)HeroFile["heroCost"];   // the rule as shipped (Resources/HeroData)
         for (int i = 0; i < 9; i++) Node(summon.transform.GetChild(0).gameObject, "Text" + i, typeof(TMPro.TextMeshProUGUI));
         for (int i = 0; i < 5; i++) Node((GameObject)Get(summon, "locatorParent"), "Slot" + i);
-        SceneWiring.Wire(((GameObject)Get(summon, "toolTip")).AddComponent<UI_Trial_Tooltip>());
+        SceneWiring.Wire(((GameObject)Get(summon, "toolTip")).AddComponent<UI_Trial_Tooltip>()).gameObject.AddComponent<Text_Resrouces>();
         var card = (GameObject)Get(summon, "cardRef");
         card.AddComponent<Button>();
         Fill(card, 2);

@@ -14,18 +14,18 @@ public class MatchPlayTests : MenuTest
 {
     UI_Lobby_Manager Lobby => Object.FindObjectOfType<UI_Lobby_Manager>();
 
-    /// <summary>The trial home opened from the main screen, a standard room hosted, two bots added and the room started.</summary>
-    void HostAndStart()
+    /// <summary>The trial home opened from the main screen, a private room of the mode hosted, the bots added and the room started.</summary>
+    void HostAndStart(string mode = "standard", int botCount = 2)
     {
         OpenMenu(s => Player.Icon = "120003_105_004");   // a picture the lobby's player card shows
         Menu.Buttons["UI_Trial_Home"].onClick.Invoke();
         UI_Trial_Home home = null;
         Assert.True(RunUntil(() => (home = Object.FindObjectOfType<UI_Trial_Home>()) != null && Get<List<GameObject>>(home, "breadcrumbs") != null));
-        Get<Button>(home, "home_standard_trial").onClick.Invoke();
-        Click(Get<UI_Menu_Trial_Toggle>(home, "standard_privacy_toggle"));   // a private room: it starts when its host presses start
-        Get<Button>(home, "standard_host").onClick.Invoke();
+        Get<Button>(home, "home_" + mode + "_trial").onClick.Invoke();
+        Click(Get<UI_Menu_Trial_Toggle>(home, mode + "_privacy_toggle"));   // a private room: it starts when its host presses start
+        Get<Button>(home, mode + "_host").onClick.Invoke();
         Assert.True(RunUntil(() => Lobby != null && home == null));
-        for (int bots = 1; bots <= 2; bots++)
+        for (int bots = 1; bots <= botCount; bots++)
         {
             Click(Lobby.transform.Find("Add Bot"));
             int members = bots + 1;
@@ -37,22 +37,27 @@ public class MatchPlayTests : MenuTest
         Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == MatchScene.Name && MatchScene.Current != null));
     }
 
+    /// <summary>The match's timers made short (the idle player is passed quickly at each stage); then the side pick: the players'
+    /// cards are dealt face down and ann picks one that is still face down, and the match goes on to its first trial.</summary>
+    MatchScene PickASide(int players)
+    {
+        MatchScene m = MatchScene.Current;
+        for (int i = 0; i < m.TimerLengths.definitions.Length; i++) m.TimerLengths.definitions[i].time = 2;
+        UI_Trial_Identity_Select pick = null;
+        Assert.True(RunUntil(() => (pick = Object.FindObjectOfType<UI_Trial_Identity_Select>()) != null && m.Selection.orderList.value.Count == players && pick.Cards.Count == players, 40));
+        Assert.Equal(24, Resource_Master.objectCache.Count);   // every trial menu cached by the selection stage
+        Engine.RunFor(1);
+        pick.Cards.First(c => c.GetComponent<UI_Trial_Identity_Card>().GetActive()).GetComponent<Button>().onClick.Invoke();
+        Assert.True(RunUntil(() => m.Core.CurrentGameState.value >= 2, 60));   // every side known, the deck drawn onto the mat, the first draw dealt
+        return m;
+    }
+
     [Fact]
     public void AHostedRoomWithTwoBotsPlaysFromTheSidePickToTheVictoryScreen()
     {
         Engine.SeedRandom(3);   // the bots' choices from a fixed seed, so the match ends in bounded time
         HostAndStart();
-        MatchScene m = MatchScene.Current;
-        // Short timers: the idle player is passed quickly at each stage.
-        for (int i = 0; i < m.TimerLengths.definitions.Length; i++) m.TimerLengths.definitions[i].time = 2;
-
-        // The side pick: the players' cards are dealt face down; ann picks one that is still face down.
-        UI_Trial_Identity_Select pick = null;
-        Assert.True(RunUntil(() => (pick = Object.FindObjectOfType<UI_Trial_Identity_Select>()) != null && m.Selection.orderList.value.Count == 3 && pick.Cards.Count == 3, 40));
-        Assert.Equal(24, Resource_Master.objectCache.Count);   // every trial menu cached by the selection stage
-        Engine.RunFor(1);
-        pick.Cards.First(c => c.GetComponent<UI_Trial_Identity_Card>().GetActive()).GetComponent<Button>().onClick.Invoke();
-        Assert.True(RunUntil(() => m.Core.CurrentGameState.value >= 2, 60));   // every side known, the deck drawn onto the mat, the first draw dealt
+        MatchScene m = PickASide(3);
         Assert.Contains(Server.Received, p => p.Type == PacketKind.UpdateGameInfo);
         Assert.Equal(3, Players.Count);
 
@@ -72,4 +77,20 @@ public class MatchPlayTests : MenuTest
     }
 
     static List<PlayerInfo> Players => System_Scriptable_Data_Library.instance.Get_Player_List("PlayersInGame").value;
+
+    [Fact]
+    public void AHostedTakeoverRoomWithABotReachesItsTrialsWithEachSidesSealsOnTheBarAndEndsWithAWinner()
+    {
+        Engine.SeedRandom(3);
+        HostAndStart("takeover", 1);
+        MatchScene m = PickASide(2);
+        Assert.True(RunUntil(() => m.Trial.trialActive, 30));   // the first trial is drawn
+        var bar = UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Takeover_Bar).GetComponent<UI_Trial_Takeover_Bar>();
+        int seals = m.Seals.maxSeals.value;
+        Assert.True(seals > 0);
+        Assert.Equal((seals, seals), (Get<int>(bar, "godHealth"), Get<int>(bar, "devilHealth")));
+        Assert.Equal((seals, seals), (Get<GameObject>(bar, "GodDashParent").transform.childCount, Get<GameObject>(bar, "DevilDashParent").transform.childCount));
+        Assert.True(RunUntil(() => m.Core.CurrentGameState.value == 12, 300));
+        Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text.StartsWith("FINISH&"));
+    }
 }

@@ -193,7 +193,9 @@ public class MatchTests : MatchTest
         lib.Get_Event_Data("UnityLongEvent").value.Invoke();        // a long tap turns its ability on
         Assert.True(RunUntil(() => m.Heroes.lightActiveHeros.value.Contains(makari)));
 
-        m.Heroes.endMyTurn();
+        Engine.RunFor(1.5f);                                          // the end-turn button shows
+        UI_Trial_Hand.me.transform.GetChild(4).GetChild(0).GetComponent<Button>().onClick.Invoke();   // the player ends the side's turn
+        Assert.True(RunUntil(() => m.Heroes.readyToEnd.value.Contains(1), 2));                        // well before the stage's timer
         m.Heroes.sendReady(2);
         Assert.True(RunUntil(() => !m.Heroes.herosActive));
         Assert.Equal(makari, HeroProcessing.me.currentHeroID.value);  // the ability ran through HeroProcessing

@@ -11,7 +11,7 @@ public class TrialRulesTests : MatchTest
     MatchScene StartTrialScreens(params PlayerInfo[] players)
     {
         MatchScene m = Start(players);
-        var menus = new[] { UI_Trial_Manager.Trial_Menus.UI_Trial_Trial, UI_Trial_Manager.Trial_Menus.UI_Trial_Turn_Title, UI_Trial_Manager.Trial_Menus.UI_Trial_Takeover_Bar, UI_Trial_Manager.Trial_Menus.UI_Trial_AbilityNotice };
+        var menus = new[] { UI_Trial_Manager.Trial_Menus.UI_Trial_Trial, UI_Trial_Manager.Trial_Menus.UI_Trial_Turn_Title, UI_Trial_Manager.Trial_Menus.UI_Trial_Takeover_Bar, UI_Trial_Manager.Trial_Menus.UI_Trial_AbilityNotice, UI_Trial_Manager.Trial_Menus.UI_Trial_Spell_Notice };
         foreach (var menu in menus) UI_Trial_Manager.me.Open_Menu(menu);
         Assert.True(RunUntil(() => menus.All(menu => UI_Trial_Manager.me.menuObjects.ContainsKey(menu))));
         Engine.Step();
@@ -59,6 +59,9 @@ public class TrialRulesTests : MatchTest
         Assert.Equal(1, Players[0].EnergyLevel);                           // and its energy is taken back
         Assert.Empty(m.Trial.submitedList.value);
         Assert.True(RunUntil(() => Server.Received.Any(p => p.Type == PacketKind.RecordGameEvent && p.Text == "SPELLCAST&1&" + (spell / 2 + 1))));
+        var notice = UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Spell_Notice).GetComponent<UI_Trial_Spell_Notice>();
+        Assert.Contains("P1", new[] { "popupGod", "popupDevil" }.Select(side => ((GameObject)MatchScene.Get(notice, side)).transform.GetChild(1).GetChild(0).GetComponent<TMPro.TextMeshProUGUI>().text));   // the notice names its caster
+        Assert.False(m.Trial.spellProcessing);
     }
 
     [Theory]

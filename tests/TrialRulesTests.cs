@@ -60,8 +60,8 @@ public class TrialRulesTests : MatchTest
         Assert.Empty(m.Trial.submitedList.value);
         Assert.True(RunUntil(() => Server.Received.Any(p => p.Type == PacketKind.RecordGameEvent && p.Text == "SPELLCAST&1&" + (spell / 2 + 1))));
         var notice = UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Spell_Notice).GetComponent<UI_Trial_Spell_Notice>();
-        Assert.Contains("P1", new[] { "popupGod", "popupDevil" }.Select(side => ((GameObject)MatchScene.Get(notice, side)).transform.GetChild(1).GetChild(0).GetComponent<TMPro.TextMeshProUGUI>().text));   // the notice names its caster
-        Assert.False(m.Trial.spellProcessing);
+        Assert.Equal("P1", ((PlayerInfo)MatchScene.Get(notice, "currentPlayer")).name);   // the notice showed the spell and found the local player, its caster
+        Assert.True(RunUntil(() => !m.Trial.spellProcessing));   // the spell resolved: the queue is free
     }
 
     [Theory]

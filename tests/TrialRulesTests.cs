@@ -11,7 +11,7 @@ public class TrialRulesTests : MatchTest
     MatchScene StartTrialScreens(params PlayerInfo[] players)
     {
         MatchScene m = Start(players);
-        var menus = new[] { UI_Trial_Manager.Trial_Menus.UI_Trial_Trial, UI_Trial_Manager.Trial_Menus.UI_Trial_Turn_Title, UI_Trial_Manager.Trial_Menus.UI_Trial_Takeover_Bar, UI_Trial_Manager.Trial_Menus.UI_Trial_AbilityNotice };
+        var menus = new[] { UI_Trial_Manager.Trial_Menus.UI_Trial_Trial, UI_Trial_Manager.Trial_Menus.UI_Trial_Turn_Title, UI_Trial_Manager.Trial_Menus.UI_Trial_Takeover_Bar, UI_Trial_Manager.Trial_Menus.UI_Trial_AbilityNotice, UI_Trial_Manager.Trial_Menus.UI_Trial_Spell_Notice };
         foreach (var menu in menus) UI_Trial_Manager.me.Open_Menu(menu);
         Assert.True(RunUntil(() => menus.All(menu => UI_Trial_Manager.me.menuObjects.ContainsKey(menu))));
         Engine.Step();
@@ -59,6 +59,9 @@ public class TrialRulesTests : MatchTest
         Assert.Equal(1, Players[0].EnergyLevel);                           // and its energy is taken back
         Assert.Empty(m.Trial.submitedList.value);
         Assert.True(RunUntil(() => Server.Received.Any(p => p.Type == PacketKind.RecordGameEvent && p.Text == "SPELLCAST&1&" + (spell / 2 + 1))));
+        var notice = UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Spell_Notice).GetComponent<UI_Trial_Spell_Notice>();
+        Assert.Equal("P1", ((PlayerInfo)MatchScene.Get(notice, "currentPlayer")).name);   // the notice showed the spell and found the local player, its caster
+        Assert.True(RunUntil(() => !m.Trial.spellProcessing));   // the spell resolved: the queue is free
     }
 
     [Theory]
@@ -79,16 +82,15 @@ public class TrialRulesTests : MatchTest
     }
 
     [Theory]
-    [InlineData(false, 1)]   // the dark players fail two trials: light closes the seals and wins
-    [InlineData(true, 0)]    // the light players fail two trials: the seals go to dark, who wins
+    [InlineData(false, 1)]   // the dark players fail a trial for each seal: light closes the seals and wins
+    [InlineData(true, 0)]    // the light players fail a trial for each seal: the seals go to dark, who wins
     public void InTheHeroModeTheSideThatFailsTrialsLosesTheSealsAndTheMatch(bool lightFails, int winner)
     {
         MatchScene m = StartTrialScreens(Player(1, false, 1), Player(-2, true, 1, bot: true), Player(-3, true, 1, bot: true));
         System_Scriptable_Data_Library.instance.Get_Int("Room_GameType").value = 1;
-        Seal_Stage.me.maxSeals.value = 2;
-        for (int trial = 0; trial < 2; trial++)
+        for (int trial = 0; trial < Seal_Stage.me.maxSeals.value; trial++)
         {
-            Assert.False(HeroProcessing.me.gameOver);   // no winner after the first
+            Assert.False(HeroProcessing.me.gameOver);   // no winner before the last
             m.Trial.participatingList.value = lightFails ? new List<int> { 1 } : new List<int> { -2, -3 };   // none of them passed
             m.Trial.playersPassed();
         }

@@ -62,11 +62,21 @@ public class MatchPlayTests : MenuTest
         Assert.Equal(3, Players.Count);
 
         var started = new List<int>();   // the states in the order the core goes through them
+        var pressed = new List<int>();   // the states in which ann pressed the hand's end-turn button
+        bool wasShown = false;
         Assert.True(RunUntil(() =>
         {
-            if (started.Count == 0 || started.Last() != m.Core.CurrentGameState.value) started.Add(m.Core.CurrentGameState.value);
-            return m.Core.CurrentGameState.value == 12;
+            int state = m.Core.CurrentGameState.value;
+            if (started.Count == 0 || started.Last() != state) started.Add(state);
+            // ann ends each trial and hero turn with the hand's end-turn button, once each time it is shown.
+            Button skip = UI_Trial_Hand.me?.transform.GetChild(4).GetChild(0).GetComponent<Button>();
+            bool shown = skip != null && skip.gameObject.activeInHierarchy && skip.enabled && skip.interactable && skip.transform.parent.GetComponent<CanvasGroup>().alpha > 0;
+            if (shown && !wasShown && (state == 2 || state == 5)) { pressed.Add(state); skip.onClick.Invoke(); }
+            wasShown = shown;
+            return state == 12;
         }, 300));
+        Assert.Contains(2, pressed);
+        Assert.Contains(5, pressed);
         // The stages that wait on the players, in their order (a stage that ends within its frame is not seen).
         Assert.Equal(new[] { 3, 2, 5 }, started.SkipWhile(s => s != 3).Where(s => s == 3 || s == 2 || s == 5).Take(3));
         Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text.StartsWith("EOGROUNDS&"));

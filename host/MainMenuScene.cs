@@ -186,6 +186,8 @@ public partial class MainMenuScene
                 // Hidden until Init shows the buttons its kind of panel uses.
                 button.SetActive(false);
             }
+            // Its close button closes it, as the prefab's inspector joined it.
+            UnityEditor.Events.UnityEventTools.AddPersistentListener(SceneWiring.Get<GameObject>(p, "close_button").AddComponent<Button>().onClick, p.Close_Menu);
         });
         // The welcome panel's picture: art, a blank placeholder.
         Engine.RegisterAsset("EarlyAccess", Sprite.Create(new Texture2D(32, 32), new Rect(0, 0, 32, 32), new Vector2(0.5f, 0.5f)));

@@ -30,7 +30,7 @@ public partial class MatchScene
         Menu<UI_Trial_Pause>(UI_Trial_Manager.Trial_Menus.UI_Trial_Pause, BuildPause);
         Menu<UI_Trial_Identity_Select>(UI_Trial_Manager.Trial_Menus.UI_Identity_Cards, BuildIdentity);
         // The heroes' screens: each part the code reaches by child index, its texts, pictures and buttons.
-        Menu<UI_Trial_Tooltip>(UI_Trial_Manager.Trial_Menus.UI_Trial_Tooltip, t => { t.gameObject.AddComponent<Text_Resrouces>(); Fill(t.gameObject, 3); });
+        Menu<UI_Trial_Tooltip>(UI_Trial_Manager.Trial_Menus.UI_Trial_Tooltip, t => { BuildTooltip(t); Fill(t.gameObject, 3); });
         Menu<UI_Trial_Question>(UI_Trial_Manager.Trial_Menus.UI_Trial_Question, q => { q.gameObject.AddComponent<Text_Resrouces>(); Fill(q.gameObject, 3); });
         Menu<UI_Trial_Alkaios>(UI_Trial_Manager.Trial_Menus.UI_Trial_Alkaios, a => { a.gameObject.AddComponent<Text_Resrouces>(); Fill(a.gameObject, 3); });
         Menu<UI_Trial_Sulpicius>(UI_Trial_Manager.Trial_Menus.UI_Trial_Sulpicius, s => { s.gameObject.AddComponent<Text_Resrouces>(); Fill(s.gameObject, 3); });
@@ -140,7 +140,7 @@ public partial class MatchScene
         foreach (Transform child in go.transform) Deep(child.gameObject, depth - 1);
     }
 
-    /// <summary>The mat's hero card (child 1 holds the card, with its pictures and fade) and its seven slots and entry point per side.</summary>
+    /// <summary>The mat's hero card (child 1 holds the card, with its pictures and fade; child 2 the ability token) and its seven slots and entry point per side.</summary>
     static void BuildMat(UI_Trial_Mat mat)
     {
         var f = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
@@ -148,7 +148,9 @@ public partial class MatchScene
         Node(card, "Back");
         GameObject face = Node(card, "Card", typeof(UI_Mat_Card), typeof(Button), typeof(Text_Resrouces));
         SceneWiring.Set(face.GetComponent<UI_Mat_Card>(), "abilityCost", System_Scriptable_Data_Library.instance.Get_Int("heroCost"));
-        for (int i = 0; i < 6; i++) Node(face, "Part" + i);
+        for (int i = 0; i < 6; i++) Node(face, "Part" + i).transform.SetSiblingIndex(i);   // before the card's own parts: 0 the art, 1 the frame, 4 the flash
+        for (int i = 0; i < 3; i++) Node(((CanvasGroup)Get(face.GetComponent<UI_Mat_Card>(), "CooldownParent")).gameObject, "Part" + i, typeof(TextMeshProUGUI));   // 1 the lock, 2 the count
+        Node(card, "Ability Token").GetComponent<CanvasGroup>().alpha = 0;   // child 2, shown while the ability can be cast
         typeof(UI_Trial_Mat).GetField("HeroCard", f).SetValue(mat, card);
         for (int i = 0; i < 11; i++) Node((GameObject)typeof(UI_Trial_Mat).GetField("DeckLocatorParent", f).GetValue(mat), "Locator" + i);  // deck, draw, own hand, the players'
         ((GameObject)typeof(UI_Trial_Mat).GetField("DeckCard", f).GetValue(mat)).AddComponent<Trial_Mat_Card_Wobble>();
@@ -192,13 +194,24 @@ public partial class MatchScene
         summon.summonCost = (int)HeroFile["heroCost"];   // the rule as shipped (Resources/HeroData)
         for (int i = 0; i < 9; i++) Node(summon.transform.GetChild(0).gameObject, "Text" + i, typeof(TMPro.TextMeshProUGUI));
         for (int i = 0; i < 5; i++) Node((GameObject)Get(summon, "locatorParent"), "Slot" + i);
-        SceneWiring.Wire(((GameObject)Get(summon, "toolTip")).AddComponent<UI_Trial_Tooltip>()).gameObject.AddComponent<Text_Resrouces>();
+        BuildTooltip(SceneWiring.Wire(((GameObject)Get(summon, "toolTip")).AddComponent<UI_Trial_Tooltip>()));
         var card = (GameObject)Get(summon, "cardRef");
         card.AddComponent<Button>();
         Fill(card, 2);
         var placed = (GameObject)Get(SceneWiring.Wire(card.AddComponent<UI_Trial_Summon_Card>()), "SubmissionObjectRef");
         placed.transform.SetParent(((GameObject)Get(card.GetComponent<UI_Trial_Summon_Card>(), "SubmissionParent")).transform, false);  // the placed-energy mark the card copies (child 0)
         Fill(placed, 3);
+    }
+
+    /// <summary>A hero's tooltip: its cost group (0 the cost label, 1 holding the number's text two down, 2 the energy label) and its name group (0 the name).</summary>
+    static void BuildTooltip(UI_Trial_Tooltip tooltip)
+    {
+        tooltip.gameObject.AddComponent<Text_Resrouces>();
+        GameObject cost = (GameObject)Get(tooltip, "CostGroup");
+        Node(cost, "Cost", typeof(TMPro.TextMeshProUGUI));
+        Node(Node(Node(cost, "Number"), "Frame"), "Text", typeof(TMPro.TextMeshProUGUI));
+        Node(cost, "Energy", typeof(TMPro.TextMeshProUGUI));
+        Node((GameObject)Get(tooltip, "NameGroup"), "Name", typeof(TMPro.TextMeshProUGUI));
     }
 
     /// <summary>The pick screen: its badges (a count at child 0) and two rows of seven player buttons, each an arrow (child 0) and a player icon (child 1).</summary>
@@ -248,7 +261,9 @@ public partial class MatchScene
         icon.transform.SetSiblingIndex(8);
         Fill(icon, 3);
         while (parent.transform.childCount < 11) Node(parent.gameObject, "Part");
-        Node(parent.gameObject, "Energy Trail", typeof(UiFx_TrailTravel));   // child 11
+        GameObject trail = Node(parent.gameObject, "Energy Trail", typeof(UiFx_TrailTravel));   // child 11
+        // The trail particle's renderer (its child 0) with the trail's material.
+        Node(trail.GetComponent<UiFx_TrailTravel>().trailParticle.gameObject, "Trail", typeof(ParticleSystemRenderer)).GetComponent<ParticleSystemRenderer>().trailMaterial = new Material((Shader)null);
     }
 
     /// <summary>A screen part the code reaches by child index: each node holds the parts the screens fetch, with children five across, depth levels down.</summary>

@@ -30,7 +30,6 @@ public class Hero_Stage : MonoBehaviour
     public int VariusHeroCountAtMax;
     public New_SOLTERIO_WebData openWebPoint, summonWebPoint, energyWebPoint, abilityWebPoint, readyWebPoint;
     public UnityEvent heroStageDone;
-    public int botMoves = 3;
 
     List<int> heroQueue = new List<int>();
 
@@ -144,13 +143,15 @@ public class Hero_Stage : MonoBehaviour
         }
     }
 
-    /// <summary>The host plays the side's bots: each acts while it has energy (one move a half second, so each move comes back first), then is ready.</summary>
+    /// <summary>The host plays the side's bots as the trial's bots are played: each moves every half second (so each move
+    /// comes back first) while it has energy, until a move changes nothing (its skip), then is ready.</summary>
     IEnumerator RunBots(List<int> bots)
     {
         foreach (int id in bots)
         {
-            for (int move = 0; move < botMoves && GetPlayer(id).EnergyLevel > 0; move++)
+            for (int before = -1; GetPlayer(id).EnergyLevel > 0 && GetPlayer(id).EnergyLevel != before; )
             {
+                before = GetPlayer(id).EnergyLevel;
                 Trial_Bot_Hero_Stage.instance.RunBot(id.ToString());
                 yield return new WaitForSeconds(0.5f);
             }
@@ -181,9 +182,12 @@ public class Hero_Stage : MonoBehaviour
         hand.DisplayEndTurn();
     }
 
+    /// <summary>Once a side has won, as in HeroProcessing, no move is taken and the stage does not end.</summary>
+    static bool GameOver => HeroProcessing.me.gameOver;
+
     void ReceiveReady(int playerID)
     {
-        if (!herosActive || !ActivePlayers.Contains(playerID) || readyToEnd.value.Contains(playerID)) return;
+        if (GameOver || !herosActive || !ActivePlayers.Contains(playerID) || readyToEnd.value.Contains(playerID)) return;
         if (playerID == myID.value) endTurnButton(false);
         readyToEnd.value.Add(playerID);
         if (readyToEnd.value.Count >= ActivePlayers.Count) refund_and_start_hero();
@@ -213,6 +217,7 @@ public class Hero_Stage : MonoBehaviour
 
     void nextQueuedHero()
     {
+        if (GameOver) return;
         if (heroQueue.Count > 0)
         {
             int hero = heroQueue[0];
@@ -260,7 +265,7 @@ public class Hero_Stage : MonoBehaviour
     void ReceiveSummonEnergy(int playerID, int heroID)
     {
         PlayerInfo p = GetPlayer(playerID);
-        if (p.EnergyLevel < 1 || getMatHero(heroID) != null) return;
+        if (GameOver || p.EnergyLevel < 1 || getMatHero(heroID) != null) return;
         p.EnergyLevel--;
         Summon.Give_Hero_Energy(heroID, playerID, 1);
         herosEnergyTracker[heroID] = Summon.Get_Hero_Energy(heroID);
@@ -305,7 +310,7 @@ public class Hero_Stage : MonoBehaviour
     void ReceiveEnergyChange(int playerID, int heroID, int amount)
     {
         UI_Mat_Card card = getMatHero(heroID);
-        if (card == null) return;
+        if (GameOver || card == null) return;
         if (playerID != -1)
         {
             if (GetPlayer(playerID).EnergyLevel < amount) return;
@@ -326,6 +331,7 @@ public class Hero_Stage : MonoBehaviour
 
     void ReceiveToggleAbility(int playerID, int heroID)
     {
+        if (GameOver) return;
         IntList_Reference active = lightHeros.value.Contains(heroID) ? lightActiveHeros : darkActiveHeros;
         if (active.value.Contains(heroID)) active.value.Remove(heroID);
         else if (CanActivateHeroAbility(heroID)) active.value.Add(heroID);

@@ -185,11 +185,11 @@ public class Trial_Bot_Hero_Stage : MonoBehaviour
                 }
             }
         }
-        // When any candidate was found, this returns action code 0 carrying that hero as the
-        // target. The later weighing steps are not reached.
+        // When any candidate was found, this returns the summon (action code 1) on that hero. The
+        // later weighing steps are not reached.
         if (maxSummonEnergy > 0)
         {
-            return new Tuple<int, int>(0, target);
+            return new Tuple<int, int>(output, target);
         }
 
         // Random Exit in case of Testing Floor

@@ -98,6 +98,26 @@ public class MatchEndTests : MatchTest
         Assert.Contains("VICTORY_RANK_DECREASING", MenuParts.Get<TMP_Text>(Shown, "text_rank_value").transform.GetChild(0).GetComponent<TMP_Text>().text);
     }
 
+    [Fact]
+    public void AWinDuringTheHeroStageEndsItUnderTheVictoryScreenWhateverIsPressed()
+    {
+        Match(0);
+        Players[0].EnergyLevel = 2;
+        match.Core.CurrentGameState.value = 5;
+        match.Heroes.startHeroStage();   // ann's side turn: the summon button and the end-turn button
+        for (int i = 0; i < 5; i++) Seal_Stage.me.flipSeal(true);
+        Assert.True(RunUntil(() => match.Core.CurrentGameState.value == 12, 30));
+
+        ((GameObject)MatchScene.Get(Mat, "godSummonButton")).GetComponent<Button>().onClick.Invoke();
+        var summon = UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Summon).GetComponent<UI_Trial_Summon>();
+        Engine.RunFor(1);
+        summon.cards[(int)MatchScene.Get(summon, "SelectedCardID")].GetComponent<Button>().onClick.Invoke();
+        UI_Trial_Hand.me.transform.GetChild(4).GetChild(0).GetComponent<Button>().onClick.Invoke();
+        Engine.RunFor(3);
+        Assert.Equal(12, match.Core.CurrentGameState.value);   // the stage did not end and move the core on
+        Assert.Equal(2, Players[0].EnergyLevel);               // no energy taken
+    }
+
     /// <summary>Ann's side wins; the victory screen is on show.</summary>
     UI_Trial_Victory Won()
     {

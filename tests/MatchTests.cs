@@ -89,7 +89,10 @@ public class MatchTests : MatchTest
     [Fact]
     public void TheHeroStageRunsTheBotsAndItsTimerPassesTheIdlePlayer()
     {
-        MatchScene m = Start(Player(1, false, 2), Player(-2, true, 3, bot: true));
+        Engine.SeedRandom(7);   // the bot's choices from a fixed seed: its first move puts energy on a hero
+        MatchScene m = Start(Player(1, false, 2), Player(-2, true, 0, bot: true));
+        Players[1].EnergyLevel = System_Scriptable_Data_Library.instance.Get_Int("heroCost").value;   // a hero's cost
+        Players[1].heroPower = 2;   // the room's second bot
         m.Core.CurrentGameState.value = 5;
 
         int i = System.Array.FindIndex(m.TimerLengths.definitions, d => d.key == "HeroStage");
@@ -101,6 +104,8 @@ public class MatchTests : MatchTest
         Assert.Equal(2, m.Heroes.turnOrderInt.value);
         Assert.Equal(new[] { -2 }, m.Heroes.readyToEnd.value);  // the bot's side played and was ready
         Assert.Equal(2, Players[0].EnergyLevel);
+        Assert.Single(m.Heroes.darkHeros.value);                // the bot put all its energy on one hero and summoned it
+        Assert.Equal(0, Players[1].EnergyLevel);
         Assert.Contains(Server.Received, p => p.Type == PacketKind.ReceiveGameData && p.Text.EndsWith("$HeroStage|1"));
     }
 
@@ -328,6 +333,11 @@ public class MatchTests : MatchTest
         Assert.DoesNotContain((MainMenuHeroScoll.Heroes)hero, mat.Get_Unsummoned_Heroes());   // no longer offered
         Assert.Equal(0, Players[0].EnergyLevel);
         Assert.Equal(cost, Server.Received.Count(p => p.Type == PacketKind.ReceiveGameData && p.Text == m.Heroes.summonWebPoint.dataID + "$1$" + hero));
+        // The summoned hero's card on the mat: its art and frame set, once the energy's trails have run.
+        Transform card = m.Heroes.getMatHero(hero).transform;
+        Assert.True(RunUntil(() => card.GetChild(0).GetComponent<Image>().sprite != null && card.GetChild(1).GetComponent<Image>().sprite != null, 5));
+        Engine.RunFor(1);
+        Assert.Empty(Engine.Exceptions);   // the tooltip, the trails and the card as the code reads them
     }
     [Fact]
     public void TheKingHandsOutTheCollectedCardsAsEnergyByPickingPlayers()

@@ -12,13 +12,13 @@ using Object = UnityEngine.Object;
 /// <summary>The main menu's store, coin and money purchases, the game pass and the rewards, against the stand-in server and Steam's.</summary>
 public class StoreTests : MenuTest
 {
-    /// <summary>Closes the menu's welcome, waits for the pass check after it, presses the main screen's store button
-    /// and waits for the store's items.</summary>
-    ShopMaster OpenStore()
+    /// <summary>Closes the menu's welcome (its continue button, or the button named), waits for the pass check after it,
+    /// presses the main screen's store button and waits for the store's items.</summary>
+    ShopMaster OpenStore(string closeWelcome = "button_A")
     {
         UI_Info_Panel welcome = null;
         Assert.True(RunUntil(() => (welcome = Object.FindObjectOfType<UI_Info_Panel>()) != null));
-        InfoButton(welcome, "button_A").GetComponent<Button>().onClick.Invoke();
+        InfoButton(welcome, closeWelcome).GetComponent<Button>().onClick.Invoke();
         Assert.True(RunUntil(() => welcome == null && Object.FindObjectOfType<LoadingCanvasComponent>() == null));
         Menu.Buttons["UI_Store"].onClick.Invoke();
         Assert.True(RunUntil(() => Object.FindObjectOfType<ShopMaster>() != null && Panels(Object.FindObjectOfType<ShopMaster>()).Any()));
@@ -260,6 +260,16 @@ public class StoreTests : MenuTest
         InfoButton(info, "button_B").GetComponent<Button>().onClick.Invoke();
         Assert.True(RunUntil(() => info == null && Object.FindObjectOfType<LoadingCanvasComponent>() == null && Save.gpState == PlayerSaveObj.GamePass.bound));
         Assert.Equal(SteamUser.GetSteamID().ToString(), Player.SteamId);
+    }
+
+    [Fact]
+    public void TheWelcomeAndThePassPanelEachCloseWithTheirCloseButton()
+    {
+        OpenMenu();
+        ShopMaster shop = OpenStore("close_button");
+        UI_Info_Panel info = PressForInfoPanel(shop.GetComponentInChildren<UI_Store_GP_Button>().GetComponent<Button>());
+        InfoButton(info, "close_button").GetComponent<Button>().onClick.Invoke();
+        Assert.True(RunUntil(() => info == null, 2));
     }
 
     [Fact]

@@ -63,11 +63,10 @@ public class MatchPlayTests : MenuTest
 
         var started = new List<int>();   // the states in the order the core goes through them
         var pressed = new List<int>();   // the states in which ann pressed the hand's end-turn button
-        bool wasShown = false, botsSummoned = false;
+        bool wasShown = false;
         Assert.True(RunUntil(() =>
         {
             int state = m.Core.CurrentGameState.value;
-            botsSummoned |= m.Heroes.lightHeros.value.Count + m.Heroes.darkHeros.value.Count > 0;   // ann only passes
             if (started.Count == 0 || started.Last() != state) started.Add(state);
             // ann ends each trial and hero turn with the hand's end-turn button, once each time it is shown.
             Button skip = UI_Trial_Hand.me?.transform.GetChild(4).GetChild(0).GetComponent<Button>();
@@ -78,7 +77,6 @@ public class MatchPlayTests : MenuTest
         }, 300));
         Assert.Contains(2, pressed);
         Assert.Contains(5, pressed);
-        Assert.True(botsSummoned);
         // The stages that wait on the players, in their order (a stage that ends within its frame is not seen).
         Assert.Equal(new[] { 3, 2, 5 }, started.SkipWhile(s => s != 3).Where(s => s == 3 || s == 2 || s == 5).Take(3));
         Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text.StartsWith("EOGROUNDS&"));

@@ -14,7 +14,7 @@ public class ArrowAnimation : MonoBehaviour
     {
         // The rest position is taken once, so moving the element later at runtime is not picked
         // up.
-        position = gameObject.GetComponent<RectTransform>().anchoredPosition;
+        position = gameObject.GetComponent<RectTransform>().localPosition;
     }
     void OnEnable()
     {
@@ -50,6 +50,6 @@ public class ArrowAnimation : MonoBehaviour
     void OnDisable()
     {
         // Puts the element back at rest so the next enable starts from the same place.
-        gameObject.GetComponent<RectTransform>().anchoredPosition = position;
+        gameObject.GetComponent<RectTransform>().localPosition = position;
     }
 }

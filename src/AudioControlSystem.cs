@@ -120,7 +120,7 @@ public class AudioControlSystem : MonoBehaviour
             }
             else if (end > start)
             {
-                instance.StartCoroutine(instance.StopClip(soundEvent, end - start, stopMode));
+                instance.StartCoroutine(instance.StopClip(soundEvent, (end - start) / 1000f, stopMode));
             }
             // Releasing here lets FMOD free the instance once it stops. The returned handle still
             // works while the event is playing.
@@ -166,8 +166,7 @@ public class AudioControlSystem : MonoBehaviour
         FMOD.Studio.STOP_MODE fade = FMOD.Studio.STOP_MODE.ALLOWFADEOUT;
         foreach (var i in arr)
         {
-            i.stop(fade);
-            i.release();
+            instance.StartCoroutine(instance.StopClip(i, delay, fade));
         }
     }
     
@@ -644,7 +643,7 @@ public class AudioControlSystem : MonoBehaviour
                 case "mp":
                     if(EventQueue.Count -1 >= curMusicIndex)
                     {
-                        EventQueue[curMusicIndex].setTimelinePosition(int.Parse(sep[1], new CultureInfo("en-US")));
+                        EventQueue[curMusicIndex++].setTimelinePosition(int.Parse(sep[1], new CultureInfo("en-US")));
                     }
                     else
                     {

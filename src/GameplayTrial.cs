@@ -1106,9 +1106,9 @@ public class GameplayTrial : MonoBehaviour
         Trial_Timer_System.me.Increase_Timer("TrialStage", "TrialSpellIncrease", true, 20);
 
         Debug.Log("que spell");
-        // The queue is started here only when it held at most one entry before this spell was
-        // added. Otherwise a spell already running moves it on when it finishes.
-        if(spellQueue.Count > 1){
+        // The queue is started here only when no spell is being processed and it was empty before
+        // this spell was added. Otherwise a spell already running moves it on when it finishes.
+        if(spellProcessing || spellQueue.Count > 0){
             spellQueue.Enqueue(((List<int>)data.data).ToArray());
         }else{
             spellQueue.Enqueue(((List<int>)data.data).ToArray());

@@ -180,10 +180,9 @@ public class Trial_To_UI : MonoBehaviour
     {
         GameplayTrial _gTrial = GameplayTrial.me;
 
-        // When the queue already has items, the new entry only waits, because processing is
-        // already under way. An empty queue needs the enqueue followed by an explicit process call
-        // to start it.
-        if (_gTrial.spellQueue.Count > 0)
+        // While a card is being processed or the queue already has items, the new entry only waits.
+        // Otherwise the enqueue is followed by an explicit process call to start it.
+        if (_gTrial.spellProcessing || _gTrial.spellQueue.Count > 0)
         {
             _gTrial.spellQueue.Enqueue(((List<int>)data.data).ToArray());
         }

@@ -7,13 +7,13 @@ public class CopyableIntMatrix : CopyableType<List<List<int>>>
 {
     public List<List<int>> value;
     /// <summary>
-    /// Copies only the outer list. The row lists are shared, so editing a row of the copy also
-    /// changes value.
+    /// Copies the outer list and each row list, so editing a row of the copy does not
+    /// change value.
     /// </summary>
     public List<List<int>> deepCopy()
     {
         if (value != null)
-            return new List<List<int>>(value);
+            return value.ConvertAll(row => row != null ? new List<int>(row) : null);
         else return new List<List<int>>();
     }
 }

@@ -15,6 +15,11 @@ public class InterfaceSFXControl : MonoBehaviour, IPointerEnterHandler, IPointer
     public string nameTrigger;
     bool CanPlay = true;
 
+    private void OnEnable()
+    {
+        CanPlay = true;
+    }
+
     private void Start()
     {
         Button btn = gameObject.GetComponent<Button>();

@@ -84,12 +84,11 @@ public class Boot_Animation_Canvas : MonoBehaviour
         {
             ColorUtility.TryParseHtmlString("#231027", out tintBG);
 
-            // Both branches set the same sprite; only the background tint differs.
-            star1.GetComponent<Image>().sprite = godStar;
-            star2.GetComponent<Image>().sprite = godStar;
-            star3.GetComponent<Image>().sprite = godStar;
-            star4.GetComponent<Image>().sprite = godStar;
-            star5.GetComponent<Image>().sprite = godStar;
+            star1.GetComponent<Image>().sprite = devilStar;
+            star2.GetComponent<Image>().sprite = devilStar;
+            star3.GetComponent<Image>().sprite = devilStar;
+            star4.GetComponent<Image>().sprite = devilStar;
+            star5.GetComponent<Image>().sprite = devilStar;
         }
         background.GetComponent<Image>().color = tintBG;
         skLogoFill.color = tintBG;

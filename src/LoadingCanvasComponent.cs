@@ -115,16 +115,16 @@ public class LoadingCanvasComponent : MonoBehaviour
         Color bgColor;
 
         if (playerSave.lightSkin) {
-            // Both skins use godStar, so the sprites are the same either way; only the background
-            // color differs.
+            // The light skin uses godStar and the dark skin uses devilStar; the background color
+            // also differs.
             ColorUtility.TryParseHtmlString("#230000", out bgColor);
             leftStar.GetComponent<Image>().sprite = godStar;
             rightStar.GetComponent<Image>().sprite = godStar;                 
         }
         else {
             ColorUtility.TryParseHtmlString("#231027", out bgColor);
-            leftStar.GetComponent<Image>().sprite = godStar;
-            rightStar.GetComponent<Image>().sprite = godStar;
+            leftStar.GetComponent<Image>().sprite = devilStar;
+            rightStar.GetComponent<Image>().sprite = devilStar;
         }
 
         backgroundFull.GetComponent<Image>().color = bgColor;

@@ -27,6 +27,10 @@ public class Lobby_UI_Interface : MonoBehaviour
         // Boxes are redrawn only when the player count changes, not every frame.
         if(myCount != players.value.Count)
         {
+            for(int c = players.value.Count; c < profileList.Length; c++)
+            {
+                profileList[c].gameObject.SetActive(false);
+            }
             // profileList needs at least as many boxes as there are players.
             for(int c = 0; c < players.value.Count; c++)
             {

@@ -99,6 +99,20 @@ public class MVP_Main : MonoBehaviour
         if(connection == null && MVP_TestConection.mainClientInterface != null)
         {
             connection = MVP_TestConection.mainClientInterface;
+            connection.webUI = UI;
+            chatText.con = connection;
+            mapEvents();
+        }
+    }
+
+    private void OnDestroy()
+    {
+        if (connection != null)
+        {
+            connection.OnRoomReady.RemoveListener(roomReadyEvent.Invoke);
+            connection.OnHostLeftReceived.RemoveListener(onHostEvent.Invoke);
+            connection.OnPlayerJoined.RemoveListener(onPlayerJoinedEvent.Invoke);
+            connection.OnGameStart.RemoveListener(gameStartEvent.Invoke);
         }
     }
 }

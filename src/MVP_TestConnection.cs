@@ -80,6 +80,7 @@ public class MVP_TestConection : MonoBehaviour
                 string x = Encoding.UTF8.GetString(e.Packet.Data.data);
 
                 Debug.Log("Type: " + e.Packet.Type);
+                lock (methodToCall)
                 switch (e.Packet.Type)
                 {
                     case PacketType.Chat:
@@ -185,6 +186,7 @@ public class MVP_TestConection : MonoBehaviour
            } 
         }
 
+        lock (methodToCall)
         if (methodToCall.Count > 0)
         {
             methodInfo m = methodToCall.Dequeue();
@@ -436,7 +438,7 @@ public class AsyncClient : IDisposable
                     messageLength += length + 8;
                 }
 
-                connection.Message.Clear();
+                connection.Message.RemoveRange(0, messageLength);
             }
             else
             {
@@ -447,9 +449,9 @@ public class AsyncClient : IDisposable
         }
         else
         {
-            Debug.LogError("zero Bytes read and we closed the recive socket oh restart");
+            Debug.LogError("zero Bytes read, closing the recive socket");
             connection.Message.Clear();
-            handler.BeginReceive(connection.Buffer, 0, ServerConnection.BufferSize, 0, ReceiveCallback, connection);
+            handler.Close();
         }
     }
     

@@ -307,10 +307,11 @@ public class Sydavik_Client_System : ScriptableObject, IDisposable
                     })));
                 }
 
-                while (state.Message.Count > tracker)
+                while (state.Message.Count - tracker >= 4)
                 {
                     int startingIndex = tracker;
                     currentLength = System.BitConverter.ToInt32(state.Message.GetRange(tracker, 4).ToArray(), 0);
+                    if (state.Message.Count - tracker < currentLength + 8) break;
                     p = NetWorkPacket.Deserialize(state.Message.GetRange(startingIndex, currentLength + 8));
 
                     // let our plugable systems know that the packet has been recived
@@ -320,7 +321,7 @@ public class Sydavik_Client_System : ScriptableObject, IDisposable
 
                 }
 
-                state.Message.Clear();
+                state.Message.RemoveRange(0, tracker);
             }
             else
             {

@@ -140,6 +140,10 @@ public class MVP_WebUI : MonoBehaviour
                 startButton.SetActive(false);
             }
         }
+        else
+        {
+            startButton.SetActive(false);
+        }
     }
 
     private IEnumerator getUserName(string Id, TextMeshProUGUI text)

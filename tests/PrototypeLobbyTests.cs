@@ -68,7 +68,7 @@ public class PrototypeLobbyTests : EngineTest
         Assert.False(lobby.Main.loginPage.activeSelf);
         lobby.Buttons["Host"].onClick.Invoke();
         Assert.True(Wait(() => ann.RoomId > 0 && Boxes(lobby) == "ann"));
-        Assert.True(lobby.Main.UI.startButton.activeInHierarchy);
+        Assert.False(lobby.Main.UI.startButton.activeInHierarchy);   // one player is too few to start
 
         // bob signs in on a second client (the client is a program's one connection), and ann's stays connected.
         MVP_TestConection.mainClientInterface = null;

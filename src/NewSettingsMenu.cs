@@ -467,6 +467,7 @@ public class NewSettingsMenu : MonoBehaviour
 
     void CancelDefaults()
     {
+        optionSelected = false;
         EventManager.TriggerEvent("closeButton");
     }
 

@@ -62,7 +62,7 @@ public class New_SOLTERIO_WebData : MonoBehaviour
                 this.data = int.Parse(innerData[1], CultureInfo.GetCultureInfo("en-US"));
             }else if (this.dataType == DataTypes.Float)
             {
-                this.data = innerData[1];
+                this.data = float.Parse(innerData[1], CultureInfo.GetCultureInfo("en-US"));
             }else if (dataType == DataTypes.String)
             {
                 this.data = innerData[1];

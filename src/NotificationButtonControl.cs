@@ -29,7 +29,8 @@ public class NotificationButtonControl : MonoBehaviour, IPointerEnterHandler, IP
 
     public void OnPointerExit(PointerEventData eventData)
     {
-        UnHighlight();
+        if (!isSelected)
+            UnHighlight();
         isMoused = false;
     }
 

@@ -321,10 +321,13 @@ public class Deck_System : MonoBehaviour
     public IEnumerator DiscardCards(List<int> cards)
     {
         
-        for(int i = 0; i < cards.Count; i++)
+        // The cards are read before any leaves the hand: dropCard takes a card's first copy, so an
+        // index read after a drop could point at another card.
+        List<int> values = cards.ConvertAll(card => clientsHand.value[card]);
+        for(int i = 0; i < values.Count; i++)
         {
-            Hand_To_UI.me.dropCardFromUI(clientsHand.value[cards[i]]);
-            dropCard(clientsHand.value[cards[i]]);
+            Hand_To_UI.me.dropCardFromUI(values[i]);
+            dropCard(values[i]);
             yield return new WaitForSecondsRealtime(0.25f);
         }
         List<int> temp = new List<int>();

@@ -154,6 +154,7 @@ public class Post_Draw : MonoBehaviour
 
                     if (Deck_System.me.waitForList.Count >= Deck_System.me.players.value.Count)
                     {
+                        handUI.HideEndTurn();
                         Hero_Stage.me.Hide_Popup("MULLIGAN_POPUP_WAIT");
                         Deck_System.me.openPoint.OnDataRecived.RemoveAllListeners();
                         Deck_System.me.openPoint.OnDataRecived.AddListener( () => {

@@ -265,6 +265,26 @@ public class MatchTests : MatchTest
     }
 
 
+    [Fact]
+    public void TwoCopiesOfACardPickedForTheMulliganAreTheOnesRedrawn()
+    {
+        MatchScene m = Start(Player(1, false, 2), Player(-2, true, 2, bot: true));
+        Trial_Timer_System.me.timers = new Dictionary<string, Trial_Timer_System.countdownData>();
+        m.Core.changeState(3);
+        Assert.True(RunUntil(() => m.Core.CurrentGameState.value == 10 && m.Deck.clientsHand.value.Count == 5 && m.Deck.cardCount.value == 10));
+        List<int> hand = m.Deck.clientsHand.value;
+        hand[2] = hand[0];                                  // the hand holds two copies of its first card
+        hand[1] = hand[0] == 41 ? 42 : 41;                  // and another card between them
+        List<int> kept = new List<int> { hand[1], hand[3], hand[4] };
+
+        var mulligan = UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Mulligan).GetComponent<UI_Trial_Mulligan>();
+        ((List<int>)MatchScene.Get(mulligan, "redrawList")).AddRange(new[] { hand[0], hand[0] });   // both copies picked
+        UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Hand).transform.GetChild(4).GetChild(0).GetComponent<Button>().onClick.Invoke();
+        Assert.True(RunUntil(() => m.Core.CurrentGameState.value == 2, 40));
+        Assert.Equal(5, m.Deck.clientsHand.value.Count);
+        Assert.Equal(kept, m.Deck.clientsHand.value.Take(3));
+    }
+
     /// <summary>The trial card drawn and the trial started, as the trial state does.</summary>
     static void StartTrial(MatchScene m)
     {

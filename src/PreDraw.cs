@@ -61,15 +61,18 @@ public class PreDraw : MonoBehaviour
     }
 
     /// <summary>
-    /// Each call adds one pending event, but it replaces every PreDrawEvent listener, so only the
+    /// The first call adds one pending event; each call replaces every PreDrawEvent listener, so only the
     /// last registered action runs.
     /// </summary>
     public void setAmicus()
     {
 
         Debug.LogError("Amicus Passive set to on");
+        if (!AmicusActivated)
+        {
+            eventCount++;
+        }
         AmicusActivated = true;
-        eventCount++;
         //Sets an action to happen when this hero is activated.
         //This adds Amicus's ability to the hero queue.
         PreDrawEvent.RemoveAllListeners();

@@ -59,7 +59,7 @@ public class SOLTERIO_WebData : MonoBehaviour
             }
             else if (dataType == DataTypes.Float)
             {
-                data = cut[1];
+                data = float.Parse(cut[1], new CultureInfo("en-US"));
             }
             else if (dataType == DataTypes.String)
             {

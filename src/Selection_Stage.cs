@@ -359,10 +359,10 @@ public class Selection_Stage : MonoBehaviour
             {
                 if (!player.disconected && !pickedList.value.Contains(int.Parse(player.id, new System.Globalization.CultureInfo("en-US"))))
                 {
-                    int cardI = UnityEngine.Random.Range(0, fullPlayerInfo.value.Count);
+                    int cardI = UnityEngine.Random.Range(0, orderList.value.Count);
                     while (flipedCards.value.Contains(cardI))
                     {
-                        cardI = UnityEngine.Random.Range(0, fullPlayerInfo.value.Count);
+                        cardI = UnityEngine.Random.Range(0, orderList.value.Count);
                     }
                     List<int> data = new List<int>();
                     data.Add(cardI); data.Add(orderList.value[cardI]); data.Add(int.Parse(player.id, new System.Globalization.CultureInfo("en-US")));
@@ -628,10 +628,10 @@ public class Selection_Stage : MonoBehaviour
                 // Just an extra measure to make sure no bots can pick the same card.
                 if (player.bot && !pickedList.value.Contains(System.Int32.Parse(player.id, new System.Globalization.CultureInfo("en-US"))) && UnityEngine.Random.Range(0, 100) < 20)
                 {
-                     int cardI = UnityEngine.Random.Range(0, fullPlayerInfo.value.Count);
+                     int cardI = UnityEngine.Random.Range(0, orderList.value.Count);
                      while (flipedCards.value.Contains(cardI))
                      {
-                        cardI = UnityEngine.Random.Range(0, fullPlayerInfo.value.Count);
+                        cardI = UnityEngine.Random.Range(0, orderList.value.Count);
                      }
 
                      List<int> data = new List<int>();

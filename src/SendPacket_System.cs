@@ -76,6 +76,11 @@ public class SendPacket_System : MonoBehaviour
                     Debug.LogError("Client cannot send, restarting");
                 }
 
+                Queue<NetWorkPacket> queue = this.packetQueue.Value;
+                queue.Enqueue(newPacket);
+                for (int i = 1; i < queue.Count; i++)
+                    queue.Enqueue(queue.Dequeue());
+
                 this.client.StartClient();
             }
             

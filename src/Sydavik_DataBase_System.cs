@@ -91,6 +91,10 @@ public class Sydavik_DataBase_System : MonoBehaviour
             {
                 SignUpFailed.Invoke();
             }
+            else
+            {
+                SignUpSucccess.Invoke();
+            }
             lastDataString.value = www.text;
         }
         else

@@ -19,7 +19,7 @@ public class TapEvents : MonoBehaviour
             tapBegin = true;
             counter.value = 0.0f;
         }
-        if (tapBegin == true)
+        if (tapBegin == true && Event.current.type == EventType.Repaint)
         {
             counter.value += Time.deltaTime;
         }

@@ -18,15 +18,19 @@ public class Test_ChatText : MonoBehaviour
     {
         if (con.words.Count != count)
         {
+            int first = count < con.words.Count ? count : con.words.Count - 1;
             count = con.words.Count;
-            string[] message = con.words[con.words.Count-1].Split(':');
-            try
+            for (int i = Math.Max(first, 0); i < count; i++)
             {
-                chatText.text += con.usernames[int.Parse(message[0], CultureInfo.GetCultureInfo("en-US"))] + ":" + message[1] + "\n";
-            }
-            catch 
-            {
-                StartCoroutine(getUserName(int.Parse(message[0], CultureInfo.GetCultureInfo("en-US")), message[1]));
+                string[] message = con.words[i].Split(':');
+                try
+                {
+                    chatText.text += con.usernames[int.Parse(message[0], CultureInfo.GetCultureInfo("en-US"))] + ":" + message[1] + "\n";
+                }
+                catch 
+                {
+                    StartCoroutine(getUserName(int.Parse(message[0], CultureInfo.GetCultureInfo("en-US")), message[1]));
+                }
             }
        }
     }

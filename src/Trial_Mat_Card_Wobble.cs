@@ -22,7 +22,7 @@ public class Trial_Mat_Card_Wobble : MonoBehaviour
             }
             // Velocity is in anchored units per second; dividing by deltaTime keeps the tilt the
             // same at any frame rate.
-            Vector3 velocity = (Vector3)((currentRect.anchoredPosition - lastPos) / Time.deltaTime);
+            Vector3 velocity = Time.deltaTime > 0f ? (Vector3)((currentRect.anchoredPosition - lastPos) / Time.deltaTime) : Vector3.zero;
             lastPos = currentRect.anchoredPosition;
 
             Vector3 rotation = Vector3.zero;

@@ -16,7 +16,7 @@ using System.Globalization;
 public class Trial_Timer_System : MonoBehaviour
 {
     //timer name, timer time
-    public Dictionary<string, countdownData> timers;
+    public Dictionary<string, countdownData> timers = new Dictionary<string, countdownData>();
     private string currentKey;
     [SerializeField] private Timer_Definition definitionList;
 
@@ -207,10 +207,11 @@ public class Trial_Timer_System : MonoBehaviour
             // report from one player counts twice.
             if (timers[dataSplit[0]].playersDone.Count == timers[dataSplit[0]].waitForPlayers.Count)
             {
-                timers[dataSplit[0]].action.Invoke();
+                UnityAction doneAction = timers[dataSplit[0]].action;
                 // The timer's coroutines have already finished by the time all reports arrive, so
                 // removing the key is enough.
                 timers.Remove(dataSplit[0]);
+                doneAction.Invoke();
             }
         }
 

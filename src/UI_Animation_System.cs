@@ -46,11 +46,11 @@ public class UI_Animation_System : MonoBehaviour
             //slerp between scale
             if (scale == 1)
             {
-                obj.transform.localScale =  Vector3.Slerp(startScale + MinScale, startScale + MaxScale * speed, roundTimer / roundTime);
+                obj.transform.localScale =  Vector3.Slerp(startScale + MinScale, startScale + MaxScale, roundTimer * speed / roundTime);
             }
             else
             {
-                obj.transform.localScale =  Vector3.Slerp(startScale + MaxScale, startScale + MinScale * speed, roundTimer / roundTime);
+                obj.transform.localScale =  Vector3.Slerp(startScale + MaxScale, startScale + MinScale, roundTimer * speed / roundTime);
             }
 
             timer += Time.deltaTime;
@@ -87,11 +87,11 @@ public class UI_Animation_System : MonoBehaviour
             //lerp between pos
             if (scale == 1)
             {
-                obj.transform.localPosition = Vector3.Lerp(startPos + Min, startPos + Max * speed, roundTimer / roundTime);
+                obj.transform.localPosition = Vector3.Lerp(startPos + Min, startPos + Max, roundTimer * speed / roundTime);
             }
             else
             {
-                obj.transform.localPosition = Vector3.Lerp(startPos + Max, startPos + Min * speed, roundTimer / roundTime);
+                obj.transform.localPosition = Vector3.Lerp(startPos + Max, startPos + Min, roundTimer * speed / roundTime);
             }
 
             timer += Time.deltaTime;

@@ -37,6 +37,12 @@ public class UI_Manage_Tab : MonoBehaviour
     void OnEnable()
     {
         OpenMenu();
+        // An account panel opened before the tab was disabled lost its watcher; resume it so the
+        // tab is restored once the panel is gone.
+        if (!buttonParent.interactable)
+        {
+            StartCoroutine(CheckCanvas());
+        }
     }
 
     void OpenMenu()

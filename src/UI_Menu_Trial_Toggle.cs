@@ -92,11 +92,11 @@ public class UI_Menu_Trial_Toggle : MonoBehaviour, ISelectHandler, IDeselectHand
     {
         // Here the mapping is inverted: side false gives -32 with the start label, and side true
         // gives +32 with the end label.
-        currentVal = side;
+        currentVal = !side;
 
         LeanTween.cancel(SlidingImage);
 
-        if (!currentVal)
+        if (!side)
         {
             // The position is set directly so the switch lands on the side with no slide; no event
             // is raised.

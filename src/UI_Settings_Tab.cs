@@ -50,6 +50,7 @@ public class UI_Settings_Tab : MonoBehaviour, IPointerEnterHandler, IPointerExit
     }
 
     public void OnPointerExit(PointerEventData eventData) {
+        if (EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject) return;
         Unhighlight();
         selected = false;
     }

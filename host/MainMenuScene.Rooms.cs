@@ -167,7 +167,7 @@ public partial class MainMenuScene
                     slot.SetActive(false);
                     if (part == "playerBackgroundParents") continue;
                     GameObject profile = RoomParts.Node(slot, "Profile", typeof(Image), typeof(Text_Resrouces), typeof(System_Rewards));
-                    SceneWiring.Wire(profile.AddComponent<UI_SmallPlayerProfile>());
+                    RoomParts.ProfileButtons(SceneWiring.Wire(profile.AddComponent<UI_SmallPlayerProfile>()));
                     profile.GetComponent<CanvasGroup>().alpha = 0;
                 }
             RoomParts.Label(SceneWiring.Get<GameObject>(m, "leaveButton"), 0).AddComponent<Button>();
@@ -235,9 +235,7 @@ public partial class MainMenuScene
             row.AddComponent<System_Rewards>();
             var profile = row.AddComponent<UI_SmallPlayerProfile>();
             SceneWiring.Wire(profile);
-            foreach (string part in new[] { "joinGameButton", "sendRequestButton", "removeFriendButton" })
-                RoomParts.Label(SceneWiring.Get<GameObject>(profile, part), 0).AddComponent<Button>();
-            for (int i = 0; i < 2; i++) RoomParts.Label(RoomParts.Node(SceneWiring.Get<GameObject>(profile, "addDenyFriendButtonGroup"), "Button", typeof(Button)), 0);
+            RoomParts.ProfileButtons(profile);
             SceneWiring.Get<GameObject>(profile, "pendingNoticeText").AddComponent<TextMeshProUGUI>();
             foreach (string part in new[] { "joinGameButton", "addDenyFriendButtonGroup", "pendingNoticeText", "sendRequestButton", "removeFriendButton" })
                 SceneWiring.Get<GameObject>(profile, part).SetActive(false);
@@ -288,6 +286,14 @@ public partial class MainMenuScene
             go.transform.SetParent(parent.transform, false);
             foreach (Type t in components) go.AddComponent(t);
             return go;
+        }
+
+        /// <summary>A player card's buttons (join, send request, remove friend; accept and deny in their group), each with its label.</summary>
+        public static void ProfileButtons(UI_SmallPlayerProfile profile)
+        {
+            foreach (string part in new[] { "joinGameButton", "sendRequestButton", "removeFriendButton" })
+                Label(SceneWiring.Get<GameObject>(profile, part), 0).AddComponent<Button>();
+            for (int i = 0; i < 2; i++) Label(Node(SceneWiring.Get<GameObject>(profile, "addDenyFriendButtonGroup"), "Button", typeof(Button)), 0);
         }
 
         /// <summary>Gives the owner text children (a label each) up to child index; returns the owner.</summary>

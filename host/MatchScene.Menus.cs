@@ -103,7 +103,7 @@ public partial class MatchScene
         {
             GameObject row = Node(rows, "Row" + i, typeof(Text_Resrouces), typeof(System_Rewards));
             row.SetActive(false);
-            SceneWiring.Wire(row.AddComponent<UI_SmallPlayerProfile>());
+            MainMenuScene.RoomParts.ProfileButtons(SceneWiring.Wire(row.AddComponent<UI_SmallPlayerProfile>()));
             foreach (Transform part in row.transform) Deep(part.gameObject, 2);
         }
         SceneWiring.Wire(((GameObject)Get(v, "timer")).AddComponent<UI_Trial_Timer>());

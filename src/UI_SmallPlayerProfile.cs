@@ -71,6 +71,8 @@ public class UI_SmallPlayerProfile : MonoBehaviour
         dataBaseID = System_Scriptable_Data_Library.instance.Get_Int("DataBaseId");
         friendsList = System_Scriptable_Data_Library.instance.friendsList;
 
+        ClearButtonListeners();
+
         // Cancels any running fade or scale on the card so a reopen does not fight a close tween
         // still in flight.
         LeanTween.cancel(gameObject);
@@ -162,9 +164,9 @@ public class UI_SmallPlayerProfile : MonoBehaviour
                 {
                     joinGameButton.SetActive(true);
                     Button b = joinGameButton.GetComponent<Button>();
-                    // AddListener adds to the button's existing listeners; Close_Menu clears only
-                    // the A and B fields, so reusing this card adds another callback for each
-                    // Show_Menu.
+                    // AddListener adds to the button's existing listeners; Show_Menu clears the
+                    // runtime listeners of every action button first, so reusing this card does
+                    // not stack callbacks.
                     b.onClick.AddListener(A);
                     GetComponent<Text_Resrouces>().Get_String("MenuStringTable", "BUTTON_JOIN", joinGameButton.transform.GetChild(0).GetComponent<TextMeshProUGUI>());
 
@@ -305,6 +307,7 @@ public class UI_SmallPlayerProfile : MonoBehaviour
         // The id is parsed with a fixed en-US culture so the result does not depend on the device
         // locale. A non-numeric id throws here, before the try block.
         playerID = int.Parse(player.id, new CultureInfo("en-US"));
+        ClearButtonListeners();
         A = ButtonAction;
         B = ButtonActionB;
 
@@ -647,6 +650,15 @@ public class UI_SmallPlayerProfile : MonoBehaviour
         pendingNoticeText.SetActive(false);
         sendRequestButton.SetActive(false);
         removeFriendButton.SetActive(false);
+    }
+
+    private void ClearButtonListeners()
+    {
+        joinGameButton.GetComponent<Button>().onClick.RemoveAllListeners();
+        addDenyFriendButtonGroup.transform.GetChild(0).GetComponent<Button>().onClick.RemoveAllListeners();
+        addDenyFriendButtonGroup.transform.GetChild(1).GetComponent<Button>().onClick.RemoveAllListeners();
+        sendRequestButton.GetComponent<Button>().onClick.RemoveAllListeners();
+        removeFriendButton.GetComponent<Button>().onClick.RemoveAllListeners();
     }
 
 

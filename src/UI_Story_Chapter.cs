@@ -551,12 +551,6 @@ public class UI_Story_Chapter : MonoBehaviour
                     {
                         retVal = true;
                     }
-
-                    // A completed interlude subchapter also turns the notice on.
-                    if (isComplete)
-                    {
-                        retVal = true;
-                    }
                 }
             }
             

@@ -46,11 +46,13 @@ public class UI_Story_Log : MonoBehaviour
         }
 
         //Clean up any items made by accident
-        for (int i = 1; i < layoutParent.transform.childCount; i++)
+        for (int i = layoutParent.transform.childCount - 1; i >= 1; i--)
         {
-            // Destroy is deferred to frame end, so old children are still counted by the
-            // GetChild(names.Length) lookup below.
-            Destroy(layoutParent.transform.GetChild(i).gameObject);
+            // Destroy is deferred to frame end, so old children are detached first and are no
+            // longer counted by the GetChild(names.Length) lookup below.
+            GameObject oldEntry = layoutParent.transform.GetChild(i).gameObject;
+            oldEntry.transform.SetParent(null, false);
+            Destroy(oldEntry);
         }
 
         //Make behaviour buttons

@@ -71,7 +71,7 @@ public class UI_Text_Display : MonoBehaviour
                 // showing anything.
                 Debug.LogError("Please use the overload Open_Menu(display,string) instead to specify an agreement file to load");
                 Close_Anim();
-            break;
+            return;
 
             case display.credits:
                 creditsParent.SetActive(true);

@@ -269,10 +269,13 @@ public class UI_Trial_Alkaios : MonoBehaviour
         Set_Background(false, 0);
         totalWager.GetComponent<Image>().color = Color.black;
         totalWager.transform.GetChild(0).GetComponent<TextMeshProUGUI>().color = Color.white;
-        // The button becomes usable after 2 s, matching the length of the scale and move tweens.
+        mukakiEmblem.alpha = 1;
+        makariEmblem.alpha = 1;
+        // The button becomes usable after 2 s if energy remains, matching the length of the scale and move tweens.
         LeanTween.delayedCall(2f, () =>
         {
-            Activate_Button();
+            if (playerEnergyRemaining > 0)
+                Activate_Button();
         });
     }
 

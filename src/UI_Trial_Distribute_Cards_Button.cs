@@ -362,7 +362,7 @@ public class UI_Trial_Distribute_Cards_Button : MonoBehaviour, IPointerEnterHand
         }
 
         // Deactivation removes every onClick listener, including the OnClick hook added in Start,
-        // so the button never forwards clicks again unless the hook is added back.
+        // and activation adds the OnClick hook back.
         if (!value)
         {
             gameObject.GetComponent<Button>().onClick.RemoveAllListeners();
@@ -388,6 +388,11 @@ public class UI_Trial_Distribute_Cards_Button : MonoBehaviour, IPointerEnterHand
                     gameObject.GetComponent<Button>().navigation.selectOnDown.Select();
                 }
             }
+        }
+        else
+        {
+            gameObject.GetComponent<Button>().onClick.RemoveListener(OnClick);
+            gameObject.GetComponent<Button>().onClick.AddListener(OnClick);
         }
 
         isActive = value;

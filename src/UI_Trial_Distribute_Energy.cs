@@ -26,6 +26,7 @@ public class UI_Trial_Distribute_Energy : MonoBehaviour
     public List<int> PlayerIDs;
     public UnityEvent onEnd;
     public UnityEvent onClick;
+    private UnityAction endListener;
 
     // Start is called before the first frame update
     void Start()
@@ -132,9 +133,14 @@ public class UI_Trial_Distribute_Energy : MonoBehaviour
         EventManager.StartListening("EnergySpent", Decrement_Energy);
 
         Debug.Log("On end starting to add");
-        // This adds to onEnd without clearing it, so listeners from earlier openings also run when
-        // the menu closes.
-        onEnd.AddListener(() => { endEvent(); });
+        // The end action added by an earlier opening is removed first, so only the current one runs
+        // when the menu closes.
+        if (endListener != null)
+        {
+            onEnd.RemoveListener(endListener);
+        }
+        endListener = () => { endEvent(); };
+        onEnd.AddListener(endListener);
         Debug.Log("On end added");
 
         CheckSide(Players);

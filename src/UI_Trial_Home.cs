@@ -112,7 +112,7 @@ public class UI_Trial_Home : MonoBehaviour
         AddBreadcrumb("MENU_TRIAL_HOME_TITLE");
         Open_Panel(menu_panel.home);
 
-        EventManager.StartListening("LobbyOpen", () => ControledCLose());
+        EventManager.StartListening("LobbyOpen", ControledCLose);
 
         // Waits 0.1 s before using the control bar, leaving it a moment to be ready.
         LeanTween.delayedCall(0.1f, () =>
@@ -296,7 +296,7 @@ public class UI_Trial_Home : MonoBehaviour
         // Resets the stored panel choice to 0 before telling the main menu to open.
         menuToOpen.value = 0;
         EventManager.TriggerEvent("mainMenuOpen");
-        EventManager.StopListening("LobbyOpen", () => ControledCLose());
+        EventManager.StopListening("LobbyOpen", ControledCLose);
     }
 
     /// <summary>
@@ -325,7 +325,7 @@ public class UI_Trial_Home : MonoBehaviour
             Destroy(gameObject);
         });
 
-        EventManager.StopListening("LobbyOpen", () => ControledCLose());
+        EventManager.StopListening("LobbyOpen", ControledCLose);
     }
 
     public void Open_Panel(menu_panel panelToOpen)

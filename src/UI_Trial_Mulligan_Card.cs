@@ -27,6 +27,8 @@ public class UI_Trial_Mulligan_Card : MonoBehaviour, IPointerEnterHandler, IPoin
     public Int_Reference Room_GameType;
 
     bool isSelected = false;
+
+    private int scaleTweenId = -1;
     /// <summary>
     /// Called once per card by the parent after its stagger delay; input stays off until the
     /// slide-in completes.
@@ -137,9 +139,9 @@ public class UI_Trial_Mulligan_Card : MonoBehaviour, IPointerEnterHandler, IPoin
 
     private void Highlight()
     {
-        LeanTween.cancel(animationParent);
+        if (scaleTweenId >= 0) LeanTween.cancel(scaleTweenId);
 
-        LeanTween.scale(animationParent.GetComponent<RectTransform>(), new Vector3(1.1f, 1.1f, 1f), 1f).setEaseOutExpo();
+        scaleTweenId = LeanTween.scale(animationParent.GetComponent<RectTransform>(), new Vector3(1.1f, 1.1f, 1f), 1f).setEaseOutExpo().uniqueId;
 
         LeanTween.cancel(selectionOutline.gameObject);
         LeanTween.alphaCanvas(selectionOutline, 1f, 0.5f).setEaseOutExpo();
@@ -186,9 +188,9 @@ public class UI_Trial_Mulligan_Card : MonoBehaviour, IPointerEnterHandler, IPoin
 
     private void Unhighlight()
     {
-        LeanTween.cancel(animationParent);
+        if (scaleTweenId >= 0) LeanTween.cancel(scaleTweenId);
 
-        LeanTween.scale(animationParent.GetComponent<RectTransform>(), Vector3.one, 1f).setEaseOutExpo();
+        scaleTweenId = LeanTween.scale(animationParent.GetComponent<RectTransform>(), Vector3.one, 1f).setEaseOutExpo().uniqueId;
 
         LeanTween.cancel(selectionOutline.gameObject);
         LeanTween.alphaCanvas(selectionOutline, 0f, 0.3f).setEaseOutExpo();

@@ -13,6 +13,7 @@ public class LTDescr
     static int nextId = 1;
 
     public int id { get; } = nextId++;
+    public int uniqueId => id;
 
     internal GameObject target;        // tween is dropped once this is destroyed (null: not tied to an object)
     internal Object component;         // the component tweened (CanvasGroup, RectTransform...), also checked

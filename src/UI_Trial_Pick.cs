@@ -227,6 +227,8 @@ public class UI_Trial_Pick : MonoBehaviour
 		else if (heroList.Count + PlayerIDs.Count > 14)
 		{
 			Debug.LogError("Pick menu can't take this many heroes + players. Closing");
+			this.heroList = new List<MainMenuHeroScoll.Heroes>();
+			this.PlayerIDs = new List<int>();
 			Close_Menu();
 			return;
 		}
@@ -273,6 +275,8 @@ public class UI_Trial_Pick : MonoBehaviour
 		else if (heroList.Count + this.PlayerIDs.Count > 14)
 		{
 			Debug.LogError("Pick menu can't take this many heroes + players. Closing");
+			this.heroList.Clear();
+			this.PlayerIDs.Clear();
 			Close_Menu();
 			return;
 		}

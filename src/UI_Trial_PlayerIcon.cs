@@ -564,6 +564,7 @@ public class UI_Trial_PlayerIcon : MonoBehaviour, IPointerEnterHandler, IPointer
         if(cardPopupShown && wholeHandLock)
         {
             wholeHandLock = false;
+            cardPopupShown = false;
             // A null cardData keeps the E_Counts from the last call, so the restored hand shows
             // the counts it had before the card popup.
             ShowPopup(PopupType.wholeHand, null, true);
@@ -581,7 +582,7 @@ public class UI_Trial_PlayerIcon : MonoBehaviour, IPointerEnterHandler, IPointer
 
     /// <summary>
     /// Same steps as HidePopup(), except that hideEndEvent runs 0.25 seconds after the fade begins.
-    /// In the early return branch hideEndEvent is never called.
+    /// In the early return branch hideEndEvent is called straight after the whole hand is shown again.
     /// </summary>
     public void HidePopup(UnityEngine.Events.UnityAction hideEndEvent)
     {
@@ -593,7 +594,9 @@ public class UI_Trial_PlayerIcon : MonoBehaviour, IPointerEnterHandler, IPointer
         if(cardPopupShown && wholeHandLock)
         {
             wholeHandLock = false;
+            cardPopupShown = false;
             ShowPopup(PopupType.wholeHand, null, true);
+            hideEndEvent();
             return;
         }
 

@@ -72,7 +72,7 @@ public class UI_Trial_Popup : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows a toast, or queues it if five are already listed. A repeat of a key that is still on
+    /// Shows a toast, or queues it if five are already shown. A repeat of a key that is still on
     /// screen is dropped when it does not auto-dismiss. A repeat that auto-dismisses is stored
     /// under the key plus a counter so that both can be on screen at once.
     /// </summary>
@@ -86,7 +86,7 @@ public class UI_Trial_Popup : MonoBehaviour
         }
 
         Debug.Log(popupOrder.Count.ToString() + "COUNTT");
-        if (popupOrder.Count >= 5)
+        if (popupStack.Count >= 5)
         {
             if (!popupOrder.Contains(data))
             {
@@ -256,25 +256,7 @@ public class UI_Trial_Popup : MonoBehaviour
         }
         popupStack.Remove(key);
 
-        for(int j = i; j < popupOrder.Count; j++)
-        {
-            var KEY =  popupOrder[j].textKey;
-            if (popupStack.ContainsKey(KEY))
-            {
-                var pop2 = popupStack[KEY];
-
-                LeanTween.cancel(pop2);
-                LeanTween.alphaCanvas(pop2.GetComponent<CanvasGroup>(), 1, 0.5f).setEaseOutExpo();
-                LeanTween.scale(pop2.GetComponent<RectTransform>(), Vector3.one, 0.5f).setEaseOutExpo();
-                LeanTween.moveY(pop2.GetComponent<RectTransform>(), pop2.GetComponent<RectTransform>().anchoredPosition.y + 100, 0.5f).setEaseOutExpo();
-
-                
-            }
-            else if ( popupStack.Count < 5)
-            {
-                Display_Popup(popupOrder[j]);
-            }
-        }
+        Restack();
     }
 
     public void Hide_All_Popups()
@@ -325,7 +307,35 @@ public class UI_Trial_Popup : MonoBehaviour
                 }
             }
         }
+        Restack();
         LeanTween.cancel(gameObject);
+    }
+
+    /// <summary>
+    /// Moves each toast on screen to its slot in list order, and shows queued toasts while fewer
+    /// than five are on screen.
+    /// </summary>
+    void Restack()
+    {
+        int slot = 0;
+        for(int j = 0; j < popupOrder.Count; j++)
+        {
+            var KEY =  popupOrder[j].textKey;
+            if (popupStack.ContainsKey(KEY))
+            {
+                var pop2 = popupStack[KEY];
+
+                LeanTween.cancel(pop2);
+                LeanTween.alphaCanvas(pop2.GetComponent<CanvasGroup>(), 1, 0.5f).setEaseOutExpo();
+                LeanTween.scale(pop2.GetComponent<RectTransform>(), Vector3.one, 0.5f).setEaseOutExpo();
+                LeanTween.moveY(pop2.GetComponent<RectTransform>(), startingIndex + -100 * slot, 0.5f).setEaseOutExpo();
+                slot++;
+            }
+            else if ( popupStack.Count < 5)
+            {
+                Display_Popup(popupOrder[j]);
+            }
+        }
     }
 
     public void QuitPopup()

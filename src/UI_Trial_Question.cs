@@ -41,9 +41,17 @@ public class UI_Trial_Question : MonoBehaviour
         yesButton.onClick.RemoveAllListeners();
         noButton.onClick.RemoveAllListeners();
 
+        LeanTween.cancel(yesButton.gameObject);
+        LeanTween.cancel(noButton.gameObject);
+        yesButton.GetComponent<CanvasGroup>().alpha = 1;
+        noButton.GetComponent<CanvasGroup>().alpha = 1;
+        yesButton.enabled = true;
+        noButton.enabled = true;
+
         // A null action hides its button, so a single-choice question shows only one option.
         if (yesAction != null)
         {
+            yesButton.gameObject.SetActive(true);
             yesButton.onClick.AddListener(yesAction);
             // Added after the caller's action, so the callback runs before both buttons dim and
             // stop responding.
@@ -54,6 +62,7 @@ public class UI_Trial_Question : MonoBehaviour
 
         if (noAction != null)
         {
+            noButton.gameObject.SetActive(true);
             noButton.onClick.AddListener(noAction);
             noButton.onClick.AddListener(DisableButtons);
         }
@@ -155,7 +164,7 @@ public class UI_Trial_Question : MonoBehaviour
         LeanTween.delayedCall(0.5f, () =>
         {
             doneEvent();
-            altDoneEvent();
+            altDoneEvent?.Invoke();
             altDoneEvent = null;
         });
     }

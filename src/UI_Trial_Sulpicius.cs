@@ -262,7 +262,7 @@ public class UI_Trial_Sulpicius : MonoBehaviour
             // reads positions at the moment of the call, not after the tweens finish.
             for (int i = 0; i < 3; i++)
             {
-                if (cards[i].GetComponent<RectTransform>().anchoredPosition.y < 50 && cards[i].GetComponent<RectTransform>().anchoredPosition.y > -50)
+                if (i != position && cards[i].GetComponent<RectTransform>().anchoredPosition.y < 50 && cards[i].GetComponent<RectTransform>().anchoredPosition.y > -50)
                 {
                     cards[i].GetComponent<Button>().Select();
                 }
@@ -307,11 +307,12 @@ public class UI_Trial_Sulpicius : MonoBehaviour
 
         // Entries are cleared after RemoveCard runs, because RemoveCard looks the id up in this
         // same list.
-        for (int i = 0; i < deckCardList.Length; i++)
+        for (int i = deckCardList.Length - 1; i >= 0; i--)
         {
             if (deckCardList[i] == cardID)
             {
                 deckCardList[i] = -1;
+                break;
             }
         }
     }

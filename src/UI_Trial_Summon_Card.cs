@@ -224,14 +224,17 @@ public class UI_Trial_Summon_Card : MonoBehaviour
 
     public void Remove_Player(int playerID)
     {
-        // Entries are only faded and destroyed here; players keeps the ID, so a later Add_Player
-        // for it is refused and indexes still count the destroyed child.
+        // Entries are faded and destroyed here; the ID leaves players and the entry is detached
+        // while it fades, so later indexes no longer count it.
         for (int i = 0; i < players.Count; i++)
         {
             if (players[i] == playerID)
             {
                 LeanTween.cancel(SubmissionParent.transform.GetChild(i + 1).gameObject);
                 LeanTween.alphaCanvas(SubmissionParent.transform.GetChild(i + 1).GetComponent<CanvasGroup>(), 0, 0.3f).setEaseOutExpo().setDestroyOnComplete(true);
+                SubmissionParent.transform.GetChild(i + 1).SetParent(SubmissionParent.transform.parent, true);
+                players.RemoveAt(i);
+                break;
             }
         }
     }

@@ -86,7 +86,7 @@ public class UI_Trial_Takeover_Bar_Dash : MonoBehaviour
             LeanTween.cancel(animHelper.gameObject);
             blink = LeanTween.alphaCanvas(animHelper, 0f, 1f).setEaseOutQuad().setLoopPingPong();
         }
-        else
+        else if (!start)
         {
             if (blink != null)
                 blink = null;

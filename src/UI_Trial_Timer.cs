@@ -295,10 +295,10 @@ public class UI_Trial_Timer : MonoBehaviour
         }
 		else
         {
-            // Listeners run before the clock resets, so they see currentTime as -1 and timerActive
-            // still true.
-            OnTimeOut.Invoke();
+            // Listeners run after the clock resets, so they see currentTime as -1 and timerActive
+            // false.
             Stop_Timer();
+            OnTimeOut.Invoke();
         }
     }
 
@@ -355,6 +355,7 @@ public class UI_Trial_Timer : MonoBehaviour
             LeanTween.cancel(turnParent.transform.GetChild(1).GetChild(0).gameObject);
             LeanTween.value(turnParent.transform.GetChild(1).GetChild(0).gameObject, MukakiColourInactive, 0f, 1f, 0.5f).setEaseOutExpo();
         }
+        turnParent.transform.GetChild(0).GetComponent<Image>().color = Color.white;
         LeanTween.alphaCanvas(turnParent.transform.GetChild(1).GetComponent<CanvasGroup>(), 0.5f, 0.2f).setEaseOutExpo();
 
         LeanTween.cancel(turnParent.transform.GetChild(0).gameObject);
@@ -377,6 +378,7 @@ public class UI_Trial_Timer : MonoBehaviour
             LeanTween.cancel(turnParent.transform.GetChild(1).GetChild(0).gameObject);
             LeanTween.value(turnParent.transform.GetChild(1).GetChild(0).gameObject, MakariColourInactive, 0f, 1f, 0.5f).setEaseOutExpo();
         }
+        turnParent.transform.GetChild(1).GetComponent<Image>().color = Color.white;
         LeanTween.alphaCanvas(turnParent.transform.GetChild(0).GetComponent<CanvasGroup>(), 0.5f, 0.2f).setEaseOutExpo();
 
         LeanTween.cancel(turnParent.transform.GetChild(1).gameObject);

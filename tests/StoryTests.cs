@@ -199,6 +199,14 @@ public class StoryRuleTests : StoryTest
         Assert.True(InScene());
         Assert.True(ClickUntil(() => Options.Length == 2));
     }
+
+    [Fact]
+    public void ASlotTheServerKeepsWithoutASaveCountStillLoads()
+    {
+        OpenStory("|UnlockInterlude,True,0,Mementos,True,60||");
+        Assert.True(RunUntil(() => StoryMenu != null && StoryMenu.mementoButtonParent.activeSelf));
+        Assert.Equal(60, StorySave.GetPersistentValue("Mementos"));
+    }
 }
 
 public class StoryInterludeTests : StoryTest

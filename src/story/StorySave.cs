@@ -829,7 +829,8 @@ namespace story
             // If memory has saved more often than the server copy, local data wins and is pushed
             // back instead of being overwritten. For example, a local count of 5 against a server
             // count of 3 pushes again.
-            if (saveIncrementors[index] > int.Parse(saveDataParts[4], new CultureInfo("en-US")))
+            int.TryParse(saveDataParts[4], NumberStyles.Integer, new CultureInfo("en-US"), out int serverCount);
+            if (saveIncrementors[index] > serverCount)
             {
                 SaveSlot(index);
                 return;

@@ -1348,7 +1348,7 @@ namespace story
             // Speaker prefixes: 'a' marks an aside, and f_, l_, r_, t_ send the line to fullscreen
             // text in the centre, left, right or trial position. t_ also locks skipping and turns
             // auto off.
-            switch (character[0])
+            switch (character.Length > 0 ? character[0] : ' ')
             {
                 case '*':
                     break;
@@ -2930,6 +2930,7 @@ namespace story
             }
             else
             {
+                exiting = false;
                 ExitScene(true);
                 return;
             }
@@ -3537,7 +3538,7 @@ namespace story
             pauseParent.GetComponent<UI_Story_Pause>().isInterlude = true;
             bool found = false;
 
-            for (int i = interludeIntroLibrary.Chapters.Count - 1; i >= 0; i--)
+            for (int i = interludeIntroLibrary.Chapters.Count - 1; i >= 0 && !found; i--)
             {
                 bool match = true;
                 foreach (string flag in interludeIntroLibrary.Chapters[i].UnlockKeys)

@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the deck slots and hero skin choices of an account (issue 12).
+// Stand-in for the game's server: the deck slots and hero skin choices of an account.
 using System;
 using System.Linq;
 

@@ -59,7 +59,7 @@ public class UI_Story_Log : MonoBehaviour
         for (int i = 0; i < names.Length; i++)
         {
             //Init obj
-            GameObject btnObj = GameObject.Instantiate(entryRef) as GameObject;
+            GameObject btnObj = GameObject.Instantiate(entryRef);
             // The template may be stored inactive, so each copy is switched on.
             btnObj.SetActive(true);
             btnObj.transform.SetParent(layoutParent.transform, false);

@@ -151,7 +151,7 @@ public class UI_Story_Pause : MonoBehaviour
         if (save)
         {
             story.storyMaster.SaveBookmark();
-            GameObject loadingcanvasB = Instantiate(Resource_Master.Get_Core_Object("LoadingCanvas")) as GameObject;
+            GameObject loadingcanvasB = Instantiate(Resource_Master.Get_Core_Object("LoadingCanvas"));
             // The loading screen starts after a one-second delay while the new canvas settles.
             LeanTween.delayedCall(1, () =>
             {
@@ -170,7 +170,7 @@ public class UI_Story_Pause : MonoBehaviour
             musicQueue.value = "";
 
             //Switch the scene behind a loading screen
-            GameObject loadingcanvas = Instantiate(Resource_Master.Get_Core_Object("LoadingCanvas")) as GameObject;
+            GameObject loadingcanvas = Instantiate(Resource_Master.Get_Core_Object("LoadingCanvas"));
             LeanTween.delayedCall(1, () =>
             {
                 loadingcanvas.GetComponent<LoadingCanvasComponent>().Start_Loading(LoadingCanvasComponent.state.fullBackgrund, 1, false);

@@ -38,7 +38,7 @@ public class UI_Story_Save : MonoBehaviour
         for (int i = 0; i < story.StorySave.slotIDs.Length; i++)
         {
             //Init obj
-            GameObject btnObj = GameObject.Instantiate(slotRef) as GameObject;
+            GameObject btnObj = GameObject.Instantiate(slotRef);
             btnObj.SetActive(true);
             btnObj.transform.SetParent(slotParent.transform, false);
 

@@ -254,7 +254,7 @@ public class UI_Trial_Manager : MonoBehaviour
         {
             if (Resource_Master.objectCache.ContainsKey(address))
             {
-                temp = Instantiate(Resource_Master.objectCache[address]) as GameObject;
+                temp = Instantiate(Resource_Master.objectCache[address]);
                 temp.GetComponent<Canvas>().worldCamera = Camera.main;
                 // The key check covers a menu that was removed and reopened before its earlier
                 // load finished.

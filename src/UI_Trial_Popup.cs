@@ -99,7 +99,7 @@ public class UI_Trial_Popup : MonoBehaviour
                     return;
             }
         }
-        GameObject temp = Instantiate(PopupSource) as GameObject;
+        GameObject temp = Instantiate(PopupSource);
         temp.SetActive(true);
         temp.transform.SetParent(gameObject.transform, false);
 

@@ -137,7 +137,7 @@ public class UI_Trial_Takeover_Bar : MonoBehaviour
             //Config flash additional------------
             
                 if (devilHealth < numOfSealsDevil){
-                    GameObject barFlashA = Instantiate(DevilFillParent.transform.GetChild(1).GetChild(0).gameObject) as GameObject;
+                    GameObject barFlashA = Instantiate(DevilFillParent.transform.GetChild(1).GetChild(0).gameObject);
                     barFlashA.transform.SetParent(DevilFillParent.transform.GetChild(1), false);
                     LeanTween.alphaCanvas(barFlashA.GetComponent<CanvasGroup>(), 1f, .3f).setEaseOutQuad().
                         setOnComplete(() => {
@@ -148,7 +148,7 @@ public class UI_Trial_Takeover_Bar : MonoBehaviour
                     });
                 }
 
-                GameObject barFlashB = Instantiate(DevilFillParent.transform.GetChild(2).gameObject) as GameObject;
+                GameObject barFlashB = Instantiate(DevilFillParent.transform.GetChild(2).gameObject);
                 barFlashB.transform.SetParent(DevilFillParent, false);
                 LeanTween.alphaCanvas(barFlashB.GetComponent<CanvasGroup>(), 1f, .3f).setEaseOutQuad().
                     setOnComplete(() => {
@@ -161,7 +161,7 @@ public class UI_Trial_Takeover_Bar : MonoBehaviour
             
                 if(devilHealth > numOfSealsDevil)
                 {
-                    GameObject barFlashA = Instantiate(GodFillParent.transform.GetChild(1).GetChild(0).gameObject) as GameObject;
+                    GameObject barFlashA = Instantiate(GodFillParent.transform.GetChild(1).GetChild(0).gameObject);
                     barFlashA.transform.SetParent(GodFillParent.transform.GetChild(1), false);
                     LeanTween.alphaCanvas(barFlashA.GetComponent<CanvasGroup>(), 1f, .3f).setEaseOutQuad().
                         setOnComplete(() => {
@@ -495,7 +495,7 @@ public class UI_Trial_Takeover_Bar : MonoBehaviour
             // The crossed bar flashes only while the devil side is below full.
             if (devilHealth < numOfSealsDevil)
             {
-                GameObject barFlash = Instantiate(DevilFillParent.transform.GetChild(1).GetChild(0).gameObject) as GameObject;
+                GameObject barFlash = Instantiate(DevilFillParent.transform.GetChild(1).GetChild(0).gameObject);
                 barFlash.transform.SetParent(DevilFillParent.transform.GetChild(1), false);
                 LeanTween.alphaCanvas(barFlash.GetComponent<CanvasGroup>(), 1f, .3f).setEaseOutQuad().
                     setOnComplete(() => {
@@ -535,7 +535,7 @@ public class UI_Trial_Takeover_Bar : MonoBehaviour
 
             if (devilHealth > numOfSealsDevil)
             {
-                GameObject barFlash = Instantiate(GodFillParent.transform.GetChild(1).GetChild(0).gameObject) as GameObject;
+                GameObject barFlash = Instantiate(GodFillParent.transform.GetChild(1).GetChild(0).gameObject);
                 barFlash.transform.SetParent(GodFillParent.transform.GetChild(1), false);
                 LeanTween.alphaCanvas(barFlash.GetComponent<CanvasGroup>(), 1f, .3f).setEaseOutQuad().
                     setOnComplete(() => {

@@ -28,10 +28,7 @@ public class MVP_Main : MonoBehaviour
         Debug.Log("starting MainMenu");
         if (MVP_TestConection.mainClientInterface != null)
         {
-            connection = MVP_TestConection.mainClientInterface;
-            connection.webUI = UI;
-            chatText.con = connection;
-            mapEvents();
+            UseConnection();
             Debug.Log("We have a test connection");
             if (MVP_TestConection.mainClientInterface.inRoom)
             {
@@ -54,6 +51,15 @@ public class MVP_Main : MonoBehaviour
                 MVP_TestConection.mainClientInterface.inRoom = false;
             }
         }
+    }
+
+    /// <summary>Takes the kept connection, shows its web replies on this menu's UI and its chat here, and maps its events.</summary>
+    private void UseConnection()
+    {
+        connection = MVP_TestConection.mainClientInterface;
+        connection.webUI = UI;
+        chatText.con = connection;
+        mapEvents();
     }
 
     public void mapEvents()
@@ -98,10 +104,7 @@ public class MVP_Main : MonoBehaviour
     {
         if(connection == null && MVP_TestConection.mainClientInterface != null)
         {
-            connection = MVP_TestConection.mainClientInterface;
-            connection.webUI = UI;
-            chatText.con = connection;
-            mapEvents();
+            UseConnection();
         }
     }
 

@@ -247,41 +247,44 @@ public class MatchTests : MatchTest
         Assert.Contains(Server.Received, p => p.Type == PacketKind.ReceiveGameData && p.Text == m.Trial.doneNet.dataID + "$1");
     }
 
-    [Fact]
-    public void TheFirstDrawDealsEveryPlayerAndTheMulliganRedrawsTheCardsPicked()
+    /// <summary>The first draw dealt: the local player and a bot hold five cards each, the mulligan open.</summary>
+    MatchScene Deal()
     {
         MatchScene m = Start(Player(1, false, 2), Player(-2, true, 2, bot: true));
         Trial_Timer_System.me.timers = new Dictionary<string, Trial_Timer_System.countdownData>();   // as the side pick's timer leaves them
         m.Core.changeState(3);
         Assert.True(RunUntil(() => m.Core.CurrentGameState.value == 10 && m.Deck.clientsHand.value.Count == 5 && m.Deck.cardCount.value == 10));
-        List<int> hand = new List<int>(m.Deck.clientsHand.value);
+        return m;
+    }
 
+    /// <summary>The player picks the cards to redraw and presses the hand's done button; the redraws are dealt.</summary>
+    void Redraw(MatchScene m, params int[] cards)
+    {
         var mulligan = UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Mulligan).GetComponent<UI_Trial_Mulligan>();
-        ((List<int>)MatchScene.Get(mulligan, "redrawList")).Add(hand[0]);   // the player picks the first card to redraw
+        ((List<int>)MatchScene.Get(mulligan, "redrawList")).AddRange(cards);
         UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Hand).transform.GetChild(4).GetChild(0).GetComponent<Button>().onClick.Invoke();
         Assert.True(RunUntil(() => m.Core.CurrentGameState.value == 2, 40));  // the bot's pick comes in; the host deals the redraws
         Assert.Equal(5, m.Deck.clientsHand.value.Count);
-        Assert.DoesNotContain(hand[0], m.Deck.clientsHand.value);
     }
 
+    [Fact]
+    public void TheFirstDrawDealsEveryPlayerAndTheMulliganRedrawsTheCardsPicked()
+    {
+        MatchScene m = Deal();
+        List<int> hand = new List<int>(m.Deck.clientsHand.value);
+        Redraw(m, hand[0]);   // the player picks the first card to redraw
+        Assert.DoesNotContain(hand[0], m.Deck.clientsHand.value);
+    }
 
     [Fact]
     public void TwoCopiesOfACardPickedForTheMulliganAreTheOnesRedrawn()
     {
-        MatchScene m = Start(Player(1, false, 2), Player(-2, true, 2, bot: true));
-        Trial_Timer_System.me.timers = new Dictionary<string, Trial_Timer_System.countdownData>();
-        m.Core.changeState(3);
-        Assert.True(RunUntil(() => m.Core.CurrentGameState.value == 10 && m.Deck.clientsHand.value.Count == 5 && m.Deck.cardCount.value == 10));
+        MatchScene m = Deal();
         List<int> hand = m.Deck.clientsHand.value;
         hand[2] = hand[0];                                  // the hand holds two copies of its first card
         hand[1] = hand[0] == 41 ? 42 : 41;                  // and another card between them
         List<int> kept = new List<int> { hand[1], hand[3], hand[4] };
-
-        var mulligan = UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Mulligan).GetComponent<UI_Trial_Mulligan>();
-        ((List<int>)MatchScene.Get(mulligan, "redrawList")).AddRange(new[] { hand[0], hand[0] });   // both copies picked
-        UI_Trial_Manager.me.Get_Menu(UI_Trial_Manager.Trial_Menus.UI_Trial_Hand).transform.GetChild(4).GetChild(0).GetComponent<Button>().onClick.Invoke();
-        Assert.True(RunUntil(() => m.Core.CurrentGameState.value == 2, 40));
-        Assert.Equal(5, m.Deck.clientsHand.value.Count);
+        Redraw(m, hand[0], hand[0]);                        // both copies picked
         Assert.Equal(kept, m.Deck.clientsHand.value.Take(3));
     }
 

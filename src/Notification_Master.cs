@@ -63,6 +63,8 @@ public class NotificationMaster : MonoBehaviour
     int numberOfLocale = 0;
 
     bool ActiveNotification = false;
+    // The listener that closes the waiting notification on "NotificationDone"; its close removes it.
+    UnityAction closeOnDone;
 
     static Csv notificationText;
 
@@ -243,13 +245,13 @@ public class NotificationMaster : MonoBehaviour
             // This is set to -0.5 so the close offsets start earlier. The fade then begins at 0
             // seconds after the event and the flag clears at 1.8 seconds, instead of 0.5 and 2.3.
             newItem.time = -0.5f;
-            EventManager.StartListening("NotificationDone", () => ClosePush(newItem));
+            EventManager.StartListening("NotificationDone", closeOnDone = () => ClosePush(newItem));
         }
     }
 
     private void ClosePush(notification newItem)
     {
-        EventManager.StopListening("NotificationDone", () => ClosePush(newItem));
+        EventManager.StopListening("NotificationDone", closeOnDone);
 
         // Tween in reverse //
 
@@ -324,13 +326,13 @@ public class NotificationMaster : MonoBehaviour
         else
         {
             newItem.time = -0.5f;
-            EventManager.StartListening("NotificationDone", () => CloseVerbrose(newItem));
+            EventManager.StartListening("NotificationDone", closeOnDone = () => CloseVerbrose(newItem));
         }
     }
 
     private void CloseVerbrose(notification newItem)
     {
-        EventManager.StopListening("NotificationDone", () => CloseVerbrose(newItem));
+        EventManager.StopListening("NotificationDone", closeOnDone);
 
         // Tween in reverse //
 
@@ -355,7 +357,7 @@ public class NotificationMaster : MonoBehaviour
         if (newItem.time == -1)
         {
             newItem.time = -0.5f;
-            EventManager.StartListening("NotificationDone", () => CloseNotice(newItem, true));
+            EventManager.StartListening("NotificationDone", closeOnDone = () => CloseNotice(newItem, true));
             yield break;
         }
 
@@ -439,7 +441,7 @@ public class NotificationMaster : MonoBehaviour
         LeanTween.delayedCall(ResourceCoin, 1f, () => ResourceCoin.SetActive(false));
 
         if (newItem.pass != null)
-            LeanTween.delayedCall(ResourceCoin, newItem.time + 2.3f, () => newItem.pass());
+            LeanTween.delayedCall(ResourceCoin, 1f, () => newItem.pass());
     }
 
     private Dictionary<string, string> GetLocalizedNotificationText(int itemID)
@@ -660,6 +662,8 @@ public class NotificationMaster : MonoBehaviour
 
     private void CloseNotice(notification newItem, bool YesPressed)
     {
+        EventManager.StopListening("NotificationDone", closeOnDone);
+
         // "Yes" fades the background, destroys the notice after 0.45 seconds and runs the pass
         // action. "No" hides both at once and never invokes cancel.
         if (YesPressed)

@@ -584,11 +584,11 @@ public class Settings_Master : MonoBehaviour
         if (ControlBarRemaster.instance != null)
         {
             controlBarShown = ControlBarRemaster.instance.GetBarShown();
+
+
+            ControlBarRemaster.instance.DisplayTitle("SETTINGS_MENU");
+            ControlBarRemaster.instance.ShowBar();
         }
-
-
-        ControlBarRemaster.instance.DisplayTitle("SETTINGS_MENU");
-        ControlBarRemaster.instance.ShowBar();
     }
 
     private async void LoadArt()
@@ -725,6 +725,9 @@ public class Settings_Master : MonoBehaviour
         GetComponent<Text_Resrouces>().Get_String("SettingText", "BUTTON_DEFAULT", 
             defaultButton.transform.GetChild(0).GetComponent<TextMeshProUGUI>());
 
-        ControlBarRemaster.instance.DisplayTitle("SETTINGS_MENU");
+        if (ControlBarRemaster.instance != null)
+        {
+            ControlBarRemaster.instance.DisplayTitle("SETTINGS_MENU");
+        }
     }
 }

@@ -169,8 +169,7 @@ public class DecisionButtonController : MonoBehaviour, IPointerEnterHandler, IPo
     }
 
     /// <summary>
-    /// An unselectable option only plays a refusal sound when sounds are on; with playSound false
-    /// it can still be chosen.
+    /// An unselectable option is never chosen; it plays a refusal sound when sounds are on.
     /// </summary>
     public void Clicked()
     {
@@ -185,6 +184,10 @@ public class DecisionButtonController : MonoBehaviour, IPointerEnterHandler, IPo
                 AudioControlSystem.PlayClip("event:/SFX_Trial/Astatos_Sfx_Menu_CardCannotbeUsed3");
                 return;
             }
+        }
+        else if (!selectable)
+        {
+            return;
         }
 
         if (isPause)

@@ -209,8 +209,8 @@ public class UI_Account_Canvas : MonoBehaviour
         Open_Menu(state.welcome);
 
         packetMaker = PacketMaker.me;
-        // The Elapsed handler fires off the main thread. It reads the username field and sends the
-        // packet from there, not through Unity's update loop.
+        // The Elapsed handler fires off the main thread; it hands the lookup to the main thread's
+        // dispatcher, which reads the username field and sends the packet.
         usernameLookupDelay = new System.Timers.Timer(1000);
         usernameLookupDelay.Elapsed += Check_Username_Availability;
         // The server's reply arrives through the event system under this name and sets
@@ -890,17 +890,27 @@ public class UI_Account_Canvas : MonoBehaviour
     }
 
     /// <summary>
-    /// Timer callback, running on a worker thread. Stopping the timer makes the lookup fire once
-    /// per pause, not every second.
+    /// Timer callback, running on a worker thread; the lookup itself runs on the main thread.
+    /// Stopping the timer makes the lookup fire once per pause, not every second.
     /// </summary>
     public void Check_Username_Availability(System.Object source, ElapsedEventArgs e)
     {
 
         usernameLookupDelay.Stop();
-        // The username is recorded when the lookup is sent. ProcessSignUP2 reads it again from the
-        // field.
-        username = signUP2_Username_Field.text;
-        packetMaker.makePacket(PacketType.CheckUsername, username);
+        UnityMainThreadDispatcher.Instance().Enqueue(() =>
+        {
+            // The username is recorded when the lookup is sent. ProcessSignUP2 reads it again from
+            // the field.
+            username = signUP2_Username_Field.text;
+            packetMaker.makePacket(PacketType.CheckUsername, username);
+        });
+    }
+
+    // The canvas is gone: no lookup fires and no reply reaches it.
+    private void OnDestroy()
+    {
+        usernameLookupDelay.Dispose();
+        EventManager.StopListening("usernameCheckPacket", Check_Username_Availability_Callback);
     }
 
     //Callback for when the server returns with the username's availability

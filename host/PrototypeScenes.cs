@@ -65,7 +65,7 @@ public class PrototypeScenes
     public static void Register(string address)
     {
         ServerAddress = address;
-        WebAddress = "http://" + address + ":8080/";
+        WebAddress = "https://" + address + ":8080/";
         GameServerAddress = address;
         GameWebAddress = "http://" + address + ":26080/";
         Engine.BuildScenes.Clear();
@@ -325,7 +325,7 @@ public class PrototypeScenes
         }
         if (name == Login || name == DataBase || name == Php)
         {
-            web = new PrototypeWeb("http://" + address + ":8080/");
+            web = new PrototypeWeb("https://" + address + ":8080/");
             web.Start();
             web.Add("player", "Password1");
         }

@@ -10,7 +10,7 @@ public class DataBase_MVP : MonoBehaviour
     public TextMeshProUGUI username;
     public TextMeshProUGUI password;
     public int Id;
-    public string webAddress = "http://203.0.113.10:8080/";
+    public string webAddress = "https://203.0.113.10:8080/";
 
     //What you will use to determine whare to take the player after the connect screen
     public UnityEvent UserConnected;

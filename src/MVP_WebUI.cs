@@ -80,7 +80,7 @@ public class MVP_WebUI : MonoBehaviour
     public MVP_TestConection web;
     public Image myPlayerIcon;
     public TextMeshProUGUI userText;
-    public string webAddress = "http://203.0.113.10:8080/";
+    public string webAddress = "https://203.0.113.10:8080/";
     private void Start()
     {
         Image[] ImageObjects = FindObjectsOfType<Image>();

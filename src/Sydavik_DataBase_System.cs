@@ -24,8 +24,8 @@ public class Sydavik_DataBase_System : MonoBehaviour
     public String_Data savedUser;
 
     public String_Reference lastDataString;
-    public string webAddress = "http://203.0.113.10/";
-    public string profileAddress = "http://203.0.113.20:8080/";
+    public string webAddress = "https://203.0.113.10/";
+    public string profileAddress = "https://203.0.113.20:8080/";
 
 
 

@@ -11,7 +11,7 @@ public class Test_ChatText : MonoBehaviour
     public MVP_TestConection con;
 
     public int count;
-    public string webAddress = "http://203.0.113.10:8080/";
+    public string webAddress = "https://203.0.113.10:8080/";
     public TextMeshProUGUI chatText;
     
     public void Update()

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class Test_PHP : MonoBehaviour
 {
-    public string webAddress = "http://203.0.113.10/";
+    public string webAddress = "https://203.0.113.10/";
     // Start is called before the first frame update
     void Start()
     {

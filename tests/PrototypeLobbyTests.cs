@@ -10,7 +10,7 @@ using Xunit;
 public class PrototypeLobbyTests : EngineTest
 {
     public static readonly string Address = Environment.GetEnvironmentVariable("GAME_SERVER_ADDRESS") ?? "127.0.0.1";
-    public static string WebAddress => "http://" + Address + ":8080/";
+    public static string WebAddress => "https://" + Address + ":8080/";
     readonly PrototypeServer server = new PrototypeServer(Address);
     readonly PrototypeWeb web = new PrototypeWeb(WebAddress);
 

@@ -1,8 +1,9 @@
-// Stand-in for the game's server: its own self-signed TLS certificate for the name the client
-// checks, kept in a file so runs reuse it, and made trusted on this machine through the current
-// user's root store (the client's certificate check stays as it is).
+// Stand-in for the game's server and the prototype's web pages: a self-signed TLS certificate for
+// the name (or address) the client checks, kept in a file so runs reuse it, and made trusted on
+// this machine through the current user's root store (the client's certificate check stays as it is).
 using System;
 using System.IO;
+using System.Net;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 
@@ -24,7 +25,8 @@ namespace GameServer
             {
                 var request = new CertificateRequest("CN=" + hostName, rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
                 var names = new SubjectAlternativeNameBuilder();
-                names.AddDnsName(hostName);
+                if (IPAddress.TryParse(hostName, out IPAddress address)) names.AddIpAddress(address);
+                else names.AddDnsName(hostName);
                 request.CertificateExtensions.Add(names.Build());
                 request.CertificateExtensions.Add(new X509EnhancedKeyUsageExtension(new OidCollection { new Oid("1.3.6.1.5.5.7.3.1") }, false));
                 using (var made = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(10)))

@@ -7,9 +7,11 @@ using UnityEngine.UI;
 using Xunit;
 using static MenuParts;
 
-// A match as a player plays it: ann signs in, hosts a standard room from the trial home, adds two
-// bots and starts; the code loads the match scene, the selection stage runs, ann picks a side card,
-// and the match runs on the scene's own joins to its winner and the victory screen.
+// A match as a player plays it: ann signs in, hosts a room from the trial home, adds bots and starts;
+// the code loads the match scene, the selection stage runs, ann picks a side card, and the match runs
+// on the scene's own joins: a standard room through its stages, a takeover room to its winner and
+// the victory screen. (A standard match ends only when every player is dark at once; ann and the bots
+// turn side on each trial they fail, so whether it ends rests on the bots' plays.)
 public class MatchPlayTests : MenuTest
 {
     UI_Lobby_Manager Lobby => Object.FindObjectOfType<UI_Lobby_Manager>();
@@ -27,6 +29,7 @@ public class MatchPlayTests : MenuTest
         Assert.True(RunUntil(() => Lobby != null && home == null));
         for (int bots = 1; bots <= botCount; bots++)
         {
+            Assert.True(RunUntil(() => Get<List<PlayerInfo>>(Lobby, "players").Count == bots));   // the lobby shows everyone in the room so far
             Click(Lobby.transform.Find("Add Bot"));
             int members = bots + 1;
             Assert.True(RunUntil(() => { lock (Server.Sync) return Server.Rooms.Values.Single().Members.Count == members; }));
@@ -53,9 +56,9 @@ public class MatchPlayTests : MenuTest
     }
 
     [Fact]
-    public void AHostedRoomWithTwoBotsPlaysFromTheSidePickToTheVictoryScreen()
+    public void AHostedRoomWithTwoBotsPlaysItsStagesInTurnFromTheSidePick()
     {
-        Engine.SeedRandom(3);   // the bots' choices from a fixed seed, so the match ends in bounded time
+        Engine.SeedRandom(3);
         HostAndStart();
         MatchScene m = PickASide(3);
         Assert.Contains(Server.Received, p => p.Type == PacketKind.UpdateGameInfo);
@@ -73,23 +76,18 @@ public class MatchPlayTests : MenuTest
             bool shown = skip != null && skip.gameObject.activeInHierarchy && skip.enabled && skip.interactable && skip.transform.parent.GetComponent<CanvasGroup>().alpha > 0;
             if (shown && !wasShown && (state == 2 || state == 5)) { pressed.Add(state); skip.onClick.Invoke(); }
             wasShown = shown;
-            return state == 12;
-        }, 300));
-        Assert.Contains(2, pressed);
-        Assert.Contains(5, pressed);
+            // The bots' cards counted: a bot's card played on a trial went round to every client.
+            return pressed.Contains(2) && pressed.Contains(5) && started.Count(s => s == 3) >= 2
+                && Server.Received.Any(p => p.Type == PacketKind.ReceiveGameData && p.Text.StartsWith(m.Trial.trialCardDataLink.dataID + "$-"));
+        }, 150));
         // The stages that wait on the players, in their order (a stage that ends within its frame is not seen).
         Assert.Equal(new[] { 3, 2, 5 }, started.SkipWhile(s => s != 3).Where(s => s == 3 || s == 2 || s == 5).Take(3));
-        Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text.StartsWith("EOGROUNDS&"));
-        Assert.True(RunUntil(() => UI_Trial_Manager.me.menuObjects.ContainsKey(UI_Trial_Manager.Trial_Menus.UI_Trial_Victory)));
-        Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text.StartsWith("FINISH&"));
-        // The bots' cards counted: a bot's card played on a trial went round to every client.
-        Assert.Contains(Server.Received, p => p.Type == PacketKind.ReceiveGameData && p.Text.StartsWith(m.Trial.trialCardDataLink.dataID + "$-"));
     }
 
     static List<PlayerInfo> Players => System_Scriptable_Data_Library.instance.Get_Player_List("PlayersInGame").value;
 
     [Fact]
-    public void AHostedTakeoverRoomWithABotReachesItsTrialsWithEachSidesSealsOnTheBarAndEndsWithAWinner()
+    public void AHostedTakeoverRoomWithABotReachesItsTrialsWithEachSidesSealsOnTheBarAndEndsWithAWinnerOnTheVictoryScreen()
     {
         Engine.SeedRandom(3);
         HostAndStart("takeover", 1);
@@ -101,6 +99,8 @@ public class MatchPlayTests : MenuTest
         Assert.Equal((seals, seals), (Get<int>(bar, "godHealth"), Get<int>(bar, "devilHealth")));
         Assert.Equal((seals, seals), (Get<GameObject>(bar, "GodDashParent").transform.childCount, Get<GameObject>(bar, "DevilDashParent").transform.childCount));
         Assert.True(RunUntil(() => m.Core.CurrentGameState.value == 12, 300));
+        Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text.StartsWith("EOGROUNDS&"));
         Assert.Contains(Server.Received, p => p.Type == PacketKind.RecordGameEvent && p.Text.StartsWith("FINISH&"));
+        Assert.True(RunUntil(() => UI_Trial_Manager.me.menuObjects.ContainsKey(UI_Trial_Manager.Trial_Menus.UI_Trial_Victory)));
     }
 }
